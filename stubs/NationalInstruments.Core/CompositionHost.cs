@@ -1,0 +1,34 @@
+// Stands in for the host shell's MEF composition host (NationalInstruments.Composition.ICompositionHost):
+// a thin layer over a System.ComponentModel.Composition container that also exports itself.
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
+
+namespace NationalInstruments.Composition
+{
+    public interface ICompositionHost
+    {
+        T GetSharedExportedValue<T>();
+
+        void SatisfyImportsOnce(object part);
+
+        void ComposeParts(params object[] parts);
+    }
+
+    public class CompositionHost : ICompositionHost
+    {
+        public CompositionHost(ComposablePartCatalog catalog)
+        {
+            Container = new CompositionContainer(catalog);
+            Container.ComposeExportedValue<ICompositionHost>(this);
+        }
+
+        public CompositionContainer Container { get; }
+
+        public T GetSharedExportedValue<T>() => Container.GetExportedValueOrDefault<T>();
+
+        public void SatisfyImportsOnce(object part) => Container.SatisfyImportsOnce(part);
+
+        public void ComposeParts(params object[] parts) => Container.ComposeParts(parts);
+    }
+}
