@@ -4,8 +4,10 @@ using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using NationalInstruments.Composition;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
+using NationalInstruments.SourceModel.Persistence;
 
 namespace Host
 {
@@ -17,13 +19,16 @@ namespace Host
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json");
+                Console.WriteLine("usage: Host.exe config FILE.json | open FILE");
                 return 2;
             }
             switch (args[0])
             {
                 case "config":
                     PrintConfiguration(File.ReadAllText(args[1]));
+                    return 0;
+                case "open":
+                    Console.WriteLine(Open(host, args[1]));
                     return 0;
                 default:
                     Console.WriteLine($"unknown command {args[0]}");
@@ -42,6 +47,12 @@ namespace Host
             {
                 return e.Types.Where(t => t != null).ToArray();
             }
+        }
+
+        /// <summary>The host's document load: reads the saved file and brings it to the current format.</summary>
+        private static XElement Open(CompositionHost host, string path)
+        {
+            return SourceFile.Upgrade(XElement.Load(path), host.Container.GetExportedValues<NamespaceSchema>());
         }
 
         private static void PrintConfiguration(string json)

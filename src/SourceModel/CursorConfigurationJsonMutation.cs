@@ -3,6 +3,7 @@ using Newtonsoft.Json.Linq;
 using NationalInstruments.Composition;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.Core;
+using NationalInstruments.InstrumentFramework.Plugins;
 using System.Linq;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel

@@ -1,5 +1,4 @@
 using System;
-using NationalInstruments.InstrumentFramework.Document.Design;
 using Newtonsoft.Json.Linq;
 using NationalInstruments.DynamicProperties;
 

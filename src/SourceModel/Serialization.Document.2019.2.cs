@@ -8,7 +8,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 {
     internal sealed class RemoveAggregateTaskMutation : ForwardMutation
     {
-        private static readonly XName AggregateTaskName = XName.Get("AggregateTask", Document.SourceModel.Element.Namespace);
+        private static readonly XName AggregateTaskName = XName.Get("AggregateTask", Document.SourceModel.Constants.Namespace);
 
         public RemoveAggregateTaskMutation() : base("19.5.0d0", new DateTime(2019, 6, 10))
         {

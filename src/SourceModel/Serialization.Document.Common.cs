@@ -1,9 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
 using NationalInstruments.DynamicProperties;
-using NationalInstruments.Linking;
-using NationalInstruments.Linq;
-using NationalInstruments.Platform.Serialization;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Mutation;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
@@ -25,7 +22,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
 		public override Version Version => PreBreakVersion;
 
-		public override string Namespace => InstrumentFramework.Document.SourceModel.Element.Namespace;
+		public override string Namespace => InstrumentFramework.Document.SourceModel.Constants.Namespace;
 
         //For the mutation of settings push command values
         private const string RootNodeKey = @"IEPE Excitation Current";

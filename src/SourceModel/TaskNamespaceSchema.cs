@@ -43,6 +43,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
             new DeviceNamesXmlMutation(),
 
+            new IepeExcitationValueJsonMutation(),
+
+            new AddTaskDependencyContentMutation(),
+
             new ManualTimingSettingsJsonMutation(),
 
             new TransientResponseConfigurationJsonMutation(),
@@ -52,6 +56,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             new SweepAxisConfigurationJsonMutation(),
 
             new SourceAndSampleChannelPlotVisibilityJsonMutation(),
+
+            new RemoveAggregateTaskMutation(),
 
             new AxisIdentifierPrefixJsonMutation()
         };
