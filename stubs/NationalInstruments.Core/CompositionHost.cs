@@ -1,5 +1,6 @@
 // Stands in for the host shell's MEF composition host (NationalInstruments.Composition.ICompositionHost):
 // a thin layer over a System.ComponentModel.Composition container that also exports itself.
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
@@ -9,6 +10,8 @@ namespace NationalInstruments.Composition
     public interface ICompositionHost
     {
         T GetSharedExportedValue<T>();
+
+        IEnumerable<T> GetSharedExportedValues<T>();
 
         void SatisfyImportsOnce(object part);
 
@@ -26,6 +29,8 @@ namespace NationalInstruments.Composition
         public CompositionContainer Container { get; }
 
         public T GetSharedExportedValue<T>() => Container.GetExportedValueOrDefault<T>();
+
+        public IEnumerable<T> GetSharedExportedValues<T>() => Container.GetExportedValues<T>();
 
         public void SatisfyImportsOnce(object part) => Container.SatisfyImportsOnce(part);
 

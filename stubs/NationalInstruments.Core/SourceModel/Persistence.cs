@@ -1,6 +1,8 @@
 // Stands in for the host framework's NationalInstruments.SourceModel.Persistence: namespace schemas, their
-// MEF export attribute, the escaping of values stored in XML, and the upgrade step of the host's document
-// load (each namespace of a saved file runs its schema's mutations for the file's version, in version order).
+// MEF export attribute, property serializers, the escaping of values stored in XML, and the host's document
+// load and save: the upgrade step (each namespace of a saved file runs its schema's mutations for the file's
+// version, in version order), the parse step (each element goes to the XmlParserFactoryMethod of the schemas'
+// assemblies, its persisted properties are set, then post-parse fixups run) and the save.
 //
 // A saved file here is <SourceFile> holding one <Namespace Name="..." Version="..."/> per namespace it uses,
 // then its content.
@@ -11,10 +13,48 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
+using NationalInstruments.Core;
 using NationalInstruments.DynamicProperties;
 
 namespace NationalInstruments.SourceModel.Persistence
 {
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
+    public sealed class XmlParserFactoryMethodAttribute : Attribute
+    {
+        public XmlParserFactoryMethodAttribute(string elementName, string namespaceName)
+        {
+            ElementName = XName.Get(elementName, namespaceName);
+        }
+
+        public XName ElementName { get; }
+    }
+
+    /// <summary>Turns a property value into the text of its XML attribute and back.</summary>
+    public sealed class PropertySerializer
+    {
+        private readonly Func<object, string> serialize;
+        private readonly Func<string, object> deserialize;
+
+        public PropertySerializer(Func<object, string> serialize, Func<string, object> deserialize)
+        {
+            this.serialize = serialize;
+            this.deserialize = deserialize;
+        }
+
+        public string Serialize(object value) => serialize(value);
+
+        public object Deserialize(string text) => deserialize(text);
+    }
+
+    public static class PropertySerializers
+    {
+        public static readonly PropertySerializer StringSerializer = new PropertySerializer(
+            v => DataValueSerializer.EscapeStringForXmlContent((string)v ?? string.Empty), DataValueSerializer.UnescapeStringFromXmlContent);
+
+        public static readonly PropertySerializer BooleanSerializer = new PropertySerializer(
+            v => (bool)v ? "true" : "false", t => bool.Parse(t));
+    }
+
     public abstract class NamespaceSchema
     {
         protected NamespaceSchema(Assembly assembly)
@@ -117,6 +157,85 @@ namespace NationalInstruments.SourceModel.Persistence
             sourceFile.Elements(NamespaceEntry).Remove();
             sourceFile.AddFirst(versions.Select(v => new XElement(NamespaceEntry, new XAttribute("Name", v.Key), new XAttribute("Version", v.Value.ToFormatString()))));
             return sourceFile;
+        }
+
+        /// <summary>Parses the content of an upgraded file into its elements; definitions take the given name.</summary>
+        public static IReadOnlyList<Element> Parse(XElement sourceFile, IEnumerable<NamespaceSchema> schemas, string name)
+        {
+            var factories = schemas.Select(s => s.Assembly).Distinct().SelectMany(LoadableTypes)
+                .SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                .Select(m => new { Method = m, Attribute = m.GetCustomAttribute<XmlParserFactoryMethodAttribute>() })
+                .Where(f => f.Attribute != null)
+                .ToDictionary(f => f.Attribute.ElementName, f => f.Method);
+            var info = ElementCreateInfo.ForParsing();
+            var elements = sourceFile.Elements().Where(e => e.Name != NamespaceEntry)
+                .Select(e => ParseElement(e, factories, info)).Where(e => e != null).ToList();
+            foreach (var definition in elements.OfType<Definition>())
+            {
+                definition.Name = new QualifiedName(name);
+            }
+            info.RunPostParseFixups();
+            elements.ForEach(e => e.AttachTree(null));
+            return elements;
+        }
+
+        /// <summary>Writes elements into a saved file at the current version of each namespace they use.</summary>
+        public static XElement Save(IEnumerable<Element> elements, IEnumerable<NamespaceSchema> schemas)
+        {
+            var content = elements.Select(Save).ToList();
+            var used = content.SelectMany(c => c.DescendantsAndSelf()).Select(e => e.Name.NamespaceName).Distinct().ToList();
+            return new XElement("SourceFile",
+                schemas.Where(s => used.Contains(s.NamespaceName)).Select(s => new XElement(NamespaceEntry, new XAttribute("Name", s.NamespaceName), new XAttribute("Version", s.Version.ToFormatString()))),
+                content);
+        }
+
+        public static XElement Save(Element element)
+        {
+            var xml = new XElement(element.XmlElementName);
+            foreach (var symbol in Element.GetPropertySymbols(element.GetType()))
+            {
+                var value = symbol.Get(element);
+                if (!Equals(value, symbol.DefaultValue))
+                {
+                    xml.SetAttributeValue(symbol.Name, symbol.Serializer.Serialize(value));
+                }
+            }
+            xml.Add(element.Components.Select(Save));
+            return xml;
+        }
+
+        private static Element ParseElement(XElement xml, IDictionary<XName, MethodInfo> factories, ElementCreateInfo info)
+        {
+            if (!factories.TryGetValue(xml.Name, out var factory))
+            {
+                return null;
+            }
+            var element = (Element)factory.Invoke(null, new object[] { info });
+            foreach (var symbol in Element.GetPropertySymbols(element.GetType()))
+            {
+                var attribute = xml.Attribute(symbol.Name);
+                if (attribute != null)
+                {
+                    symbol.Set(element, symbol.Serializer.Deserialize(attribute.Value));
+                }
+            }
+            foreach (var child in xml.Elements().Select(e => ParseElement(e, factories, info)).Where(c => c != null))
+            {
+                element.AddComponent(child);
+            }
+            return element;
+        }
+
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
         }
     }
 }

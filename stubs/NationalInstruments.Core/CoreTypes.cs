@@ -1,0 +1,83 @@
+// Stands in for the host framework's NationalInstruments.Core basics: binding keywords (a name with an
+// optional namespace), flag defaults, query results, qualified names and long-path helpers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace NationalInstruments.Core
+{
+    public sealed class BindingKeyword : IEquatable<BindingKeyword>
+    {
+        public BindingKeyword(string localName, string namespaceName = "")
+        {
+            LocalName = localName;
+            Namespace = namespaceName ?? string.Empty;
+        }
+
+        public string LocalName { get; }
+
+        public string Namespace { get; }
+
+        public static implicit operator BindingKeyword(string localName) => new BindingKeyword(localName);
+
+        public bool Equals(BindingKeyword other) => other != null && other.LocalName == LocalName && other.Namespace == Namespace;
+
+        public override bool Equals(object obj) => Equals(obj as BindingKeyword);
+
+        public override int GetHashCode() => (LocalName ?? string.Empty).GetHashCode() ^ Namespace.GetHashCode();
+
+        public override string ToString() => Namespace.Length == 0 ? LocalName : "{" + Namespace + "}" + LocalName;
+    }
+
+    public static class FlagsObject<T>
+        where T : struct
+    {
+        public static readonly T None = default(T);
+    }
+
+    /// <summary>What a service query found: no item, one, or several.</summary>
+    public sealed class QueryResult<T> : IEnumerable<T>
+    {
+        private readonly List<T> items;
+
+        public QueryResult(T item)
+        {
+            items = item == null ? new List<T>() : new List<T> { item };
+        }
+
+        public QueryResult(IEnumerable<T> items)
+        {
+            this.items = items.Where(i => i != null).ToList();
+        }
+
+        public static QueryResult<T> Empty => new QueryResult<T>(Enumerable.Empty<T>());
+
+        public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public sealed class QualifiedName
+    {
+        public QualifiedName(params string[] parts)
+        {
+            Parts = parts;
+        }
+
+        public IReadOnlyList<string> Parts { get; }
+
+        public string Last => Parts.Count == 0 ? string.Empty : Parts[Parts.Count - 1];
+
+        public override string ToString() => string.Join("\\", Parts);
+    }
+}
+
+namespace NationalInstruments.Core.IO
+{
+    public static class LongPath
+    {
+        public static string GetFileNameWithoutExtension(string path) => Path.GetFileNameWithoutExtension(path);
+    }
+}

@@ -1,0 +1,183 @@
+// Stands in for the host framework's envoys (NationalInstruments.SourceModel.Envoys): an envoy stands for a
+// definition in a project and hands out the services that the exported envoy service factories bind to its
+// model definition type or keywords, creating each service once.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.Linq;
+using System.Reflection;
+using NationalInstruments.Composition;
+using NationalInstruments.Core;
+
+namespace NationalInstruments.SourceModel.Envoys
+{
+    public class Envoy
+    {
+        private readonly Dictionary<EnvoyServiceFactory, EnvoyService> services = new Dictionary<EnvoyServiceFactory, EnvoyService>();
+        private Definition referenceDefinition;
+
+        public Envoy(ICompositionHost host, QualifiedName name, BindingKeyword modelDefinitionType)
+        {
+            Host = host;
+            Name = name;
+            OverridingModelDefinitionType = modelDefinitionType;
+            BindingKeywords = new List<BindingKeyword>();
+        }
+
+        public ICompositionHost Host { get; }
+
+        public QualifiedName Name { get; set; }
+
+        /// <summary>The definition type the envoy was made for, kept while its definition is not loaded.</summary>
+        public BindingKeyword OverridingModelDefinitionType { get; set; }
+
+        public BindingKeyword ModelDefinitionType => ReferenceDefinition?.ModelDefinitionType ?? OverridingModelDefinitionType;
+
+        public IList<BindingKeyword> BindingKeywords { get; }
+
+        public Definition ReferenceDefinition
+        {
+            get => referenceDefinition;
+            set
+            {
+                referenceDefinition = value;
+                if (value != null)
+                {
+                    value.Name = Name;
+                    value.AttachTree(new EnvoyElementServices(this));
+                }
+            }
+        }
+
+        public Element ReferenceElement => ReferenceDefinition;
+
+        public TransactionManager TransactionManager => ReferenceDefinition?.TransactionManager;
+
+        /// <summary>The services of type T from the factories that bind to this envoy.</summary>
+        public QueryResult<T> QueryService<T>()
+            where T : class
+        {
+            var factories = Host.GetSharedExportedValues<EnvoyServiceFactory>().Where(f => f.BindsTo(this) && f.Provides(typeof(T)));
+            return new QueryResult<T>(factories.Select(GetService).OfType<T>().ToList());
+        }
+
+        private EnvoyService GetService(EnvoyServiceFactory factory)
+        {
+            if (!services.TryGetValue(factory, out var service))
+            {
+                services[factory] = service = factory.CreateServiceFor(this);
+            }
+            return service;
+        }
+
+        private sealed class EnvoyElementServices : IElementServices
+        {
+            public EnvoyElementServices(Envoy envoy)
+            {
+                ReferencingEnvoy = envoy;
+            }
+
+            public Envoy ReferencingEnvoy { get; }
+        }
+    }
+
+    public abstract class EnvoyService
+    {
+        public Envoy AssociatedEnvoy { get; internal set; }
+    }
+
+    public abstract class EnvoyServiceFactory
+    {
+        [Import]
+        public ICompositionHost Host { get; set; }
+
+        protected abstract EnvoyService CreateService();
+
+        internal EnvoyService CreateServiceFor(Envoy envoy)
+        {
+            var service = CreateService();
+            if (service != null)
+            {
+                service.AssociatedEnvoy = envoy;
+            }
+            return service;
+        }
+
+        internal bool BindsTo(Envoy envoy)
+        {
+            var type = GetType();
+            return type.GetCustomAttributes<BindsToModelDefinitionTypeAttribute>(true).Any(a => a.Keyword.Equals(envoy.ModelDefinitionType))
+                || type.GetCustomAttributes<BindsToKeywordAttribute>(true).Any(a => envoy.BindingKeywords.Contains(a.Keyword));
+        }
+
+        internal bool Provides(Type serviceType)
+        {
+            var type = GetType();
+            return type.GetCustomAttributes<ExportEnvoyServiceFactoryAttribute>(true).Any(a => serviceType.IsAssignableFrom(a.ServiceType))
+                || type.GetCustomAttributes<ProvidedInterfaceAttribute>(true).Any(a => serviceType.IsAssignableFrom(a.Interface));
+        }
+    }
+
+    [MetadataAttribute]
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public sealed class ExportEnvoyServiceFactoryAttribute : ExportAttribute
+    {
+        public ExportEnvoyServiceFactoryAttribute(Type serviceType)
+            : base(typeof(EnvoyServiceFactory))
+        {
+            ServiceType = serviceType;
+        }
+
+        public Type ServiceType { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class BindsToModelDefinitionTypeAttribute : Attribute
+    {
+        public BindsToModelDefinitionTypeAttribute(string modelDefinitionType, string namespaceName = "")
+        {
+            Keyword = new BindingKeyword(modelDefinitionType, namespaceName);
+        }
+
+        public BindingKeyword Keyword { get; }
+
+        public string BindsToModelDefinitionType => Keyword.LocalName;
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class BindsToKeywordAttribute : Attribute
+    {
+        public BindsToKeywordAttribute(string keyword, string namespaceName = "")
+        {
+            Keyword = new BindingKeyword(keyword, namespaceName);
+        }
+
+        public BindingKeyword Keyword { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class ProvidedInterfaceAttribute : Attribute
+    {
+        public ProvidedInterfaceAttribute(Type providedInterface)
+        {
+            Interface = providedInterface;
+        }
+
+        public Type Interface { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ImmediateBindAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BindOnTargetedAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class BindOnLoadedAttribute : Attribute
+    {
+    }
+}
