@@ -1,0 +1,18 @@
+// Stands in for the host framework's NationalInstruments.Core.PlatformVisual: the visual content a page or
+// editor hands to the shell, made from any WPF element.
+using System.Windows;
+
+namespace NationalInstruments.Core
+{
+    public readonly struct PlatformVisual
+    {
+        private PlatformVisual(DependencyObject visual)
+        {
+            Visual = visual;
+        }
+
+        public DependencyObject Visual { get; }
+
+        public static implicit operator PlatformVisual(DependencyObject visual) => new PlatformVisual(visual);
+    }
+}

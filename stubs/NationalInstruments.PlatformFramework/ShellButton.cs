@@ -1,0 +1,4 @@
+// The shell's controls live in NationalInstruments.Controls; XAML that names this assembly finds them here.
+using System.Runtime.CompilerServices;
+
+[assembly: TypeForwardedTo(typeof(NationalInstruments.Controls.Shell.ShellButton))]
