@@ -1,7 +1,5 @@
 using System.Windows.Controls;
 
-using NationalInstruments.MocCommon.Documents.Nips;
-
 namespace NationalInstruments.InstrumentFramework.Document.Design
 {
     public partial class DataCapturePreferencesControl : UserControl

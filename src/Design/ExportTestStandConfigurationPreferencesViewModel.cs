@@ -1,14 +1,9 @@
 using NationalInstruments.Controls;
 using NationalInstruments.Controls.Shell;
-using NationalInstruments.Converters.Editors;
 using NationalInstruments.Core;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Document.Resources;
-using NationalInstruments.InstrumentFramework.Design.Views;
-using NationalInstruments.InstrumentFramework.Services;
 using NationalInstruments.InstrumentFramework.TestStandIntegration;
-using NationalInstruments.Linq;
-using NationalInstruments.Restricted;
 using NationalInstruments.Shell;
 using System;
 using System.Collections.Generic;

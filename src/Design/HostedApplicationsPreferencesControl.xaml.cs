@@ -1,9 +1,6 @@
 using NationalInstruments.Controls;
 using NationalInstruments.Controls.Shell;
 using NationalInstruments.InstrumentFramework.Document.Resources;
-using NationalInstruments.InstrumentFramework.Infrastructure.Resources;
-using NationalInstruments.Linq;
-using NationalInstruments.Restricted;
 using System.Windows;
 using System.Windows.Controls;
 
