@@ -1,11 +1,15 @@
 // A short host: does the desktop shell's part for the plug-in and drives its jobs on the files given.
 using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using NationalInstruments.Composition;
+using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
+using NationalInstruments.Shell;
 
 namespace Host
 {
@@ -13,17 +17,24 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            var host = new CompositionHost(new TypeCatalog(LoadableTypes(typeof(PluginCommandLineParser).Assembly)));
+            // The host composes no part that carries a LicenseIdentifier.
+            var host = new CompositionHost(new FilteredCatalog(new TypeCatalog(LoadableTypes(typeof(PluginCommandLineParser).Assembly)),
+                part => !part.Metadata.ContainsKey("LicenseIdentifier")));
+            host.Container.ComposeExportedValue<IApplicationFeatureSet>(
+                new ApplicationFeatureSet(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments)));
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json");
+                Console.WriteLine("usage: Host.exe config FILE.json | preferences DIRECTORY");
                 return 2;
             }
             switch (args[0])
             {
                 case "config":
                     PrintConfiguration(File.ReadAllText(args[1]));
+                    return 0;
+                case "preferences":
+                    PrintPreferences(host, args[1]);
                     return 0;
                 default:
                     Console.WriteLine($"unknown command {args[0]}");
@@ -49,6 +60,41 @@ namespace Host
             Console.WriteLine("Edit-time configuration: " + PluginCommandLineParser.ParseEditTimeConfiguration(json));
             Console.WriteLine("Run-time configuration: " + PluginCommandLineParser.ParseRunTimeConfiguration(json));
             Console.WriteLine("Top-level keys: " + string.Join(", ", PluginCommandLineParser.GetTopLevelKeys(json)));
+        }
+
+        /// <summary>Lists the preference pages as the shell does, then takes the data-capture preferences through
+        /// their page's view model: set, commit, read back, reset.</summary>
+        private static void PrintPreferences(CompositionHost host, string captureDirectory)
+        {
+            foreach (var provider in host.Container.GetExports<UserPreferencesProvider, IDictionary<string, object>>()
+                .OrderBy(p => (double)p.Metadata["Weight"]))
+            {
+                Console.WriteLine($"Preference page {provider.Metadata["Weight"]}: {provider.Value.PreferencesPageName}");
+            }
+            PrintDataCapturePreferences("Stored", new DataCapturePreferences(host));
+            var viewModel = new DataCapturePreferencesViewModel(new DataCapturePreferences(host));
+            viewModel.DefaultDirectory.CurrentValue = Path.GetFullPath(captureDirectory);
+            viewModel.DataFormat.CurrentValue = DataCaptureFormat.Csv;
+            viewModel.ImageFormat.CurrentValue = DataCaptureFormat.None;
+            viewModel.FilePrefix.CurrentValue = "<document>_<date>";
+            viewModel.OpenLocationAfterCapture.CurrentValue = true;
+            Console.WriteLine($"Set: directory {viewModel.DefaultDirectory.CurrentValue}, data {viewModel.DataFormat.CurrentValue}, "
+                + $"image {viewModel.ImageFormat.CurrentValue}, prefix {viewModel.FilePrefix.CurrentValue} (e.g. {viewModel.ExampleFilePrefix}), "
+                + $"open location {viewModel.OpenLocationAfterCapture.CurrentValue}");
+            PrintDataCapturePreferences("Stored before commit", new DataCapturePreferences(host));
+            viewModel.CommitChanges();
+            PrintDataCapturePreferences("Committed, read back", new DataCapturePreferences(host));
+            viewModel.ResetToDefaults();
+            PrintDataCapturePreferences("Reset, stored before commit", new DataCapturePreferences(host));
+            viewModel.CommitChanges();
+            PrintDataCapturePreferences("Reset, committed, read back", new DataCapturePreferences(host));
+        }
+
+        private static void PrintDataCapturePreferences(string step, DataCapturePreferences preferences)
+        {
+            Console.WriteLine($"{step}: directory {preferences.DefaultDirectory.CurrentValue}, data {preferences.DataFormat.CurrentValue}, "
+                + $"image {preferences.ImageFormat.CurrentValue}, prefix {preferences.FilePrefix.CurrentValue}, "
+                + $"open location {preferences.OpenLocationAfterCapture.CurrentValue}");
         }
     }
 }
