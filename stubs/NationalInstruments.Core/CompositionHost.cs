@@ -1,9 +1,11 @@
 // Stands in for the host shell's MEF composition host (NationalInstruments.Composition.ICompositionHost):
-// a thin layer over a System.ComponentModel.Composition container that also exports itself.
+// a thin layer over a System.ComponentModel.Composition container that also exports itself. Its UI thread is
+// the thread that made it.
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
+using System.Threading;
 
 namespace NationalInstruments.Composition
 {
@@ -16,10 +18,15 @@ namespace NationalInstruments.Composition
         void SatisfyImportsOnce(object part);
 
         void ComposeParts(params object[] parts);
+
+        /// <summary>Whether the caller runs on the host's UI thread.</summary>
+        bool CheckAccess();
     }
 
     public class CompositionHost : ICompositionHost
     {
+        private readonly Thread uiThread = Thread.CurrentThread;
+
         public CompositionHost(ComposablePartCatalog catalog)
         {
             Container = new CompositionContainer(catalog);
@@ -35,5 +42,7 @@ namespace NationalInstruments.Composition
         public void SatisfyImportsOnce(object part) => Container.SatisfyImportsOnce(part);
 
         public void ComposeParts(params object[] parts) => Container.ComposeParts(parts);
+
+        public bool CheckAccess() => Thread.CurrentThread == uiThread;
     }
 }

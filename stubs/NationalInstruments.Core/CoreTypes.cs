@@ -1,5 +1,5 @@
 // Stands in for the host framework's NationalInstruments.Core basics: binding keywords (a name with an
-// optional namespace), flag defaults, query results, qualified names and long-path helpers.
+// optional namespace, compared by value), flag defaults, query results, qualified names and long-path helpers.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +22,11 @@ namespace NationalInstruments.Core
 
         public static implicit operator BindingKeyword(string localName) => new BindingKeyword(localName);
 
-        public bool Equals(BindingKeyword other) => other != null && other.LocalName == LocalName && other.Namespace == Namespace;
+        public static bool operator ==(BindingKeyword left, BindingKeyword right) => left is null ? right is null : left.Equals(right);
+
+        public static bool operator !=(BindingKeyword left, BindingKeyword right) => !(left == right);
+
+        public bool Equals(BindingKeyword other) => other is object && other.LocalName == LocalName && other.Namespace == Namespace;
 
         public override bool Equals(object obj) => Equals(obj as BindingKeyword);
 
@@ -79,5 +83,10 @@ namespace NationalInstruments.Core.IO
     public static class LongPath
     {
         public static string GetFileNameWithoutExtension(string path) => Path.GetFileNameWithoutExtension(path);
+
+        public static string GetFileName(string path) => Path.GetFileName(path);
+
+        /// <summary>Whether two paths name the same file: compared in full, ignoring case as the host's file system does.</summary>
+        public static bool PathNameEquals(string left, string right) => string.Equals(Path.GetFullPath(left), Path.GetFullPath(right), StringComparison.OrdinalIgnoreCase);
     }
 }

@@ -1,6 +1,7 @@
 // Stands in for the host framework's envoys (NationalInstruments.SourceModel.Envoys): an envoy stands for a
 // definition in a project and hands out the services that the exported envoy service factories bind to its
-// model definition type or keywords, creating each service once.
+// model definition type or keywords, creating each service once (the services of [ImmediateBind] factories as
+// soon as the envoy joins a project), and holds the attached property values set on it.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -14,6 +15,7 @@ namespace NationalInstruments.SourceModel.Envoys
     public class Envoy
     {
         private readonly Dictionary<EnvoyServiceFactory, EnvoyService> services = new Dictionary<EnvoyServiceFactory, EnvoyService>();
+        private readonly Dictionary<PropertySymbol, object> attachedValues = new Dictionary<PropertySymbol, object>();
         private Definition referenceDefinition;
 
         public Envoy(ICompositionHost host, QualifiedName name, BindingKeyword modelDefinitionType)
@@ -34,6 +36,15 @@ namespace NationalInstruments.SourceModel.Envoys
         public BindingKeyword ModelDefinitionType => ReferenceDefinition?.ModelDefinitionType ?? OverridingModelDefinitionType;
 
         public IList<BindingKeyword> BindingKeywords { get; }
+
+        /// <summary>The project the envoy is in.</summary>
+        public Project Project { get; internal set; }
+
+        /// <summary>True for a file created new until it is first saved.</summary>
+        public bool IsNewAndUnsaved { get; set; }
+
+        /// <summary>Raised when the envoys linked to this one change.</summary>
+        public event EventHandler<LinkedEnvoysChangedEventArgs> LinkedEnvoysChangedEvent;
 
         public Definition ReferenceDefinition
         {
@@ -61,6 +72,24 @@ namespace NationalInstruments.SourceModel.Envoys
             return new QueryResult<T>(factories.Select(GetService).OfType<T>().ToList());
         }
 
+        /// <summary>Sets an attached property, recording the change in the project's open transaction.</summary>
+        public void SetPropertyValue(PropertySymbol symbol, object value)
+        {
+            var oldValue = GetPropertyValue(symbol);
+            attachedValues[symbol] = value;
+            Project?.TransactionManager.Recruiter.EnlistPropertyItem(null, symbol.Name, oldValue, value, (v, reason) => attachedValues[symbol] = v, TransactionHints.Semantic);
+        }
+
+        public object GetPropertyValue(PropertySymbol symbol) => attachedValues.TryGetValue(symbol, out var value) ? value : symbol.DefaultValue;
+
+        internal void BindImmediateServices()
+        {
+            foreach (var factory in Host.GetSharedExportedValues<EnvoyServiceFactory>().Where(f => f.BindsTo(this) && f.GetType().IsDefined(typeof(ImmediateBindAttribute), true)))
+            {
+                GetService(factory);
+            }
+        }
+
         private EnvoyService GetService(EnvoyServiceFactory factory)
         {
             if (!services.TryGetValue(factory, out var service))
@@ -83,7 +112,34 @@ namespace NationalInstruments.SourceModel.Envoys
 
     public abstract class EnvoyService
     {
-        public Envoy AssociatedEnvoy { get; internal set; }
+        public Envoy AssociatedEnvoy { get; private set; }
+
+        internal void Attach(Envoy envoy)
+        {
+            AssociatedEnvoy = envoy;
+            OnAttached(envoy);
+        }
+
+        /// <summary>Called once the service is bound to its envoy.</summary>
+        protected virtual void OnAttached(Envoy associatedEnvoy)
+        {
+        }
+    }
+
+    public enum LinkedEnvoysChangedReason
+    {
+        Sibling,
+        Other
+    }
+
+    public class LinkedEnvoysChangedEventArgs : EventArgs
+    {
+        public LinkedEnvoysChangedEventArgs(LinkedEnvoysChangedReason reason)
+        {
+            Reason = reason;
+        }
+
+        public LinkedEnvoysChangedReason Reason { get; }
     }
 
     public abstract class EnvoyServiceFactory
@@ -96,10 +152,7 @@ namespace NationalInstruments.SourceModel.Envoys
         internal EnvoyService CreateServiceFor(Envoy envoy)
         {
             var service = CreateService();
-            if (service != null)
-            {
-                service.AssociatedEnvoy = envoy;
-            }
+            service?.Attach(envoy);
             return service;
         }
 

@@ -121,6 +121,15 @@ namespace NationalInstruments.SourceModel
             return symbol;
         }
 
+        /// <summary>
+        /// A property that any envoy can carry (<see cref="Envoys.Envoy.SetPropertyValue"/>), named by its XML name; its
+        /// changes join the open transaction.
+        /// </summary>
+        public static PropertySymbol ExposeEnlistedAttachedProperty(XName name, PropertySerializer serializer, object defaultValue, Type valueType)
+        {
+            return new PropertySymbol(typeof(Envoys.Envoy), name.ToString(), null, null, serializer, defaultValue);
+        }
+
         /// <summary>The persisted properties of an element type and its bases.</summary>
         public static IReadOnlyList<PropertySymbol> GetPropertySymbols(Type type)
         {
@@ -206,6 +215,21 @@ namespace NationalInstruments.SourceModel
         }
 
         public BindingKeyword DefinitionType { get; }
+    }
+
+    /// <summary>Marks a class that exposes attached properties under an XML namespace.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExposeAttachedPropertiesAttribute : Attribute
+    {
+        public ExposeAttachedPropertiesAttribute(Type exposingType, string namespaceName)
+        {
+            ExposingType = exposingType;
+            NamespaceName = namespaceName;
+        }
+
+        public Type ExposingType { get; }
+
+        public string NamespaceName { get; }
     }
 
     public interface ISearchable

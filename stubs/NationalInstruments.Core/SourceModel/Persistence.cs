@@ -2,7 +2,8 @@
 // MEF export attribute, property serializers, the escaping of values stored in XML, and the host's document
 // load and save: the upgrade step (each namespace of a saved file runs its schema's mutations for the file's
 // version, in version order), the parse step (each element goes to the XmlParserFactoryMethod of the schemas'
-// assemblies, its persisted properties are set, then post-parse fixups run) and the save.
+// assemblies, its persisted properties are set, then post-parse fixups run) and the save; and the creation of a
+// new definition through the ExportDefinitionFactory of the schemas' assemblies.
 //
 // A saved file here is <SourceFile> holding one <Namespace Name="..." Version="..."/> per namespace it uses,
 // then its content.
@@ -177,6 +178,15 @@ namespace NationalInstruments.SourceModel.Persistence
             info.RunPostParseFixups();
             elements.ForEach(e => e.AttachTree(null));
             return elements;
+        }
+
+        /// <summary>Creates a new definition of the given type through the ExportDefinitionFactory of the schemas' assemblies.</summary>
+        public static Definition CreateDefinition(BindingKeyword definitionType, IEnumerable<NamespaceSchema> schemas)
+        {
+            var factory = schemas.Select(s => s.Assembly).Distinct().SelectMany(LoadableTypes)
+                .SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                .First(m => m.GetCustomAttributes<ExportDefinitionFactoryAttribute>().Any(a => a.DefinitionType == definitionType));
+            return (Definition)factory.Invoke(null, new object[] { ElementCreateInfo.ForNew });
         }
 
         /// <summary>Writes elements into a saved file at the current version of each namespace they use.</summary>

@@ -1,0 +1,10 @@
+// Stands in for the host framework's instrument feature toggles (NationalInstruments.FeatureToggles): plain
+// settable values, off by default.
+namespace NationalInstruments.FeatureToggles
+{
+    public static class IFConvertersFeatureToggles
+    {
+        /// <summary>Each project has its own pin map ("TaskPanels.PerProjectPinMap").</summary>
+        public static bool IsPerProjectPinMapEnabled { get; set; }
+    }
+}

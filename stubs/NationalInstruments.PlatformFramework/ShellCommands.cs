@@ -1,0 +1,144 @@
+// Stands in for the host shell's commands (NationalInstruments.Shell): a command runs its delegate with the command
+// parameter, the composition host and the edit site the parameter carries; the create-new command also keeps
+// the document type it creates. Push-command content adds commands to the menus through a presentation context.
+using System;
+using System.ComponentModel.Composition;
+using System.Windows.Input;
+using System.Windows.Media;
+using NationalInstruments.Composition;
+using NationalInstruments.Core;
+
+namespace NationalInstruments.Shell
+{
+    public interface ICommandEx : ICommand
+    {
+    }
+
+    public interface ICommandParameter
+    {
+        object Parameter { get; }
+
+        ICompositionHost Host { get; }
+
+        DocumentEditSite EditSite { get; }
+    }
+
+    /// <summary>Where a document is edited.</summary>
+    public sealed class DocumentEditSite
+    {
+    }
+
+    public enum EditDocumentInfo
+    {
+        UserRequested
+    }
+
+    public static class MenuPathCommands
+    {
+        public const string FileNewMenu = "File/New";
+    }
+
+    public class ShellRelayCommand : ICommandEx
+    {
+        private readonly Action<ICommandParameter, ICompositionHost, DocumentEditSite> execute;
+        private readonly Func<ICommandParameter, ICompositionHost, DocumentEditSite, bool> canExecute;
+
+        // The images are held as objects so that commands load where WPF's PresentationCore does not (Mono).
+        private object smallImageSource;
+        private object largeImageSource;
+
+        public ShellRelayCommand(Action<ICommandParameter, ICompositionHost, DocumentEditSite> execute, Func<ICommandParameter, ICompositionHost, DocumentEditSite, bool> canExecute = null)
+        {
+            this.execute = execute;
+            this.canExecute = canExecute;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public string LabelTitle { get; set; }
+
+        public string UniqueId { get; set; }
+
+        /// <summary>The menu the command is in.</summary>
+        public string MenuParent { get; set; }
+
+        /// <summary>Orders the command in its menu, lightest first.</summary>
+        public double Weight { get; set; }
+
+        public ImageSource SmallImageSource
+        {
+            get => (ImageSource)smallImageSource;
+            set => smallImageSource = value;
+        }
+
+        public ImageSource LargeImageSource
+        {
+            get => (ImageSource)largeImageSource;
+            set => largeImageSource = value;
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            var commandParameter = (ICommandParameter)parameter;
+            return canExecute?.Invoke(commandParameter, commandParameter.Host, commandParameter.EditSite) ?? true;
+        }
+
+        public void Execute(object parameter)
+        {
+            var commandParameter = (ICommandParameter)parameter;
+            execute(commandParameter, commandParameter.Host, commandParameter.EditSite);
+        }
+    }
+
+    /// <summary>The type of document a create-new command creates.</summary>
+    public sealed class DocumentTypeInfo
+    {
+        public DocumentTypeInfo(BindingKeyword modelDefinitionType)
+        {
+            ModelDefinitionType = modelDefinitionType;
+        }
+
+        public BindingKeyword ModelDefinitionType { get; }
+    }
+
+    public class CreateNewShellCommand : ShellRelayCommand
+    {
+        public CreateNewShellCommand(Action<ICommandParameter, ICompositionHost, DocumentEditSite> execute, Func<ICommandParameter, ICompositionHost, DocumentEditSite, bool> canExecute, DocumentTypeInfo documentTypeInfo, ICompositionHost host)
+            : base(execute, canExecute)
+        {
+            DocumentTypeInfo = documentTypeInfo;
+            Host = host;
+        }
+
+        public DocumentTypeInfo DocumentTypeInfo { get; }
+
+        public ICompositionHost Host { get; }
+    }
+
+    public interface ICommandPresentationContext
+    {
+        void Add(ICommandEx command);
+    }
+
+    /// <summary>Content the shell asks for when it builds its menus.</summary>
+    public abstract class PushCommandContent
+    {
+        public virtual void CreateApplicationContent(ICommandPresentationContext context)
+        {
+        }
+    }
+
+    [MetadataAttribute]
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public sealed class ExportPushCommandContentAttribute : ExportAttribute
+    {
+        public ExportPushCommandContentAttribute()
+            : base(typeof(PushCommandContent))
+        {
+        }
+    }
+}
