@@ -47,7 +47,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             }
         }
 
-        private static async Task CreateNewPinMapFromFileMenuAsync(ICompositionHost host, DocumentEditSite site)
+        private static async System.Threading.Tasks.Task CreateNewPinMapFromFileMenuAsync(ICompositionHost host, DocumentEditSite site)
         {
             // Creates the pin map document, then opens it in the editor as if the user asked.
             var preferred = await host.GetSharedExportedValue<IDocumentManager>().CreateNewDocumentAsync(PinMapDefinition.ModelDefinitionTypeKeyword, null, null);

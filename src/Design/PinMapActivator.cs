@@ -22,7 +22,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         #region IPinMapActivator
 
         /// <inheritdoc/>
-        public async Task BrowseForPinMapAndActivateAsync()
+        public async System.Threading.Tasks.Task BrowseForPinMapAndActivateAsync()
         {
             var pinMapFilePath = PinMapUtilities.BrowseForPinMapFile();
             // A null path means no file was chosen. Nothing is activated and the project is not

@@ -42,7 +42,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         public UserPreferencesChangeResults CommitChanges()
         {
-            var changed = _pinSiteAwarePreferences.FullFilePath.CurrentValue != PinSiteAwarePreferences.FilePath
+            var changed = _pinSiteAwarePreferences.FullFilePath.CurrentValue != PinSiteAwarePreferences.DefaultPinMapFilePath
                 || _pinSiteAwarePreferences.EnablePinSiteAwareView.CurrentValue != PinSiteAwarePreferences.IsPinSiteAwareViewEnabled;
             _pinSiteAwarePreferences.CommitChanges();
             return changed ? UserPreferencesChangeResults.ApplyComplete : UserPreferencesChangeResults.NoChanges;

@@ -4,7 +4,6 @@ using NationalInstruments.Core;
 
 using NationalInstruments.DataManagement;
 using NationalInstruments.DynamicProperties;
-using NationalInstruments.Linking;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
 using FT = NationalInstruments.FeatureToggles.IFConvertersFeatureToggles;
@@ -12,10 +11,9 @@ using FT = NationalInstruments.FeatureToggles.IFConvertersFeatureToggles;
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 {
     /// <summary>
-    /// Registered as a project initialization with priority 0.5; only new-project creation does any
-    /// work, the other hooks are no-ops.
+    /// Not exported: AddPinMapProjectInitialization adds the default pin map; only new-project creation
+    /// does any work, the other hooks are no-ops.
     /// </summary>
-    [ExportProjectInitialization(0.5f)]
     public sealed class AddDefaultPinMapProjectInitialization : IProjectInitialization
     {
         // adds the default pin map file to a new project

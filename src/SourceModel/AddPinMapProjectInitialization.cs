@@ -8,7 +8,7 @@ using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
 using NationalInstruments.Core;
 using static System.FormattableString;
-using static NationalInstruments.InstrumentFramework.Document.PinMapUsageEvent;
+using static NationalInstruments.InstrumentFramework.Document.SourceModel.PinMapUsageEvent;
 
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
@@ -56,8 +56,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         public void InitializeNewProject(Project project, ProjectCreateInfo projectCreateInfo)
         {
             // When a command-line pin map is expected, the default pin map is skipped so it does
-            // not compete with the command-line one for the active slot.
-            if (UseCommandLinePinMap)
+            // not compete with the command-line one for the active slot; without per-project pin
+            // maps there is no default to add.
+            if (UseCommandLinePinMap || !NationalInstruments.FeatureToggles.IFConvertersFeatureToggles.IsPerProjectPinMapEnabled)
             {
                 return;
             }
@@ -77,10 +78,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         }
 
         /// <inheritdoc/>
-        public async Task OnSourceFileBackgroundLoadCompleteAsync(Project project)
+        public async System.Threading.Tasks.Task OnSourceFileBackgroundLoadCompleteAsync(Project project)
         {
             // Nothing to do after background load; this only satisfies the async interface.
-            await Task.CompletedTask;
+            await System.Threading.Tasks.Task.CompletedTask;
         }
 
         private void AddPinMapToProject(Project project, string pinMapFilePath, string transactionDescription)

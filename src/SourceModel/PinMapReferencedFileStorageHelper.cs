@@ -19,7 +19,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
         private PinMap PinMap { get { return ((PinMapDefinition)Envoy.ReferenceDefinition).PinMap; } }
 
-        protected override Task<PinMapDefinition> ReadFromStreamAsync(Stream stream, EnvoyLoadOptions loadOptions)
+        protected override System.Threading.Tasks.Task<PinMapDefinition> ReadFromStreamAsync(Stream stream, EnvoyLoadOptions loadOptions)
         {
             Verifier.VerifyArgumentIsNotNull(stream, nameof(stream));
 
@@ -46,16 +46,16 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             // Usage data is logged only after a successful load, because the catch block always
             // rethrows.
             PinMapUsageEvent.LogPinMapLoadedData(Envoy, pinMap);
-            return Task.FromResult(pinMapDefinition);
+            return System.Threading.Tasks.Task.FromResult(pinMapDefinition);
         }
 
-        protected override Task WriteToStreamAsync(Stream stream, EnvoySaveOptions options)
+        protected override System.Threading.Tasks.Task WriteToStreamAsync(Stream stream, EnvoySaveOptions options)
         {
             Log.Assert(0, Envoy.IsNewAndUnsaved && PinMap == null, "Writing to stream should only be called on new/unsaved pin maps");
             // The stream always receives the empty template, so edits to PinMap are never written
             // through this helper.
             SaveEmptyPinMapToStream(stream);
-            return Task.CompletedTask;
+            return System.Threading.Tasks.Task.CompletedTask;
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// <summary>
         /// Gets the full file path from the preference
         /// </summary>
-        public static string FilePath => PreferencesHelper.GetPreference(typeof(PinSiteAwarePreferences), FullFilePathKey, string.Empty);
+        public static string DefaultPinMapFilePath => PreferencesHelper.GetPreference(typeof(PinSiteAwarePreferences), FullFilePathKey, string.Empty);
 
         /// <summary>
         /// Gets the Pin Site Aware preferences string attribute:Full File Path
@@ -61,7 +61,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         public void CommitChanges()
         {
             // Only committing writes the preferences; the static IsPinSiteAwareViewEnabled and
-            // FilePath keep the old values until then.
+            // DefaultPinMapFilePath keep the old values until then.
             PreferencesHelper.SetPreference(typeof(PinSiteAwarePreferences), FullFilePathKey, FullFilePath.CurrentValue);
             PreferencesHelper.SetPreference(typeof(PinSiteAwarePreferences), EnablePinSiteAwareViewKey, EnablePinSiteAwareView.CurrentValue);
         }

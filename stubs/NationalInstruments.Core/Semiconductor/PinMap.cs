@@ -1,8 +1,8 @@
 // Stands in for the host's semiconductor pin map library (NationalInstruments.Semiconductor.Specifications): a pin
 // map file read into its sites, pins and connections. The file is <PinMap> holding <Pins> (each child names a pin),
-// <Sites> (<Site siteNumber="n"/>) and <Connections>: a connection names its pin, instrument and channel, and its
-// sites by a siteNumber attribute (one number or several, comma-separated) or by children with one each; a
-// connection with no site (a system connection) has the site number -1.
+// <Sites> (<Site siteNumber="n"/>) and <Connections>: a connection gives its sites by a siteNumber attribute (one
+// number or several, comma-separated) or by children with one each; a connection with no site (a system
+// connection) has the site number -1.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -31,19 +31,10 @@ namespace NationalInstruments.Semiconductor.Specifications
 
     public sealed class PinConnection
     {
-        public PinConnection(string pin, string instrument, string channel, int[] siteNumbers)
+        public PinConnection(int[] siteNumbers)
         {
-            Pin = pin;
-            Instrument = instrument;
-            Channel = channel;
             SiteNumbers = siteNumbers;
         }
-
-        public string Pin { get; }
-
-        public string Instrument { get; }
-
-        public string Channel { get; }
 
         public int[] SiteNumbers { get; }
     }
@@ -62,8 +53,9 @@ namespace NationalInstruments.Semiconductor.Specifications
             return new PinMap(
                 Children("Sites").Select(s => SiteNumbers(s).Single()),
                 Children("Pins").Select(p => (string)p.Attribute("name")),
-                Children("Connections").Select(c => new PinConnection((string)c.Attribute("pin"), (string)c.Attribute("instrument"), (string)c.Attribute("channel"),
-                    c.Attribute("siteNumber") != null ? SiteNumbers(c) : c.Elements().Where(e => e.Attribute("siteNumber") != null).SelectMany(SiteNumbers).DefaultIfEmpty(-1).ToArray())));
+                Children("Connections").Select(c => new PinConnection(c.Attribute("siteNumber") != null
+                    ? SiteNumbers(c)
+                    : c.Elements().Where(e => e.Attribute("siteNumber") != null).SelectMany(SiteNumbers).DefaultIfEmpty(-1).ToArray())));
         }
 
         private static int[] SiteNumbers(XElement element)
