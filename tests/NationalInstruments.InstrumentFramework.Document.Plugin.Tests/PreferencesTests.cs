@@ -13,6 +13,7 @@ using Xunit;
 
 namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
 {
+    [Collection("Preference store")]
     public class PreferencesTests
     {
         private static CompositionHost HostWith<T>(T export, params System.Type[] parts)
@@ -98,7 +99,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             Assert.False(PinSiteAwarePreferences.IsPinSiteAwareViewEnabled);
 
             Assert.Equal(UserPreferencesChangeResults.ApplyComplete, viewModel.CommitChanges());
-            Assert.Equal((true, "site.pinmap"), (PinSiteAwarePreferences.IsPinSiteAwareViewEnabled, PinSiteAwarePreferences.FilePath));
+            Assert.Equal((true, "site.pinmap"), (PinSiteAwarePreferences.IsPinSiteAwareViewEnabled, PinSiteAwarePreferences.DefaultPinMapFilePath));
             Assert.Equal(UserPreferencesChangeResults.NoChanges, viewModel.CommitChanges());
 
             Assert.Equal(UserPreferencesChangeResults.ApplyComplete, viewModel.ResetToDefaults());
