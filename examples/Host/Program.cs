@@ -8,9 +8,12 @@ using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using NationalInstruments.Composition;
+using NationalInstruments.Core;
+using NationalInstruments.FeatureToggles;
 using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.Shell;
+using NationalInstruments.SourceModel.Envoys;
 using NationalInstruments.SourceModel.Persistence;
 
 namespace Host
@@ -27,7 +30,7 @@ namespace Host
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | preferences DIRECTORY");
+                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
                 return 2;
             }
             switch (args[0])
@@ -40,6 +43,12 @@ namespace Host
                     return 0;
                 case "preferences":
                     PrintPreferences(host, args[1]);
+                    return 0;
+                case "pinmap":
+                    PrintProjectWithDefaultPinMap(host, args[1], new CommandLineArguments(args.Skip(2).ToList()));
+                    return 0;
+                case "newpinmap":
+                    PrintNewPinMap(host, args[1]);
                     return 0;
                 default:
                     Console.WriteLine($"unknown command {args[0]}");
@@ -99,6 +108,76 @@ namespace Host
             PrintDataCapturePreferences("Reset, stored before commit", new DataCapturePreferences(host));
             viewModel.CommitChanges();
             PrintDataCapturePreferences("Reset, committed, read back", new DataCapturePreferences(host));
+        }
+
+        /// <summary>The host's document manager over the given project directory; its pin map files end in .pinmapxml.</summary>
+        private static DocumentManager ComposeDocumentManager(CompositionHost host, string projectDirectory, CommandLineArguments commandLine)
+        {
+            var documentManager = new DocumentManager(host, projectDirectory, commandLine);
+            documentManager.FileTypes[".pinmapxml"] = PinMapDefinition.ModelDefinitionTypeKeyword;
+            host.Container.ComposeExportedValue<IDocumentManager>(documentManager);
+            return documentManager;
+        }
+
+        /// <summary>With per-project pin maps on, stores the default pin map in the pin/site-aware preferences, starts the
+        /// host with the command line given and creates a project: prints its files, the active pin map and the usage events.</summary>
+        private static void PrintProjectWithDefaultPinMap(CompositionHost host, string defaultPinMap, CommandLineArguments commandLine)
+        {
+            IFConvertersFeatureToggles.IsPerProjectPinMapEnabled = true;
+            var preferences = new PinSiteAwarePreferences();
+            preferences.FullFilePath.CurrentValue = Path.GetFullPath(defaultPinMap);
+            preferences.CommitChanges();
+            Console.WriteLine($"Default pin map: {PinSiteAwarePreferences.DefaultPinMapFilePath}");
+            var documentManager = ComposeDocumentManager(host, Path.GetDirectoryName(Path.GetFullPath(defaultPinMap)), commandLine);
+            // Started with a pin map on its command line, the host tells the initialization to use that one.
+            host.GetSharedExportedValue<AddPinMapProjectInitialization>().UseCommandLinePinMap = commandLine.TryGetArgument("pinMap", out var pinMap);
+            Console.WriteLine("Command-line pin map: " + (pinMap ?? "none"));
+            var project = documentManager.NewProjectAsync(new ProjectCreateInfo()).Result;
+            Console.WriteLine($"New project {project.StoragePath}, files:");
+            foreach (var envoy in project.EnvoysInSourceFile)
+            {
+                PrintPinMapFile(envoy);
+            }
+            var active = project.EnvoysInSourceFile.FirstOrDefault(IsActiveAttachedProperty.GetIsActive);
+            Console.WriteLine("Active pin map: " + (active?.GetFilePath() ?? "none"));
+            PrintUsageEvents();
+        }
+
+        /// <summary>Creates a project in the directory and a new pin map in it, as File > New does; saves it and prints it.</summary>
+        private static void PrintNewPinMap(CompositionHost host, string directory)
+        {
+            var documentManager = ComposeDocumentManager(host, Directory.CreateDirectory(directory).FullName, null);
+            var project = documentManager.NewProjectAsync(new ProjectCreateInfo()).Result;
+            var envoy = documentManager.CreateNewDocumentAsync(PinMapDefinition.ModelDefinitionTypeKeyword, null, null).Result.Envoy;
+            Console.WriteLine($"New project {project.StoragePath}, new pin map {envoy.GetFilePath()} (new and unsaved: {envoy.IsNewAndUnsaved})");
+            envoy.GetReferencedFileService().SaveAsync().Wait();
+            Console.WriteLine($"Saved (new and unsaved: {envoy.IsNewAndUnsaved}):");
+            Console.WriteLine(File.ReadAllText(envoy.GetFilePath()));
+            envoy.GetReferencedFileService().LoadAsync().Wait();
+            Console.WriteLine("Loaded back:");
+            PrintPinMapFile(envoy);
+            PrintUsageEvents();
+        }
+
+        private static void PrintPinMapFile(Envoy envoy)
+        {
+            var pinMap = (envoy.ReferenceDefinition as PinMapDefinition)?.PinMap;
+            Console.WriteLine($"  {envoy.GetFilePath()}{(IsActiveAttachedProperty.GetIsActive(envoy) ? " (active)" : string.Empty)}");
+            Console.WriteLine(pinMap == null
+                ? "    not loaded"
+                : $"    sites {List(pinMap.GetSites, ", ")}; pins {List(pinMap.GetPins, ", ")}; "
+                    + $"connections to sites {List(pinMap.GetPinConnections.Select(c => string.Join(",", c.SiteNumbers)), " | ")}");
+        }
+
+        private static string List<T>(IEnumerable<T> items, string separator) => items.Any() ? string.Join(separator, items) : "none";
+
+        private static void PrintUsageEvents()
+        {
+            foreach (var usage in CoreEventSource.Log.LoggedUsage)
+            {
+                Console.WriteLine($"Usage event {usage.EventKey}: "
+                    + string.Join(", ", usage.Data.Select(d => $"{d.Key} {(d.Value is int[] values ? "[" + string.Join(", ", values) + "]" : d.Value)}")));
+            }
         }
 
         private static void PrintDataCapturePreferences(string step, DataCapturePreferences preferences)
