@@ -113,7 +113,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             Assert.Equal(bench, envoy.GetFilePath());
             Assert.True(IsActiveAttachedProperty.GetIsActive(envoy));
             Assert.Same(envoy, activeFileManager.GetActiveFileEnvoy(PinMapDefinition.ModelDefinitionTypeKeyword));
-            Assert.All(announced, e => Assert.Same(envoy, e));
+            Assert.Same(envoy, Assert.Single(announced.Distinct()));
             Assert.Equal(new[] { "CommandLine" }, AddedReasons(events));
         }
 
