@@ -1,5 +1,6 @@
 // Stands in for the host framework's NationalInstruments.Core basics: binding keywords (a name with an
-// optional namespace, compared by value), flag defaults, query results, qualified names and long-path helpers.
+// optional namespace, compared by value), flag defaults, query results, qualified names and long-path helpers
+// (names, directories and comparing paths).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -70,6 +71,8 @@ namespace NationalInstruments.Core
             Parts = parts;
         }
 
+        public static QualifiedName Empty { get; } = new QualifiedName();
+
         public IReadOnlyList<string> Parts { get; }
 
         public string Last => Parts.Count == 0 ? string.Empty : Parts[Parts.Count - 1];
@@ -88,5 +91,21 @@ namespace NationalInstruments.Core.IO
 
         /// <summary>Whether two paths name the same file: compared in full, ignoring case as the host's file system does.</summary>
         public static bool PathNameEquals(string left, string right) => string.Equals(Path.GetFullPath(left), Path.GetFullPath(right), StringComparison.OrdinalIgnoreCase);
+
+        public static string GetDirectoryName(string path) => Path.GetDirectoryName(path);
+
+        public static bool IsPathRooted(string path) => Path.IsPathRooted(path);
+
+        public static char[] GetInvalidFileNameChars() => Path.GetInvalidFileNameChars();
+
+        /// <summary>Compares two paths as the file system names them (ignoring case and a trailing separator).</summary>
+        public static int PathNameCompare(string path, string otherPath) =>
+            string.Compare(Normalize(path), Normalize(otherPath), StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>Whether the path lies under the directory.</summary>
+        public static bool IsPathInDirectory(string path, string directory) =>
+            Normalize(path).StartsWith(Normalize(directory) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+
+        private static string Normalize(string path) => Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
     }
 }

@@ -12,5 +12,13 @@ namespace NationalInstruments
                 throw new ArgumentNullException(name);
             }
         }
+
+        public static void VerifyValueIsNotNull(object value, string name)
+        {
+            if (value == null)
+            {
+                throw new ArgumentNullException(name);
+            }
+        }
     }
 }

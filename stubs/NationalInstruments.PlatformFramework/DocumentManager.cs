@@ -29,6 +29,9 @@ namespace NationalInstruments.Shell
         Document BindDocument(Envoy envoy);
 
         void EditDocument(Document document, bool activate);
+
+        /// <summary>The documents opened for editing.</summary>
+        IList<Document> EditedDocuments { get; }
     }
 
     public sealed class DocumentManager : IDocumentManager

@@ -1,18 +1,22 @@
-// Stands in for the host framework's envoys (NationalInstruments.SourceModel.Envoys): an envoy stands for a
-// definition in a project and hands out the services that the exported envoy service factories bind to its
-// model definition type or keywords, creating each service once (the services of [ImmediateBind] factories as
-// soon as the envoy joins a project), and holds the attached property values set on it.
+// Stands in for the host framework's envoys (NationalInstruments.SourceModel.Envoys): an envoy is the element that
+// stands for a definition in a project and hands out the services that the exported envoy service factories bind
+// to its model definition type or keywords, creating and attaching each service once (the services of
+// [ImmediateBind] factories as soon as the envoy joins a project), and holds the attached property values set on
+// it. It holds what the host gives it: the envoys linked to it (the same item under other targets), whether it is
+// under the null target, the loader of its definition and the caches of its definition kept in the user settings.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
+using System.Xml.Linq;
 using NationalInstruments.Composition;
 using NationalInstruments.Core;
 
 namespace NationalInstruments.SourceModel.Envoys
 {
-    public class Envoy
+    public class Envoy : Element
     {
         private readonly Dictionary<EnvoyServiceFactory, EnvoyService> services = new Dictionary<EnvoyServiceFactory, EnvoyService>();
         private readonly Dictionary<PropertySymbol, object> attachedValues = new Dictionary<PropertySymbol, object>();
@@ -46,6 +50,17 @@ namespace NationalInstruments.SourceModel.Envoys
         /// <summary>Raised when the envoys linked to this one change.</summary>
         public event EventHandler<LinkedEnvoysChangedEventArgs> LinkedEnvoysChangedEvent;
 
+        public override XName XmlElementName => "Envoy";
+
+        public IList<Envoy> LinkedEnvoys { get; } = new List<Envoy>();
+
+        public bool UnderNullTarget { get; set; }
+
+        /// <summary>Reads the envoy's definition when it is not loaded.</summary>
+        public Func<Definition> Loader { get; set; }
+
+        public IList<BasicModelCache> DefinitionCaches { get; } = new List<BasicModelCache>();
+
         public Definition ReferenceDefinition
         {
             get => referenceDefinition;
@@ -62,11 +77,22 @@ namespace NationalInstruments.SourceModel.Envoys
 
         public Element ReferenceElement => ReferenceDefinition;
 
-        public TransactionManager TransactionManager => ReferenceDefinition?.TransactionManager;
+        public new TransactionManager TransactionManager => ReferenceDefinition?.TransactionManager;
+
+        public bool IsUnderNullTarget() => UnderNullTarget;
+
+        /// <summary>Loads the definition if it is not loaded; the reference handed back keeps it.</summary>
+        public Task<IDisposable> LoadAsync()
+        {
+            if (ReferenceDefinition == null && Loader != null)
+            {
+                ReferenceDefinition = Loader();
+            }
+            return System.Threading.Tasks.Task.FromResult<IDisposable>(new DefinitionReference(ReferenceDefinition));
+        }
 
         /// <summary>The services of type T from the factories that bind to this envoy.</summary>
-        public QueryResult<T> QueryService<T>()
-            where T : class
+        public override QueryResult<T> QueryService<T>()
         {
             var factories = Host.GetSharedExportedValues<EnvoyServiceFactory>().Where(f => f.BindsTo(this) && f.Provides(typeof(T)));
             return new QueryResult<T>(factories.Select(GetService).OfType<T>().ToList());
@@ -99,6 +125,18 @@ namespace NationalInstruments.SourceModel.Envoys
             return service;
         }
 
+        private sealed class DefinitionReference : IDisposable
+        {
+            public DefinitionReference(Definition definition)
+            {
+                Definition = definition;
+            }
+
+            public Definition Definition { get; private set; }
+
+            public void Dispose() => Definition = null;
+        }
+
         private sealed class EnvoyElementServices : IElementServices
         {
             public EnvoyElementServices(Envoy envoy)
@@ -122,6 +160,10 @@ namespace NationalInstruments.SourceModel.Envoys
 
         /// <summary>Called once the service is bound to its envoy.</summary>
         protected virtual void OnAttached(Envoy associatedEnvoy)
+        {
+        }
+
+        protected virtual void OnDetach(Envoy associatedEnvoy)
         {
         }
     }
@@ -163,11 +205,13 @@ namespace NationalInstruments.SourceModel.Envoys
                 || type.GetCustomAttributes<BindsToKeywordAttribute>(true).Any(a => envoy.BindingKeywords.Contains(a.Keyword));
         }
 
+        /// <summary>Whether the factory's service may be a T: T is what it declares, or a kind of it.</summary>
         internal bool Provides(Type serviceType)
         {
             var type = GetType();
-            return type.GetCustomAttributes<ExportEnvoyServiceFactoryAttribute>(true).Any(a => serviceType.IsAssignableFrom(a.ServiceType))
-                || type.GetCustomAttributes<ProvidedInterfaceAttribute>(true).Any(a => serviceType.IsAssignableFrom(a.Interface));
+            return type.GetCustomAttributes<ExportEnvoyServiceFactoryAttribute>(true).Select(a => a.ServiceType)
+                .Concat(type.GetCustomAttributes<ProvidedInterfaceAttribute>(true).Select(a => a.Interface))
+                .Any(declared => serviceType.IsAssignableFrom(declared) || declared.IsAssignableFrom(serviceType));
         }
     }
 

@@ -1,6 +1,7 @@
 // Stands in for the host framework's source model: elements, definitions and content with their static
-// property symbols, element creation (new or for parse, with post-parse fixups), service queries and
-// searchable services. Elements store what they are given and hand it back.
+// property symbols, element creation (new or for parse, with post-parse fixups), components inserted and removed
+// (recorded in the open transaction), attaching a tree to its services (again when they change), service queries
+// and searchable services. Elements store what they are given and hand it back.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,6 +41,14 @@ namespace NationalInstruments.SourceModel
     public interface IElementServices
     {
         Envoys.Envoy ReferencingEnvoy { get; }
+    }
+
+    /// <summary>The services of elements that no envoy references, such as a tree just parsed.</summary>
+    internal sealed class UnreferencedElementServices : IElementServices
+    {
+        public static readonly UnreferencedElementServices Instance = new UnreferencedElementServices();
+
+        public Envoys.Envoy ReferencingEnvoy => null;
     }
 
     public interface IFixupRegistrar
@@ -148,7 +157,58 @@ namespace NationalInstruments.SourceModel
             return result;
         }
 
+        /// <summary>Adds a component; an open transaction records the insert, so undo removes it.</summary>
         public void AddComponent(Element component)
+        {
+            Insert(component);
+            TransactionManager.Enlist(new ComponentTransactionItem(this, component, true, reason => Apply(component, reason == TransactionReason.Redo)));
+        }
+
+        /// <summary>Removes a component; an open transaction records the removal, so undo puts it back.</summary>
+        public void RemoveComponent(Element component)
+        {
+            Remove(component);
+            TransactionManager.Enlist(new ComponentTransactionItem(this, component, false, reason => Apply(component, reason == TransactionReason.Undo)));
+        }
+
+        public virtual QueryResult<T> QueryService<T>()
+            where T : class
+        {
+            return new QueryResult<T>(this as T);
+        }
+
+        /// <summary>The host attaches a created or parsed tree to its services, again when they change.</summary>
+        public void AttachTree(IElementServices services)
+        {
+            if (!attached || ElementServices != services)
+            {
+                var first = !attached;
+                attached = true;
+                Attach(services);
+                if (first)
+                {
+                    OnFirstAttach();
+                }
+            }
+            foreach (var component in components.ToList())
+            {
+                component.AttachTree(services);
+            }
+        }
+
+        private void Apply(Element component, bool present)
+        {
+            if (present)
+            {
+                Insert(component);
+            }
+            else
+            {
+                Remove(component);
+            }
+        }
+
+        private void Insert(Element component)
         {
             component.Parent = this;
             components.Add(component);
@@ -158,25 +218,10 @@ namespace NationalInstruments.SourceModel
             }
         }
 
-        public virtual QueryResult<T> QueryService<T>()
-            where T : class
+        private void Remove(Element component)
         {
-            return new QueryResult<T>(this as T);
-        }
-
-        /// <summary>The host attaches a created or parsed tree to its services.</summary>
-        public void AttachTree(IElementServices services)
-        {
-            if (!attached)
-            {
-                attached = true;
-                Attach(services);
-                OnFirstAttach();
-            }
-            foreach (var component in components.ToList())
-            {
-                component.AttachTree(services);
-            }
+            components.Remove(component);
+            component.Parent = null;
         }
 
         protected virtual void Initialize(IElementCreateInfo info)

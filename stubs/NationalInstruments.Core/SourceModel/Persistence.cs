@@ -1,9 +1,10 @@
 // Stands in for the host framework's NationalInstruments.SourceModel.Persistence: namespace schemas, their
-// MEF export attribute, property serializers, the escaping of values stored in XML, and the host's document
-// load and save: the upgrade step (each namespace of a saved file runs its schema's mutations for the file's
-// version, in version order), the parse step (each element goes to the XmlParserFactoryMethod of the schemas'
-// assemblies, its persisted properties are set, then post-parse fixups run) and the save; and the creation of a
-// new definition through the ExportDefinitionFactory of the schemas' assemblies.
+// MEF export attribute, property serializers (strings, booleans, data types, qualified names, string lists), the
+// escaping of values stored in XML, and the host's document load and save: the upgrade step (each namespace of a
+// saved file runs its schema's mutations for the file's version, in version order), the parse step (each element
+// goes to the XmlParserFactoryMethod of the schemas' assemblies, its persisted properties are set, then post-parse
+// fixups run) and the save; and the creation of a new definition through the ExportDefinitionFactory of the
+// schemas' assemblies.
 //
 // A saved file here is <SourceFile> holding one <Namespace Name="..." Version="..."/> per namespace it uses,
 // then its content.
@@ -15,6 +16,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using NationalInstruments.Core;
+using NationalInstruments.DataTypes;
 using NationalInstruments.DynamicProperties;
 
 namespace NationalInstruments.SourceModel.Persistence
@@ -54,6 +56,20 @@ namespace NationalInstruments.SourceModel.Persistence
 
         public static readonly PropertySerializer BooleanSerializer = new PropertySerializer(
             v => (bool)v ? "true" : "false", t => bool.Parse(t));
+
+        public static readonly PropertySerializer DataTypeSerializer = new PropertySerializer(v => ((NIType)v).ToString(), t => NIType.Parse(t));
+
+        /// <summary>Data types here refer to no shared reference table, so there is nothing to defer.</summary>
+        public static readonly PropertySerializer DataTypeSerializerDeferringDataTypeReferenceTableToParseComplete = DataTypeSerializer;
+
+        /// <summary>Qualified names as their parts joined by "::".</summary>
+        public static readonly PropertySerializer QualifiedNameSerializer = new PropertySerializer(
+            v => string.Join("::", ((QualifiedName)v).Parts), t => new QualifiedName(t.Split(new[] { "::" }, StringSplitOptions.None)));
+
+        /// <summary>Strings one per line, the lines escaped as one value.</summary>
+        public static readonly PropertySerializer StringEnumerableSerializer = new PropertySerializer(
+            v => DataValueSerializer.EscapeStringForXmlContent(string.Join("\n", (IEnumerable<string>)v)),
+            t => t.Length == 0 ? Enumerable.Empty<string>() : DataValueSerializer.UnescapeStringFromXmlContent(t).Split('\n'));
     }
 
     public abstract class NamespaceSchema
@@ -176,7 +192,7 @@ namespace NationalInstruments.SourceModel.Persistence
                 definition.Name = new QualifiedName(name);
             }
             info.RunPostParseFixups();
-            elements.ForEach(e => e.AttachTree(null));
+            elements.ForEach(e => e.AttachTree(UnreferencedElementServices.Instance));
             return elements;
         }
 
@@ -236,7 +252,7 @@ namespace NationalInstruments.SourceModel.Persistence
             return element;
         }
 
-        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        internal static IEnumerable<Type> LoadableTypes(Assembly assembly)
         {
             try
             {

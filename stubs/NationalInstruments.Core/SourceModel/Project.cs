@@ -1,20 +1,23 @@
-// Stands in for the host framework's project (NationalInstruments.SourceModel.Envoys.Project): the files of a
-// project as envoys, its transactions, its active target and storage. A file is added by path; its extension
-// names its definition type (the file types the host was given), the envoy's referenced-file service takes the
-// path, the services of [ImmediateBind] factories bind at once, and an existing file is loaded.
+// Stands in for the host framework's project (NationalInstruments.SourceModel.Envoys.Project): the element of a
+// project, with its files as envoys, its transactions, its active target, its storage (paths relative to the
+// project's folder) and the user settings attached to it, one per element name. A file is added by path; its
+// extension names its definition type (the file types the host was given), the envoy's referenced-file service
+// takes the path, the services of [ImmediateBind] factories bind at once, and an existing file is loaded.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using NationalInstruments.Composition;
 using NationalInstruments.Core;
 using NationalInstruments.SourceModel.Persistence;
 
 namespace NationalInstruments.SourceModel.Envoys
 {
-    public class Project
+    public class Project : Element
     {
         private readonly IDictionary<string, BindingKeyword> fileTypes;
+        private readonly Dictionary<string, UserSetting> userSettings = new Dictionary<string, UserSetting>();
         private IReadOnlyList<Envoy> envoys = new List<Envoy>();
 
         /// <param name="fileTypes">The definition type of each file extension (".ext") the host knows.</param>
@@ -23,13 +26,19 @@ namespace NationalInstruments.SourceModel.Envoys
             Host = host;
             StoragePath = storagePath;
             this.fileTypes = fileTypes;
+            StorageManager = new StorageManager(this);
         }
+
+        public override XName XmlElementName => "Project";
 
         public ICompositionHost Host { get; }
 
         public string StoragePath { get; }
 
-        public TransactionManager TransactionManager { get; } = new TransactionManager();
+        public new TransactionManager TransactionManager { get; } = new TransactionManager();
+
+        /// <summary>True for a project never saved: it has no storage path.</summary>
+        public bool IsNewAndUnsaved => string.IsNullOrEmpty(StoragePath);
 
         public IEnumerable<Envoy> EnvoysInSourceFile => envoys;
 
@@ -43,7 +52,15 @@ namespace NationalInstruments.SourceModel.Envoys
 
         public IList<Lazy<StorageType, StorageTypeMetadata>> StorageTypes { get; } = new List<Lazy<StorageType, StorageTypeMetadata>>();
 
-        public StorageManager StorageManager { get; } = new StorageManager();
+        public StorageManager StorageManager { get; }
+
+        public UserSetting GetUserSetting(string elementName) => userSettings.TryGetValue(elementName, out var setting) ? setting : null;
+
+        public void SetUserSetting(UserSetting setting)
+        {
+            setting.Element = this;
+            userSettings[setting.XmlElementName.LocalName] = setting;
+        }
 
         /// <summary>Adds the file at the path (under <paramref name="parent"/>, the project's root when null) and loads it.</summary>
         public Envoy AddExistingFile(Envoy parent, string filePath)
@@ -110,6 +127,39 @@ namespace NationalInstruments.SourceModel.Envoys
 
     public sealed class StorageManager
     {
+        private readonly Project project;
+
+        internal StorageManager(Project project)
+        {
+            this.project = project;
+        }
+
         public StorageType StorageType { get; set; } = new StorageType("Project");
+
+        private string ProjectFolder => Path.GetDirectoryName(project.StoragePath);
+
+        public string MakeFullStoragePath(string relativePath) => Path.GetFullPath(Path.Combine(ProjectFolder, relativePath));
+
+        public string CreateRelativeStoragePath(string fullPath)
+        {
+            var folder = new Uri(ProjectFolder.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar);
+            return Uri.UnescapeDataString(folder.MakeRelativeUri(new Uri(fullPath)).ToString()).Replace('/', Path.DirectorySeparatorChar);
+        }
+    }
+
+    /// <summary>A setting kept for an element (such as a project) in the user's settings rather than in its file.</summary>
+    public abstract class UserSetting : Element
+    {
+        protected UserSetting()
+        {
+        }
+
+        protected UserSetting(Element element)
+        {
+            Element = element;
+        }
+
+        /// <summary>The element the setting belongs to.</summary>
+        public Element Element { get; internal set; }
     }
 }

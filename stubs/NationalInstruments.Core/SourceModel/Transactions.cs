@@ -1,5 +1,6 @@
 // Stands in for the host framework's source-model transactions: a definition's transaction manager, the
-// recruiter that records property changes into the open transaction, and undo and redo of committed ones.
+// recruiter that records property changes into the open transaction (as the elements record inserted and removed
+// components), side effects run after it, and undo and redo of committed ones.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,6 +56,21 @@ namespace NationalInstruments.SourceModel
         public void Apply(TransactionReason reason) => apply(reason);
     }
 
+    /// <summary>A component inserted into (or removed from) the target element.</summary>
+    public sealed class ComponentTransactionItem : TransactionItem
+    {
+        public ComponentTransactionItem(Element targetElement, Element component, bool inserted, Action<TransactionReason> apply)
+            : base(targetElement, "Components", true, apply)
+        {
+            Component = component;
+            Inserted = inserted;
+        }
+
+        public Element Component { get; }
+
+        public bool Inserted { get; }
+    }
+
     public interface IActiveTransaction : IDisposable
     {
         void Commit();
@@ -87,6 +103,12 @@ namespace NationalInstruments.SourceModel
         public void EnlistNonPersistedElementChange<T>(Element owner, string propertyName, T oldValue, T newValue, Action<T, TransactionReason> setter, TransactionHints hints)
         {
             manager.Enlist(new TransactionItem(owner, propertyName, false, reason => setter(reason == TransactionReason.Undo ? oldValue : newValue, reason)));
+        }
+
+        /// <summary>A change whose values have no type of their own (such as null for a change that only marks).</summary>
+        public void EnlistNonPersistedElementChange(Element owner, string propertyName, object oldValue, object newValue, Action<object, TransactionReason> setter, TransactionHints hints)
+        {
+            EnlistNonPersistedElementChange<object>(owner, propertyName, oldValue, newValue, setter, hints);
         }
     }
 
@@ -141,6 +163,17 @@ namespace NationalInstruments.SourceModel
                 action();
                 transaction.Commit();
             }
+        }
+
+        /// <summary>Runs the side effect once the open transaction has ended, or now when none is open.</summary>
+        public void AttachAnonymousPostTransactionSideEffect(Element owner, Action sideEffect)
+        {
+            if (open != null)
+            {
+                pendingActions.Add(sideEffect);
+                return;
+            }
+            sideEffect();
         }
 
         public void Undo() => Replay(undoStack, redoStack, TransactionReason.Undo);

@@ -1,0 +1,134 @@
+// Stands in for the host framework's clipboard merge scripts (NationalInstruments.ExecutionFramework): the merge
+// scripts an envoy service provides per clipboard format, filtered on request; the drag-and-drop placeholders put
+// in place of a document that is still loading (each later asked for the merge script that replaces it), which the
+// host makes and stores as their merge script; a panel label's attached flag (NationalInstruments.PanelCommon);
+// and the render data of a placeholder: a nine-grid vector image named by a resource of a type's assembly.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using NationalInstruments.Composition;
+using NationalInstruments.Core;
+using NationalInstruments.SourceModel;
+using NationalInstruments.SourceModel.Envoys;
+using NationalInstruments.SourceModel.Persistence;
+
+namespace NationalInstruments.ExecutionFramework
+{
+    public sealed class MergeScriptData
+    {
+        public MergeScriptData(string mergeScript, string clipboardDataFormat)
+        {
+            MergeScript = mergeScript;
+            ClipboardDataFormat = clipboardDataFormat;
+        }
+
+        public string MergeScript { get; }
+
+        public string ClipboardDataFormat { get; }
+    }
+
+    public interface IMergeScriptFilter
+    {
+        bool Accepts(MergeScriptData mergeScriptData);
+    }
+
+    public interface IProvideMergeScriptData
+    {
+        IEnumerable<MergeScriptData> MergeScriptData { get; }
+
+        Task<IEnumerable<MergeScriptData>> GetFilteredMergeScriptsAsync(IMergeScriptFilter filter);
+    }
+
+    public static class MergeScriptDataExtensions
+    {
+        public static Task<IEnumerable<MergeScriptData>> GetFilteredMergeScriptsAsync(this IEnumerable<MergeScriptData> mergeScripts, IMergeScriptFilter filter) =>
+            Task.FromResult<IEnumerable<MergeScriptData>>(mergeScripts.Where(filter.Accepts).ToList());
+    }
+
+    /// <summary>Content that stands in for a document still loading, until its replacement merge script is asked for.</summary>
+    public abstract class DragDropPlaceholderModel : Content
+    {
+        public ICompositionHost Host { get; set; }
+
+        public Envoy OriginatingEnvoy { get; set; }
+
+        public abstract RenderDataCollection RenderData { get; }
+
+        public abstract string GetReplacementMergeScript();
+    }
+
+    /// <summary>A placeholder shown on a panel.</summary>
+    public abstract class DragDropPlaceholderVisualModel : DragDropPlaceholderModel
+    {
+    }
+
+    public static class DragDropPlacementHelpers
+    {
+        /// <summary>Makes the placeholder of an unloaded document for a target, and its merge script.</summary>
+        public static MergeScriptData CreatePlaceholderForUnloadedDocument(ICompositionHost host, string clipboardDataFormat, string targetName, Envoy envoy, Func<DragDropPlaceholderModel> createPlaceholder)
+        {
+            var placeholder = createPlaceholder();
+            placeholder.Host = host;
+            placeholder.OriginatingEnvoy = envoy;
+            return new MergeScriptData(SourceFile.Save(placeholder).ToString(), clipboardDataFormat);
+        }
+    }
+}
+
+namespace NationalInstruments.PanelCommon.SourceModel
+{
+    public static class PanelLabel
+    {
+        private static readonly ConditionalWeakTable<Element, object> WithoutLabel = new ConditionalWeakTable<Element, object>();
+
+        public static void SetShouldGetLabel(Element element, bool shouldGetLabel)
+        {
+            WithoutLabel.Remove(element);
+            if (!shouldGetLabel)
+            {
+                WithoutLabel.Add(element, null);
+            }
+        }
+
+        public static bool GetShouldGetLabel(Element element) => !WithoutLabel.TryGetValue(element, out _);
+    }
+}
+
+namespace NationalInstruments.Core
+{
+    public sealed class RenderDataCollection
+    {
+        public RenderDataCollection(params object[] renderData)
+        {
+            RenderData = renderData;
+        }
+
+        public IReadOnlyList<object> RenderData { get; }
+    }
+
+    public sealed class NineGridData
+    {
+        public VectorImage VectorSource { get; set; }
+    }
+
+    public sealed class VectorImage
+    {
+        public VectorImage(Assembly assembly, string resourceName)
+        {
+            Assembly = assembly;
+            ResourceName = resourceName;
+        }
+
+        public Assembly Assembly { get; }
+
+        public string ResourceName { get; }
+    }
+
+    public static class NineGridParsing
+    {
+        public static VectorImage LoadVectorImage(Type resourceKey, string resourceName) => new VectorImage(resourceKey.Assembly, resourceName);
+    }
+}
