@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
 
 namespace NationalInstruments.InstrumentFramework.Document

@@ -1678,6 +1678,24 @@ namespace NationalInstruments.InstrumentFramework.Document.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The task name &quot;{0}&quot; holds characters a task name may not hold: {1}.
+        /// </summary>
+        public static string TaskNameIllegalCharactersDescription {
+            get {
+                return ResourceManager.GetString("TaskNameIllegalCharactersDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Illegal Characters in Task Name.
+        /// </summary>
+        public static string TaskNameIllegalCharactersTitle {
+            get {
+                return ResourceManager.GetString("TaskNameIllegalCharactersTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Test Stand Active Version.
         /// </summary>
         public static string TestStandActiveVersion {

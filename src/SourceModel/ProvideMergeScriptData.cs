@@ -36,7 +36,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 					yield break;
 				}
 				
-				if (!(loadedEnvoy.ReferenceDefinition is Task))
+				if (!(loadedEnvoy.ReferenceDefinition is TaskDefinition))
 				{
 					// Loading is started only to make the document available later; the loaded
 					// result is disposed once it arrives so the reference is not kept.

@@ -15,7 +15,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 	/// <summary>
 	/// The serialized form of a SoftFrontPanel.
 	/// </summary>
-	public sealed class Task : Definition, ITask, IHostedContentInformation
+	public sealed class Task : Definition, IHostedContentInformation
 	{
 		/// <summary>
 		/// Private so that instances come only from Create, which always runs Initialize on the new
@@ -233,15 +233,13 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			o => o.IsStopped,
 			(o, v) => o.IsStopped = (bool)v,
 			PropertySerializers.BooleanSerializer,
-			string.Empty);
+			false);
 
 		/// <summary>
 		/// Constructs an instance from an XML element.
 		/// </summary>
 		/// <param name="elementCreateInfo">Element creation information.</param>
 		/// <returns>The constructed element.</returns>
-		[ExportDefinitionFactory(DefinitionType)]
-		[XmlParserFactoryMethod(ElementName, Constants.Namespace)]
 		public static Task Create(IElementCreateInfo elementCreateInfo)
 		{
 			// Initialize must run before the element is used, because it applies the creation info

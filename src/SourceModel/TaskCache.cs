@@ -38,6 +38,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		}
 		private readonly object signatureLock = new object();
 
+		/// <inheritdoc />
+		public override System.Xml.Linq.XName XmlElementName => System.Xml.Linq.XName.Get(nameof(TaskCache), Constants.Namespace);
+
 		/// <summary>
 		/// A symbol for Signature property.
 		/// </summary>
@@ -77,14 +80,14 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 				if (taskSignature != null && transaction.PropertyName == nameof(taskSignature.Signature))
 				{
 					Signature = taskSignature.Signature;
-					return CacheSignaturePropertyName.ToEnumerable();
+					return SignatureSymbol.Name.ToEnumerable();
 				}
 
 				taskSignature = transaction.AsComponentInsert<TaskSignature, Diagram>();
 				if (taskSignature != null)
 				{
 					Signature = taskSignature.Signature;
-					return CacheSignaturePropertyName.ToEnumerable();
+					return SignatureSymbol.Name.ToEnumerable();
 				}
 
 			}

@@ -9,7 +9,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 	/// <summary>
 	/// An export service for caching Task information.
 	/// </summary>
-	public class TaskCacheService : BasicCacheService
+	public class TaskCacheService : MethodCallTargetService
 	{
 		/// <summary>
 		/// The signature that was last cached.

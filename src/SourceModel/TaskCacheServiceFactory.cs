@@ -27,9 +27,13 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// <see cref="NationalInstruments.SourceModel.Envoys.MethodCallTarget"/> item on any Envoy that requires
         /// a MethodCallTarget to be bound
         /// </summary>
-        private class TaskCacheService : MethodCallTargetService
+        private class TaskCacheService : SourceModel.TaskCacheService
         {
             private TaskCache TaskCache => (TaskCache)BasicModelCache;
+
+            /// <inheritdoc />
+            public override NIType Signature => TaskCache?.Signature ?? NIType.Unset;
+
             /// <summary>
             /// A new cache starts with the signature unset until it is initialized from the model.
             /// </summary>
@@ -73,14 +77,14 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
             public override RecursionSupport Recursion => RecursionSupport.NotRecursive;
 
-            public override System.Xml.Linq.XName XmlElementName => XName.Get(ElementName, NationalInstruments.InstrumentFramework.Document.SourceModel.Element.Namespace);
+            public override System.Xml.Linq.XName XmlElementName => XName.Get(ElementName, Constants.Namespace);
 
             #region Constructors
 
             /// <summary>
             /// The exported field used for creating the TaskCache
             /// </summary>
-            [XmlParserFactoryMethod(ElementName, NationalInstruments.InstrumentFramework.Document.SourceModel.Element.Namespace)]
+            [XmlParserFactoryMethod(ElementName, Constants.Namespace)]
             public static TaskCache Create(IElementCreateInfo createInfo)
             {
                 var sig = new TaskCache();
@@ -143,7 +147,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                     }
 
                     // Inserting a TaskSignature component adopts its signature.
-                    ts = item.AsComponentInsert<TaskSignature, Task>();
+                    ts = item.AsComponentInsert<TaskSignature, TaskDefinition>();
                     if (ts != null)
                     {
                         UpdateSignature(ts.Signature, ref sigChanged);
@@ -151,7 +155,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
                     // Removing the component resets the signature to unset, not to the removed
                     // value.
-                    ts = item.AsComponentRemove<TaskSignature, Task>();
+                    ts = item.AsComponentRemove<TaskSignature, TaskDefinition>();
                     if (ts != null)
                     {
                         UpdateSignature(NIType.Unset, ref sigChanged);

@@ -64,7 +64,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// </summary>
         public static readonly PropertySymbol IsStoppedPropertySymbol = ExposeStaticProperty<TaskDefinition>("IsStopped",
             (o => o.IsStopped),
-            ((o, v) => o.IsStopped = (bool)v), PropertySerializers.BooleanSerializer, string.Empty);
+            ((o, v) => o.IsStopped = (bool)v), PropertySerializers.BooleanSerializer, false);
 
         /// <summary>
         /// The instrument name
@@ -96,10 +96,12 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// </summary>
         private bool _isStopped;
 
+#if UNIFIED_TASK_ENVOY_EXTENSIONS // The panel presentation waits for GetPanelPresentation (UnifiedTaskEnvoyExtensions, left out).
         /// <summary>
         /// The panel presentation.
         /// </summary>
         private PanelPresentation _panelPresentation;
+#endif
 
         /// <summary>
         /// Constructor
@@ -229,6 +231,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             _startupDevices.Add(device);
         }
 
+#if UNIFIED_TASK_ENVOY_EXTENSIONS
         /// <summary>
         /// The panel presentation.
         /// </summary>
@@ -248,6 +251,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 return _panelPresentation;
             }
         }
+#endif
 
         /// <summary>
         /// Gets or sets the configuration of the instrument as a serialized string

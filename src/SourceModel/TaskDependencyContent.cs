@@ -58,7 +58,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             }
         }
 
-        public override System.Xml.Linq.XName XmlElementName => System.Xml.Linq.XName.Get(ElementName, NationalInstruments.InstrumentFramework.Document.SourceModel.Element.Namespace);
+        public override System.Xml.Linq.XName XmlElementName => System.Xml.Linq.XName.Get(ElementName, Constants.Namespace);
 
         /// <summary>
         /// Gets the Dependencies for serialization and linking.
@@ -81,7 +81,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// </summary>
         /// <param name="info">The info about the creation.</param>
         /// <returns>Created TaskDependencyContent.</returns>
-        [XmlParserFactoryMethod(ElementName, NationalInstruments.InstrumentFramework.Document.SourceModel.Element.Namespace)]
+        [XmlParserFactoryMethod(ElementName, Constants.Namespace)]
         public static TaskDependencyContent Create(IElementCreateInfo info)
         {
             var result = new TaskDependencyContent();

@@ -35,7 +35,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     [Export(typeof(TaskDocument))]
     [PartCreationPolicy(CreationPolicy.NonShared)]
 #pragma warning disable SA1649 // FileNameMustMatchTypeName
-    public class TaskDocument : SourceFileDocument, IServiceAggregator, IQueryService, IInstrumentStateObserver, IAsyncDecimatedBufferFactory, IProvideActionCollator
+    public partial class TaskDocument : SourceFileDocument, IServiceAggregator, IQueryService, IInstrumentStateObserver, IAsyncDecimatedBufferFactory, IProvideActionCollator
 #pragma warning restore SA1649 // FileNameMustMatchTypeName
     {
         internal static readonly ShellRoutedCommand StopCommand = new ShellRoutedCommand
@@ -92,14 +92,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
         public override bool ShowToolBar => !SupportPanelsView;
 
-        public TaskDefinition Task => Definition as TaskDefinition;
-
         public string TaskName => Task.TaskName;
 
         public IInstrument Instrument => _instrument;
-
-        [ImportMany]
-        public IEnumerable<Lazy<IDriverFactory, IDriverFactoryInformation>> DriverFactories { get; set; }
 
         public bool SupportsCaptureData => InstrumentViewModel?.SupportsCapture == true;
 
@@ -136,13 +131,6 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// </summary>
         private bool SupportPanelsView => _instrument.SupportedViewTypes.HasFlag(ViewType.Panels);
 
-        /// <summary>
-        /// Both instrument and driver name must match the task; null when no factory is imported
-        /// for the pair.
-        /// </summary>
-        private IDriverFactory DriverFactory => DriverFactories.FirstOrDefault(factory => factory.Metadata.InstrumentName.Equals(Task.InstrumentName)
-                                                                && factory.Metadata.DriverName.Equals(Task.DriverName))?.Value;
-
         private IDiscoveryCatalog DiscoveryCatalog => _discoveryCatalog.Value;
 
         private IInstrumentManager InstrumentManager => _instrumentManager.Value;
@@ -171,11 +159,6 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             {
                 InstrumentViewModel.StopInstrument();
             }
-        }
-
-        public INameValidator CreateNameValidator()
-        {
-            return DriverFactory?.CreateNameValidator();
         }
 
         public override DocumentToolBarViewModel CreateToolBarViewModel()

@@ -14,7 +14,7 @@ using NationalInstruments.SourceModel.Persistence;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 {
-    [DebuggerDisplay("{" + nameof(Signature) + "}", ExpandWhenSingleValue = true)]
+    [DebuggerDisplay("{" + nameof(Signature) + "}")]
     public class TaskSignature : Content, IDataTypeReferenceOwner, IQualifiedSource, IDependencyTargetExportChanged
     {
         /// <summary>
@@ -25,7 +25,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         private NIType signature;
         private IEnumerable<string> dependencyNames = Enumerable.Empty<string>();
 
-        private TaskSignature()
+        protected TaskSignature()
         {
         }
 
@@ -38,7 +38,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         public NIType Signature
         {
             get => this.signature;
-            private set
+            protected set
             {
                 // Only real changes are enlisted, so assigning the same type creates no undo
                 // entry.
@@ -148,7 +148,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         }
 
         /// <inheritdoc />
-        public Task OnExportsChangedAsync(Envoy envoy, ExportsChangedData data)
+        public System.Threading.Tasks.Task OnExportsChangedAsync(Envoy envoy, ExportsChangedData data)
         {
             switch (data.Reason)
             {
