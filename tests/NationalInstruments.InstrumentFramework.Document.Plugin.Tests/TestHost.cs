@@ -7,10 +7,10 @@ using NationalInstruments.InstrumentFramework.Document.SourceModel;
 
 namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
 {
-    /// <summary>Composes the plug-in's loadable parts in the stand-in host, as the example host does.</summary>
+    /// <summary>Composes the plug-in's loadable parts in the stand-in host, as the example host does, with the given parts of the host.</summary>
     internal static class TestHost
     {
-        public static CompositionHost Compose()
+        public static CompositionHost Compose(params Type[] hostParts)
         {
             Type[] types;
             try
@@ -21,7 +21,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             {
                 types = e.Types.Where(t => t != null).ToArray();
             }
-            return new CompositionHost(new TypeCatalog(types));
+            return new CompositionHost(new TypeCatalog(types.Concat(hostParts)));
         }
     }
 }
