@@ -30,7 +30,7 @@ namespace Host
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
+                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | task FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
                 return 2;
             }
             switch (args[0])
@@ -40,6 +40,9 @@ namespace Host
                     return 0;
                 case "open":
                     Console.WriteLine(Open(host, args[1]));
+                    return 0;
+                case "task":
+                    PrintTasks(host, args[1]);
                     return 0;
                 case "preferences":
                     PrintPreferences(host, args[1]);
@@ -73,6 +76,33 @@ namespace Host
         private static XElement Open(CompositionHost host, string path)
         {
             return SourceFile.Upgrade(XElement.Load(path), host.Container.GetExportedValues<NamespaceSchema>());
+        }
+
+        /// <summary>
+        /// The host's load of task definitions: the Task of a .task file, or each Task a .sfp embeds, is parsed and put
+        /// in an envoy of its own, whose cache service gives the signature that links to it.
+        /// </summary>
+        private static void PrintTasks(CompositionHost host, string path)
+        {
+            var schemas = host.Container.GetExportedValues<NamespaceSchema>().ToList();
+            var file = Open(host, path);
+            var taskElement = XName.Get(TaskDefinition.ElementName, Constants.Namespace);
+            var taskFiles = file.Element(taskElement) != null
+                ? new[] { (Name: Path.GetFileName(path), File: file) }
+                : file.Descendants(taskElement).Select(t => (Name: (string)t.Attribute("Name"), File: new XElement(file.Name, file.Elements(SourceFile.NamespaceEntry), t))).ToArray();
+            foreach (var taskFile in taskFiles)
+            {
+                foreach (var task in SourceFile.Parse(taskFile.File, schemas, taskFile.Name).OfType<TaskDefinition>())
+                {
+                    var envoy = new Envoy(host, new QualifiedName(taskFile.Name), task.ModelDefinitionType) { ReferenceDefinition = task };
+                    Console.WriteLine($"Task {task.TaskName}");
+                    Console.WriteLine($"  driver: {task.DriverName}");
+                    Console.WriteLine($"  instrument: {task.InstrumentName}");
+                    Console.WriteLine($"  devices: {task.DeviceList}");
+                    Console.WriteLine($"  configuration: {task.Configuration}");
+                    Console.WriteLine($"  signature: {envoy.QueryService<TaskCacheService>().Single().Signature}");
+                }
+            }
         }
 
         private static void PrintConfiguration(string json)
