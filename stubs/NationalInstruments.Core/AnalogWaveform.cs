@@ -1,5 +1,5 @@
 // Stands in for the host framework's analog waveform (NationalInstruments.AnalogWaveform<T>): samples with
-// a channel name, unit, precision timing and extended properties.
+// a channel name, unit, precision timing (a regular sample interval) and extended properties.
 using System;
 using System.Collections;
 
@@ -15,6 +15,16 @@ namespace NationalInstruments
         }
 
         public int SampleCount => samples.Length;
+
+        public static AnalogWaveform<T> FromArray1D(T[] data)
+        {
+            var waveform = new AnalogWaveform<T>(data.Length);
+            Array.Copy(data, waveform.samples, data.Length);
+            return waveform;
+        }
+
+        /// <summary>A copy of the samples.</summary>
+        public T[] GetRawData() => (T[])samples.Clone();
 
         public string ChannelName { get; set; }
 
@@ -33,5 +43,14 @@ namespace NationalInstruments
 
     public class PrecisionWaveformTiming
     {
+        private PrecisionWaveformTiming(PrecisionTimeSpan sampleInterval)
+        {
+            SampleInterval = sampleInterval;
+        }
+
+        /// <summary>The time between two samples.</summary>
+        public PrecisionTimeSpan SampleInterval { get; }
+
+        public static PrecisionWaveformTiming CreateWithRegularInterval(PrecisionTimeSpan sampleInterval) => new PrecisionWaveformTiming(sampleInterval);
     }
 }

@@ -1,6 +1,7 @@
 // Stands in for the host shell's MEF composition host (NationalInstruments.Composition.ICompositionHost):
 // a thin layer over a System.ComponentModel.Composition container that also exports itself. Its UI thread is
-// the thread that made it.
+// the thread that made it; work begun on it waits in a queue until the host runs its pending work.
+using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
@@ -21,11 +22,18 @@ namespace NationalInstruments.Composition
 
         /// <summary>Whether the caller runs on the host's UI thread.</summary>
         bool CheckAccess();
+
+        /// <summary>Runs the action later on the UI thread.</summary>
+        void BeginInvoke(Action action, string name);
+
+        /// <summary>Runs the action now on the UI thread, or later when called from another thread.</summary>
+        void BeginInvokeIfNecessary(Action action, string name);
     }
 
     public class CompositionHost : ICompositionHost
     {
         private readonly Thread uiThread = Thread.CurrentThread;
+        private readonly Queue<Action> pending = new Queue<Action>();
 
         public CompositionHost(ComposablePartCatalog catalog)
         {
@@ -44,5 +52,43 @@ namespace NationalInstruments.Composition
         public void ComposeParts(params object[] parts) => Container.ComposeParts(parts);
 
         public bool CheckAccess() => Thread.CurrentThread == uiThread;
+
+        public void BeginInvoke(Action action, string name)
+        {
+            lock (pending)
+            {
+                pending.Enqueue(action);
+            }
+        }
+
+        public void BeginInvokeIfNecessary(Action action, string name)
+        {
+            if (CheckAccess())
+            {
+                action();
+            }
+            else
+            {
+                BeginInvoke(action, name);
+            }
+        }
+
+        /// <summary>The UI thread's loop: runs the work begun so far, in order.</summary>
+        public void RunPendingWork()
+        {
+            while (true)
+            {
+                Action next;
+                lock (pending)
+                {
+                    if (pending.Count == 0)
+                    {
+                        return;
+                    }
+                    next = pending.Dequeue();
+                }
+                next();
+            }
+        }
     }
 }

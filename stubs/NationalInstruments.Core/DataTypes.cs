@@ -1,5 +1,5 @@
 // Stands in for the host framework's data types (NationalInstruments.DataTypes): a type value that is either
-// unset or a named function type, the factory that defines function types, its text form (used to store it in
+// unset, a named function type or the data type of a value (named by its type), the factory that defines function types, its text form (used to store it in
 // XML), and the owners of a data type.
 using System;
 using NationalInstruments.SourceModel;
@@ -13,11 +13,22 @@ namespace NationalInstruments.DataTypes
         private const string StaticWord = "static ";
         private readonly string functionName;
         private readonly bool isStatic;
+        private readonly string dataTypeName;
 
         internal NIType(string functionName, bool isStatic)
         {
             this.functionName = functionName;
             this.isStatic = isStatic;
+            dataTypeName = null;
+        }
+
+        internal NIType(Type dataType)
+        {
+            functionName = null;
+            isStatic = false;
+            dataTypeName = dataType.IsGenericType
+                ? dataType.Name.Substring(0, dataType.Name.IndexOf('`')) + "<" + string.Join(",", Array.ConvertAll(dataType.GetGenericArguments(), a => a.Name)) + ">"
+                : dataType.Name;
         }
 
         public static NIType Unset => default(NIType);
@@ -44,17 +55,17 @@ namespace NationalInstruments.DataTypes
             return new NIType(rest.Substring(FunctionWord.Length, rest.Length - FunctionWord.Length - 2), isStatic);
         }
 
-        public bool IsUnset() => functionName == null;
+        public bool IsUnset() => functionName == null && dataTypeName == null;
 
         public string GetUserDefinedName() => functionName ?? string.Empty;
 
-        public bool Equals(NIType other) => functionName == other.functionName && isStatic == other.isStatic;
+        public bool Equals(NIType other) => functionName == other.functionName && isStatic == other.isStatic && dataTypeName == other.dataTypeName;
 
         public override bool Equals(object obj) => obj is NIType other && Equals(other);
 
         public override int GetHashCode() => (functionName ?? string.Empty).GetHashCode() ^ (isStatic ? 1 : 0);
 
-        public override string ToString() => IsUnset() ? "Unset" : (isStatic ? StaticWord : string.Empty) + FunctionWord + functionName + "()";
+        public override string ToString() => dataTypeName ?? (IsUnset() ? "Unset" : (isStatic ? StaticWord : string.Empty) + FunctionWord + functionName + "()");
     }
 
     public static class NITypes

@@ -1,7 +1,8 @@
 // Stands in for the host framework's gRPC device server manager (IGrpcDeviceServerManager): the remote device
-// servers the user has stored, each named by a GrpcDeviceServerIdentifier.
+// servers the user has stored, each named by a GrpcDeviceServerIdentifier (also the server a device was found on).
 using System.Collections.Generic;
 using System.Linq;
+using NationalInstruments.SystemManagement;
 
 namespace NationalInstruments.InstrumentFramework
 {
@@ -16,6 +17,8 @@ namespace NationalInstruments.InstrumentFramework
         public string DisplayName { get; }
 
         public int Port { get; }
+
+        public static GrpcDeviceServerIdentifier FromDevice(HardwareInformation hardware) => hardware.Server;
     }
 
     public interface IGrpcDeviceServerManager

@@ -28,6 +28,9 @@ namespace NationalInstruments.Shell
 
         Document BindDocument(Envoy envoy);
 
+        /// <summary>The document bound to the envoy; null when none is.</summary>
+        Document GetAlreadyBoundDocument(Envoy envoy);
+
         void EditDocument(Document document, bool activate);
 
         /// <summary>The documents opened for editing.</summary>
@@ -115,6 +118,8 @@ namespace NationalInstruments.Shell
             }
             return document;
         }
+
+        public Document GetAlreadyBoundDocument(Envoy envoy) => documents.FirstOrDefault(d => d.Envoy == envoy);
 
         public void EditDocument(Document document, bool activate)
         {

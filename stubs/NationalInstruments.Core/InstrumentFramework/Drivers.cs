@@ -8,7 +8,7 @@ using NationalInstruments.Core;
 namespace NationalInstruments.InstrumentFramework
 {
     /// <summary>A driver plug-in's factory.</summary>
-    public interface IDriverFactory
+    public partial interface IDriverFactory
     {
         /// <summary>The validator of the names of the driver's tasks; null when any name will do.</summary>
         INameValidator CreateNameValidator();

@@ -111,6 +111,9 @@ namespace NationalInstruments.SourceModel
 
         public IElementServices ElementServices { get; private set; }
 
+        /// <summary>The envoy that references the definition of this element's tree.</summary>
+        public Envoys.Envoy ReferencingEnvoy => Definition?.ElementServices?.ReferencingEnvoy;
+
         public TransactionManager TransactionManager => Parent?.TransactionManager ?? (ownTransactionManager ?? (ownTransactionManager = new TransactionManager()));
 
         public TransactionRecruiter TransactionRecruiter => TransactionManager.Recruiter;

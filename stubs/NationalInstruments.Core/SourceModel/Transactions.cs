@@ -1,6 +1,6 @@
 // Stands in for the host framework's source-model transactions: a definition's transaction manager, the
 // recruiter that records property changes into the open transaction (as the elements record inserted and removed
-// components), side effects run after it, and undo and redo of committed ones.
+// components), side effects run after it, undo and redo of committed ones, and the notice of them to model observers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -126,11 +126,15 @@ namespace NationalInstruments.SourceModel
         public TransactionManager()
         {
             Recruiter = new TransactionRecruiter(this);
+            NotificationManager = new ModelNotificationManager(this);
         }
 
         public event EventHandler<TransactionEventArgs> TransactionCommitted;
 
         public TransactionRecruiter Recruiter { get; }
+
+        /// <summary>Tells the observers of the elements changed by each committed, undone or redone transaction.</summary>
+        public IModelNotificationManager NotificationManager { get; }
 
         public bool DiscardTransactionsOnCommit { get; set; }
 

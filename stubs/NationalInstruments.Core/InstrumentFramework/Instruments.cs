@@ -1,0 +1,236 @@
+// Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): the instrument a task runs
+// (a data recorder, whose state and attribute observers hear of its start, stop, configuration, devices and
+// shutdown), its memento and device list, the name of its task, the notifications it collects while it records, and
+// the view model that documents bind to it. The stand-in Instrument is a device: it raises what its caller gives it.
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using NationalInstruments.Core;
+using NationalInstruments.DataManagement.Design;
+
+namespace NationalInstruments.InstrumentFramework
+{
+    public interface IInstrumentStateObserver
+    {
+        void OnInitialize(IInstrument instrument);
+
+        void OnStart(IInstrument instrument);
+
+        void OnStop(IInstrument instrument, bool goalStateIsStarted, bool previousStateIsStarted);
+
+        void OnQueryConfiguration(IInstrument instrument);
+
+        void OnUpdateConfiguration(IInstrument instrument);
+
+        void OnError(IInstrument instrument);
+
+        void OnClose(IInstrument instrument);
+
+        void OnShutdown(IInstrument instrument);
+    }
+
+    public interface IInstrumentAttributeObserver
+    {
+        void OnChangeAttributes(IInstrument instrument, IReadOnlyCollection<IAttribute> attributes);
+    }
+
+    /// <summary>The states an instrument goes through (the callers here name none).</summary>
+    public enum InstrumentState
+    {
+    }
+
+    /// <summary>How an instrument monitors its devices (the callers here name none).</summary>
+    public enum MonitorMode
+    {
+    }
+
+    /// <summary>What an instrument saves of itself.</summary>
+    public interface IInstrumentMemento
+    {
+        IStringAttribute Configuration { get; }
+    }
+
+    public interface IDeviceListInformation
+    {
+        string JsonString { get; }
+    }
+
+    public interface ITaskNameProvider
+    {
+        string TaskName { get; }
+    }
+
+    /// <summary>An instrument records the data it acquires, so it is a data recorder.</summary>
+    public interface IInstrument : IDataRecorder
+    {
+        bool IsStopped { get; }
+
+        /// <summary>Whether the task saves whether the instrument runs.</summary>
+        bool SupportsSavingRunState { get; }
+
+        IInstrumentMemento Memento { get; }
+
+        IDeviceListInformation DeviceListInformation { get; }
+
+        IDeviceManager DeviceManager { get; }
+
+        ITaskNameProvider TaskNameProvider { get; set; }
+
+        void AddStateObserver(IInstrumentStateObserver observer);
+
+        void RemoveStateObserver(IInstrumentStateObserver observer);
+
+        void AddAttributeObserver(IInstrumentAttributeObserver observer);
+
+        void RemoveAttributeObserver(IInstrumentAttributeObserver observer);
+
+        void Shutdown();
+    }
+
+    /// <summary>The view model a document binds to its instrument.</summary>
+    public interface IInstrumentViewModel : INotifyPropertyChanged
+    {
+        string Configuration { get; set; }
+
+        string DeviceList { get; set; }
+
+        bool IsStopped { get; }
+
+        bool CanConfigureChannel { get; set; }
+    }
+
+    public enum NotificationIdentifier
+    {
+        Unclassified
+    }
+
+    public sealed class InstrumentNotification
+    {
+        public InstrumentNotification(string title, string description, NotificationIdentifier identifier)
+        {
+            Title = title;
+            Description = description;
+            Identifier = identifier;
+        }
+
+        public string Title { get; }
+
+        public string Description { get; }
+
+        public NotificationIdentifier Identifier { get; }
+    }
+
+    public static class NotificationFactory
+    {
+        /// <summary>A warning to announce to the user.</summary>
+        public static InstrumentNotification AnnounceFromWarning(string title, string description, object source, NotificationIdentifier identifier) =>
+            new InstrumentNotification(title, description, identifier);
+    }
+
+    public interface IInstrumentNotificationCollection
+    {
+        void Add(InstrumentNotification notification);
+    }
+
+    public sealed class InstrumentNotificationCollection : Collection<InstrumentNotification>, IInstrumentNotificationCollection
+    {
+    }
+
+    /// <summary>
+    /// An instrument that starts stopped or running, with a configuration and a device list: starting, stopping,
+    /// a new configuration, new devices and shutdown are told to its observers, and each batch of data its caller
+    /// acquires goes to its recorder observer.
+    /// </summary>
+    public sealed class Instrument : IInstrument, IInstrumentMemento, IDeviceListInformation
+    {
+        private readonly List<IInstrumentStateObserver> stateObservers = new List<IInstrumentStateObserver>();
+        private readonly List<IInstrumentAttributeObserver> attributeObservers = new List<IInstrumentAttributeObserver>();
+
+        public Instrument(string configuration, string deviceList, bool isStopped, bool supportsSavingRunState, double throughput, IEnumerable<DataInformation> dataNamesAndTypes)
+        {
+            Configuration = AttributeFactory.CreateStringAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied,
+                new HelpSource(this, nameof(Configuration)), configuration);
+            JsonString = deviceList;
+            IsStopped = isStopped;
+            SupportsSavingRunState = supportsSavingRunState;
+            Throughput = throughput;
+            DataNamesAndTypes = dataNamesAndTypes.ToList();
+        }
+
+        public bool IsStopped { get; private set; }
+
+        public bool SupportsSavingRunState { get; }
+
+        public IInstrumentMemento Memento => this;
+
+        public IStringAttribute Configuration { get; }
+
+        public IDeviceListInformation DeviceListInformation => this;
+
+        public string JsonString { get; private set; }
+
+        public IDeviceManager DeviceManager { get; } = new DeviceManager();
+
+        public ITaskNameProvider TaskNameProvider { get; set; }
+
+        public double Throughput { get; }
+
+        public IEnumerable<DataInformation> DataNamesAndTypes { get; }
+
+        /// <summary>The instrument can record when it gives any data.</summary>
+        public bool CanRecord => DataNamesAndTypes.Any();
+
+        public IDataRecorderObserver RecorderObserver { get; set; }
+
+        /// <summary>The notifications collected while recording.</summary>
+        public InstrumentNotificationCollection Notifications { get; } = new InstrumentNotificationCollection();
+
+        public bool IsShutDown { get; private set; }
+
+        public void AddStateObserver(IInstrumentStateObserver observer) => stateObservers.Add(observer);
+
+        public void RemoveStateObserver(IInstrumentStateObserver observer) => stateObservers.Remove(observer);
+
+        public void AddAttributeObserver(IInstrumentAttributeObserver observer) => attributeObservers.Add(observer);
+
+        public void RemoveAttributeObserver(IInstrumentAttributeObserver observer) => attributeObservers.Remove(observer);
+
+        public void Start()
+        {
+            if (IsStopped)
+            {
+                IsStopped = false;
+                stateObservers.ToList().ForEach(o => o.OnStart(this));
+            }
+        }
+
+        public void Stop()
+        {
+            var wasStarted = !IsStopped;
+            IsStopped = true;
+            stateObservers.ToList().ForEach(o => o.OnStop(this, false, wasStarted));
+        }
+
+        public void ChangeConfiguration(string configuration)
+        {
+            Configuration.CurrentValue = configuration;
+            attributeObservers.ToList().ForEach(o => o.OnChangeAttributes(this, new IAttribute[] { Configuration }));
+        }
+
+        public void UpdateDevices(string deviceList)
+        {
+            JsonString = deviceList;
+            stateObservers.ToList().ForEach(o => o.OnUpdateConfiguration(this));
+        }
+
+        /// <summary>Hands a batch of acquired data, by name, to the recorder observer.</summary>
+        public void Acquire(IEnumerable<string> dataNames, IEnumerable<object> data) => RecorderObserver?.OnNewData(this, dataNames, data, Notifications);
+
+        public void Shutdown()
+        {
+            stateObservers.ToList().ForEach(o => o.OnShutdown(this));
+            IsShutDown = true;
+        }
+    }
+}
