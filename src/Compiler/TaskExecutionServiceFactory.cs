@@ -10,7 +10,6 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
     /// </summary>
     [Foundation.Preserve(AllMembers = true)]
     [ExportEnvoyServiceFactory(typeof(IExecutionService))]
-    [ProvidedInterface(typeof(ILockDocument))]
     [BindsToModelDefinitionType("NationalInstruments.InstrumentFramework.Document.SourceModel.Task")]
     [BindOnTargeted]
     public sealed class TaskExecutionServiceFactory : EnvoyServiceFactory

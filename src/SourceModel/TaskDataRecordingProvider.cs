@@ -1,4 +1,3 @@
-using NationalInstruments.DataManagement.Advanced.Model.DataRecording;
 using NationalInstruments.DataManagement.Design;
 using NationalInstruments.DataTypes;
 using NationalInstruments.Composition;

@@ -1,8 +1,6 @@
 using NationalInstruments.Core;
 using NationalInstruments.DataManagement;
 using NationalInstruments.InstrumentFramework.Document.Resources;
-using NationalInstruments.MocCommon.SourceModel.Definitions;
-using NationalInstruments.PinMapFramework;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SystemManagement;
 using System;

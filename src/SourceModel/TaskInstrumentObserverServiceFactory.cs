@@ -1,3 +1,4 @@
+using NationalInstruments.Core;
 using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;

@@ -9,7 +9,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     {
         /// <summary>Mediates between the source model task and the instrument view model.</summary>
         /// <param name="task">The task</param>
-        public TaskMediator(Task task)
+        public TaskMediator(TaskDefinition task)
         {
             // A null task leaves the mediator unattached; the model observer and transaction
             // methods then depend on a task being set.
@@ -200,7 +200,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             }
         }
 
-        private Task task;
+        private TaskDefinition task;
         private IInstrumentViewModel instrumentViewModel;
         private IModelNotificationManager notificationManager;
     }

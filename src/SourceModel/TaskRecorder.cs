@@ -208,10 +208,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 
                 if (this.firstWrite)
                 {
-                    // Elapsed time restarts at zero per recording; firstWrite is cleared before
-                    // the writes below, so RecordData always receives false for it here.
+                    // Elapsed time restarts at zero per recording; firstWrite is cleared after
+                    // the writes below, so RecordData receives true for the first batch only.
                     this.elapsedTime = PrecisionTimeSpan.Zero;
-                    this.firstWrite = false;
                 }
                 
                 // Update elapsed time and check if we have reached the duration without updating data
@@ -244,13 +243,15 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                         this.firstWrite);
                 }
 
+                this.firstWrite = false;
+
                 // Warns once per recording; warned is reset only in StartMonitoringDataLimit.
                 if (this.ExceedsDataLimit() && !this.warned)
                 {
                     this.warned = true;
                     notificationCollection.Add(NotificationFactory.AnnounceFromWarning(
                         Strings.ExceedsDataLimitNotificationTitle,
-                        string.Format(Strings.ExceedsDataLimitNotificationDescription, this.DataLimit),
+                        string.Format(Strings.ExceedsDataLimitNotificationDescription, this.recordSession.FilePath),
                         notificationCollection,
                         NotificationIdentifier.Unclassified));
                 }
