@@ -140,6 +140,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         public sealed class DaqmxDriverFactory : IDriverFactory
         {
             public INameValidator CreateNameValidator() => null;
+
+            public IInstrument CreateInstrument(InstrumentManagerCreateParameters parameters) => null;
         }
 
         [ExportEnvoyServiceFactory(typeof(IInitializeEnvoy))]
