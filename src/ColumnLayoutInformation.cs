@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using NationalInstruments.Core;
+using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.InstrumentFramework.Plugins;
 using Newtonsoft.Json.Linq;
 
@@ -120,10 +121,11 @@ namespace NationalInstruments.InstrumentFramework.Document
         /// <param name="containerLayoutInformation"> <see cref="ContainerLayoutInformation"/> being removed.</param>
         public void RemoveContainer(ContainerLayoutInformation containerLayoutInformation)
         {
-            // Items are cleared and the parent is detached before the container leaves the
+            // The parent is detached before the items are cleared, so the last item's removal
+            // does not remove the container a second time; both happen before it leaves the
             // collection.
-            containerLayoutInformation.RemoveAllItems();
             containerLayoutInformation.Parent = null;
+            containerLayoutInformation.RemoveAllItems();
             RemoveChild(containerLayoutInformation);
             // A floating column that becomes empty removes itself from its section; tabbed columns
             // stay even when empty.
