@@ -1,12 +1,19 @@
 // A short host: does the desktop shell's part for the plug-in and drives its jobs on the files given.
 using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
 using NationalInstruments.Composition;
+using NationalInstruments.Core;
+using NationalInstruments.FeatureToggles;
+using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
+using NationalInstruments.Shell;
+using NationalInstruments.SourceModel.Envoys;
 using NationalInstruments.SourceModel.Persistence;
 
 namespace Host
@@ -15,11 +22,15 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            var host = new CompositionHost(new TypeCatalog(LoadableTypes(typeof(PluginCommandLineParser).Assembly)));
+            // The host composes no part that carries a LicenseIdentifier.
+            var host = new CompositionHost(new FilteredCatalog(new TypeCatalog(LoadableTypes(typeof(PluginCommandLineParser).Assembly)),
+                part => !part.Metadata.ContainsKey("LicenseIdentifier")));
+            host.Container.ComposeExportedValue<IApplicationFeatureSet>(
+                new ApplicationFeatureSet(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments)));
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json | open FILE");
+                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | task FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
                 return 2;
             }
             switch (args[0])
@@ -29,6 +40,18 @@ namespace Host
                     return 0;
                 case "open":
                     Console.WriteLine(Open(host, args[1]));
+                    return 0;
+                case "task":
+                    PrintTasks(host, args[1]);
+                    return 0;
+                case "preferences":
+                    PrintPreferences(host, args[1]);
+                    return 0;
+                case "pinmap":
+                    PrintProjectWithDefaultPinMap(host, args[1], new CommandLineArguments(args.Skip(2).ToList()));
+                    return 0;
+                case "newpinmap":
+                    PrintNewPinMap(host, args[1]);
                     return 0;
                 default:
                     Console.WriteLine($"unknown command {args[0]}");
@@ -55,11 +78,143 @@ namespace Host
             return SourceFile.Upgrade(XElement.Load(path), host.Container.GetExportedValues<NamespaceSchema>());
         }
 
+        /// <summary>
+        /// The host's load of task definitions: the Task of a .task file, or each Task a .sfp embeds, is parsed and put
+        /// in an envoy of its own, whose cache service gives the signature that links to it.
+        /// </summary>
+        private static void PrintTasks(CompositionHost host, string path)
+        {
+            var schemas = host.Container.GetExportedValues<NamespaceSchema>().ToList();
+            var file = Open(host, path);
+            var taskElement = XName.Get(TaskDefinition.ElementName, Constants.Namespace);
+            var taskFiles = file.Element(taskElement) != null
+                ? new[] { (Name: Path.GetFileName(path), File: file) }
+                : file.Descendants(taskElement).Select(t => (Name: (string)t.Attribute("Name"), File: new XElement(file.Name, file.Elements(SourceFile.NamespaceEntry), t))).ToArray();
+            foreach (var taskFile in taskFiles)
+            {
+                foreach (var task in SourceFile.Parse(taskFile.File, schemas, taskFile.Name).OfType<TaskDefinition>())
+                {
+                    var envoy = new Envoy(host, new QualifiedName(taskFile.Name), task.ModelDefinitionType) { ReferenceDefinition = task };
+                    Console.WriteLine($"Task {task.TaskName}");
+                    Console.WriteLine($"  driver: {task.DriverName}");
+                    Console.WriteLine($"  instrument: {task.InstrumentName}");
+                    Console.WriteLine($"  devices: {task.DeviceList}");
+                    Console.WriteLine($"  configuration: {task.Configuration}");
+                    Console.WriteLine($"  signature: {envoy.QueryService<TaskCacheService>().Single().Signature}");
+                }
+            }
+        }
+
         private static void PrintConfiguration(string json)
         {
             Console.WriteLine("Edit-time configuration: " + PluginCommandLineParser.ParseEditTimeConfiguration(json));
             Console.WriteLine("Run-time configuration: " + PluginCommandLineParser.ParseRunTimeConfiguration(json));
             Console.WriteLine("Top-level keys: " + string.Join(", ", PluginCommandLineParser.GetTopLevelKeys(json)));
+        }
+
+        /// <summary>Lists the preference pages as the shell does, then takes the data-capture preferences through
+        /// their page's view model: set, commit, read back, reset.</summary>
+        private static void PrintPreferences(CompositionHost host, string captureDirectory)
+        {
+            foreach (var provider in host.Container.GetExports<UserPreferencesProvider, IDictionary<string, object>>()
+                .OrderBy(p => (double)p.Metadata["Weight"]))
+            {
+                Console.WriteLine($"Preference page {provider.Metadata["Weight"]}: {provider.Value.PreferencesPageName}");
+            }
+            PrintDataCapturePreferences("Stored", new DataCapturePreferences(host));
+            var viewModel = new DataCapturePreferencesViewModel(new DataCapturePreferences(host));
+            viewModel.DefaultDirectory.CurrentValue = Path.GetFullPath(captureDirectory);
+            viewModel.DataFormat.CurrentValue = DataCaptureFormat.Csv;
+            viewModel.ImageFormat.CurrentValue = DataCaptureFormat.None;
+            viewModel.FilePrefix.CurrentValue = "<document>_<date>";
+            viewModel.OpenLocationAfterCapture.CurrentValue = true;
+            Console.WriteLine($"Set: directory {viewModel.DefaultDirectory.CurrentValue}, data {viewModel.DataFormat.CurrentValue}, "
+                + $"image {viewModel.ImageFormat.CurrentValue}, prefix {viewModel.FilePrefix.CurrentValue} (e.g. {viewModel.ExampleFilePrefix}), "
+                + $"open location {viewModel.OpenLocationAfterCapture.CurrentValue}");
+            PrintDataCapturePreferences("Stored before commit", new DataCapturePreferences(host));
+            viewModel.CommitChanges();
+            PrintDataCapturePreferences("Committed, read back", new DataCapturePreferences(host));
+            viewModel.ResetToDefaults();
+            PrintDataCapturePreferences("Reset, stored before commit", new DataCapturePreferences(host));
+            viewModel.CommitChanges();
+            PrintDataCapturePreferences("Reset, committed, read back", new DataCapturePreferences(host));
+        }
+
+        /// <summary>The host's document manager over the given project directory; its pin map files end in .pinmapxml.</summary>
+        private static DocumentManager ComposeDocumentManager(CompositionHost host, string projectDirectory, CommandLineArguments commandLine)
+        {
+            var documentManager = new DocumentManager(host, projectDirectory, commandLine);
+            documentManager.FileTypes[".pinmapxml"] = PinMapDefinition.ModelDefinitionTypeKeyword;
+            host.Container.ComposeExportedValue<IDocumentManager>(documentManager);
+            return documentManager;
+        }
+
+        /// <summary>With per-project pin maps on, stores the default pin map in the pin/site-aware preferences, starts the
+        /// host with the command line given and creates a project: prints its files, the active pin map and the usage events.</summary>
+        private static void PrintProjectWithDefaultPinMap(CompositionHost host, string defaultPinMap, CommandLineArguments commandLine)
+        {
+            IFConvertersFeatureToggles.IsPerProjectPinMapEnabled = true;
+            var preferences = new PinSiteAwarePreferences();
+            preferences.FullFilePath.CurrentValue = Path.GetFullPath(defaultPinMap);
+            preferences.CommitChanges();
+            Console.WriteLine($"Default pin map: {PinSiteAwarePreferences.DefaultPinMapFilePath}");
+            var documentManager = ComposeDocumentManager(host, Path.GetDirectoryName(Path.GetFullPath(defaultPinMap)), commandLine);
+            // Started with a pin map on its command line, the host tells the initialization to use that one.
+            host.GetSharedExportedValue<AddPinMapProjectInitialization>().UseCommandLinePinMap = commandLine.TryGetArgument("pinMap", out var pinMap);
+            Console.WriteLine("Command-line pin map: " + (pinMap ?? "none"));
+            var project = documentManager.NewProjectAsync(new ProjectCreateInfo()).Result;
+            Console.WriteLine($"New project {project.StoragePath}, files:");
+            foreach (var envoy in project.EnvoysInSourceFile)
+            {
+                PrintPinMapFile(envoy);
+            }
+            var active = project.EnvoysInSourceFile.FirstOrDefault(IsActiveAttachedProperty.GetIsActive);
+            Console.WriteLine("Active pin map: " + (active?.GetFilePath() ?? "none"));
+            PrintUsageEvents();
+        }
+
+        /// <summary>Creates a project in the directory and a new pin map in it, as File > New does; saves it and prints it.</summary>
+        private static void PrintNewPinMap(CompositionHost host, string directory)
+        {
+            var documentManager = ComposeDocumentManager(host, Directory.CreateDirectory(directory).FullName, null);
+            var project = documentManager.NewProjectAsync(new ProjectCreateInfo()).Result;
+            var envoy = documentManager.CreateNewDocumentAsync(PinMapDefinition.ModelDefinitionTypeKeyword, null, null).Result.Envoy;
+            Console.WriteLine($"New project {project.StoragePath}, new pin map {envoy.GetFilePath()} (new and unsaved: {envoy.IsNewAndUnsaved})");
+            envoy.GetReferencedFileService().SaveAsync().Wait();
+            Console.WriteLine($"Saved (new and unsaved: {envoy.IsNewAndUnsaved}):");
+            Console.WriteLine(File.ReadAllText(envoy.GetFilePath()));
+            envoy.GetReferencedFileService().LoadAsync().Wait();
+            Console.WriteLine("Loaded back:");
+            PrintPinMapFile(envoy);
+            PrintUsageEvents();
+        }
+
+        private static void PrintPinMapFile(Envoy envoy)
+        {
+            var pinMap = (envoy.ReferenceDefinition as PinMapDefinition)?.PinMap;
+            Console.WriteLine($"  {envoy.GetFilePath()}{(IsActiveAttachedProperty.GetIsActive(envoy) ? " (active)" : string.Empty)}");
+            Console.WriteLine(pinMap == null
+                ? "    not loaded"
+                : $"    sites {List(pinMap.GetSites, ", ")}; pins {List(pinMap.GetPins, ", ")}; "
+                    + $"connections to sites {List(pinMap.GetPinConnections.Select(c => string.Join(",", c.SiteNumbers)), " | ")}");
+        }
+
+        private static string List<T>(IEnumerable<T> items, string separator) => items.Any() ? string.Join(separator, items) : "none";
+
+        private static void PrintUsageEvents()
+        {
+            foreach (var usage in CoreEventSource.Log.LoggedUsage)
+            {
+                Console.WriteLine($"Usage event {usage.EventKey}: "
+                    + string.Join(", ", usage.Data.Select(d => $"{d.Key} {(d.Value is int[] values ? "[" + string.Join(", ", values) + "]" : d.Value)}")));
+            }
+        }
+
+        private static void PrintDataCapturePreferences(string step, DataCapturePreferences preferences)
+        {
+            Console.WriteLine($"{step}: directory {preferences.DefaultDirectory.CurrentValue}, data {preferences.DataFormat.CurrentValue}, "
+                + $"image {preferences.ImageFormat.CurrentValue}, prefix {preferences.FilePrefix.CurrentValue}, "
+                + $"open location {preferences.OpenLocationAfterCapture.CurrentValue}");
         }
     }
 }

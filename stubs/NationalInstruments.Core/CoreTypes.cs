@@ -1,0 +1,111 @@
+// Stands in for the host framework's NationalInstruments.Core basics: binding keywords (a name with an
+// optional namespace, compared by value), flag defaults, query results, qualified names and long-path helpers
+// (names, directories and comparing paths).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace NationalInstruments.Core
+{
+    public sealed class BindingKeyword : IEquatable<BindingKeyword>
+    {
+        public BindingKeyword(string localName, string namespaceName = "")
+        {
+            LocalName = localName;
+            Namespace = namespaceName ?? string.Empty;
+        }
+
+        public string LocalName { get; }
+
+        public string Namespace { get; }
+
+        public static implicit operator BindingKeyword(string localName) => new BindingKeyword(localName);
+
+        public static bool operator ==(BindingKeyword left, BindingKeyword right) => left is null ? right is null : left.Equals(right);
+
+        public static bool operator !=(BindingKeyword left, BindingKeyword right) => !(left == right);
+
+        public bool Equals(BindingKeyword other) => other is object && other.LocalName == LocalName && other.Namespace == Namespace;
+
+        public override bool Equals(object obj) => Equals(obj as BindingKeyword);
+
+        public override int GetHashCode() => (LocalName ?? string.Empty).GetHashCode() ^ Namespace.GetHashCode();
+
+        public override string ToString() => Namespace.Length == 0 ? LocalName : "{" + Namespace + "}" + LocalName;
+    }
+
+    public static class FlagsObject<T>
+        where T : struct
+    {
+        public static readonly T None = default(T);
+    }
+
+    /// <summary>What a service query found: no item, one, or several.</summary>
+    public sealed class QueryResult<T> : IEnumerable<T>
+    {
+        private readonly List<T> items;
+
+        public QueryResult(T item)
+        {
+            items = item == null ? new List<T>() : new List<T> { item };
+        }
+
+        public QueryResult(IEnumerable<T> items)
+        {
+            this.items = items.Where(i => i != null).ToList();
+        }
+
+        public static QueryResult<T> Empty => new QueryResult<T>(Enumerable.Empty<T>());
+
+        public IEnumerator<T> GetEnumerator() => items.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public sealed class QualifiedName
+    {
+        public QualifiedName(params string[] parts)
+        {
+            Parts = parts;
+        }
+
+        public static QualifiedName Empty { get; } = new QualifiedName();
+
+        public IReadOnlyList<string> Parts { get; }
+
+        public string Last => Parts.Count == 0 ? string.Empty : Parts[Parts.Count - 1];
+
+        public override string ToString() => string.Join("\\", Parts);
+    }
+}
+
+namespace NationalInstruments.Core.IO
+{
+    public static class LongPath
+    {
+        public static string GetFileNameWithoutExtension(string path) => Path.GetFileNameWithoutExtension(path);
+
+        public static string GetFileName(string path) => Path.GetFileName(path);
+
+        /// <summary>Whether two paths name the same file: compared in full, ignoring case as the host's file system does.</summary>
+        public static bool PathNameEquals(string left, string right) => string.Equals(Path.GetFullPath(left), Path.GetFullPath(right), StringComparison.OrdinalIgnoreCase);
+
+        public static string GetDirectoryName(string path) => Path.GetDirectoryName(path);
+
+        public static bool IsPathRooted(string path) => Path.IsPathRooted(path);
+
+        public static char[] GetInvalidFileNameChars() => Path.GetInvalidFileNameChars();
+
+        /// <summary>Compares two paths as the file system names them (ignoring case and a trailing separator).</summary>
+        public static int PathNameCompare(string path, string otherPath) =>
+            string.Compare(Normalize(path), Normalize(otherPath), StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>Whether the path lies under the directory.</summary>
+        public static bool IsPathInDirectory(string path, string directory) =>
+            Normalize(path).StartsWith(Normalize(directory) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
+
+        private static string Normalize(string path) => Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+    }
+}
