@@ -30,7 +30,7 @@ namespace Host
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | task FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
+                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | layout FILE.sfp | task FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
                 return 2;
             }
             switch (args[0])
@@ -40,6 +40,9 @@ namespace Host
                     return 0;
                 case "open":
                     Console.WriteLine(Open(host, args[1]));
+                    return 0;
+                case "layout":
+                    PrintLayouts(host, args[1]);
                     return 0;
                 case "task":
                     PrintTasks(host, args[1]);
@@ -102,6 +105,40 @@ namespace Host
                     Console.WriteLine($"  configuration: {task.Configuration}");
                     Console.WriteLine($"  signature: {envoy.QueryService<TaskCacheService>().Single().Signature}");
                 }
+            }
+        }
+
+        /// <summary>
+        /// The host's load of a unified task file: each UnifiedTask is parsed, and after the parse it reads its layout and
+        /// pin-aware information from the JSON it holds.
+        /// </summary>
+        private static void PrintLayouts(CompositionHost host, string path)
+        {
+            var schemas = host.Container.GetExportedValues<NamespaceSchema>().ToList();
+            foreach (var unifiedTask in SourceFile.Parse(Open(host, path), schemas, Path.GetFileName(path)).OfType<UnifiedTask>())
+            {
+                var layout = unifiedTask.UnifiedTaskLayoutInformation;
+                Console.WriteLine($"Unified task {unifiedTask.Name}");
+                Console.WriteLine($"  layout: {layout.Sections.Count} section(s){(layout.CreatedFromIncompatiblePersistenceFormat ? ", of a newer format: not read" : "")}");
+                foreach (var section in layout.Sections)
+                {
+                    Console.WriteLine($"    section {section.PanelPresentation}: {section.Columns.Count} column(s)");
+                    foreach (var column in section.Columns)
+                    {
+                        Console.WriteLine($"      column {column.Index}: {column.Containers.Count} container(s)");
+                        foreach (var container in column.Containers)
+                        {
+                            Console.WriteLine($"        container {container.Index} \"{container.Name}\" ({container.Type}, {container.ModelDefinitionType}): {container.PanelPresentation}, {container.LayoutAssignmentState}, {container.PickerLayoutInformations.Count} panel(s)");
+                            foreach (var panel in container.PickerLayoutInformations)
+                            {
+                                Console.WriteLine($"          panel {panel.Index} \"{panel.Name}\" {panel.PanelType} in {panel.ParentOrGroupName} #{panel.IdentificationNumber}: {panel.LayoutAssignmentState}");
+                            }
+                        }
+                    }
+                }
+                var pinAware = unifiedTask.UnifiedTaskPinAwareInformation;
+                Console.WriteLine($"  pin-aware information: selected sites {List(pinAware.SelectedSites, ", ")}{(pinAware.CreatedFromIncompatiblePersistenceFormat ? ", of a newer format" : "")}");
+                Console.WriteLine($"    {pinAware.JsonString}");
             }
         }
 

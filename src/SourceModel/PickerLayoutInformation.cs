@@ -53,7 +53,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             set => _panelType = value;
         }
 
-        public LayoutAssignmentState LayoutAssignmentState { get; set; }
+        /// <summary>
+        /// Gets or sets the assignment state; a panel read from JSON has none yet (Unknown), the picker takes it as assigned.
+        /// </summary>
+        public LayoutAssignmentState LayoutAssignmentState { get; set; } = LayoutAssignmentState.Unknown;
 
         /// <inheritdoc />
         public override bool IsEquivalent(ILayoutInformationComponent modifiedComponent)

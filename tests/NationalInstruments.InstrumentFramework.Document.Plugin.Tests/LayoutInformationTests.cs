@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Linq;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.InstrumentFramework.Plugins;
+using NationalInstruments.SourceModel.Persistence;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -27,12 +29,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
                     { ""Layout Information Name"": ""DMM 2"", ""Layout Information Index"": 1, ""Container Model Defition"": """ + Dmm + @""",
                       ""Container Assignment State"": ""Available"", ""Container Identifier"": """", ""Container Instrument Name"": ""DMM"" } ] } ] } ] } }";
 
-        private static JObject Export(UnifiedTaskLayoutInformation layout)
+        /// <summary>Loads a unified task file holding the given JSON as the host does.</summary>
+        private static UnifiedTask Load(string layoutJson, string pinAwareJson = BaseLexicon.EmptyJsonString)
         {
-            var lexicon = new LayoutInformationLexicon();
-            var json = new JObject { [lexicon.FormatVersion] = lexicon.Version, [lexicon.ApplicationFormatVersion] = lexicon.ApplicationVersion };
-            lexicon.ExchangeLayoutInformation(json, lexicon.LayoutInformation, layout, true);
-            return json;
+            var schemas = TestHost.Compose().Container.GetExportedValues<NamespaceSchema>().ToList();
+            var file = new XElement("SourceFile",
+                new XElement("Namespace", new XAttribute("Name", UnifiedTaskNamespaceSchema.ParsableNamespaceName), new XAttribute("Version", "1.0.0d0")),
+                new XElement(XName.Get(UnifiedTask.ElementName, UnifiedTaskNamespaceSchema.ParsableNamespaceName),
+                    new XAttribute("LayoutInformation", layoutJson), new XAttribute("PinAwareInformation", pinAwareJson)));
+            return SourceFile.Parse(SourceFile.Upgrade(file, schemas), schemas, "Bench.sfp").OfType<UnifiedTask>().Single();
         }
 
         private static SectionLayoutInformation Section(UnifiedTaskLayoutInformation layout, PanelPresentation presentation)
@@ -45,8 +50,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         [Fact]
         public void ALayoutReadFromJsonIsWrittenBackAsItWas()
         {
-            var layout = new UnifiedTaskLayoutInformation(LayoutJson);
+            var task = Load(LayoutJson);
 
+            var layout = task.UnifiedTaskLayoutInformation;
             Assert.False(layout.CreatedFromIncompatiblePersistenceFormat);
             Assert.Equal(new[] { PanelPresentation.FullWidth, PanelPresentation.Floating }, layout.Sections.Select(s => s.PanelPresentation).ToArray());
             var containers = layout.ContainersInLayoutInformation.ToList();
@@ -57,32 +63,32 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             Assert.Same(containers[0], panel.Parent);
             Assert.Equal(("PXI1Chassis", 2UL, "Oscilloscope"), (panel.ParentOrGroupName, panel.IdentificationNumber, panel.PanelType));
 
-            Assert.True(JToken.DeepEquals(JObject.Parse(LayoutJson), Export(layout)), Export(layout).ToString());
-            Assert.True(JToken.DeepEquals(JObject.Parse(LayoutJson), Export(layout.Clone())));
+            task.UnifiedTaskLayoutInformation = layout.Clone();
+
+            Assert.True(JToken.DeepEquals(JObject.Parse(LayoutJson), JObject.Parse(task.LayoutInformation)), task.LayoutInformation);
         }
 
         [Fact]
         public void PinAwareInformationKeepsOneSelectedSiteAndStampsItsVersion()
         {
-            var pinAware = new UnifiedTaskPinAwareInformation(@"{ ""Selected Sites"": [ { ""Site Number"": 1 }, { }, { ""Site Number"": 3 } ], ""Other"": true }");
-            Assert.Equal(new[] { 1, 3 }, pinAware.SelectedSites);
+            var task = Load(LayoutJson, @"{ ""Selected Sites"": [ { ""Site Number"": 1 }, { }, { ""Site Number"": 3 } ], ""Other"": true }");
+            Assert.Equal(new[] { 1, 3 }, task.UnifiedTaskPinAwareInformation.SelectedSites);
 
-            pinAware.UpdateSelectedSite(2);
+            task.UpdateSelectedSite(2);
 
-            Assert.Equal(@"{""Selected Sites"":[{""Site Number"":2}],""Other"":true,""Format Version"":1,""Application Format Version"":25.0}", pinAware.JsonString);
+            Assert.Equal(@"{""Selected Sites"":[{""Site Number"":2}],""Other"":true,""Format Version"":1,""Application Format Version"":25.0}", task.PinAwareInformation);
         }
 
         [Fact]
         public void AFileOfANewerFormatIsNotRead()
         {
-            var layout = new UnifiedTaskLayoutInformation(LayoutJson.Replace(@"""Format Version"": 1", @"""Format Version"": 2"));
-            Assert.True(layout.CreatedFromIncompatiblePersistenceFormat);
-            Assert.Empty(layout.Sections);
-
             const string newerPinAware = @"{""Format Version"":2,""Selected Sites"":[{""Site Number"":4}]}";
-            var pinAware = new UnifiedTaskPinAwareInformation(newerPinAware);
-            Assert.True(pinAware.CreatedFromIncompatiblePersistenceFormat);
-            Assert.Equal(newerPinAware, pinAware.JsonString);
+            var task = Load(LayoutJson.Replace(@"""Format Version"": 1", @"""Format Version"": 2"), newerPinAware);
+
+            Assert.True(task.UnifiedTaskLayoutInformation.CreatedFromIncompatiblePersistenceFormat);
+            Assert.Empty(task.UnifiedTaskLayoutInformation.Sections);
+            Assert.True(task.UnifiedTaskPinAwareInformation.CreatedFromIncompatiblePersistenceFormat);
+            Assert.Equal(newerPinAware, task.UnifiedTaskPinAwareInformation.JsonString);
         }
 
         [Fact]
