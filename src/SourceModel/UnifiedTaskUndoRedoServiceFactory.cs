@@ -1,3 +1,4 @@
+using NationalInstruments.Core;
 using NationalInstruments.DataManagement;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;

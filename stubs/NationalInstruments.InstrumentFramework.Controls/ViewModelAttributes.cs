@@ -1,6 +1,7 @@
 // Stands in for the host framework's view-model attributes (NationalInstruments.InstrumentFramework.Converters):
-// bindable wrappers of model attributes that push each valid edit to the model through a change strategy, and
-// the action lists that raise PropertyChanged when the model tells of changed attributes.
+// bindable wrappers of model attributes that push each valid edit to the model through a change strategy (which also
+// applies update actions, as undo and redo do), and the action lists that raise PropertyChanged when the model tells of
+// changed attributes.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -49,8 +50,8 @@ namespace NationalInstruments.InstrumentFramework.Converters
         }
     }
 
-    /// <summary>Writes each edit to the model attribute at once and tells the observer.</summary>
-    public sealed class AttributeImmediateUpdateStrategy
+    /// <summary>Writes each edit (or update action) to the model attribute at once and tells the observer.</summary>
+    public sealed class AttributeImmediateUpdateStrategy : IAttributeUpdateStrategy
     {
         private readonly IAttributeObserver _observer;
 
@@ -62,6 +63,12 @@ namespace NationalInstruments.InstrumentFramework.Converters
         public void Update<T>(IAttribute<T> attribute, T value)
         {
             attribute.CurrentValue = value;
+            _observer.OnChangeAttributes(attribute.HelpSource?.Owner as IAttributeUpdater, new[] { attribute });
+        }
+
+        public void UpdateAttribute(IUpdateAction updateAction, IAttribute attribute)
+        {
+            updateAction.Execute();
             _observer.OnChangeAttributes(attribute.HelpSource?.Owner as IAttributeUpdater, new[] { attribute });
         }
     }

@@ -1,5 +1,6 @@
 // Stands in for the host framework's NationalInstruments.ResourceHelpers: an image that a pack URI names among an
-// assembly's WPF resources, read as a serialized (base64) string, and the image made from such a string.
+// assembly's WPF resources, read as a serialized (base64) string, and the image made from such a string; an image
+// loaded by its path among a type's assembly's resources.
 using System;
 using System.IO;
 using System.IO.Packaging;
@@ -28,6 +29,10 @@ namespace NationalInstruments
                 return Convert.ToBase64String(bytes.ToArray());
             }
         }
+
+        /// <summary>The image at the path among the WPF resources of <paramref name="resourceType"/>'s assembly.</summary>
+        public static ImageSource LoadImage(Type resourceType, string path) =>
+            GetImageFromSerializedImageString(GetSerializedImageString(resourceType, $"pack://application:,,,/{resourceType.Assembly.GetName().Name};component/{path}", out _));
 
         public static ImageSource GetImageFromSerializedImageString(string serializedImage)
         {

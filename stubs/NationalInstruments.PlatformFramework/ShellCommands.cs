@@ -1,6 +1,7 @@
 // Stands in for the host shell's commands (NationalInstruments.Shell): a command runs its delegate with the command
 // parameter, the composition host and the edit site the parameter carries; the create-new command also keeps
-// the document type it creates. Push-command content adds commands to the menus through a presentation context.
+// the document type it creates. Push-command content adds commands to the menus through a presentation context. The
+// edit site names the active document; a command may have a shortcut.
 using System;
 using System.ComponentModel.Composition;
 using System.Windows.Input;
@@ -26,6 +27,8 @@ namespace NationalInstruments.Shell
     /// <summary>Where a document is edited.</summary>
     public sealed class DocumentEditSite
     {
+        /// <summary>The document being edited, the one the shell's commands act on.</summary>
+        public Document ActiveDocument { get; set; }
     }
 
     public enum EditDocumentInfo
@@ -36,6 +39,28 @@ namespace NationalInstruments.Shell
     public static class MenuPathCommands
     {
         public const string FileNewMenu = "File/New";
+
+        public const string EditMenu = "Edit";
+    }
+
+    public enum PlatformModifierKeys
+    {
+        None,
+        Control
+    }
+
+    /// <summary>The keys that run a command.</summary>
+    public sealed class ShellKeyGesture
+    {
+        public ShellKeyGesture(Key key, PlatformModifierKeys modifiers)
+        {
+            Key = key;
+            Modifiers = modifiers;
+        }
+
+        public Key Key { get; }
+
+        public PlatformModifierKeys Modifiers { get; }
     }
 
     public class ShellRelayCommand : ICommandEx
@@ -68,6 +93,8 @@ namespace NationalInstruments.Shell
 
         /// <summary>Orders the command in its menu, lightest first.</summary>
         public double Weight { get; set; }
+
+        public ShellKeyGesture Shortcut { get; set; }
 
         public ImageSource SmallImageSource
         {

@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel.Composition;
+using System.IO;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Reflection;
@@ -21,7 +23,22 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             {
                 types = e.Types.Where(t => t != null).ToArray();
             }
-            return new CompositionHost(new TypeCatalog(types.Concat(hostParts)));
+            return new CompositionHost(new TypeCatalog(types.Where(MembersLoad).Concat(hostParts)));
+        }
+
+        /// <summary>Whether MEF can read the type's members: under Mono not those that name a WPF type.</summary>
+        private static bool MembersLoad(Type type)
+        {
+            try
+            {
+                type.GetMembers(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                    .ToList().ForEach(m => m.IsDefined(typeof(ExportAttribute), false));
+                return true;
+            }
+            catch (FileNotFoundException)
+            {
+                return false;
+            }
         }
     }
 }

@@ -152,6 +152,8 @@ namespace NationalInstruments.SourceModel.Envoys
     {
         public Envoy AssociatedEnvoy { get; private set; }
 
+        public ICompositionHost Host => AssociatedEnvoy?.Host;
+
         internal void Attach(Envoy envoy)
         {
             AssociatedEnvoy = envoy;

@@ -245,6 +245,9 @@ namespace NationalInstruments.SourceModel
     {
         public QualifiedName Name { get; set; } = new QualifiedName();
 
+        /// <summary>The definition of the file this definition is saved in: the outermost definition of its tree.</summary>
+        public Definition File => Parent?.Definition?.File ?? this;
+
         public virtual BindingKeyword ModelDefinitionType => new BindingKeyword(XmlElementName.LocalName, XmlElementName.NamespaceName);
 
         protected virtual bool UsesUniqueIdentifier => false;

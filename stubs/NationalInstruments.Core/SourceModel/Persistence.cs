@@ -256,11 +256,25 @@ namespace NationalInstruments.SourceModel.Persistence
         {
             try
             {
-                return assembly.GetTypes();
+                return assembly.GetTypes().Where(MembersLoad);
             }
             catch (ReflectionTypeLoadException e)
             {
-                return e.Types.Where(t => t != null);
+                return e.Types.Where(t => t != null && MembersLoad(t));
+            }
+        }
+
+        /// <summary>Whether the type's members can be read: not those that name an assembly missing here (WPF's under Mono).</summary>
+        private static bool MembersLoad(Type type)
+        {
+            try
+            {
+                type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly).ToList().ForEach(m => m.IsDefined(typeof(Attribute), false));
+                return true;
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+                return false;
             }
         }
     }
