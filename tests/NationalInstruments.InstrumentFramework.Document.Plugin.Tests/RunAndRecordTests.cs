@@ -178,6 +178,39 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             Assert.Equal(("{\"Rate\":5}", "{\"Rate\":5}"), (task.Configuration, viewModel.Configuration));
         }
 
+        [Fact]
+        public void UndoThenRedoOnTheUnifiedTaskRestoresEachStateAndANewEditDropsWhatWasUndone()
+        {
+            var undoRedo = UndoRedo.GetUndoRedoService(new Envoy(host, new QualifiedName("Bench.sfp"), UnifiedTask.DefinitionType));
+            var range = AttributeFactory.CreateStringAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied, new HelpSource(null, "Range"), "10 V");
+            var told = new AttributeChanges();
+            var strategy = new Converters.AttributeImmediateUpdateStrategy(told);
+            void Edit(string value)
+            {
+                var old = range.CurrentValue;
+                strategy.Update(range, value);
+                undoRedo.AddToUndoStack(strategy, range, new UpdateAction(() => range.CurrentValue = value), new UpdateAction(() => range.CurrentValue = old));
+            }
+
+            Edit("1 V");
+            Edit("100 mV");
+            var states = new List<string>();
+            foreach (var step in new Action[] { undoRedo.Undo, undoRedo.Undo, undoRedo.Undo, undoRedo.Redo, undoRedo.Redo })
+            {
+                step();
+                states.Add(range.CurrentValue);
+            }
+            undoRedo.Undo();
+            Edit("5 V");
+            var otherThread = new Thread(undoRedo.Undo);
+            otherThread.Start();
+            otherThread.Join();
+
+            Assert.Equal(new[] { "1 V", "10 V", "10 V", "1 V", "100 mV" }, states);
+            Assert.Equal(("5 V", true, false), (range.CurrentValue, undoRedo.CanUndo, undoRedo.CanRedo));
+            Assert.Equal(new[] { "1 V", "100 mV", "1 V", "10 V", "1 V", "100 mV", "1 V", "5 V" }, told.Values);
+        }
+
         /// <summary>A DAQmx driver whose instruments start stopped, on the devices given, with the configuration they settle on.</summary>
         [Export(typeof(IDriverFactory))]
         [ExportMetadata(nameof(IDriverFactoryInformation.InstrumentName), AnalogInput)]
@@ -217,6 +250,14 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
                 Events.Add("stop");
                 stateObserver.OnStopRecording(null);
             }
+        }
+
+        private sealed class AttributeChanges : IAttributeObserver
+        {
+            public List<string> Values { get; } = new List<string>();
+
+            public void OnChangeAttributes(IAttributeUpdater sender, IReadOnlyCollection<IAttribute> changedAttributes) =>
+                Values.AddRange(changedAttributes.OfType<IStringAttribute>().Select(a => a.CurrentValue));
         }
 
         private sealed class InstrumentViewModel : IInstrumentViewModel
