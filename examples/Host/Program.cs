@@ -3,18 +3,27 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
+using NationalInstruments;
 using NationalInstruments.Composition;
 using NationalInstruments.Core;
+using NationalInstruments.DataManagement.Design;
+using NationalInstruments.DataManagement.IO;
+using NationalInstruments.DataTypes;
 using NationalInstruments.FeatureToggles;
+using NationalInstruments.InstrumentFramework;
+using NationalInstruments.InstrumentFramework.Converters;
 using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.Shell;
 using NationalInstruments.SourceModel.Envoys;
 using NationalInstruments.SourceModel.Persistence;
+using NationalInstruments.SystemManagement;
 
 namespace Host
 {
@@ -30,7 +39,7 @@ namespace Host
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | layout FILE.sfp | task FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
+                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | layout FILE.sfp | task FILE | run FILE.task SAMPLES [MILLISECONDS] | undo FILE.sfp | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
                 return 2;
             }
             switch (args[0])
@@ -47,6 +56,12 @@ namespace Host
                 case "task":
                     PrintTasks(host, args[1]);
                     return 0;
+                case "run" when args.Length > 2:
+                    RunTask(host, args[1], args[2], args.Length > 3 ? double.Parse(args[3], CultureInfo.InvariantCulture) : (double?)null);
+                    return 0;
+                case "undo":
+                    UndoLayoutChange(host, args[1]);
+                    return 0;
                 case "preferences":
                     PrintPreferences(host, args[1]);
                     return 0;
@@ -62,16 +77,35 @@ namespace Host
             }
         }
 
-        /// <summary>The plug-in's types that load here: under Mono the WPF ones do not.</summary>
+        /// <summary>
+        /// The plug-in's types that load here and whose members MEF can read: under Mono the WPF ones do not (nor do
+        /// members that name a WPF type, such as a method taking WPF input bindings).
+        /// </summary>
         private static Type[] LoadableTypes(Assembly assembly)
         {
+            Type[] types;
             try
             {
-                return assembly.GetTypes();
+                types = assembly.GetTypes();
             }
             catch (ReflectionTypeLoadException e)
             {
-                return e.Types.Where(t => t != null).ToArray();
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            return types.Where(MembersLoad).ToArray();
+        }
+
+        private static bool MembersLoad(Type type)
+        {
+            try
+            {
+                type.GetMembers(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                    .ToList().ForEach(m => m.IsDefined(typeof(ExportAttribute), false));
+                return true;
+            }
+            catch (FileNotFoundException)
+            {
+                return false;
             }
         }
 
@@ -140,6 +174,128 @@ namespace Host
                 Console.WriteLine($"  pin-aware information: selected sites {List(pinAware.SelectedSites, ", ")}{(pinAware.CreatedFromIncompatiblePersistenceFormat ? ", of a newer format" : "")}");
                 Console.WriteLine($"    {pinAware.JsonString}");
             }
+        }
+
+        /// <summary>
+        /// Runs the task of a .task file as its document does, on an instrument that replays the samples of a file: the
+        /// instrument manager creates it through the driver of the task's instrument, stopped, and its configuration,
+        /// devices and stopped state go into the task. A recording asked for while it is stopped starts it, locking the
+        /// document; each block of samples is acquired and recorded (a timed recording keeps what falls in its
+        /// milliseconds), then the instrument stops and shuts down.
+        /// </summary>
+        private static void RunTask(CompositionHost host, string taskPath, string samplesPath, double? milliseconds)
+        {
+            var task = SourceFile.Parse(Open(host, taskPath), host.Container.GetExportedValues<NamespaceSchema>().ToList(), Path.GetFileName(taskPath))
+                .OfType<TaskDefinition>().Single();
+            var envoy = new Envoy(host, new QualifiedName(Path.GetFileName(taskPath)), task.ModelDefinitionType) { ReferenceDefinition = task };
+            var samples = new ReplayDriverFactory(samplesPath);
+            // The host's parts: the task's driver, the instrument manager, the hardware discovered and the data log.
+            var drivers = new CompositionBatch();
+            drivers.AddExport(new Export(AttributedModelServices.GetContractName(typeof(IDriverFactory)), new Dictionary<string, object>
+            {
+                [CompositionConstants.ExportTypeIdentityMetadataName] = AttributedModelServices.GetTypeIdentity(typeof(IDriverFactory)),
+                [nameof(IDriverFactoryInformation.InstrumentName)] = task.InstrumentName,
+                [nameof(IDriverFactoryInformation.DriverName)] = task.DriverName,
+            }, () => samples));
+            host.Container.Compose(drivers);
+            var instrumentManager = new InstrumentManager();
+            host.SatisfyImportsOnce(instrumentManager);
+            var catalog = new DiscoveryCatalog();
+            foreach (var device in samples.Channels.Select(c => c.Split('/')[0]).Distinct())
+            {
+                catalog.Hardware.Add(new HardwareInformation(device, new GrpcDeviceServerIdentifier("localhost", 31763), task.InstrumentName));
+            }
+            var log = new DataLogIOProvider();
+            host.Container.ComposeExportedValue(new DataIOHelper(log));
+            PrintTaskState("Task", task);
+
+            Instrument instrument;
+            using (var manager = new TaskInstrumentManager(null, null, catalog, task, instrumentManager, new UnifiedDeviceManager(), null))
+            {
+                instrument = (Instrument)manager.Instrument;
+                Console.WriteLine($"Instrument created on {string.Join(", ", ((DeviceManager)instrument.DeviceManager).DeviceNames)}");
+                PrintTaskState("Task", task);
+                var lockService = envoy.QueryService<TaskLockDocumentService>().Single();
+                var stateObserver = new TaskDocumentInstrumentStateObserver(() => lockService) { ReadyForUIUpdates = true };
+                var provider = new TaskDataRecordingProvider(instrument, host, new RecorderEvents(stateObserver), instrument.Start);
+                stateObserver.TaskDataRecordingProvider = provider;
+                instrument.AddStateObserver(stateObserver);
+                if (milliseconds != null)
+                {
+                    var status = (RecordingManager)provider.RecordingStatus;
+                    status.Mode = RecordingMode.Timed;
+                    status.Duration = milliseconds.Value;
+                }
+
+                provider.StartRecording(Path.ChangeExtension(Path.GetFullPath(taskPath), ".tdms"), task.TaskName, PrecisionDateTime.Now,
+                    path => Console.WriteLine($"Recording complete: {path}"));
+                Console.WriteLine($"Running {!instrument.IsStopped}, recording {provider.IsRecording}, document locked {lockService.IsLocked}, status \"{stateObserver.EditorStatus}\"");
+                PrintTaskState("Task while running", task);
+                foreach (var block in samples.Blocks)
+                {
+                    instrument.Acquire(samples.Channels, block);
+                }
+                instrument.Stop();
+                Console.WriteLine($"Stopped: running {!instrument.IsStopped}, recording {provider.IsRecording}, document locked {lockService.IsLocked}, status \"{stateObserver.EditorStatus}\"");
+                foreach (var session in log.Sessions)
+                {
+                    Console.WriteLine($"Recorded to {session.FilePath} ({(session.IsClosed ? "closed" : "open")}):");
+                    foreach (var record in session.Records)
+                    {
+                        var waveform = (AnalogWaveform<double>)record.Data;
+                        Console.WriteLine($"  {record.GroupName}/{record.DataName} {record.DataType}{(record.FirstWrite ? " (first write)" : "")}: "
+                            + $"{waveform.SampleCount} samples every {waveform.PrecisionTiming.SampleInterval}: {string.Join(" ", waveform.GetRawData())}");
+                    }
+                }
+                foreach (var notification in instrument.Notifications)
+                {
+                    Console.WriteLine($"Notification: {notification.Title}: {notification.Description}");
+                }
+                PrintTaskState("Task after stop", task);
+            }
+            Console.WriteLine($"Instrument shut down {instrument.IsShutDown}");
+        }
+
+        private static void PrintTaskState(string step, TaskDefinition task)
+        {
+            Console.WriteLine($"{step} {task.TaskName}: stopped {task.IsStopped}, devices {task.DeviceList}, configuration {task.Configuration}");
+        }
+
+        /// <summary>
+        /// Loads a unified task file and changes its layout as the layout editor does: the layout, an attribute, is
+        /// updated through a strategy that tells the editor, which gives the unified task the new layout, and the change
+        /// goes on the unified task's undo stack. It is undone and redone, printing the layout at each step.
+        /// </summary>
+        private static void UndoLayoutChange(CompositionHost host, string path)
+        {
+            var unifiedTask = SourceFile.Parse(Open(host, path), host.Container.GetExportedValues<NamespaceSchema>().ToList(), Path.GetFileName(path))
+                .OfType<UnifiedTask>().Single();
+            var undoRedo = UndoRedo.GetUndoRedoService(new Envoy(host, new QualifiedName(Path.GetFileName(path)), unifiedTask.ModelDefinitionType) { ReferenceDefinition = unifiedTask });
+            var layout = AttributeFactory.CreateStringAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied,
+                new HelpSource(unifiedTask, nameof(UnifiedTask.LayoutInformation)), unifiedTask.LayoutInformation);
+            var strategy = new AttributeImmediateUpdateStrategy(new LayoutEditor(unifiedTask));
+            PrintLayout("Before", unifiedTask);
+
+            var modified = unifiedTask.UnifiedTaskLayoutInformation.Clone();
+            var container = modified.ContainersInLayoutInformation.First(c => c.PickerLayoutInformations.Count > 1);
+            var panel = container.PickerLayoutInformations.Last();
+            container.RemoveItem(panel);
+            unifiedTask.UnifiedTaskLayoutInformation = modified;
+            var (before, after) = (layout.CurrentValue, unifiedTask.LayoutInformation);
+            undoRedo.AddToUndoStack(strategy, layout, new UpdateAction(() => layout.CurrentValue = after), new UpdateAction(() => layout.CurrentValue = before));
+            layout.CurrentValue = after;
+            PrintLayout($"Panel {panel.Name} taken out of {container.Name}", unifiedTask);
+
+            undoRedo.Undo();
+            PrintLayout("Undone", unifiedTask);
+            undoRedo.Redo();
+            PrintLayout("Redone", unifiedTask);
+        }
+
+        private static void PrintLayout(string step, UnifiedTask unifiedTask)
+        {
+            Console.WriteLine($"{step}: " + string.Join("; ", unifiedTask.UnifiedTaskLayoutInformation.ContainersInLayoutInformation
+                .Select(c => $"{c.Name} [{string.Join(", ", c.PickerLayoutInformations.Select(p => p.Name))}]")));
         }
 
         private static void PrintConfiguration(string json)
@@ -252,6 +408,108 @@ namespace Host
             Console.WriteLine($"{step}: directory {preferences.DefaultDirectory.CurrentValue}, data {preferences.DataFormat.CurrentValue}, "
                 + $"image {preferences.ImageFormat.CurrentValue}, prefix {preferences.FilePrefix.CurrentValue}, "
                 + $"open location {preferences.OpenLocationAfterCapture.CurrentValue}");
+        }
+            /// <summary>
+        /// The driver of the task's instrument: its instruments start stopped and replay the samples of a file. The file
+        /// gives the sample interval ("interval SECONDS"), the channels ("channels NAME ..."), then a line of values
+        /// per sample, one per channel; a blank line ends a block, which the instrument acquires at once.
+        /// </summary>
+        private sealed class ReplayDriverFactory : IDriverFactory
+        {
+            public ReplayDriverFactory(string path)
+            {
+                var block = new List<double[]>();
+                foreach (var line in File.ReadLines(path).Select(l => l.Trim()).Concat(new[] { string.Empty }).Where(l => !l.StartsWith("#")))
+                {
+                    var words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                    if (words.Length == 0)
+                    {
+                        if (block.Count > 0)
+                        {
+                            Blocks.Add(Channels.Select((_, c) => Waveform(block.Select(values => values[c]).ToArray())).ToArray());
+                        }
+                        block.Clear();
+                    }
+                    else if (words[0] == "interval")
+                    {
+                        Interval = double.Parse(words[1], CultureInfo.InvariantCulture);
+                    }
+                    else if (words[0] == "channels")
+                    {
+                        Channels = words.Skip(1).ToArray();
+                    }
+                    else
+                    {
+                        block.Add(words.Select(w => double.Parse(w, CultureInfo.InvariantCulture)).ToArray());
+                    }
+                }
+            }
+
+            public double Interval { get; private set; }
+
+            public string[] Channels { get; private set; } = new string[0];
+
+            public List<AnalogWaveform<double>[]> Blocks { get; } = new List<AnalogWaveform<double>[]>();
+
+            public INameValidator CreateNameValidator() => null;
+
+            public IInstrument CreateInstrument(InstrumentManagerCreateParameters parameters)
+            {
+                // Megabytes per second: eight bytes per sample of each channel.
+                var instrument = new Instrument(parameters.Configuration, string.Join(",", Channels), true, true, Channels.Length * 8 / Interval / 1e6,
+                    Channels.Select(c => new DataInformation(c, new AnalogWaveform<double>(0).GetNIType())));
+                instrument.DeviceManager.AddDevices(parameters.Devices);
+                return instrument;
+            }
+
+            private AnalogWaveform<double> Waveform(double[] values)
+            {
+                var waveform = AnalogWaveform<double>.FromArray1D(values);
+                waveform.PrecisionTiming = PrecisionWaveformTiming.CreateWithRegularInterval(PrecisionTimeSpan.FromSeconds(Interval));
+                return waveform;
+            }
+        }
+
+        /// <summary>Tells the task's state observer when the recorder starts and stops, as the task's document does.</summary>
+        private sealed class RecorderEvents : ITaskRecorderObserver
+        {
+            private readonly TaskDocumentInstrumentStateObserver stateObserver;
+
+            public RecorderEvents(TaskDocumentInstrumentStateObserver stateObserver)
+            {
+                this.stateObserver = stateObserver;
+            }
+
+            public void OnStartRecording(TaskRecorder taskRecorder)
+            {
+                Console.WriteLine("Recorder started");
+                stateObserver.OnStartRecording(null);
+            }
+
+            public void OnStopRecording(TaskRecorder taskRecorder)
+            {
+                Console.WriteLine("Recorder stopped");
+                stateObserver.OnStopRecording(null);
+            }
+        }
+
+        /// <summary>The layout editor: a changed layout attribute gives the unified task that layout.</summary>
+        private sealed class LayoutEditor : IAttributeObserver
+        {
+            private readonly UnifiedTask unifiedTask;
+
+            public LayoutEditor(UnifiedTask unifiedTask)
+            {
+                this.unifiedTask = unifiedTask;
+            }
+
+            public void OnChangeAttributes(IAttributeUpdater sender, IReadOnlyCollection<IAttribute> changedAttributes)
+            {
+                foreach (var layout in changedAttributes.OfType<IStringAttribute>())
+                {
+                    unifiedTask.UnifiedTaskLayoutInformation = new UnifiedTaskLayoutInformation(layout.CurrentValue);
+                }
+            }
         }
     }
 }
