@@ -1,5 +1,5 @@
 // Stands in for the host framework's NationalInstruments.Core basics: binding keywords (a name with an
-// optional namespace, compared by value), flag defaults, query results, qualified names and long-path helpers
+// optional namespace, compared by value), flag defaults, query results, qualified names (compared by value) and long-path helpers
 // (names, directories and comparing paths).
 using System;
 using System.Collections;
@@ -77,7 +77,18 @@ namespace NationalInstruments.Core
 
         public string Last => Parts.Count == 0 ? string.Empty : Parts[Parts.Count - 1];
 
+        public static bool operator ==(QualifiedName left, QualifiedName right) => left is null ? right is null : left.Equals(right);
+
+        public static bool operator !=(QualifiedName left, QualifiedName right) => !(left == right);
+
+        public override bool Equals(object obj) => obj is QualifiedName other && Parts.SequenceEqual(other.Parts);
+
+        public override int GetHashCode() => ToString().GetHashCode();
+
         public override string ToString() => string.Join("\\", Parts);
+
+        /// <summary>The name as the user reads it: its parts joined by "\\".</summary>
+        public string ToUserVisibleString() => ToString();
     }
 }
 

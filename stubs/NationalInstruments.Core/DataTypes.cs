@@ -1,23 +1,32 @@
 // Stands in for the host framework's data types (NationalInstruments.DataTypes): a type value that is either
-// unset or a named function type, the factory that defines function types, its text form (used to store it in
-// XML), and the owners of a data type.
+// unset, a named function type or one of the plain data types that native calls pass (Int32, an array of bytes),
+// the factory that defines function types, its text form (used to store it in XML), and the owners of a data type.
 using System;
 using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.DataTypes
 {
-    /// <summary>A data type: unset (the default) or a function type with a user-defined name.</summary>
+    /// <summary>A data type: unset (the default), a function type with a user-defined name, or a plain data type.</summary>
     public struct NIType : IEquatable<NIType>
     {
         private const string FunctionWord = "function ";
         private const string StaticWord = "static ";
         private readonly string functionName;
         private readonly bool isStatic;
+        private readonly string plainTypeName;
 
         internal NIType(string functionName, bool isStatic)
         {
             this.functionName = functionName;
             this.isStatic = isStatic;
+            plainTypeName = null;
+        }
+
+        internal NIType(string plainTypeName)
+        {
+            functionName = null;
+            isStatic = false;
+            this.plainTypeName = plainTypeName;
         }
 
         public static NIType Unset => default(NIType);
@@ -44,22 +53,26 @@ namespace NationalInstruments.DataTypes
             return new NIType(rest.Substring(FunctionWord.Length, rest.Length - FunctionWord.Length - 2), isStatic);
         }
 
-        public bool IsUnset() => functionName == null;
+        public bool IsUnset() => functionName == null && plainTypeName == null;
 
         public string GetUserDefinedName() => functionName ?? string.Empty;
 
-        public bool Equals(NIType other) => functionName == other.functionName && isStatic == other.isStatic;
+        public bool Equals(NIType other) => functionName == other.functionName && isStatic == other.isStatic && plainTypeName == other.plainTypeName;
 
         public override bool Equals(object obj) => obj is NIType other && Equals(other);
 
-        public override int GetHashCode() => (functionName ?? string.Empty).GetHashCode() ^ (isStatic ? 1 : 0);
+        public override int GetHashCode() => (functionName ?? plainTypeName ?? string.Empty).GetHashCode() ^ (isStatic ? 1 : 0);
 
-        public override string ToString() => IsUnset() ? "Unset" : (isStatic ? StaticWord : string.Empty) + FunctionWord + functionName + "()";
+        public override string ToString() => plainTypeName ?? (IsUnset() ? "Unset" : (isStatic ? StaticWord : string.Empty) + FunctionWord + functionName + "()");
     }
 
     public static class NITypes
     {
         public static NITypeFactory Factory { get; } = new NITypeFactory();
+
+        public static NIType Int32 { get; } = new NIType("Int32");
+
+        public static NIType UInt8Array1D { get; } = new NIType("UInt8[]");
     }
 
     public sealed class NITypeFactory

@@ -140,6 +140,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         public sealed class DaqmxDriverFactory : IDriverFactory
         {
             public INameValidator CreateNameValidator() => null;
+
+            public IDriverDeployment CreateDriverDeployment() => null;
         }
 
         [ExportEnvoyServiceFactory(typeof(IInitializeEnvoy))]

@@ -12,6 +12,9 @@ namespace NationalInstruments.InstrumentFramework
     {
         /// <summary>The validator of the names of the driver's tasks; null when any name will do.</summary>
         INameValidator CreateNameValidator();
+
+        /// <summary>What deploys the driver's tasks (see DriverDeployment.cs); null when the driver deploys none.</summary>
+        IDriverDeployment CreateDriverDeployment();
     }
 
     /// <summary>The metadata of an exported <see cref="IDriverFactory"/>.</summary>

@@ -16,7 +16,7 @@ using NationalInstruments.Core;
 
 namespace NationalInstruments.SourceModel.Envoys
 {
-    public class Envoy : Element
+    public partial class Envoy : Element
     {
         private readonly Dictionary<EnvoyServiceFactory, EnvoyService> services = new Dictionary<EnvoyServiceFactory, EnvoyService>();
         private readonly Dictionary<PropertySymbol, object> attachedValues = new Dictionary<PropertySymbol, object>();
@@ -42,7 +42,7 @@ namespace NationalInstruments.SourceModel.Envoys
         public IList<BindingKeyword> BindingKeywords { get; }
 
         /// <summary>The project the envoy is in.</summary>
-        public Project Project { get; internal set; }
+        public Project Project { get; set; }
 
         /// <summary>True for a file created new until it is first saved.</summary>
         public bool IsNewAndUnsaved { get; set; }
@@ -77,7 +77,8 @@ namespace NationalInstruments.SourceModel.Envoys
 
         public Element ReferenceElement => ReferenceDefinition;
 
-        public new TransactionManager TransactionManager => ReferenceDefinition?.TransactionManager;
+        /// <summary>The transactions of its definition, or of its project while it has none loaded.</summary>
+        public new TransactionManager TransactionManager => ReferenceDefinition?.TransactionManager ?? Project?.TransactionManager;
 
         public bool IsUnderNullTarget() => UnderNullTarget;
 

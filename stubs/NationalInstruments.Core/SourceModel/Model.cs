@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using NationalInstruments.Core;
@@ -110,6 +111,9 @@ namespace NationalInstruments.SourceModel
         public bool Rooted => Definition != null;
 
         public IElementServices ElementServices { get; private set; }
+
+        /// <summary>The envoy that references the tree this element is in.</summary>
+        public Envoys.Envoy ReferencingEnvoy => ElementServices?.ReferencingEnvoy;
 
         public TransactionManager TransactionManager => Parent?.TransactionManager ?? (ownTransactionManager ?? (ownTransactionManager = new TransactionManager()));
 
@@ -238,11 +242,14 @@ namespace NationalInstruments.SourceModel
         }
     }
 
-    public abstract class Definition : Element
+    public abstract class Definition : Element, CommonModel.IReflectableModel
     {
         public QualifiedName Name { get; set; } = new QualifiedName();
 
-        public virtual BindingKeyword ModelDefinitionType => new BindingKeyword(XmlElementName.LocalName, XmlElementName.NamespaceName);
+        /// <summary>The type its definition factory is exported for, else the name of its XML element.</summary>
+        public virtual BindingKeyword ModelDefinitionType =>
+            GetType().GetMethods(BindingFlags.Public | BindingFlags.Static).SelectMany(m => m.GetCustomAttributes<ExportDefinitionFactoryAttribute>()).FirstOrDefault()?.DefinitionType
+            ?? new BindingKeyword(XmlElementName.LocalName, XmlElementName.NamespaceName);
 
         protected virtual bool UsesUniqueIdentifier => false;
     }

@@ -176,6 +176,17 @@ namespace NationalInstruments.SourceModel
             sideEffect();
         }
 
+        /// <summary>Runs the action in a transaction of its own and commits it; one not undoable stays off the undo stack.</summary>
+        public void TransactTopLevel(string name, TransactionPurpose purpose, bool undoable, Action action)
+        {
+            using (var transaction = BeginTransaction(name, purpose))
+            {
+                ((Transaction)transaction).Undoable = undoable;
+                action();
+                transaction.Commit();
+            }
+        }
+
         public void Undo() => Replay(undoStack, redoStack, TransactionReason.Undo);
 
         public void Redo() => Replay(redoStack, undoStack, TransactionReason.Redo);
@@ -210,7 +221,7 @@ namespace NationalInstruments.SourceModel
                 {
                     IsDirty = true;
                 }
-                if (!DiscardTransactionsOnCommit)
+                if (!DiscardTransactionsOnCommit && transaction.Undoable)
                 {
                     undoStack.Push(transaction);
                     redoStack.Clear();
@@ -239,6 +250,8 @@ namespace NationalInstruments.SourceModel
             public string Name { get; }
 
             public TransactionPurpose Purpose { get; }
+
+            public bool Undoable { get; set; } = true;
 
             public List<TransactionItem> Items { get; } = new List<TransactionItem>();
 
