@@ -1,6 +1,5 @@
 using NationalInstruments.Compiler;
 using NationalInstruments.Core;
-using NationalInstruments.InstrumentFramework.HostedContent;
 using NationalInstruments.CommonModel;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
@@ -38,7 +37,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
 
                 // Only the invalid driver configuration code gets a local string; other codes fall
                 // through to the base description.
-                if (taskMocError == TaskMocErrorCodes.InvalidDriverConfigurationError)
+                if (taskMocError == TaskMocErrorCodes.InvalidDriverConfiguration)
                 {
 
                     return Resources.Strings.InvalidDriverConfigurationError;

@@ -1,5 +1,3 @@
-using NationalInstruments.Common;
-
 namespace NationalInstruments.InstrumentFramework.Document.Compiler
 {
     /// <summary>

@@ -2,7 +2,6 @@ using NationalInstruments.Compiler;
 using NationalInstruments.DataTypes;
 using NationalInstruments.Dfir;
 using NationalInstruments.NativeTarget.VI.Dfir;
-using NationalInstruments.SourceModel.Types;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

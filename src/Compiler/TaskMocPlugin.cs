@@ -10,7 +10,7 @@ using NationalInstruments.SourceModel;
 namespace NationalInstruments.InstrumentFramework.Document.Compiler
 {
     /// <summary>
-    /// Its names become message codes under ErrorShippingCategory, so renaming a member changes the
+    /// Its values become message codes under ErrorShippingCategory, so reordering the members changes the
     /// reported code.
     /// </summary>
     internal enum TaskMocErrorCodes
@@ -47,7 +47,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
         {
             Verifier.VerifyArgumentIsNotNull(creationArguments.SourceModel, "sourceModel");
             CompileSpecification compileSpecification = creationArguments.CompileSpecification;
-            Task task = (Task)creationArguments.SourceModel;
+            TaskDefinition task = (TaskDefinition)creationArguments.SourceModel;
             DfirRoot dfirRoot = DfirRoot.Create(compileSpecification.Name);
             DfirSourceModelUtilities.SetSourceModelId(dfirRoot, task);
 
@@ -62,7 +62,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
             // the build; the attributes are still set.
             if (string.IsNullOrEmpty(task.Configuration))
             {
-                var message = new MessageDescriptor(ErrorShippingCategory, TaskMocErrorCodes.InvalidDriverConfiguration.ToString());
+                var message = new MessageDescriptor(ErrorShippingCategory, ((int)TaskMocErrorCodes.InvalidDriverConfiguration).ToString());
                 DfirMessageHelper.SetDfirMessage(dfirRoot, MessageSeverity.Error, NationalInstruments.Compiler.SemanticAnalysis.BuiltInMessageCategory.DfirBuild, message, null);
             }
 
