@@ -3,13 +3,18 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Xml.Linq;
+using NationalInstruments.Compiler;
 using NationalInstruments.Composition;
 using NationalInstruments.Core;
+using NationalInstruments.Dfir;
 using NationalInstruments.FeatureToggles;
+using NationalInstruments.InstrumentFramework;
 using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.Shell;
@@ -27,10 +32,14 @@ namespace Host
                 part => !part.Metadata.ContainsKey("LicenseIdentifier")));
             host.Container.ComposeExportedValue<IApplicationFeatureSet>(
                 new ApplicationFeatureSet(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments)));
+            // The driver plug-ins the host has: a plain one for each driver of the sample tasks.
+            ComposeDriver(host, "NationalInstruments.InstrumentFramework.AnalogInput", "DAQmx", "nidaqmx-tasks.dll");
+            ComposeDriver(host, "NationalInstruments.InstrumentFramework.Dmm", "niDMM", "nidmm-tasks.dll");
+            ComposeDriver(host, "NationalInstruments.InstrumentFramework.Scope", "niScope", "niscope-tasks.dll");
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | task FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
+                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | task FILE | compile FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
                 return 2;
             }
             switch (args[0])
@@ -43,6 +52,9 @@ namespace Host
                     return 0;
                 case "task":
                     PrintTasks(host, args[1]);
+                    return 0;
+                case "compile":
+                    PrintCompiledTasks(host, args[1]);
                     return 0;
                 case "preferences":
                     PrintPreferences(host, args[1]);
@@ -78,11 +90,25 @@ namespace Host
             return SourceFile.Upgrade(XElement.Load(path), host.Container.GetExportedValues<NamespaceSchema>());
         }
 
+        /// <summary>Adds a driver plug-in's factory to the container, exported with the instrument and driver it serves.</summary>
+        private static void ComposeDriver(CompositionHost host, string instrumentName, string driverName, string libraryPath)
+        {
+            var metadata = new Dictionary<string, object>
+            {
+                [CompositionConstants.ExportTypeIdentityMetadataName] = AttributedModelServices.GetTypeIdentity(typeof(IDriverFactory)),
+                [nameof(IDriverFactoryInformation.InstrumentName)] = instrumentName,
+                [nameof(IDriverFactoryInformation.DriverName)] = driverName,
+            };
+            var batch = new CompositionBatch();
+            batch.AddExport(new Export(AttributedModelServices.GetContractName(typeof(IDriverFactory)), metadata, () => new DriverPlugin(libraryPath)));
+            host.Container.Compose(batch);
+        }
+
         /// <summary>
         /// The host's load of task definitions: the Task of a .task file, or each Task a .sfp embeds, is parsed and put
-        /// in an envoy of its own, whose cache service gives the signature that links to it.
+        /// in an envoy of its own.
         /// </summary>
-        private static void PrintTasks(CompositionHost host, string path)
+        private static IEnumerable<Envoy> LoadTasks(CompositionHost host, string path)
         {
             var schemas = host.Container.GetExportedValues<NamespaceSchema>().ToList();
             var file = Open(host, path);
@@ -94,15 +120,61 @@ namespace Host
             {
                 foreach (var task in SourceFile.Parse(taskFile.File, schemas, taskFile.Name).OfType<TaskDefinition>())
                 {
-                    var envoy = new Envoy(host, new QualifiedName(taskFile.Name), task.ModelDefinitionType) { ReferenceDefinition = task };
-                    Console.WriteLine($"Task {task.TaskName}");
-                    Console.WriteLine($"  driver: {task.DriverName}");
-                    Console.WriteLine($"  instrument: {task.InstrumentName}");
-                    Console.WriteLine($"  devices: {task.DeviceList}");
-                    Console.WriteLine($"  configuration: {task.Configuration}");
-                    Console.WriteLine($"  signature: {envoy.QueryService<TaskCacheService>().Single().Signature}");
+                    yield return new Envoy(host, new QualifiedName(taskFile.Name), task.ModelDefinitionType) { ReferenceDefinition = task };
                 }
             }
+        }
+
+        /// <summary>Prints each Task of the file with the signature its cache service gives, which links to it.</summary>
+        private static void PrintTasks(CompositionHost host, string path)
+        {
+            foreach (var envoy in LoadTasks(host, path))
+            {
+                var task = (TaskDefinition)envoy.ReferenceDefinition;
+                Console.WriteLine($"Task {task.TaskName}");
+                Console.WriteLine($"  driver: {task.DriverName}");
+                Console.WriteLine($"  instrument: {task.InstrumentName}");
+                Console.WriteLine($"  devices: {task.DeviceList}");
+                Console.WriteLine($"  configuration: {task.Configuration}");
+                Console.WriteLine($"  signature: {envoy.QueryService<TaskCacheService>().Single().Signature}");
+            }
+        }
+
+        /// <summary>
+        /// Compiles each Task of the file through the compiler service bound to it and prints the errors reflected, or else
+        /// the calls of its deploy and unload frames in the order their error wires chain them.
+        /// </summary>
+        private static void PrintCompiledTasks(CompositionHost host, string path)
+        {
+            foreach (var envoy in LoadTasks(host, path))
+            {
+                var task = (TaskDefinition)envoy.ReferenceDefinition;
+                var dfir = envoy.QueryService<CompilerService>().Single().Compile();
+                Console.WriteLine($"Task {task.TaskName} ({task.DriverName}, {task.InstrumentName})");
+                foreach (var message in dfir.Reflector.Messages)
+                {
+                    Console.WriteLine($"  {message.Severity}: {message.Text}");
+                }
+                foreach (var frame in dfir.Reflector.Messages.Any() ? Enumerable.Empty<Frame>() : dfir.BlockDiagram.Nodes.OfType<Frame>())
+                {
+                    var calls = frame.Diagram.Nodes.OfType<MethodCall>().ToList();
+                    Console.WriteLine($"  {frame.Procedure}:{(calls.Any() ? string.Empty : " no calls")}");
+                    for (var call = calls.FirstOrDefault(c => c.ErrorInTerminal.Wires.Count == 0); call != null;
+                        call = calls.FirstOrDefault(c => c.ErrorInTerminal.Wires.Any(w => w.Source == call.ErrorOutTerminal)))
+                    {
+                        var inputs = call.Terminals.Where(t => t.IsInput && t != call.ErrorInTerminal).Select(t => $"{t.Name} = {WiredValue(t)}");
+                        Console.WriteLine($"    {call.Type.EntryPoint} in {call.Type.LibraryPath} ({call.Type.CallingConvention}, returns {call.Type.ReturnType}): {string.Join(", ", inputs)}");
+                    }
+                }
+            }
+        }
+
+        /// <summary>What is wired into an input: a constant's value (a string's bytes without their ending zero), or the application's reference.</summary>
+        private static string WiredValue(Terminal input)
+        {
+            var source = input.Wires.Single().Source.Owner;
+            return !(source is Constant constant) ? "this application"
+                : constant.Value is byte[] bytes ? "\"" + Encoding.UTF8.GetString(bytes, 0, bytes.Length - 1) + "\"" : constant.Value.ToString();
         }
 
         private static void PrintConfiguration(string json)
