@@ -224,7 +224,13 @@ namespace NationalInstruments.DataTypes
 {
     public static class NITypeExtensions
     {
-        /// <summary>The data type of the value: the data type named by its type.</summary>
-        public static NIType GetNIType(this object value) => new NIType(value.GetType());
+        /// <summary>The data type of the value: the plain data type named by its type.</summary>
+        public static NIType GetNIType(this object value)
+        {
+            var type = value.GetType();
+            return new NIType(type.IsGenericType
+                ? type.Name.Substring(0, type.Name.IndexOf('`')) + "<" + string.Join(",", Array.ConvertAll(type.GetGenericArguments(), a => a.Name)) + ">"
+                : type.Name);
+        }
     }
 }

@@ -1,8 +1,6 @@
 // Stands in for the host framework's execution services (NationalInstruments.Compiler, NationalInstruments.MocCommon.
 // Execution): the execution service an envoy of a runnable definition has, which the host reserves while the
-// definition runs and tells its subclass when that changes; the preserve attribute of the host's linker
-// (NationalInstruments.Foundation).
-using System;
+// definition runs and tells its subclass when that changes.
 using NationalInstruments.SourceModel.Envoys;
 
 namespace NationalInstruments.Compiler
@@ -45,15 +43,5 @@ namespace NationalInstruments.MocCommon.Execution
         protected virtual void OnReservedUnreserved(bool hasBecomeReserved)
         {
         }
-    }
-}
-
-namespace NationalInstruments.Foundation
-{
-    /// <summary>Keeps the members of a type that is only reached by reflection.</summary>
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
-    {
-        public bool AllMembers { get; set; }
     }
 }

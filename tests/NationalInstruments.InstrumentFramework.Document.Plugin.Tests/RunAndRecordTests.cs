@@ -219,6 +219,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         {
             public INameValidator CreateNameValidator() => null;
 
+            public IDriverDeployment CreateDriverDeployment() => null;
+
             public IInstrument CreateInstrument(InstrumentManagerCreateParameters parameters)
             {
                 var instrument = new Instrument("{\"Rate\":1000}", string.Join(",", parameters.Devices.Select(d => d.DeviceName)), true, true, 1, Enumerable.Empty<DataInformation>());

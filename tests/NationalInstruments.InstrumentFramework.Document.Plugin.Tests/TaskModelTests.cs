@@ -142,6 +142,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             public INameValidator CreateNameValidator() => null;
 
             public IInstrument CreateInstrument(InstrumentManagerCreateParameters parameters) => null;
+
+            public IDriverDeployment CreateDriverDeployment() => null;
         }
 
         [ExportEnvoyServiceFactory(typeof(IInitializeEnvoy))]

@@ -85,7 +85,10 @@ namespace NationalInstruments.InstrumentFramework
         void CreateInstrument(InstrumentManagerCreateParameters parameters);
     }
 
-    /// <summary>Creates instruments through the driver factories it imports; keeps the factory information it is given.</summary>
+    /// <summary>
+    /// Creates instruments through the driver factories it imports (the first of the instrument and driver that creates
+    /// one); keeps the factory information it is given.
+    /// </summary>
     public sealed class InstrumentManager : IInstrumentManager
     {
         [ImportMany]
@@ -100,8 +103,8 @@ namespace NationalInstruments.InstrumentFramework
 
         public void CreateInstrument(InstrumentManagerCreateParameters parameters)
         {
-            var instrument = DriverFactories.FirstOrDefault(f => f.Metadata.InstrumentName == parameters.InstrumentName && f.Metadata.DriverName == parameters.DriverName)
-                ?.Value.CreateInstrument(parameters);
+            var instrument = DriverFactories.Where(f => f.Metadata.InstrumentName == parameters.InstrumentName && f.Metadata.DriverName == parameters.DriverName)
+                .Select(f => f.Value.CreateInstrument(parameters)).FirstOrDefault(i => i != null);
             if (instrument == null)
             {
                 parameters.Observer.OnCreateInstrumentError(this);

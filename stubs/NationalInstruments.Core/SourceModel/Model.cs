@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using NationalInstruments.Core;
@@ -111,8 +112,8 @@ namespace NationalInstruments.SourceModel
 
         public IElementServices ElementServices { get; private set; }
 
-        /// <summary>The envoy that references the definition of this element's tree.</summary>
-        public Envoys.Envoy ReferencingEnvoy => Definition?.ElementServices?.ReferencingEnvoy;
+        /// <summary>The envoy that references the tree this element is in.</summary>
+        public Envoys.Envoy ReferencingEnvoy => ElementServices?.ReferencingEnvoy;
 
         public TransactionManager TransactionManager => Parent?.TransactionManager ?? (ownTransactionManager ?? (ownTransactionManager = new TransactionManager()));
 
@@ -241,14 +242,17 @@ namespace NationalInstruments.SourceModel
         }
     }
 
-    public abstract class Definition : Element
+    public abstract class Definition : Element, CommonModel.IReflectableModel
     {
         public QualifiedName Name { get; set; } = new QualifiedName();
 
         /// <summary>The definition of the file this definition is saved in: the outermost definition of its tree.</summary>
         public Definition File => Parent?.Definition?.File ?? this;
 
-        public virtual BindingKeyword ModelDefinitionType => new BindingKeyword(XmlElementName.LocalName, XmlElementName.NamespaceName);
+        /// <summary>The type its definition factory is exported for, else the name of its XML element.</summary>
+        public virtual BindingKeyword ModelDefinitionType =>
+            GetType().GetMethods(BindingFlags.Public | BindingFlags.Static).SelectMany(m => m.GetCustomAttributes<ExportDefinitionFactoryAttribute>()).FirstOrDefault()?.DefinitionType
+            ?? new BindingKeyword(XmlElementName.LocalName, XmlElementName.NamespaceName);
 
         protected virtual bool UsesUniqueIdentifier => false;
     }
