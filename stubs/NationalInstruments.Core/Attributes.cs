@@ -16,9 +16,13 @@ namespace NationalInstruments.Core
         CommitChanges
     }
 
-    /// <summary>Names the object an attribute belongs to and the attribute's name in it.</summary>
+    /// <summary>Names the object an attribute belongs to and the attribute's name in it; none for a bare help source.</summary>
     public sealed class HelpSource
     {
+        public HelpSource()
+        {
+        }
+
         public HelpSource(object owner, string name)
         {
             Owner = owner;

@@ -6,5 +6,8 @@ namespace NationalInstruments.FeatureToggles
     {
         /// <summary>Each project has its own pin map ("TaskPanels.PerProjectPinMap").</summary>
         public static bool IsPerProjectPinMapEnabled { get; set; }
+
+        /// <summary>The instrument framework shows no hardware, only demo instruments.</summary>
+        public static bool IsForceDemoModeEnabled { get; set; }
     }
 }

@@ -1,5 +1,5 @@
 // Stands in for the host framework's NationalInstruments.Core.Log: an assertion that, when it fails, writes its
-// identifier and message to the trace.
+// identifier and message to the trace, and an internal error report, written to the trace.
 using System.Diagnostics;
 
 namespace NationalInstruments.Core
@@ -13,5 +13,7 @@ namespace NationalInstruments.Core
                 Trace.TraceWarning($"Assertion {id} failed: {message}");
             }
         }
+
+        public static void ReportErrorInternal(uint id, string message) => Trace.TraceError($"Error {id}: {message}");
     }
 }

@@ -1,8 +1,13 @@
-// Stands in for the host framework's string helpers: marks text that is a stored key, not for translation.
+// Stands in for the host framework's string helpers: marks text that is a stored key, not for translation; removes
+// white space.
+using System.Linq;
+
 namespace NationalInstruments
 {
     public static class StringExtensions
     {
         public static string NotLocalized(string value) => value;
+
+        public static string RemoveAllWhiteSpace(this string value) => new string(value.Where(c => !char.IsWhiteSpace(c)).ToArray());
     }
 }

@@ -1,5 +1,6 @@
 // Stands in for the host framework's gRPC device server manager (IGrpcDeviceServerManager): the remote device
-// servers the user has stored, each named by a GrpcDeviceServerIdentifier.
+// servers the user has stored, each named by a GrpcDeviceServerIdentifier, and the default server (the local one,
+// GrpcDeviceServerIdentifier.Default, unless set); any server but the local one is remote.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -16,10 +17,17 @@ namespace NationalInstruments.InstrumentFramework
         public string DisplayName { get; }
 
         public int Port { get; }
+
+        /// <summary>The local machine's server.</summary>
+        public static GrpcDeviceServerIdentifier Default { get; } = new GrpcDeviceServerIdentifier("localhost", 0);
+
+        public bool IsRemote => this != Default;
     }
 
     public interface IGrpcDeviceServerManager
     {
+        GrpcDeviceServerIdentifier DefaultServer { get; }
+
         IEnumerable<GrpcDeviceServerIdentifier> GetAllServers();
 
         void RemoveServer(GrpcDeviceServerIdentifier server);
@@ -33,6 +41,8 @@ namespace NationalInstruments.InstrumentFramework
         {
             _servers = servers.ToList();
         }
+
+        public GrpcDeviceServerIdentifier DefaultServer { get; set; } = GrpcDeviceServerIdentifier.Default;
 
         public IEnumerable<GrpcDeviceServerIdentifier> GetAllServers() => _servers.ToList();
 

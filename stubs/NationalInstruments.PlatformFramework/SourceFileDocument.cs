@@ -1,7 +1,7 @@
 // Stands in for the host shell's source file documents (NationalInstruments.Shell): the document of a source file
 // (it edits the envoy's definition), the document open to edit an envoy and the envoy's file name;
 // (NationalInstruments.ProjectExplorer) the project item service that says whether an item may be renamed and to
-// what name, by default any name the file system allows.
+// what name, by default any name the file system allows, and the kind of service that gives an item's context menu.
 using System.IO;
 using System.Linq;
 using NationalInstruments.SourceModel;
@@ -43,6 +43,11 @@ namespace NationalInstruments.ProjectExplorer
         bool CanRename { get; }
 
         bool ValidateName(string name);
+    }
+
+    /// <summary>A project item service that gives the item's context menu its entries.</summary>
+    public interface IProjectItemProvideContextMenuItems
+    {
     }
 
     public class ProjectItemInfoSourceFileReferenceDefaultService : EnvoyService, IProjectItemInfo

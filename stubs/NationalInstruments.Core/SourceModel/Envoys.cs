@@ -77,6 +77,9 @@ namespace NationalInstruments.SourceModel.Envoys
 
         public Element ReferenceElement => ReferenceDefinition;
 
+        /// <summary>The element the envoy is in, such as the envoy manager of the file that embeds it.</summary>
+        public Element Owner => Parent;
+
         public new TransactionManager TransactionManager => ReferenceDefinition?.TransactionManager;
 
         public bool IsUnderNullTarget() => UnderNullTarget;

@@ -244,6 +244,9 @@ namespace NationalInstruments.SourceModel
 
         public virtual BindingKeyword ModelDefinitionType => new BindingKeyword(XmlElementName.LocalName, XmlElementName.NamespaceName);
 
+        /// <summary>The envoy that holds the definition; null while none does.</summary>
+        public Envoys.Envoy ReferencingEnvoy => ElementServices?.ReferencingEnvoy;
+
         protected virtual bool UsesUniqueIdentifier => false;
     }
 

@@ -30,8 +30,6 @@ namespace NationalInstruments.SourceModel
 
     public static class ModelCacheExtensions
     {
-        public static IEnumerable<T> ToEnumerable<T>(this T item) => new[] { item };
-
         /// <summary>The component a transaction item inserted into an owner of type TOwner, if it is a TContent.</summary>
         public static TContent AsComponentInsert<TContent, TOwner>(this TransactionItem item)
             where TContent : Element
