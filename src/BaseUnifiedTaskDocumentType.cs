@@ -6,6 +6,7 @@ using NationalInstruments.InstrumentFramework.Plugins;
 using System.Linq;
 using static NationalInstruments.InstrumentFramework.Document.Constants;
 using NationalInstruments.InstrumentFramework.Document.Resources;
+using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using System.ComponentModel.Composition;
 
 namespace NationalInstruments.InstrumentFramework.Document
@@ -100,10 +101,12 @@ namespace NationalInstruments.InstrumentFramework.Document
             return unifiedTaskEnvoy;
         }
 
+#if UNIFIED_TASK_DOCUMENT // The document editor waits for UnifiedTaskDocument (left out); until then the host's default document.
         protected override NationalInstruments.Shell.Document CreateDocumentCore(Envoy envoy)
         {
             return new UnifiedTaskDocument(Host, envoy);
         }
+#endif
         
         protected override ILockedSourceFile AddNewEnvoyCore(Element parent, EnvoyCreateInfo createInfo)
         {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using NationalInstruments.Core;
+using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
 
 namespace NationalInstruments.InstrumentFramework.Document

@@ -1,3 +1,4 @@
+using NationalInstruments.InstrumentFramework.Document.Plugins;
 using Newtonsoft.Json.Linq;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
@@ -21,6 +22,18 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         }
 
         /// <summary>
+        /// Initializes a panel named <paramref name="name"/> in <paramref name="parentOrGroupName"/>, of the model definition
+        /// type and panel type given.
+        /// </summary>
+        protected PickerLayoutInformation(string name, string parentOrGroupName, string modelDefinitionType, string panelType)
+        {
+            Name = name;
+            _parentOrGroupName = parentOrGroupName;
+            _modelDefinitionType = modelDefinitionType;
+            _panelType = panelType;
+        }
+
+        /// <summary>
         /// Initializes a copy of <paramref name="clone"/> in the container <paramref name="clonedParent"/>.
         /// </summary>
         public PickerLayoutInformation(PickerLayoutInformation clone, ContainerLayoutInformation clonedParent)
@@ -31,6 +44,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             _identificationNumber = clone._identificationNumber;
             _panelType = clone._panelType;
             LayoutAssignmentState = clone.LayoutAssignmentState;
+            PanelInitializer = clone.PanelInitializer;
+            PanelConfiguration = clone.PanelConfiguration;
         }
 
         public string ModelDefinitionType => _modelDefinitionType;
@@ -52,6 +67,16 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             get => _panelType;
             set => _panelType = value;
         }
+
+        /// <summary>
+        /// Sets up the panel that a new unified task creates for this item; none for a panel read from JSON.
+        /// </summary>
+        public IPanelPluginInitializer PanelInitializer { get; set; }
+
+        /// <summary>
+        /// The configuration (JSON) the new panel is set up with; none unless the item was given one.
+        /// </summary>
+        public string PanelConfiguration { get; }
 
         /// <summary>
         /// Gets or sets the assignment state; a panel read from JSON has none yet (Unknown), the picker takes it as assigned.

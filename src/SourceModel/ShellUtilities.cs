@@ -60,7 +60,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		{
 			// The task is created with no selected devices and the Auto layout, and is then
 			// overwritten with the configuration passed in.
-			var creationOptions = new UnifiedEnvoyCreateOptions(UnifiedTaskLayoutCreationMode.Auto, Constants.InstrumentCreation.NoSelectedDevices, null);
+			var creationOptions = new UnifiedEnvoyCreateOptions(UnifiedTaskLayoutCreationMode.Auto, Document.Constants.InstrumentCreation.NoSelectedDevices, null);
 			var unifiedTaskDocument = await CreateNewUnifiedTaskDocumentAsync(host, instrumentName, creationOptions);
 			if (unifiedTaskDocument == null)
 			{

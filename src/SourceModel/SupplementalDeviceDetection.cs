@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using NationalInstruments.Core;
 using NationalInstruments.SystemApi;
 using ManagedHardwareManager = NationalInstruments.SystemApi.Hardware.HardwareManager;
 
@@ -123,7 +124,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             var productName = (string)deviceInfoPropertyBag.GetPropertyOrDefault(AttributeTag.ModelName, string.Empty);
             // Names are normalised before use; see OverrideProductName.
             productName = OverrideProductName(productName);
-            var productId = (uint)deviceInfoPropertyBag.GetPropertyOrDefault(AttributeTag.ModelNumber, 0);
+            var productId = (uint)deviceInfoPropertyBag.GetPropertyOrDefault(AttributeTag.ModelNumber, 0u);
             var isSimulated = (bool)deviceInfoPropertyBag.GetPropertyOrDefault(AttributeTag.SimulatedVirtual, false);
             var helpSource = new HelpSource();
             return new DeviceCreationInformation(
@@ -146,7 +147,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             var rioDeviceInfos = new List<DeviceInfo>();
             manager.ForEachItem((guid, bag) =>
             {
-                var programName = bag.GetProperty(AttributeTag.DriverProgName0);
+                var programName = (string)bag.GetProperty(AttributeTag.DriverProgName0);
                 // Only the first driver program name is checked; a device listed under another
                 // slot is not picked up here.
                 if (programName == "ni-vst" || programName == "ni-rio")
@@ -164,7 +165,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             var milliMeterWaveDeviceInfos = new List<DeviceInfo>();
             manager.ForEachItem((guid, bag) =>
             {
-                if (bag.GetProperty(AttributeTag.DriverProgName0) == "ni-mmwave")
+                if ((string)bag.GetProperty(AttributeTag.DriverProgName0) == "ni-mmwave")
                 {
                     // Raw attribute tag for the associated model-and-alias text, which has no
                     // named AttributeTag member.
@@ -225,11 +226,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         private static string OverrideProductName(string productName)
         {
             // Model numbers are rewritten before the leading vendor prefix is stripped, for
-            // example "NI 3622" becomes "5831". Every occurrence of the prefix text is removed,
-            // not only a leading one.
+            // example "NI 3622" becomes "5831".
             productName = productName.Replace("3622", "5831");
             productName = productName.Replace("3621", "5830");
-            productName = productName.Replace("NI", string.Empty).TrimStart();
+            productName = (productName.StartsWith("NI") ? productName.Substring(2) : productName).TrimStart();
             return productName;
         }
     }

@@ -96,12 +96,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// </summary>
         private bool _isStopped;
 
-#if UNIFIED_TASK_ENVOY_EXTENSIONS // The panel presentation waits for GetPanelPresentation (UnifiedTaskEnvoyExtensions, left out).
         /// <summary>
         /// The panel presentation.
         /// </summary>
         private PanelPresentation _panelPresentation;
-#endif
 
         /// <summary>
         /// Constructor
@@ -231,7 +229,6 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             _startupDevices.Add(device);
         }
 
-#if UNIFIED_TASK_ENVOY_EXTENSIONS
         /// <summary>
         /// The panel presentation.
         /// </summary>
@@ -251,7 +248,6 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 return _panelPresentation;
             }
         }
-#endif
 
         /// <summary>
         /// Gets or sets the configuration of the instrument as a serialized string

@@ -29,6 +29,16 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         };
 
         /// <summary>
+        /// The SFP types that the layout places above the Vps panel whatever their weight (see
+        /// GetOrderedSfpTypesForLayout).
+        /// </summary>
+        private static readonly IEnumerable<string> _prioritizedSfpTypes = new[]
+        {
+            "NationalInstruments.InstrumentFramework.Dmm",
+            "NationalInstruments.InstrumentFramework.RFSigGen"
+        };
+
+        /// <summary>
         /// Every layout starts with exactly one LargePanel section and one SmallPanelWide section;
         /// later code looks each up with Single, so this pair must stay unique.
         /// </summary>
@@ -40,6 +50,11 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 new SectionLayoutInformation(PanelPresentation.SmallPanelWide)
             });
         }
+
+        /// <summary>
+        /// Whether the layout gives the SFP type priority (over the Vps panel).
+        /// </summary>
+        internal static bool IsSfpTypePrioritized(string sfpType) => _prioritizedSfpTypes.Contains(sfpType);
 
         public static UnifiedTaskLayoutInformation CreateLayoutInformation(
             ICompositionHost host,

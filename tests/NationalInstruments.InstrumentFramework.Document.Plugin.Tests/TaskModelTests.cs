@@ -18,10 +18,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
     {
         private const string AnalogInput = "NationalInstruments.InstrumentFramework.AnalogInput";
 
-        private static readonly XName TaskElement = XName.Get("Task", Constants.Namespace);
+        private static readonly XName TaskElement = XName.Get("Task", SourceModel.Constants.Namespace);
 
         private static XElement TaskFile(string version, params object[] task) =>
-            new XElement("SourceFile", new XElement("Namespace", new XAttribute("Name", Constants.Namespace), new XAttribute("Version", version)), new XElement(TaskElement, task));
+            new XElement("SourceFile", new XElement("Namespace", new XAttribute("Name", SourceModel.Constants.Namespace), new XAttribute("Version", version)), new XElement(TaskElement, task));
 
         private static TaskDefinition Parse(XElement file, IEnumerable<NamespaceSchema> schemas) =>
             (TaskDefinition)SourceFile.Parse(SourceFile.Upgrade(file, schemas), schemas, "Scope.task").Single();
@@ -39,7 +39,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         {
             var file = TaskFile("22.2.0d0", new XAttribute("InstrumentName", "NationalInstruments.InstrumentFramework.Scope"), new XAttribute("DriverName", "niScope"),
                 new XAttribute("Configuration", "{\"Channels\":[]}"), new XAttribute("DeviceList", "PXI1Slot2,PXI1Slot3"),
-                new XElement(XName.Get("TaskDependencyContent", Constants.Namespace), new XAttribute("DependencyName", "NI::Scope::Types.udr::Session")));
+                new XElement(XName.Get("TaskDependencyContent", SourceModel.Constants.Namespace), new XAttribute("DependencyName", "NI::Scope::Types.udr::Session")));
 
             var schemas = TestHost.Compose().Container.GetExportedValues<NamespaceSchema>().ToList();
 
