@@ -22,15 +22,15 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            // The host composes no part that carries a LicenseIdentifier.
-            var host = new CompositionHost(new FilteredCatalog(new TypeCatalog(LoadableTypes(typeof(PluginCommandLineParser).Assembly)),
+            // The host composes the plug-in and its own instrument plug-ins, but no part that carries a LicenseIdentifier.
+            var host = new CompositionHost(new FilteredCatalog(new TypeCatalog(LoadableTypes(typeof(PluginCommandLineParser).Assembly).Concat(InstrumentPlugins.Types)),
                 part => !part.Metadata.ContainsKey("LicenseIdentifier")));
             host.Container.ComposeExportedValue<IApplicationFeatureSet>(
                 new ApplicationFeatureSet(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments)));
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | layout FILE.sfp | task FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY");
+                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | layout FILE.sfp | task FILE | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY | new OUT.sfp [NAME:INSTRUMENT ...]");
                 return 2;
             }
             switch (args[0])
@@ -55,6 +55,9 @@ namespace Host
                     return 0;
                 case "newpinmap":
                     PrintNewPinMap(host, args[1]);
+                    return 0;
+                case "new":
+                    PrintNewUnifiedTask(host, args[1], args.Skip(2).ToList());
                     return 0;
                 default:
                     Console.WriteLine($"unknown command {args[0]}");
@@ -117,28 +120,72 @@ namespace Host
             var schemas = host.Container.GetExportedValues<NamespaceSchema>().ToList();
             foreach (var unifiedTask in SourceFile.Parse(Open(host, path), schemas, Path.GetFileName(path)).OfType<UnifiedTask>())
             {
-                var layout = unifiedTask.UnifiedTaskLayoutInformation;
-                Console.WriteLine($"Unified task {unifiedTask.Name}");
-                Console.WriteLine($"  layout: {layout.Sections.Count} section(s){(layout.CreatedFromIncompatiblePersistenceFormat ? ", of a newer format: not read" : "")}");
-                foreach (var section in layout.Sections)
+                PrintLayout(unifiedTask);
+            }
+        }
+
+        private static void PrintLayout(UnifiedTask unifiedTask)
+        {
+            var layout = unifiedTask.UnifiedTaskLayoutInformation;
+            Console.WriteLine($"Unified task {unifiedTask.Name}");
+            Console.WriteLine($"  layout: {layout.Sections.Count} section(s){(layout.CreatedFromIncompatiblePersistenceFormat ? ", of a newer format: not read" : "")}");
+            foreach (var section in layout.Sections)
+            {
+                Console.WriteLine($"    section {section.PanelPresentation}: {section.Columns.Count} column(s)");
+                foreach (var column in section.Columns)
                 {
-                    Console.WriteLine($"    section {section.PanelPresentation}: {section.Columns.Count} column(s)");
-                    foreach (var column in section.Columns)
+                    Console.WriteLine($"      column {column.Index}: {column.Containers.Count} container(s)");
+                    foreach (var container in column.Containers)
                     {
-                        Console.WriteLine($"      column {column.Index}: {column.Containers.Count} container(s)");
-                        foreach (var container in column.Containers)
+                        Console.WriteLine($"        container {container.Index} \"{container.Name}\" ({container.Type}, {container.ModelDefinitionType}): {container.PanelPresentation}, {container.LayoutAssignmentState}, {container.PickerLayoutInformations.Count} panel(s)");
+                        foreach (var panel in container.PickerLayoutInformations)
                         {
-                            Console.WriteLine($"        container {container.Index} \"{container.Name}\" ({container.Type}, {container.ModelDefinitionType}): {container.PanelPresentation}, {container.LayoutAssignmentState}, {container.PickerLayoutInformations.Count} panel(s)");
-                            foreach (var panel in container.PickerLayoutInformations)
-                            {
-                                Console.WriteLine($"          panel {panel.Index} \"{panel.Name}\" {panel.PanelType} in {panel.ParentOrGroupName} #{panel.IdentificationNumber}: {panel.LayoutAssignmentState}");
-                            }
+                            Console.WriteLine($"          panel {panel.Index} \"{panel.Name}\" {panel.PanelType} in {panel.ParentOrGroupName} #{panel.IdentificationNumber}: {panel.LayoutAssignmentState}");
                         }
                     }
                 }
-                var pinAware = unifiedTask.UnifiedTaskPinAwareInformation;
-                Console.WriteLine($"  pin-aware information: selected sites {List(pinAware.SelectedSites, ", ")}{(pinAware.CreatedFromIncompatiblePersistenceFormat ? ", of a newer format" : "")}");
-                Console.WriteLine($"    {pinAware.JsonString}");
+            }
+            var pinAware = unifiedTask.UnifiedTaskPinAwareInformation;
+            Console.WriteLine($"  pin-aware information: selected sites {List(pinAware.SelectedSites, ", ")}{(pinAware.CreatedFromIncompatiblePersistenceFormat ? ", of a newer format" : "")}");
+            Console.WriteLine($"    {pinAware.JsonString}");
+        }
+
+        /// <summary>
+        /// Creates a new unified task through the exported document type of .sfp files, the device manager listing the
+        /// devices given, and prints it; saves it to the path and loads it back as the host does, and prints it again.
+        /// </summary>
+        private static void PrintNewUnifiedTask(CompositionHost host, string path, IList<string> devices)
+        {
+            InstrumentPlugins.ComposeHardware(host, devices);
+            var documentType = (EnvoyManagerDocumentType)host.Container.GetExports<IDocumentType, IDictionary<string, object>>()
+                .Single(type => (string)type.Metadata["FileExtension"] == UnifiedTask.FileExtension).Value;
+            Envoy envoy;
+            using (var file = documentType.AddNewEnvoy(null, EnvoyCreateInfo.CreateForNew(UnifiedTask.DefinitionType, Path.GetFileName(path))))
+            {
+                envoy = file.Envoy;
+            }
+            Console.WriteLine($"New unified task with the devices {List(devices, ", ")}:");
+            PrintUnifiedTask(envoy);
+            var service = ReferencedFileServiceHelpers.GetReferencedFileService(envoy);
+            service.StoragePath = Path.GetFullPath(path);
+            service.SaveAsync().Wait();
+            Console.WriteLine($"Saved {service.StoragePath}:");
+            Console.WriteLine(envoy.GetDocumentAsString());
+            var reopened = new Envoy(host, new QualifiedName(Path.GetFileName(path)), UnifiedTask.DefinitionType);
+            service = ReferencedFileServiceHelpers.GetReferencedFileService(reopened);
+            service.StoragePath = Path.GetFullPath(path);
+            service.LoadAsync().Wait();
+            Console.WriteLine("Reopened:");
+            PrintUnifiedTask(reopened);
+        }
+
+        private static void PrintUnifiedTask(Envoy envoy)
+        {
+            PrintLayout((UnifiedTask)envoy.ReferenceDefinition);
+            foreach (var task in envoy.GetEmbeddedDefinitions<TaskDefinition>())
+            {
+                Console.WriteLine($"  embedded task {task.ReferencingEnvoy.Name.Last}: instrument {task.InstrumentName}, driver {task.DriverName}, "
+                    + $"{task.PanelPresentation}, startup devices {List(task.StartupDevices, ", ")}");
             }
         }
 
