@@ -26,8 +26,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         private static DfirRoot Compile(string instrumentName, string driverName, string configuration)
         {
             var host = TestHost.Compose(typeof(FormattingDaqmxDriver), typeof(ScopeDriver));
-            var file = new XElement("SourceFile", new XElement("Namespace", new XAttribute("Name", Constants.Namespace), new XAttribute("Version", "22.2.0d0")),
-                new XElement(XName.Get("Task", Constants.Namespace), new XAttribute("InstrumentName", instrumentName), new XAttribute("DriverName", driverName), new XAttribute("Configuration", configuration)));
+            var file = new XElement("SourceFile", new XElement("Namespace", new XAttribute("Name", SourceModel.Constants.Namespace), new XAttribute("Version", "22.2.0d0")),
+                new XElement(XName.Get("Task", SourceModel.Constants.Namespace), new XAttribute("InstrumentName", instrumentName), new XAttribute("DriverName", driverName), new XAttribute("Configuration", configuration)));
             var task = SourceFile.Parse(file, host.Container.GetExportedValues<NamespaceSchema>(), "Voltage.task").OfType<TaskDefinition>().Single();
             var envoy = new Envoy(host, new QualifiedName("Voltage.task"), task.ModelDefinitionType) { ReferenceDefinition = task };
             return envoy.QueryService<CompilerService>().Single().Compile();

@@ -1,14 +1,17 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): the instrument manager that
 // creates the instrument of a task through the driver factory of its instrument and driver and tells the caller how
-// that went; what a driver factory needs to create an instrument; the devices an instrument runs on and the unified
-// device manager whose observers hear of devices found; the pin map service and usage logger handed to an instrument;
-// (NationalInstruments.Core) the base
-// of the host's disposable parts, the service query, and the work sequencer and poll timer an instrument runs on.
+// that went, and what it knows of each instrument (whether it takes part in a unified task's layout, the panel
+// presentations it supports, its weight in the layout's order, whether its use is logged) and of each driver
+// (whether it works with offline devices), as lists the caller gives; the constants of instrument creation; what a
+// driver factory needs to create an instrument; the devices an instrument runs on; the usage logger handed to an
+// instrument; (NationalInstruments.Core) the base of the host's disposable parts, the service query, and the work
+// sequencer and poll timer an instrument runs on.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using NationalInstruments.Core;
+using NationalInstruments.InstrumentFramework.Plugins;
 
 namespace NationalInstruments.InstrumentFramework
 {
@@ -27,7 +30,50 @@ namespace NationalInstruments.InstrumentFramework
 
     public sealed class InstrumentFactoryInformation
     {
+        public InstrumentFactoryInformation(string instrumentName, bool supportsUnifiedLayout, PanelPresentation supportedPanelPresentations, double weight)
+        {
+            InstrumentName = instrumentName;
+            SupportsUnifiedLayout = supportsUnifiedLayout;
+            SupportedPanelPresentations = supportedPanelPresentations;
+            Weight = weight;
+        }
+
+        /// <summary>The instrument's SFP type.</summary>
+        public string InstrumentName { get; }
+
+        public bool SupportsUnifiedLayout { get; }
+
+        public PanelPresentation SupportedPanelPresentations { get; }
+
+        /// <summary>Lower weights come first in a layout.</summary>
+        public double Weight { get; }
+
         public bool EnableUsageLogger { get; set; }
+    }
+
+    public sealed class DriverFactoryInformation : IDriverFactoryInformation
+    {
+        public DriverFactoryInformation(string instrumentName, string driverName, bool supportsOfflineDevices)
+        {
+            InstrumentName = instrumentName;
+            DriverName = driverName;
+            SupportsOfflineDevices = supportsOfflineDevices;
+        }
+
+        public string InstrumentName { get; }
+
+        public string DriverName { get; }
+
+        public bool SupportsOfflineDevices { get; }
+    }
+
+    public static class Constants
+    {
+        public static class InstrumentCreation
+        {
+            /// <summary>No selected devices: an empty list of its own, told apart by reference.</summary>
+            public static readonly IEnumerable<string> NoSelectedDevices = new string[0];
+        }
     }
 
     public sealed class InstrumentManagerCreateParameters
@@ -79,7 +125,12 @@ namespace NationalInstruments.InstrumentFramework
         /// <summary>The soft front panel types (instrument names) that instruments can be created for.</summary>
         IEnumerable<string> GetSupportedSfpTypes();
 
+        /// <summary>The information on the instrument of the SFP type; null for an instrument it does not know.</summary>
         InstrumentFactoryInformation GetInstrumentFactoryInformation(string instrumentName);
+
+        IEnumerable<InstrumentFactoryInformation> GetAllInstrumentFactoryInformation();
+
+        IEnumerable<DriverFactoryInformation> GetAllDriverFactoryInformation();
 
         /// <summary>Creates the instrument and tells the parameters' observer whether it succeeded.</summary>
         void CreateInstrument(InstrumentManagerCreateParameters parameters);
@@ -87,19 +138,37 @@ namespace NationalInstruments.InstrumentFramework
 
     /// <summary>
     /// Creates instruments through the driver factories it imports (the first of the instrument and driver that creates
-    /// one); keeps the factory information it is given.
+    /// one); keeps the instrument and driver information it is given.
     /// </summary>
     public sealed class InstrumentManager : IInstrumentManager
     {
+        private readonly IReadOnlyList<InstrumentFactoryInformation> instruments;
+        private readonly IReadOnlyList<DriverFactoryInformation> drivers;
+
+        public InstrumentManager()
+            : this(Enumerable.Empty<InstrumentFactoryInformation>(), Enumerable.Empty<DriverFactoryInformation>())
+        {
+        }
+
+        public InstrumentManager(IEnumerable<InstrumentFactoryInformation> instruments, IEnumerable<DriverFactoryInformation> drivers)
+        {
+            this.instruments = instruments.ToList();
+            this.drivers = drivers.ToList();
+        }
+
         [ImportMany]
         public IEnumerable<Lazy<IDriverFactory, IDriverFactoryInformation>> DriverFactories { get; set; } = Enumerable.Empty<Lazy<IDriverFactory, IDriverFactoryInformation>>();
 
-        public IDictionary<string, InstrumentFactoryInformation> FactoryInformation { get; } = new Dictionary<string, InstrumentFactoryInformation>();
-
         public IEnumerable<string> GetSupportedSfpTypes() => DriverFactories.Select(f => f.Metadata.InstrumentName).Distinct();
 
+        /// <summary>What it was given on the instrument; an instrument only a driver factory serves takes no part in layouts.</summary>
         public InstrumentFactoryInformation GetInstrumentFactoryInformation(string instrumentName) =>
-            FactoryInformation.TryGetValue(instrumentName, out var information) ? information : new InstrumentFactoryInformation();
+            instruments.FirstOrDefault(i => i.InstrumentName == instrumentName)
+            ?? (GetSupportedSfpTypes().Contains(instrumentName) ? new InstrumentFactoryInformation(instrumentName, false, PanelPresentation.Default, 0) : null);
+
+        public IEnumerable<InstrumentFactoryInformation> GetAllInstrumentFactoryInformation() => instruments;
+
+        public IEnumerable<DriverFactoryInformation> GetAllDriverFactoryInformation() => drivers;
 
         public void CreateInstrument(InstrumentManagerCreateParameters parameters)
         {
@@ -127,7 +196,33 @@ namespace NationalInstruments.InstrumentFramework
             DeviceName = deviceName;
         }
 
+        public DeviceCreationInformation(GrpcDeviceServerIdentifier server, string deviceName, HelpSource helpSource, DeviceType deviceType, uint productId, string productName,
+            string serialNumber, bool isSimulated, SyncDomainInfo syncDomainInfo)
+            : this(deviceName)
+        {
+            DeviceType = deviceType;
+            ProductId = productId;
+            ProductName = productName;
+            SerialNumber = serialNumber;
+            IsSimulated = isSimulated;
+        }
+
         public string DeviceName { get; }
+
+        public DeviceType DeviceType { get; }
+
+        public uint ProductId { get; }
+
+        public string ProductName { get; }
+
+        public string SerialNumber { get; }
+
+        public bool IsSimulated { get; }
+    }
+
+    /// <summary>The synchronization domain of a device (nothing the plug-in reads).</summary>
+    public sealed class SyncDomainInfo
+    {
     }
 
     public sealed class DeviceRenameInformation
@@ -141,12 +236,6 @@ namespace NationalInstruments.InstrumentFramework
         public DeviceCreationInformation Device { get; }
 
         public string NewName { get; }
-    }
-
-    /// <summary>A device found by discovery.</summary>
-    public interface IDeviceDescriptor
-    {
-        IDeviceCreationInformation FirstDeviceCreationInformation { get; }
     }
 
     /// <summary>The devices an instrument runs on.</summary>
@@ -181,23 +270,6 @@ namespace NationalInstruments.InstrumentFramework
         void OnRemoveDevices(IReadOnlyList<IDeviceDescriptor> removedDevices);
 
         void OnUpdateDevices(IReadOnlyList<IDeviceDescriptor> updatedDevices);
-    }
-
-    /// <summary>The devices discovered, told to its observers.</summary>
-    public class UnifiedDeviceManager
-    {
-        private readonly List<IUnifiedDeviceDiscoveryObserver> observers = new List<IUnifiedDeviceDiscoveryObserver>();
-
-        public IReadOnlyList<IUnifiedDeviceDiscoveryObserver> Observers => observers;
-
-        public void AddObserver(IUnifiedDeviceDiscoveryObserver observer) => observers.Add(observer);
-
-        public void RemoveObserver(IUnifiedDeviceDiscoveryObserver observer) => observers.Remove(observer);
-    }
-
-    /// <summary>The pin map a task's instrument is handed.</summary>
-    public interface IPinMapService
-    {
     }
 
     /// <summary>Logs the use of an instrument.</summary>

@@ -254,6 +254,9 @@ namespace NationalInstruments.SourceModel
             GetType().GetMethods(BindingFlags.Public | BindingFlags.Static).SelectMany(m => m.GetCustomAttributes<ExportDefinitionFactoryAttribute>()).FirstOrDefault()?.DefinitionType
             ?? new BindingKeyword(XmlElementName.LocalName, XmlElementName.NamespaceName);
 
+        /// <summary>The envoy that holds the definition; null while none does.</summary>
+        public Envoys.Envoy ReferencingEnvoy => ElementServices?.ReferencingEnvoy;
+
         protected virtual bool UsesUniqueIdentifier => false;
     }
 
