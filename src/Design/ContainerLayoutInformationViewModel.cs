@@ -3,7 +3,6 @@ using System.Linq;
 using NationalInstruments.InstrumentFramework.Controls.Menu;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.InstrumentFramework.Plugins;
-using NationalInstruments.PinMapFramework.PinMapEditor;
 using NationalInstruments.ProjectExplorer.Design;
 using NationalInstruments.Semiconductor.Specifications;
 using NationalInstruments.Shell;

@@ -1,7 +1,6 @@
 using NationalInstruments;
 using NationalInstruments.Composition;
 using NationalInstruments.Controls.Shell;
-using NationalInstruments.Controls.Shell.Application;
 using NationalInstruments.Core;
 using NationalInstruments.Design;
 using NationalInstruments.InstrumentFramework.Document.Resources;
@@ -12,8 +11,6 @@ using System;
 using System.Windows;
 using NationalInstruments.DataManagement.Design;
 using NationalInstruments.DataManagement.Resources;
-using NationalInstruments.MocCommon.Design;
-using NationalInstruments.Controls.MocControls.Shell;
 using NationalInstruments.PlatformFramework.Design;
 using Strings = NationalInstruments.InstrumentFramework.Document.Resources.Strings;
 using FrameworkStrings = NationalInstruments.InstrumentFramework.Resources.Strings;

@@ -485,6 +485,24 @@ namespace NationalInstruments.InstrumentFramework.Document.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Recording in Progress.
+        /// </summary>
+        public static string DocumentCloseWhileRecordingCaption {
+            get {
+                return ResourceManager.GetString("DocumentCloseWhileRecordingCaption", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The task is recording. Stop the recording before closing the document..
+        /// </summary>
+        public static string DocumentCloseWhileRecordingWarningMessage {
+            get {
+                return ResourceManager.GetString("DocumentCloseWhileRecordingWarningMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to A matching instrument package cannot be found.  Please install the correct package from a local installation..
         /// </summary>
         public static string DriverMissing {
@@ -1040,6 +1058,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Resources {
         public static string InvalidDriverConfigurationError {
             get {
                 return ResourceManager.GetString("InvalidDriverConfigurationError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Open Package Manager.
+        /// </summary>
+        public static string LaunchPackageManager {
+            get {
+                return ResourceManager.GetString("LaunchPackageManager", resourceCulture);
             }
         }
         

@@ -280,7 +280,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		/// <summary>
 		/// For each hosted instrument in the unified task document, we generate the data capture post-task.
 		/// </summary>
-		public Task CaptureSingleSfpDataAsync(DocumentEditSite site, FrameworkElement view, IInstrument instrument, DataCapturePreferences dataCapturePreferences)
+		public System.Threading.Tasks.Task CaptureSingleSfpDataAsync(DocumentEditSite site, FrameworkElement view, IInstrument instrument, DataCapturePreferences dataCapturePreferences)
 		{
 			string documentName = CreateDocumentNameForSingleInstrument(instrument);
 			return CaptureDataAsync(site, view, documentName, instrument.ToEnumerable(), dataCapturePreferences);
@@ -289,7 +289,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		/// <summary>
 		/// For each hosted instrument in the unified task document, we generate the data capture post-task.
 		/// </summary>
-		public Task CaptureUnifiedSfpDataAsync(DocumentEditSite site, FrameworkElement view, DataCapturePreferences dataCapturePreferences)
+		public System.Threading.Tasks.Task CaptureUnifiedSfpDataAsync(DocumentEditSite site, FrameworkElement view, DataCapturePreferences dataCapturePreferences)
 		{
 			// NullInstrument placeholders are excluded. Capture is skipped entirely when no real
 			// instrument remains.
@@ -297,7 +297,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
 			return hostedInstruments.Any()
 				? CaptureDataAsync(site, view, DocumentName, hostedInstruments, dataCapturePreferences)
-				: Task.CompletedTask;
+				: System.Threading.Tasks.Task.CompletedTask;
 		}
 
 		/// <summary>
@@ -391,7 +391,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		/// <param name="containerLayoutInformation">Container Layout Information received from Container</param>
 		/// <param name="unifiedTaskViewModel">The Unified task document's view model</param>
 		/// <param name="unifiedViewEditSite">The actual document edit site that is the editor</param>
-		internal async Task AddHostedDocumentForContainerAsync(ContainerLayoutInformation containerLayoutInformation, UnifiedTaskViewModel unifiedTaskViewModel, DocumentEditSite unifiedViewEditSite)
+		internal async System.Threading.Tasks.Task AddHostedDocumentForContainerAsync(ContainerLayoutInformation containerLayoutInformation, UnifiedTaskViewModel unifiedTaskViewModel, DocumentEditSite unifiedViewEditSite)
 		{
 			Envoy containerEnvoy = FindMatchingEnvoyForContainer(containerLayoutInformation);
 			var hostedDocument = DocumentManager.BindDocument(containerEnvoy);
@@ -615,7 +615,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			return false;
 		}
 
-		private async Task ConnectRemoteDevicesAsync(Shell.Document document)
+		private async System.Threading.Tasks.Task ConnectRemoteDevicesAsync(Shell.Document document)
 		{
 			if (document is not TaskDocument taskDocument)
 			{
@@ -695,18 +695,18 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		/// </summary>
 		/// <param name="cancellationToken">token that allows the updates and queries to cancel early.</param>
 		/// <returns>task to await for pending instrument updates and queries</returns>
-		public Task WaitForPendingUpdatesAndQueriesAsync(CancellationToken cancellationToken)
+		public System.Threading.Tasks.Task WaitForPendingUpdatesAndQueriesAsync(CancellationToken cancellationToken)
 		{
-			return Task.WhenAll(HostedInstruments.Select(instrument => WaitForPendingUpdatesAndQueriesAsync(instrument, cancellationToken)).ToArray());
+			return System.Threading.Tasks.Task.WhenAll(HostedInstruments.Select(instrument => WaitForPendingUpdatesAndQueriesAsync(instrument, cancellationToken)).ToArray());
 		}
 
-		private async Task WaitForPendingUpdatesAndQueriesAsync(IInstrument instrument, CancellationToken cancellationToken)
+		private async System.Threading.Tasks.Task WaitForPendingUpdatesAndQueriesAsync(IInstrument instrument, CancellationToken cancellationToken)
 		{
 			// Polls every 10 ms until the instrument is idle or cancellation is requested.
 			// Cancellation during the delay throws TaskCanceledException.
 			while ((instrument.IsUpdatingOrUpdated || instrument.IsQueryingOrQueried) && !cancellationToken.IsCancellationRequested)
 			{
-				await Task.Delay(10, cancellationToken);
+				await System.Threading.Tasks.Task.Delay(10, cancellationToken);
 			}
 		}
 
@@ -922,7 +922,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		/// <param name="documentName">The document name to embed in data capture file names.</param>
 		/// <param name="hostedInstruments">One or more hosted instruments associated with the document</param>
 		/// <param name="dataCapturePreferences">The current data capture preferences</param>
-		private async Task CaptureDataAsync(DocumentEditSite site, FrameworkElement view, string documentName, IEnumerable<IInstrument> hostedInstruments, DataCapturePreferences dataCapturePreferences)
+		private async System.Threading.Tasks.Task CaptureDataAsync(DocumentEditSite site, FrameworkElement view, string documentName, IEnumerable<IInstrument> hostedInstruments, DataCapturePreferences dataCapturePreferences)
 		{
 			string pathToPngFile = string.Empty;
 			string pathToTdmsFile = string.Empty;

@@ -13,7 +13,8 @@ namespace NationalInstruments.Core
     public enum UpdateBehavior
     {
         AutomaticallyApplied,
-        CommitChanges
+        CommitChanges,
+        Implicit
     }
 
     /// <summary>Names the object an attribute belongs to and the attribute's name in it; none for a bare help source.</summary>

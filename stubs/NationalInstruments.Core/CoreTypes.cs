@@ -1,6 +1,6 @@
 // Stands in for the host framework's NationalInstruments.Core basics: binding keywords (a name with an
 // optional namespace, compared by value), flag defaults, query results, qualified names (compared by value) and long-path helpers
-// (names, directories and comparing paths).
+// (names, directories, comparing paths, files that exist, files of a directory).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -94,6 +94,16 @@ namespace NationalInstruments.Core
 
 namespace NationalInstruments.Core.IO
 {
+    public static class LongPathFile
+    {
+        public static bool Exists(string path) => File.Exists(path);
+    }
+
+    public static class LongPathDirectory
+    {
+        public static string[] GetFiles(string path, string searchPattern, SearchOption searchOption) => Directory.GetFiles(path, searchPattern, searchOption);
+    }
+
     public static class LongPath
     {
         public static string GetFileNameWithoutExtension(string path) => Path.GetFileNameWithoutExtension(path);
@@ -108,6 +118,13 @@ namespace NationalInstruments.Core.IO
         public static bool IsPathRooted(string path) => Path.IsPathRooted(path);
 
         public static char[] GetInvalidFileNameChars() => Path.GetInvalidFileNameChars();
+
+        public static string Combine(string path, string otherPath) => Path.Combine(path, otherPath);
+
+        public static string GetExtension(string path) => Path.GetExtension(path);
+
+        /// <summary>The path as the host's long-path file functions take it (the same path here).</summary>
+        public static string EnsureLongPathCompatible(string path) => path;
 
         /// <summary>Compares two paths as the file system names them (ignoring case and a trailing separator).</summary>
         public static int PathNameCompare(string path, string otherPath) =>

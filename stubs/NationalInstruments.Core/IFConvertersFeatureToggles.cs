@@ -9,5 +9,11 @@ namespace NationalInstruments.FeatureToggles
 
         /// <summary>The instrument framework shows no hardware, only demo instruments.</summary>
         public static bool IsForceDemoModeEnabled { get; set; }
+
+        /// <summary>The TestStand export names pins rather than sessions.</summary>
+        public static bool IsPinCentricTestStandExportEnabled { get; set; }
+
+        /// <summary>The TestStand export is offered where TestStand is not installed.</summary>
+        public static bool IsAllowExportToTestStandWithoutInstallationEnabled { get; set; }
     }
 }

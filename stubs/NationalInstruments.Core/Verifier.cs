@@ -1,4 +1,5 @@
-// Stands in for the host framework's NationalInstruments.Verifier: argument checks.
+// Stands in for the host framework's NationalInstruments.Verifier: argument checks (also as an extension,
+// NationalInstruments.Verification).
 using System;
 
 namespace NationalInstruments
@@ -20,5 +21,13 @@ namespace NationalInstruments
                 throw new ArgumentNullException(name);
             }
         }
+    }
+}
+
+namespace NationalInstruments.Verification
+{
+    public static class VerificationExtensions
+    {
+        public static void VerifyArgumentIsNotNull(this object argument, string name) => Verifier.VerifyArgumentIsNotNull(argument, name);
     }
 }

@@ -1,8 +1,10 @@
 // Stands in for the host shell's commands (NationalInstruments.Shell): a command runs its delegate with the command
 // parameter, the composition host and the edit site the parameter carries; the create-new command also keeps
 // the document type it creates. Push-command content adds commands to the menus through a presentation context. The
-// edit site names the active document; a command may have a shortcut.
+// edit site names the active document (telling when it changes), the editor it shows and the tool windows it
+// showed; a command may have a shortcut.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -22,13 +24,43 @@ namespace NationalInstruments.Shell
         ICompositionHost Host { get; }
 
         DocumentEditSite EditSite { get; }
+
+        /// <summary>Whether the command shows; the command's can-execute handler may set it.</summary>
+        bool Visible { get; set; }
+
+        /// <summary>The visual the command is shown by, if any.</summary>
+        object AssociatedVisual { get; }
     }
 
     /// <summary>Where a document is edited.</summary>
     public sealed class DocumentEditSite
     {
+        private Document activeDocument;
+
+        public event EventHandler<ActiveDocumentChangedEventArgs> ActiveDocumentChanged;
+
         /// <summary>The document being edited, the one the shell's commands act on.</summary>
-        public Document ActiveDocument { get; set; }
+        public Document ActiveDocument
+        {
+            get => activeDocument;
+            set
+            {
+                activeDocument = value;
+                ActiveDocumentChanged?.Invoke(this, new ActiveDocumentChangedEventArgs(value));
+            }
+        }
+
+        public ICompositionHost Host { get; set; }
+
+        /// <summary>The editor of the active document shown.</summary>
+        public IDocumentEditControlInfo ActiveEditor { get; private set; }
+
+        /// <summary>The tool windows shown, in order.</summary>
+        public IList<string> ShownToolWindows { get; } = new List<string>();
+
+        public void SwitchToEditor(IDocumentEditControlInfo editor) => ActiveEditor = editor;
+
+        public void ShowToolWindow(string toolWindowId, bool activate) => ShownToolWindows.Add(toolWindowId);
     }
 
     public enum EditDocumentInfo
@@ -41,6 +73,10 @@ namespace NationalInstruments.Shell
         public const string FileNewMenu = "File/New";
 
         public const string EditMenu = "Edit";
+
+        public const string FileMenu = "File";
+
+        public const string RootMenu = "";
     }
 
     public enum PlatformModifierKeys
@@ -72,6 +108,11 @@ namespace NationalInstruments.Shell
         private object smallImageSource;
         private object largeImageSource;
 
+        public ShellRelayCommand()
+            : this((parameter, host, site) => { })
+        {
+        }
+
         public ShellRelayCommand(Action<ICommandParameter, ICompositionHost, DocumentEditSite> execute, Func<ICommandParameter, ICompositionHost, DocumentEditSite, bool> canExecute = null)
         {
             this.execute = execute;
@@ -95,6 +136,9 @@ namespace NationalInstruments.Shell
         public double Weight { get; set; }
 
         public ShellKeyGesture Shortcut { get; set; }
+
+        /// <summary>The kind of visual the command asks for (as "dropDown").</summary>
+        public string UIType { get; set; }
 
         public ImageSource SmallImageSource
         {
@@ -149,12 +193,22 @@ namespace NationalInstruments.Shell
     public interface ICommandPresentationContext
     {
         void Add(ICommandEx command);
+
+        /// <summary>Adds a command shown by the visual factory given.</summary>
+        void Add(ICommandEx command, object visualFactory);
+
+        /// <summary>Adds what follows, until disposed, to the group or area the command names.</summary>
+        IDisposable AddGroup(ICommandEx groupCommand, object visualFactory = null);
     }
 
     /// <summary>Content the shell asks for when it builds its menus.</summary>
     public abstract class PushCommandContent
     {
         public virtual void CreateApplicationContent(ICommandPresentationContext context)
+        {
+        }
+
+        public virtual void CreateCommandContentForDocument(ICommandPresentationContext context, Document document)
         {
         }
     }

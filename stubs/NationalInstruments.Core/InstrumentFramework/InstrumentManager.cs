@@ -246,12 +246,28 @@ namespace NationalInstruments.InstrumentFramework
         void RenameDevices(IEnumerable<DeviceRenameInformation> devices);
 
         void RemoveDevices(IEnumerable<IDeviceCreationInformation> devices);
+
+        IEnumerable<DeviceIdentificationInformation> DeviceIdentificationInformations { get; }
+
+        bool TryGetDeviceInformation(DeviceIdentificationInformation device, out IDeviceInformation information);
     }
 
     /// <summary>Keeps the names of an instrument's devices.</summary>
     public sealed class DeviceManager : IDeviceManager
     {
         public IList<string> DeviceNames { get; } = new List<string>();
+
+        /// <summary>What the manager knows of its devices.</summary>
+        public IList<IDeviceInformation> DeviceInformations { get; } = new List<IDeviceInformation>();
+
+        public IEnumerable<DeviceIdentificationInformation> DeviceIdentificationInformations =>
+            DeviceInformations.Select(d => new DeviceIdentificationInformation(d.Name, d.ProductIdentifier)).ToList();
+
+        public bool TryGetDeviceInformation(DeviceIdentificationInformation device, out IDeviceInformation information)
+        {
+            information = DeviceInformations.FirstOrDefault(d => d.Name == device.Name);
+            return information != null;
+        }
 
         public void AddDevices(IEnumerable<IDeviceCreationInformation> devices) => devices.ToList().ForEach(d => DeviceNames.Add(d.DeviceName));
 
@@ -275,6 +291,7 @@ namespace NationalInstruments.InstrumentFramework
     /// <summary>Logs the use of an instrument.</summary>
     public interface ICeipLogger
     {
+        void LogTaskSaved();
     }
 
     public sealed class CeipLogger : ICeipLogger
@@ -285,12 +302,21 @@ namespace NationalInstruments.InstrumentFramework
         }
 
         public string InstrumentName { get; }
+
+        /// <summary>How many saves of the instrument's task were logged.</summary>
+        public int TasksSaved { get; private set; }
+
+        public void LogTaskSaved() => TasksSaved++;
     }
 
     /// <summary>A logger that logs nothing.</summary>
     public sealed class NullLogger : ICeipLogger
     {
         public static NullLogger Instance { get; } = new NullLogger();
+
+        public void LogTaskSaved()
+        {
+        }
     }
 }
 

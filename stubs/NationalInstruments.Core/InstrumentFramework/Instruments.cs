@@ -1,7 +1,8 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): the instrument a task runs
 // (a data recorder, whose state and attribute observers hear of its start, stop, configuration, devices and
 // shutdown), its memento and device list, the name of its task, the notifications it collects while it records, and
-// the view model that documents bind to it. The stand-in Instrument is a device: it raises what its caller gives it.
+// the view model that documents bind to it (which starts, stops and finalizes it). The instrument supports panels,
+// keeps the devices it is given, counts its saves and output stops, and offers the services it is given. The stand-in Instrument is a device: it raises what its caller gives it.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -49,11 +50,17 @@ namespace NationalInstruments.InstrumentFramework
     public interface IInstrumentMemento
     {
         IStringAttribute Configuration { get; }
+
+        IStringAttribute Name { get; }
     }
 
     public interface IDeviceListInformation
     {
         string JsonString { get; }
+
+        bool SupportsOfflineDevices { get; }
+
+        IEnumerable<DeviceIdentificationInformation> DeviceIdentificationInformations { get; }
     }
 
     public interface ITaskNameProvider
@@ -62,8 +69,31 @@ namespace NationalInstruments.InstrumentFramework
     }
 
     /// <summary>An instrument records the data it acquires, so it is a data recorder.</summary>
-    public interface IInstrument : IDataRecorder
+    public interface IInstrument : IDataRecorder, IQueryService
     {
+        ViewType SupportedViewTypes { get; }
+
+        bool AutoStartInstrument { get; }
+
+        bool ShowTargetSelector { get; }
+
+        bool IsUpdatingOrUpdated { get; }
+
+        bool IsQueryingOrQueried { get; }
+
+        void AddDevices(IEnumerable<DeviceIdentificationInformation> devices);
+
+        void RemoveDevices(IEnumerable<DeviceIdentificationInformation> devices);
+
+        [System.Obsolete("Give the update to the instrument's attributes instead.")]
+        void UpdateHardwareWithAction(UpdateAction updateAction);
+
+        void SaveConfiguration();
+
+        void UpdateExternalSessionOverride(ExternalSessionOverride sessionOverride);
+
+        void StopAllOutputs();
+
         bool IsStopped { get; }
 
         /// <summary>Whether the task saves whether the instrument runs.</summary>
@@ -98,6 +128,28 @@ namespace NationalInstruments.InstrumentFramework
         bool IsStopped { get; }
 
         bool CanConfigureChannel { get; set; }
+
+        IInstrument Instrument { get; }
+
+        bool SupportsCapture { get; }
+
+        HideGraphOptions ShouldHideGraph { get; set; }
+
+        void Initialize();
+
+        void StartInstrument();
+
+        void StopInstrument();
+
+        void AddFinalizeObserver(IFinalizeViewModelObserver observer);
+
+        void FinalizeViewModel();
+    }
+
+    /// <summary>Told when a view model is finalized.</summary>
+    public interface IFinalizeViewModelObserver
+    {
+        void FinalizeViewModel();
     }
 
     public enum NotificationIdentifier
@@ -146,6 +198,7 @@ namespace NationalInstruments.InstrumentFramework
     {
         private readonly List<IInstrumentStateObserver> stateObservers = new List<IInstrumentStateObserver>();
         private readonly List<IInstrumentAttributeObserver> attributeObservers = new List<IInstrumentAttributeObserver>();
+        private readonly List<DeviceIdentificationInformation> devices = new List<DeviceIdentificationInformation>();
 
         public Instrument(string configuration, string deviceList, bool isStopped, bool supportsSavingRunState, double throughput, IEnumerable<DataInformation> dataNamesAndTypes)
         {
@@ -170,6 +223,34 @@ namespace NationalInstruments.InstrumentFramework
 
         public string JsonString { get; private set; }
 
+        public IStringAttribute Name { get; } = AttributeFactory.CreateStringAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied,
+            new HelpSource(null, nameof(Name)), string.Empty);
+
+        public bool SupportsOfflineDevices { get; set; }
+
+        /// <summary>The devices the instrument was given to add (and not removed since).</summary>
+        public IEnumerable<DeviceIdentificationInformation> DeviceIdentificationInformations => devices.ToList();
+
+        public ViewType SupportedViewTypes { get; set; } = ViewType.Panels;
+
+        public bool AutoStartInstrument { get; set; }
+
+        public bool ShowTargetSelector { get; set; }
+
+        public bool IsUpdatingOrUpdated { get; set; }
+
+        public bool IsQueryingOrQueried { get; set; }
+
+        public ExternalSessionOverride ExternalSessionOverride { get; private set; }
+
+        /// <summary>How many times the instrument saved its configuration, and stopped all its outputs.</summary>
+        public int SaveCount { get; private set; }
+
+        public int StopAllOutputsCount { get; private set; }
+
+        /// <summary>The services the instrument offers besides itself (as its pin map service).</summary>
+        public IList<object> Services { get; } = new List<object>();
+
         public IDeviceManager DeviceManager { get; } = new DeviceManager();
 
         public ITaskNameProvider TaskNameProvider { get; set; }
@@ -187,6 +268,22 @@ namespace NationalInstruments.InstrumentFramework
         public InstrumentNotificationCollection Notifications { get; } = new InstrumentNotificationCollection();
 
         public bool IsShutDown { get; private set; }
+
+        public void AddDevices(IEnumerable<DeviceIdentificationInformation> devicesToAdd) => devices.AddRange(devicesToAdd);
+
+        public void RemoveDevices(IEnumerable<DeviceIdentificationInformation> devicesToRemove) => devicesToRemove.ToList().ForEach(d => devices.Remove(d));
+
+        /// <summary>Runs the update's action, as the hardware is updated.</summary>
+        public void UpdateHardwareWithAction(UpdateAction updateAction) => updateAction.Execute();
+
+        public void SaveConfiguration() => SaveCount++;
+
+        public void UpdateExternalSessionOverride(ExternalSessionOverride sessionOverride) => ExternalSessionOverride = sessionOverride;
+
+        public void StopAllOutputs() => StopAllOutputsCount++;
+
+        public QueryResult<T> QueryService<T>()
+            where T : class => new QueryResult<T>(new object[] { this }.Concat(Services).OfType<T>());
 
         public void AddStateObserver(IInstrumentStateObserver observer) => stateObservers.Add(observer);
 

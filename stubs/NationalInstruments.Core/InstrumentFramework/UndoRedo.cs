@@ -22,6 +22,14 @@ namespace NationalInstruments.InstrumentFramework
             this.action = action;
         }
 
+        public UpdateAction(Action action, UpdateBehavior updateBehavior)
+            : this(action)
+        {
+            UpdateBehavior = updateBehavior;
+        }
+
+        public UpdateBehavior UpdateBehavior { get; }
+
         public void Execute() => action();
     }
 

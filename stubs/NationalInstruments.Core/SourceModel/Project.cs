@@ -21,6 +21,9 @@ namespace NationalInstruments.SourceModel.Envoys
         private IReadOnlyList<Envoy> envoys = new List<Envoy>();
 
         /// <param name="fileTypes">The definition type of each file extension (".ext") the host knows.</param>
+        /// <summary>The project the envoy belongs to.</summary>
+        public static Project GetProject(Envoy envoy) => envoy.Project;
+
         public Project(ICompositionHost host, string storagePath, IDictionary<string, BindingKeyword> fileTypes)
         {
             Host = host;

@@ -1,0 +1,98 @@
+// Stands in for the host's data viewer and recording commands (NationalInstruments.DataManagement): the graph view
+// modes and the flag that offers the empty one, the graph view model of the edit site's active editor, the data
+// viewer's commands, the recording commands (routed to the document's editor) and the view model of a recording
+// provider that the recording buttons show, the data viewer's strings.
+using System.Linq;
+using NationalInstruments.Shell;
+
+namespace NationalInstruments.DataManagement.Design
+{
+    public enum GraphViewerMode
+    {
+        TimeDomain,
+        Statistics,
+        Empty
+    }
+
+    public static class GraphDataViewerFactory
+    {
+        /// <summary>Whether the graph offers its empty mode (settable, off).</summary>
+        public static bool EnableEmptyMode { get; set; }
+    }
+
+    /// <summary>The view model of a graph: the mode it shows.</summary>
+    public interface IGraphViewModel
+    {
+        GraphViewerMode CurrentMode { get; set; }
+    }
+
+    public static class DataViewerDocumentCommands
+    {
+        public static readonly ICommandEx GraphGroupCommand = new ShellRelayCommand { UniqueId = "NI.DataViewer:Graph", LabelTitle = "Graph" };
+
+        public static readonly ShellRoutedCommand IgnoreStartTimeCommand = new ShellRoutedCommand { UniqueId = "NI.DataViewer:IgnoreStartTime", LabelTitle = "Ignore Start Time" };
+
+        public static readonly ShellRoutedCommand AllowAxisEditsCommand = new ShellRoutedCommand { UniqueId = "NI.DataViewer:AllowAxisEdits", LabelTitle = "Allow Axis Edits" };
+
+        public static readonly ShellRoutedCommand ShowAbsoluteTimeCommand = new ShellRoutedCommand { UniqueId = "NI.DataViewer:ShowAbsoluteTime", LabelTitle = "Show Absolute Time" };
+
+        /// <summary>The graph view model of the site's active editor; null when it shows no graph.</summary>
+        public static IGraphViewModel GetGraphViewModelFromEditSite(DocumentEditSite site) => site?.ActiveDocument?.Editors.Select(e => e.ViewModel).OfType<IGraphViewModel>().FirstOrDefault();
+    }
+
+    public static class RecordingDataCommands
+    {
+        public static readonly ShellRoutedCommand CaptureFromDocumentCommand = new ShellRoutedCommand { UniqueId = "NI.Recording:CaptureFromDocument", LabelTitle = "Capture" };
+
+        public static readonly ICommandEx RecordDataCommand = new ShellRelayCommand { UniqueId = "NI.Recording:Record", LabelTitle = "Record" };
+
+        public static readonly ShellRoutedCommand ContinuousRecordDataCommand = new ShellRoutedCommand { UniqueId = "NI.Recording:Continuous", LabelTitle = "Continuous" };
+
+        public static readonly ShellRoutedCommand TimedRecordDataCommand = new ShellRoutedCommand { UniqueId = "NI.Recording:Timed", LabelTitle = "Timed" };
+
+        public static readonly ShellRoutedCommand CaptureFromRecordingCommand = new ShellRoutedCommand { UniqueId = "NI.Recording:CaptureFromRecording", LabelTitle = "Capture" };
+
+        public static readonly ShellRoutedCommand StopRecordDataCommand = new ShellRoutedCommand { UniqueId = "NI.Recording:Stop", LabelTitle = "Stop Recording" };
+    }
+
+    /// <summary>What the recording buttons show of a recording provider.</summary>
+    public class DataRecordingProviderViewModel
+    {
+        public DataRecordingProviderViewModel(IDataRecordingProvider provider)
+        {
+            Provider = provider;
+        }
+
+        public IDataRecordingProvider Provider { get; }
+    }
+
+    public class StartRecordingButtonLayoutFactory : NationalInstruments.Controls.Shell.CommandVisualFactory
+    {
+        public StartRecordingButtonLayoutFactory(DataRecordingProviderViewModel viewModel)
+        {
+            ViewModel = viewModel;
+        }
+
+        public DataRecordingProviderViewModel ViewModel { get; }
+    }
+
+    public class StopRecordingButtonFactory : NationalInstruments.Controls.Shell.CommandVisualFactory
+    {
+        public StopRecordingButtonFactory(DataRecordingProviderViewModel viewModel)
+        {
+            ViewModel = viewModel;
+        }
+
+        public DataRecordingProviderViewModel ViewModel { get; }
+    }
+}
+
+namespace NationalInstruments.DataManagement.Resources
+{
+    public static class LocalizedStrings
+    {
+        public static string DataViewer_TimeDomainMode => "Time Domain";
+
+        public static string DataViewer_StatisticsMode => "Statistics";
+    }
+}

@@ -1,0 +1,200 @@
+// Stands in for the host shell's document edit controls (NationalInstruments.Shell): the information the shell makes an
+// edit control from (its view model and view types), the edit control and its view model, the editors open on a
+// document and the editors another document hosts, the document's tool bar view model, edit-site events, close
+// handlers; (NationalInstruments.Design) the header that shows a document's notifications.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows.Controls;
+using NationalInstruments.Core;
+using NationalInstruments.SourceModel.Envoys;
+
+namespace NationalInstruments.Shell
+{
+    public enum EditorSwitcherVisibility
+    {
+        Dynamic,
+        Static
+    }
+
+    public class DocumentToolBarViewModel
+    {
+        public bool ShowTargetSelector { get; set; }
+    }
+
+    /// <summary>What the shell makes an edit control of a document from.</summary>
+    public interface IDocumentEditControlInfo
+    {
+        string UniqueId { get; }
+
+        string Name { get; }
+
+        Document Document { get; }
+
+        DocumentEditControlViewModel CreateEditorViewModel();
+    }
+
+    public class DocumentEditControlViewModel : BaseViewModel
+    {
+        public Document Document { get; set; }
+
+        public IDocumentEditControlInfo EditorInfo { get; set; }
+
+        /// <summary>The view this view model is bound to (a <see cref="DocumentEditControl"/>).</summary>
+        public object View { get; private set; }
+
+        public void BindToView(object view) => View = view;
+
+        public virtual void Initialize()
+        {
+        }
+    }
+
+    public class DocumentEditControlViewModelInfo<TViewModel, TView> : IDocumentEditControlInfo
+        where TViewModel : DocumentEditControlViewModel, new()
+        where TView : DocumentEditControl, new()
+    {
+        public DocumentEditControlViewModelInfo(string uniqueId, Document document, object image, string name, string toolTip, string helpId, string group)
+        {
+            UniqueId = uniqueId;
+            Document = document;
+            Name = name;
+        }
+
+        public string UniqueId { get; }
+
+        public string Name { get; }
+
+        public Document Document { get; }
+
+        public virtual DocumentEditControlViewModel CreateEditorViewModel() => new TViewModel { Document = Document, EditorInfo = this };
+
+        /// <summary>The edit control of the information's view type, with a new view model, initialized.</summary>
+        public TView CreateEditControl(DocumentEditSite editSite)
+        {
+            var view = new TView();
+            view.Attach(this, CreateEditorViewModel(), editSite);
+            return view;
+        }
+    }
+
+    /// <summary>An editor open on a document.</summary>
+    public interface IDocumentEditor
+    {
+        string Status { get; set; }
+
+        DocumentEditControlViewModel ViewModel { get; }
+    }
+
+    /// <summary>An editor of a document hosted in another document's editor.</summary>
+    public interface IHostedDocumentEditor : IDocumentEditor, IDisposable
+    {
+        Document Document { get; }
+
+        DocumentEditControl EditControl { get; }
+
+        PlatformVisual Editor { get; }
+
+        void Close();
+    }
+
+    public class ActiveDocumentChangedEventArgs : EventArgs
+    {
+        public ActiveDocumentChangedEventArgs(Document activeDocument)
+        {
+            ActiveDocument = activeDocument;
+        }
+
+        public Document ActiveDocument { get; }
+    }
+
+    public class DocumentEditControl : UserControl
+    {
+        public DocumentEditControlViewModel ViewModel { get; private set; }
+
+        public IDocumentEditControlInfo EditorInfo { get; private set; }
+
+        public Document Document => EditorInfo?.Document;
+
+        public DocumentEditSite EditSite { get; private set; }
+
+        public virtual void CreateCommandContentForDocument(ICommandPresentationContext context, Document document)
+        {
+        }
+
+        /// <summary>The shell attaches the control to its information, view model and site, then initializes it.</summary>
+        public void Attach(IDocumentEditControlInfo editorInfo, DocumentEditControlViewModel viewModel, DocumentEditSite editSite)
+        {
+            EditorInfo = editorInfo;
+            ViewModel = viewModel;
+            EditSite = editSite;
+            Initialize();
+        }
+
+        /// <summary>The shell cleans the control up as the editor closes.</summary>
+        public void Cleanup() => OnCleanup();
+
+        protected virtual void Initialize()
+        {
+        }
+
+        protected virtual void OnCleanup()
+        {
+        }
+    }
+
+    /// <summary>Gives the shell the handlers that may hold a document's close.</summary>
+    public interface IDocumentCloseHandlerProvider
+    {
+        Task<IEnumerable<ICloseHandler>> GetCloseHandlersAsync(Document document);
+    }
+
+    public interface ICloseHandler
+    {
+        ClosePromptContent PromptContent { get; }
+
+        IEnumerable<Envoy> EnvoysToHandle { get; }
+
+        double Weight { get; }
+
+        Func<Envoy, Task<bool>> DefaultCloseHandler { get; }
+    }
+
+    /// <summary>What the shell asks before closing: a caption, a message and the options to answer with.</summary>
+    public sealed class ClosePromptContent
+    {
+        public ClosePromptContent(string caption, string message, IEnumerable<PromptResolutionOption> options)
+        {
+            Caption = caption;
+            Message = message;
+            Options = options;
+        }
+
+        public string Caption { get; }
+
+        public string Message { get; }
+
+        public IEnumerable<PromptResolutionOption> Options { get; }
+    }
+
+    public sealed class PromptResolutionOption
+    {
+        public PromptResolutionOption(string label, Func<Envoy, Task<bool>> handler)
+        {
+            Label = label;
+            Handler = handler;
+        }
+
+        public string Label { get; }
+
+        public Func<Envoy, Task<bool>> Handler { get; }
+    }
+}
+
+namespace NationalInstruments.Design
+{
+    /// <summary>The header of a document's editor.</summary>
+    public class DocumentHeaderControl : ContentControl
+    {
+    }
+}
