@@ -84,10 +84,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public int CompareTo(object obj)
         {
             // Falls back to -1, so this instance sorts first whenever either value cannot be
-            // compared, including when obj is not an ITableDataNumericValue<double>.
+            // compared, including when obj is not an ITableDataNumericValue<T>.
             int result = -1;
             var value = Value as IComparable;
-            var otherValue = (obj as ITableDataNumericValue<double>)?.Value as IComparable;
+            var otherValue = obj is ITableDataNumericValue<T> other ? other.Value as IComparable : null;
 
             if (value != null && otherValue != null)
                 result = value.CompareTo(otherValue);

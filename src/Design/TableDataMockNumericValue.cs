@@ -94,13 +94,13 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public override bool Equals(object obj)
         {
             var tableDataNumericValue = obj as ITableDataNumericValue;
-            // Values are compared as object references, so two boxed numbers equal in value still
-            // count as different; the default value, formatter and coercion mode are ignored.
+            // Values are compared by value, so two boxed numbers equal in value are equal; the
+            // default value, formatter and coercion mode are ignored.
             return tableDataNumericValue != null
                 && tableDataNumericValue.TableDataNumericValue != null
-                && TableDataNumericValue == tableDataNumericValue.TableDataNumericValue
-                && TableDataNumericMaximumValue == tableDataNumericValue.TableDataNumericMaximumValue
-                && TableDataNumericMinimumValue == tableDataNumericValue.TableDataNumericMinimumValue
+                && Equals(TableDataNumericValue, tableDataNumericValue.TableDataNumericValue)
+                && Equals(TableDataNumericMaximumValue, tableDataNumericValue.TableDataNumericMaximumValue)
+                && Equals(TableDataNumericMinimumValue, tableDataNumericValue.TableDataNumericMinimumValue)
                 && FormattedUnits == tableDataNumericValue.FormattedUnits;
         }
 

@@ -69,9 +69,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 // If no row matches, tableRowContent stays null and this line throws. The columns
                 // of the chosen row are marked as applicable to the group.
                 tableRowContent.Values.ForEach(kvp => ((TableDataColumn)kvp.Key).ApplicableGroups.Add(groupName));
-                // The filter captures the name argument, but the set was filled with
-                // groupDescription.Name; the two must match for columns to show.
-                groupDescription.ColumnFilter = c => ((TableDataColumn)c).ApplicableGroups.Contains(name);
+                // The filter looks for the same group name the set was filled with.
+                groupDescription.ColumnFilter = c => ((TableDataColumn)c).ApplicableGroups.Contains(groupName);
             }
 
             return groupDescription;

@@ -250,7 +250,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             if (!(TableDataSource[firstRowIndex] is TableRowContent row))
                 return;
 
-            var selectedChannelEnumViewModels = row.InstrumentViewModelAttributes.Where(vm => vm is IEnumViewModelAttribute).Select(attribute => TableDataSource.ColumnManager.AttributeNameToColumnDescriptorMap[attribute.FullyQualifiedName].Column);
+            var selectedChannelEnumViewModels = row.InstrumentViewModelAttributes.Where(vm => vm is IEnumViewModelAttribute).Select(attribute => TableDataSource.ColumnManager.AttributeNameToColumnDescriptorMap[attribute.ColumnGroupingName].Column);
             foreach (var column in selectedChannelEnumViewModels)
             {
                 // Limits each enum column to the values every selected row accepts, so one choice

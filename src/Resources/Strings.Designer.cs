@@ -467,6 +467,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Unified Device Manager Diagnostics.
+        /// </summary>
+        public static string UnifiedDeviceManagerDiagnosticView {
+            get {
+                return ResourceManager.GetString("UnifiedDeviceManagerDiagnosticView", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Disabled.
         /// </summary>
         public static string Disabled {

@@ -17,7 +17,7 @@ namespace NationalInstruments.Core
     }
 
     /// <summary>Names the object an attribute belongs to and the attribute's name in it.</summary>
-    public sealed class HelpSource
+    public sealed class HelpSource : IHelpSource
     {
         public HelpSource(object owner, string name)
         {
@@ -28,6 +28,11 @@ namespace NationalInstruments.Core
         public object Owner { get; }
 
         public string Name { get; }
+
+        public string Identifier => Name;
+
+        /// <summary>The help domain the identifier belongs to.</summary>
+        public string Domain { get; set; }
     }
 
     public interface IAttribute

@@ -1,6 +1,7 @@
 // Stands in for the host shell's MEF composition host (NationalInstruments.Composition.ICompositionHost):
 // a thin layer over a System.ComponentModel.Composition container that also exports itself. Its UI thread is
-// the thread that made it; work begun on it waits in a queue until the host runs its pending work.
+// the thread that made it; work begun on it waits in a queue until the host runs its pending work (work invoked
+// from another thread waits for that too).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -26,8 +27,20 @@ namespace NationalInstruments.Composition
         /// <summary>Runs the action later on the UI thread.</summary>
         void BeginInvoke(Action action, string name);
 
+        /// <summary>Runs the action later on the UI thread, after the work of a higher priority.</summary>
+        void BeginInvoke(AsyncTaskPriority priority, Action action, string name);
+
         /// <summary>Runs the action now on the UI thread, or later when called from another thread.</summary>
         void BeginInvokeIfNecessary(Action action, string name);
+
+        /// <summary>Runs the action on the UI thread and waits for it.</summary>
+        void InvokeIfNecessary(Action action, string name);
+    }
+
+    public enum AsyncTaskPriority
+    {
+        Background,
+        Normal
     }
 
     public class CompositionHost : ICompositionHost
@@ -58,6 +71,27 @@ namespace NationalInstruments.Composition
             lock (pending)
             {
                 pending.Enqueue(action);
+            }
+        }
+
+        public void BeginInvoke(AsyncTaskPriority priority, Action action, string name) => BeginInvoke(action, name);
+
+        /// <summary>Runs the action at once on the UI thread; from another thread, queues it and waits until the UI thread has run it.</summary>
+        public void InvokeIfNecessary(Action action, string name)
+        {
+            if (CheckAccess())
+            {
+                action();
+                return;
+            }
+            using (var done = new ManualResetEventSlim())
+            {
+                BeginInvoke(() =>
+                {
+                    action();
+                    done.Set();
+                }, name);
+                done.Wait();
             }
         }
 

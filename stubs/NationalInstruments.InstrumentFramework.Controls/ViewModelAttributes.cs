@@ -1,55 +1,15 @@
 // Stands in for the host framework's view-model attributes (NationalInstruments.InstrumentFramework.Converters):
 // bindable wrappers of model attributes that push each valid edit to the model through a change strategy (which also
-// applies update actions, as undo and redo do), and the action lists that raise PropertyChanged when the model tells of
-// changed attributes.
+// applies update actions, as undo and redo do); their interfaces and action lists are in NationalInstruments.Core's
+// InstrumentFramework/ViewModelAttributeInterfaces.cs and ChannelViewModels.cs.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using System.Linq.Expressions;
 using NationalInstruments.Core;
 
 namespace NationalInstruments.InstrumentFramework.Converters
 {
-    public interface IViewModelAttributeActionList
-    {
-        /// <summary>Raise PropertyChanged for the property named by <paramref name="property"/> when <paramref name="attribute"/> changes.</summary>
-        void Add(IAttribute attribute, Expression<Func<object>> property);
-
-        void NotifyChangedAttributeObservers(IReadOnlyCollection<IAttribute> changedAttributes);
-    }
-
-    public static class AttributeActionListFactory
-    {
-        public static IViewModelAttributeActionList CreateViewModelAttributeActionList(Action<string> notifyPropertyChanged) =>
-            new ViewModelAttributeActionList(notifyPropertyChanged);
-
-        private sealed class ViewModelAttributeActionList : IViewModelAttributeActionList
-        {
-            private readonly Action<string> _notifyPropertyChanged;
-            private readonly List<(IAttribute Attribute, string PropertyName)> _actions = new List<(IAttribute, string)>();
-
-            public ViewModelAttributeActionList(Action<string> notifyPropertyChanged)
-            {
-                _notifyPropertyChanged = notifyPropertyChanged;
-            }
-
-            public void Add(IAttribute attribute, Expression<Func<object>> property)
-            {
-                var body = property.Body is UnaryExpression conversion ? conversion.Operand : property.Body;
-                _actions.Add((attribute, ((MemberExpression)body).Member.Name));
-            }
-
-            public void NotifyChangedAttributeObservers(IReadOnlyCollection<IAttribute> changedAttributes)
-            {
-                foreach (var (attribute, propertyName) in _actions.Where(a => changedAttributes.Contains(a.Attribute)))
-                {
-                    _notifyPropertyChanged(propertyName);
-                }
-            }
-        }
-    }
-
     /// <summary>Writes each edit (or update action) to the model attribute at once and tells the observer.</summary>
     public sealed class AttributeImmediateUpdateStrategy : IAttributeUpdateStrategy
     {
@@ -73,26 +33,6 @@ namespace NationalInstruments.InstrumentFramework.Converters
         }
     }
 
-    public interface IViewModelAttribute : INotifyPropertyChanged
-    {
-        IEnumerable<IViewModelAttributeActionList> CreateViewModelAttributeActionLists();
-    }
-
-    public interface IStringViewModelAttribute : IViewModelAttribute
-    {
-        string CurrentValue { get; set; }
-    }
-
-    public interface IBooleanViewModelAttribute : IViewModelAttribute
-    {
-        bool CurrentValue { get; set; }
-    }
-
-    public interface IEnumViewModelAttribute : IViewModelAttribute
-    {
-        object CurrentValue { get; set; }
-    }
-
     public static class ViewModelAttributeExtensions
     {
         public static IStringViewModelAttribute CreateStringViewModelAttribute(this IStringAttribute attribute,
@@ -106,9 +46,13 @@ namespace NationalInstruments.InstrumentFramework.Converters
             AttributeImmediateUpdateStrategy changeStrategy) => new EnumViewModelAttribute<T>(attribute, changeStrategy);
     }
 
-    /// <summary>Holds the value being edited; a value the check refuses stays here, reported as an error, and does not reach the model.</summary>
+    /// <summary>
+    /// Holds the value being edited; a value the check refuses stays here, reported as an error, and does not reach the model.
+    /// Named after its model attribute; how it is shown in tables and panes is set by its maker.
+    /// </summary>
     public class ViewModelAttribute<T> : BaseViewModel, IDataErrorInfo
     {
+        private string _columnGroupingName;
         private readonly IAttribute<T> _attribute;
         private readonly AttributeImmediateUpdateStrategy _changeStrategy;
         private readonly Func<T, bool> _isValid;
@@ -135,6 +79,42 @@ namespace NationalInstruments.InstrumentFramework.Converters
                 NotifyPropertyChanged();
             }
         }
+
+        public string Name => _attribute.HelpSource?.Name;
+
+        public IHelpSource HelpSource => _attribute.HelpSource;
+
+        public bool Available { get; set; } = true;
+
+        public bool ShowInTable { get; set; } = true;
+
+        public bool ShowInConfigurationPane { get; set; } = true;
+
+        public string ColumnGroupingName
+        {
+            get => _columnGroupingName ?? Name;
+            set => _columnGroupingName = value;
+        }
+
+        public double ColumnWeight { get; set; } = 1;
+
+        public AttributeAccess Access { get; set; }
+
+        public bool IsCellInlineEditable { get; set; }
+
+        public bool LiveUpdate { get; set; }
+
+        public bool ParticipatesInMultiselect { get; set; } = true;
+
+        public Type ValueType => typeof(T);
+
+        public object CurrentValueAsObject
+        {
+            get => CurrentValue;
+            set => CurrentValue = (T)value;
+        }
+
+        public IEnumerable<IAttribute> GetModelAttributes() => new IAttribute[] { _attribute };
 
         public string Error => this[nameof(CurrentValue)];
 
@@ -185,5 +165,18 @@ namespace NationalInstruments.InstrumentFramework.Converters
             get => CurrentValue;
             set => CurrentValue = (T)value;
         }
+
+        public string CurrentValueAsString
+        {
+            get => Choices[CurrentValue];
+            set => CurrentValue = Choices.First(choice => choice.Value == value).Key;
+        }
+
+        public IEnumerable<IEnumValueInformation> SupportedValuesAndInformation =>
+            Choices.Values.Select(name => new EnumValueInformation { ValueAsString = name, Enabled = true }).ToList();
+
+        public bool AcceptsUserInput { get; set; }
+
+        public ValueState State { get; set; }
     }
 }

@@ -149,6 +149,15 @@ namespace NationalInstruments.Shell
     public interface ICommandPresentationContext
     {
         void Add(ICommandEx command);
+
+        /// <summary>Adds the command shown by the visual the factory makes.</summary>
+        void Add(ICommandEx command, ICommandVisualFactory visualFactory);
+
+        /// <summary>Opens a group of commands, closed when the result is disposed.</summary>
+        IDisposable AddGroup(ICommandEx groupCommand);
+
+        /// <summary>Opens a group of commands laid out by the factory, closed when the result is disposed.</summary>
+        IDisposable AddGroup(ICommandEx groupCommand, ICommandVisualLayoutFactory layoutFactory);
     }
 
     /// <summary>Content the shell asks for when it builds its menus.</summary>

@@ -261,28 +261,5 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             public void OnChangeAttributes(IAttributeUpdater sender, IReadOnlyCollection<IAttribute> changedAttributes) =>
                 Values.AddRange(changedAttributes.OfType<IStringAttribute>().Select(a => a.CurrentValue));
         }
-
-        private sealed class InstrumentViewModel : IInstrumentViewModel
-        {
-            private string configuration;
-
-            public event PropertyChangedEventHandler PropertyChanged;
-
-            public string Configuration
-            {
-                get => configuration;
-                set
-                {
-                    configuration = value;
-                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Configuration)));
-                }
-            }
-
-            public string DeviceList { get; set; }
-
-            public bool IsStopped { get; set; }
-
-            public bool CanConfigureChannel { get; set; }
-        }
     }
 }

@@ -33,9 +33,14 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             {
                 type.GetMembers(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                     .ToList().ForEach(m => m.IsDefined(typeof(ExportAttribute), false));
+                type.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                 return true;
             }
             catch (FileNotFoundException)
+            {
+                return false;
+            }
+            catch (TypeLoadException)
             {
                 return false;
             }

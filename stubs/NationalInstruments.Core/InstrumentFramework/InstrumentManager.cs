@@ -190,7 +190,28 @@ namespace NationalInstruments.InstrumentFramework
 
         public IReadOnlyList<IUnifiedDeviceDiscoveryObserver> Observers => observers;
 
-        public void AddObserver(IUnifiedDeviceDiscoveryObserver observer) => observers.Add(observer);
+        public IList<IDeviceDescriptor> Devices { get; } = new List<IDeviceDescriptor>();
+
+        /// <summary>Adds the observer; returns the devices discovered so far.</summary>
+        public IReadOnlyList<IDeviceDescriptor> AddObserver(IUnifiedDeviceDiscoveryObserver observer)
+        {
+            observers.Add(observer);
+            return Devices.ToList();
+        }
+
+        /// <summary>Devices found: kept and told to the observers.</summary>
+        public void AddDevices(IReadOnlyList<IDeviceDescriptor> devices)
+        {
+            devices.ToList().ForEach(Devices.Add);
+            observers.ToList().ForEach(o => o.OnAddDevices(devices));
+        }
+
+        /// <summary>Devices gone: dropped and told to the observers.</summary>
+        public void RemoveDevices(IReadOnlyList<IDeviceDescriptor> devices)
+        {
+            devices.ToList().ForEach(d => Devices.Remove(d));
+            observers.ToList().ForEach(o => o.OnRemoveDevices(devices));
+        }
 
         public void RemoveObserver(IUnifiedDeviceDiscoveryObserver observer) => observers.Remove(observer);
     }

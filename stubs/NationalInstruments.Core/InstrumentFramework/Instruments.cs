@@ -1,7 +1,8 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): the instrument a task runs
 // (a data recorder, whose state and attribute observers hear of its start, stop, configuration, devices and
 // shutdown), its memento and device list, the name of its task, the notifications it collects while it records, and
-// the view model that documents bind to it. The stand-in Instrument is a device: it raises what its caller gives it.
+// the view model that documents bind to it (its channels are in ChannelViewModels.cs), whether the user may interact
+// with the instrument. The stand-in Instrument is a device: it raises what its caller gives it.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -49,6 +50,9 @@ namespace NationalInstruments.InstrumentFramework
     public interface IInstrumentMemento
     {
         IStringAttribute Configuration { get; }
+
+        /// <summary>Whether the user may interact with the instrument (a busy device may not).</summary>
+        IBooleanAttribute IsInteractionEnabled { get; }
     }
 
     public interface IDeviceListInformation
@@ -65,6 +69,8 @@ namespace NationalInstruments.InstrumentFramework
     public interface IInstrument : IDataRecorder
     {
         bool IsStopped { get; }
+
+        bool IsErrored { get; }
 
         /// <summary>Whether the task saves whether the instrument runs.</summary>
         bool SupportsSavingRunState { get; }
@@ -85,6 +91,10 @@ namespace NationalInstruments.InstrumentFramework
 
         void RemoveAttributeObserver(IInstrumentAttributeObserver observer);
 
+        void AddInteractionObserver(IInstrumentInteractionObserver observer);
+
+        void RemoveInteractionObserver(IInstrumentInteractionObserver observer);
+
         void Shutdown();
     }
 
@@ -98,6 +108,32 @@ namespace NationalInstruments.InstrumentFramework
         bool IsStopped { get; }
 
         bool CanConfigureChannel { get; set; }
+
+        IInstrument Instrument { get; }
+
+        ViewType SupportedViewTypes { get; }
+
+        /// <summary>Whether the channels' graph is hidden.</summary>
+        bool HideGraph { get; }
+
+        /// <summary>The channels shown as cards.</summary>
+        ObservableCollection<ISelectableItemViewModel> SelectableItems { get; }
+
+        /// <summary>The channels shown as table rows.</summary>
+        ObservableCollection<ITableRowViewModel> TableRows { get; }
+
+        void AddFinalizeObserver(IFinalizeViewModelObserver observer);
+
+        void AddStateObserver(IInstrumentStateObserver observer);
+
+        void AddChannelViewModelObserver(IChannelViewModelObserver observer);
+
+        void AddAttributeActionList(IViewModelAttributeActionList actionList);
+
+        void RemoveAttributeActionList(IViewModelAttributeActionList actionList);
+
+        /// <summary>Selects the channels given, and no others.</summary>
+        void SelectChannels(IEnumerable<IChannelViewModel> channels);
     }
 
     public enum NotificationIdentifier
@@ -146,11 +182,14 @@ namespace NationalInstruments.InstrumentFramework
     {
         private readonly List<IInstrumentStateObserver> stateObservers = new List<IInstrumentStateObserver>();
         private readonly List<IInstrumentAttributeObserver> attributeObservers = new List<IInstrumentAttributeObserver>();
+        private readonly List<IInstrumentInteractionObserver> interactionObservers = new List<IInstrumentInteractionObserver>();
 
         public Instrument(string configuration, string deviceList, bool isStopped, bool supportsSavingRunState, double throughput, IEnumerable<DataInformation> dataNamesAndTypes)
         {
             Configuration = AttributeFactory.CreateStringAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied,
                 new HelpSource(this, nameof(Configuration)), configuration);
+            IsInteractionEnabled = AttributeFactory.CreateBooleanAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied,
+                new HelpSource(this, nameof(IsInteractionEnabled)), true);
             JsonString = deviceList;
             IsStopped = isStopped;
             SupportsSavingRunState = supportsSavingRunState;
@@ -159,6 +198,10 @@ namespace NationalInstruments.InstrumentFramework
         }
 
         public bool IsStopped { get; private set; }
+
+        public bool IsErrored { get; set; }
+
+        public IBooleanAttribute IsInteractionEnabled { get; }
 
         public bool SupportsSavingRunState { get; }
 
@@ -195,6 +238,17 @@ namespace NationalInstruments.InstrumentFramework
         public void AddAttributeObserver(IInstrumentAttributeObserver observer) => attributeObservers.Add(observer);
 
         public void RemoveAttributeObserver(IInstrumentAttributeObserver observer) => attributeObservers.Remove(observer);
+
+        public void AddInteractionObserver(IInstrumentInteractionObserver observer) => interactionObservers.Add(observer);
+
+        public void RemoveInteractionObserver(IInstrumentInteractionObserver observer) => interactionObservers.Remove(observer);
+
+        /// <summary>Allows or stops the user's interaction with the instrument and tells the interaction observers.</summary>
+        public void EnableInteraction(bool isEnabled)
+        {
+            IsInteractionEnabled.CurrentValue = isEnabled;
+            interactionObservers.ToList().ForEach(o => o.OnInteractionChanged(this, isEnabled));
+        }
 
         public void Start()
         {

@@ -269,10 +269,14 @@ namespace NationalInstruments.SourceModel.Persistence
         {
             try
             {
-                type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly).ToList().ForEach(m => m.IsDefined(typeof(Attribute), false));
+                type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly).ToList().ForEach(m => m.GetCustomAttributes(false));
                 return true;
             }
             catch (System.IO.FileNotFoundException)
+            {
+                return false;
+            }
+            catch (TypeLoadException)
             {
                 return false;
             }
