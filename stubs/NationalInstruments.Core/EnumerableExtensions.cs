@@ -1,6 +1,6 @@
-// Stands in for the host framework's enumerable helpers: one item as a sequence, ForEach over any sequence and
-// FindIndex in any list (NationalInstruments); whether a sequence has more items than a count
-// (NationalInstruments.MocCommon).
+// Stands in for the host framework's enumerable helpers (NationalInstruments): one item as a sequence, ForEach over any
+// sequence, FindIndex in any list, AddRange to any collection, whether a sequence is empty, removing the keys of a
+// dictionary that match; (NationalInstruments.MocCommon) whether a sequence has more items than a count.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,6 +31,19 @@ namespace NationalInstruments
             }
             return -1;
         }
+
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (var item in items)
+            {
+                collection.Add(item);
+            }
+        }
+
+        public static bool IsEmpty<T>(this IEnumerable<T> items) => !items.Any();
+
+        public static void RemoveKeysWhere<TKey, TValue>(this IDictionary<TKey, TValue> dictionary, Func<TKey, bool> match) =>
+            dictionary.Keys.Where(match).ToList().ForEach(key => dictionary.Remove(key));
     }
 }
 
