@@ -1,5 +1,4 @@
 using NationalInstruments.Controls;
-using NationalInstruments.Controls.Data;
 using NationalInstruments.Controls.Shell;
 using NationalInstruments.Core;
 using NationalInstruments.DataManagement;

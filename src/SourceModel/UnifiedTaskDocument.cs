@@ -9,7 +9,6 @@ using NationalInstruments.InstrumentFramework.Document.Resources;
 using NationalInstruments.InstrumentFramework.Plugins;
 using NationalInstruments.InstrumentFramework.TestStandIntegration;
 using NationalInstruments.ProjectExplorer.Design;
-using NationalInstruments.Semiconductor.Specifications.Interfaces;
 using NationalInstruments.Shell;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;

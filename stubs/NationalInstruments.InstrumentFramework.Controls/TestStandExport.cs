@@ -9,7 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using NationalInstruments.Composition;
-using NationalInstruments.Semiconductor.Specifications.Interfaces;
+using NationalInstruments.InstrumentFramework;
 
 namespace NationalInstruments.InstrumentFramework.TestStandIntegration
 {
@@ -108,7 +108,7 @@ namespace NationalInstruments.InstrumentFramework.TestStandIntegration
                 operations.Select(o => new XElement(
                     "Session",
                     new XAttribute("Name", o.SessionName),
-                    o.Channels.Where(c => filter(c)).Select(c => new XElement("Channel", new XAttribute("Name", c.Name), new XAttribute("Site", c.Site), new XAttribute("SystemPin", c.IsSystemPin))))))
+                    o.Channels.Where(c => filter(c)).Select(c => new XElement("Channel", new XAttribute("Site", c.Site), new XAttribute("SystemPin", c.IsSystemPin))))))
                 .Save(path);
             if (launchApplicationAfterExport)
             {

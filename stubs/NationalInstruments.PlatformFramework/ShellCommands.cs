@@ -194,11 +194,14 @@ namespace NationalInstruments.Shell
     {
         void Add(ICommandEx command);
 
-        /// <summary>Adds a command shown by the visual factory given.</summary>
-        void Add(ICommandEx command, object visualFactory);
+        /// <summary>Adds the command shown by the visual the factory makes.</summary>
+        void Add(ICommandEx command, ICommandVisualFactory visualFactory);
 
-        /// <summary>Adds what follows, until disposed, to the group or area the command names.</summary>
-        IDisposable AddGroup(ICommandEx groupCommand, object visualFactory = null);
+        /// <summary>Opens a group of commands, closed when the result is disposed.</summary>
+        IDisposable AddGroup(ICommandEx groupCommand);
+
+        /// <summary>Opens a group of commands laid out by the factory, closed when the result is disposed.</summary>
+        IDisposable AddGroup(ICommandEx groupCommand, ICommandVisualLayoutFactory layoutFactory);
     }
 
     /// <summary>Content the shell asks for when it builds its menus.</summary>

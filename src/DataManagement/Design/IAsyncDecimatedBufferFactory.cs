@@ -1,14 +1,16 @@
 using System.Collections.Generic;
 using System.Windows;
-using NationalInstruments.Controls.Data;
+using NationalInstruments.Composition;
+using NationalInstruments.Controls;
+using NationalInstruments.DataManagement.Design;
 
 namespace NationalInstruments.InstrumentFramework.Document.DataManagement.Design
 {
     /// <summary>
-    /// Hands out the decimated buffers a live graph of a document fills; the document disposes them when it closes.
+    /// Gives the buffers that decimate a live graph's data for its screen size.
     /// </summary>
     public interface IAsyncDecimatedBufferFactory
     {
-        AsyncDecimatedBuffer GetNewAsyncDecimatedBuffer(int sampleCapacity, Size screenSize, IList<IRangeDataMapper> rangeMappers, NationalInstruments.Composition.ICompositionHost host);
+        AsyncDecimatedBuffer GetNewAsyncDecimatedBuffer(int sampleCapacity, Size screenSize, IList<IRangeDataMapper> rangeMappers, ICompositionHost host);
     }
 }

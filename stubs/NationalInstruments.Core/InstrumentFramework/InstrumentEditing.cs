@@ -1,29 +1,17 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework) as documents edit
-// instruments: the views an instrument supports, graph options, the external-session override, the identification
+// instruments: graph options, the external-session override, the identification
 // and presence of an instrument's devices, the placeholder instrument of a task whose instrument could not be made, the
 // exceptions instrument creation throws (driver or application too old, driver missing), the discovery manager
-// (NationalInstruments.SystemManagement), the decimated buffers of
-// live graphs and their range mappers; (NationalInstruments.Core) the services a document aggregates and the
-// platform's dispatcher timer.
+// (NationalInstruments.SystemManagement); (NationalInstruments.Core) the services a document aggregates.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Threading;
 using NationalInstruments.Composition;
 using NationalInstruments.Core;
 using NationalInstruments.DataManagement.Design;
 
 namespace NationalInstruments.InstrumentFramework
 {
-    [Flags]
-    public enum ViewType
-    {
-        None = 0,
-        Panels = 1,
-        FascadeView = 2,
-        StarterView = 4
-    }
-
     public enum HideGraphOptions
     {
         Auto,
@@ -99,6 +87,10 @@ namespace NationalInstruments.InstrumentFramework
 
         public IStringAttribute Name { get; } = AttributeFactory.CreateStringAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied, new HelpSource(null, nameof(Name)), string.Empty);
 
+        public IBooleanAttribute IsInteractionEnabled { get; } = AttributeFactory.CreateBooleanAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied, new HelpSource(null, nameof(IsInteractionEnabled)), false);
+
+        public bool IsErrored => false;
+
         public IDeviceListInformation DeviceListInformation => this;
 
         public string JsonString => string.Empty;
@@ -142,6 +134,14 @@ namespace NationalInstruments.InstrumentFramework
         }
 
         public void RemoveAttributeObserver(IInstrumentAttributeObserver observer)
+        {
+        }
+
+        public void AddInteractionObserver(IInstrumentInteractionObserver observer)
+        {
+        }
+
+        public void RemoveInteractionObserver(IInstrumentInteractionObserver observer)
         {
         }
 
@@ -217,32 +217,6 @@ namespace NationalInstruments.SystemManagement
     }
 }
 
-namespace NationalInstruments.Controls.Data
-{
-    /// <summary>Maps the values of a range onto the screen.</summary>
-    public interface IRangeDataMapper
-    {
-    }
-
-    /// <summary>A buffer of samples decimated for the screen size a live graph shows.</summary>
-    public sealed class AsyncDecimatedBuffer : IDisposable
-    {
-        public AsyncDecimatedBuffer(int sampleCapacity, System.Windows.Size screenSize, IList<IRangeDataMapper> rangeMappers, ICompositionHost host)
-        {
-            SampleCapacity = sampleCapacity;
-            ScreenSize = screenSize;
-        }
-
-        public int SampleCapacity { get; }
-
-        public System.Windows.Size ScreenSize { get; }
-
-        public bool IsDisposed { get; private set; }
-
-        public void Dispose() => IsDisposed = true;
-    }
-}
-
 namespace NationalInstruments.Core
 {
     public interface IServiceAggregator
@@ -274,36 +248,5 @@ namespace NationalInstruments.Core
 
         public QueryResult<T> QueryService<T>()
             where T : class => new QueryResult<T>((servicesSet.TryGetValue(typeof(T), out var set) ? new[] { set } : new object[0]).Concat(services).OfType<T>());
-    }
-
-    public enum PlatformDispatcherPriority
-    {
-        Background
-    }
-
-    public static class PlatformDispatcher
-    {
-        /// <summary>The dispatcher of the thread that started the shell's UI.</summary>
-        public static Dispatcher UIDispatcher { get; set; } = Dispatcher.CurrentDispatcher;
-
-        public static Dispatcher Current => Dispatcher.CurrentDispatcher;
-    }
-
-    /// <summary>Calls its handler on the dispatcher at each interval while started.</summary>
-    public sealed class PlatformDispatcherTimer : IDisposable
-    {
-        private readonly DispatcherTimer timer;
-
-        public PlatformDispatcherTimer(TimeSpan interval, Dispatcher dispatcher, PlatformDispatcherPriority priority, EventHandler handler)
-        {
-            timer = new DispatcherTimer(interval, DispatcherPriority.Background, handler, dispatcher);
-            timer.Stop();
-        }
-
-        public void Start() => timer.Start();
-
-        public void Stop() => timer.Stop();
-
-        public void Dispose() => timer.Stop();
     }
 }

@@ -1,8 +1,10 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): the instrument a task runs
 // (a data recorder, whose state and attribute observers hear of its start, stop, configuration, devices and
 // shutdown), its memento and device list, the name of its task, the notifications it collects while it records, and
-// the view model that documents bind to it (which starts, stops and finalizes it). The instrument supports panels,
-// keeps the devices it is given, counts its saves and output stops, and offers the services it is given. The stand-in Instrument is a device: it raises what its caller gives it.
+// the view model that documents bind to it (its channels are in ChannelViewModels.cs; it starts, stops and finalizes
+// the instrument), whether the user may interact with the instrument. The instrument supports panels, keeps the devices
+// it is given, counts its saves and output stops, and offers the services it is given. The stand-in Instrument is a
+// device: it raises what its caller gives it.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -52,6 +54,8 @@ namespace NationalInstruments.InstrumentFramework
         IStringAttribute Configuration { get; }
 
         IStringAttribute Name { get; }
+        /// <summary>Whether the user may interact with the instrument (a busy device may not).</summary>
+        IBooleanAttribute IsInteractionEnabled { get; }
     }
 
     public interface IDeviceListInformation
@@ -96,6 +100,8 @@ namespace NationalInstruments.InstrumentFramework
 
         bool IsStopped { get; }
 
+        bool IsErrored { get; }
+
         /// <summary>Whether the task saves whether the instrument runs.</summary>
         bool SupportsSavingRunState { get; }
 
@@ -115,6 +121,10 @@ namespace NationalInstruments.InstrumentFramework
 
         void RemoveAttributeObserver(IInstrumentAttributeObserver observer);
 
+        void AddInteractionObserver(IInstrumentInteractionObserver observer);
+
+        void RemoveInteractionObserver(IInstrumentInteractionObserver observer);
+
         void Shutdown();
     }
 
@@ -131,6 +141,27 @@ namespace NationalInstruments.InstrumentFramework
 
         IInstrument Instrument { get; }
 
+        ViewType SupportedViewTypes { get; }
+
+        /// <summary>Whether the channels' graph is hidden.</summary>
+        bool HideGraph { get; }
+
+        /// <summary>The channels shown as cards.</summary>
+        ObservableCollection<ISelectableItemViewModel> SelectableItems { get; }
+
+        /// <summary>The channels shown as table rows.</summary>
+        ObservableCollection<ITableRowViewModel> TableRows { get; }
+
+        void AddFinalizeObserver(IFinalizeViewModelObserver observer);
+
+        void AddStateObserver(IInstrumentStateObserver observer);
+
+        void AddChannelViewModelObserver(IChannelViewModelObserver observer);
+
+        void AddAttributeActionList(IViewModelAttributeActionList actionList);
+
+        void RemoveAttributeActionList(IViewModelAttributeActionList actionList);
+
         bool SupportsCapture { get; }
 
         HideGraphOptions ShouldHideGraph { get; set; }
@@ -141,15 +172,10 @@ namespace NationalInstruments.InstrumentFramework
 
         void StopInstrument();
 
-        void AddFinalizeObserver(IFinalizeViewModelObserver observer);
-
         void FinalizeViewModel();
-    }
 
-    /// <summary>Told when a view model is finalized.</summary>
-    public interface IFinalizeViewModelObserver
-    {
-        void FinalizeViewModel();
+        /// <summary>Selects the channels given, and no others.</summary>
+        void SelectChannels(IEnumerable<IChannelViewModel> channels);
     }
 
     public enum NotificationIdentifier
@@ -199,11 +225,14 @@ namespace NationalInstruments.InstrumentFramework
         private readonly List<IInstrumentStateObserver> stateObservers = new List<IInstrumentStateObserver>();
         private readonly List<IInstrumentAttributeObserver> attributeObservers = new List<IInstrumentAttributeObserver>();
         private readonly List<DeviceIdentificationInformation> devices = new List<DeviceIdentificationInformation>();
+        private readonly List<IInstrumentInteractionObserver> interactionObservers = new List<IInstrumentInteractionObserver>();
 
         public Instrument(string configuration, string deviceList, bool isStopped, bool supportsSavingRunState, double throughput, IEnumerable<DataInformation> dataNamesAndTypes)
         {
             Configuration = AttributeFactory.CreateStringAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied,
                 new HelpSource(this, nameof(Configuration)), configuration);
+            IsInteractionEnabled = AttributeFactory.CreateBooleanAttribute(AttributeAccessBehavior.AlwaysReadWrite, UpdateBehavior.AutomaticallyApplied,
+                new HelpSource(this, nameof(IsInteractionEnabled)), true);
             JsonString = deviceList;
             IsStopped = isStopped;
             SupportsSavingRunState = supportsSavingRunState;
@@ -212,6 +241,10 @@ namespace NationalInstruments.InstrumentFramework
         }
 
         public bool IsStopped { get; private set; }
+
+        public bool IsErrored { get; set; }
+
+        public IBooleanAttribute IsInteractionEnabled { get; }
 
         public bool SupportsSavingRunState { get; }
 
@@ -292,6 +325,17 @@ namespace NationalInstruments.InstrumentFramework
         public void AddAttributeObserver(IInstrumentAttributeObserver observer) => attributeObservers.Add(observer);
 
         public void RemoveAttributeObserver(IInstrumentAttributeObserver observer) => attributeObservers.Remove(observer);
+
+        public void AddInteractionObserver(IInstrumentInteractionObserver observer) => interactionObservers.Add(observer);
+
+        public void RemoveInteractionObserver(IInstrumentInteractionObserver observer) => interactionObservers.Remove(observer);
+
+        /// <summary>Allows or stops the user's interaction with the instrument and tells the interaction observers.</summary>
+        public void EnableInteraction(bool isEnabled)
+        {
+            IsInteractionEnabled.CurrentValue = isEnabled;
+            interactionObservers.ToList().ForEach(o => o.OnInteractionChanged(this, isEnabled));
+        }
 
         public void Start()
         {
