@@ -1,6 +1,6 @@
 // Stands in for the host framework's TestStand integration preferences (ExportTestStandConfigurationPreferences):
 // the default configuration name and whether to launch TestStand after an export, kept in the preference store,
-// and the version of TestStand the host found installed (none unless set).
+// the name format of an export given no name, and the version of TestStand the host found installed (none unless set).
 using System.Collections.Generic;
 using NationalInstruments.Core;
 
@@ -11,6 +11,9 @@ namespace NationalInstruments.InstrumentFramework.TestStandIntegration
         private const string DefaultConfigurationNameKey = "Default Configuration Name";
         private const string LaunchTestStandAfterExportKey = "Launch TestStand After Export";
         private const string DefaultConfigurationNameDefault = "Configuration";
+
+        /// <summary>The name an export gets when none is given, before its keywords are expanded.</summary>
+        public const string DefaultConfigurationNameFormat = "<document> <date> <time>";
 
         public ExportTestStandConfigurationPreferences()
         {

@@ -1,6 +1,6 @@
 // Stands in for the host framework's pin map service (NationalInstruments.InstrumentFramework): whether the active
-// pin map file is valid and the devices (instruments) it names, as the caller sets them; the active one is the
-// service the host exports.
+// pin map file is valid, whether one is active, the devices (instruments) and sites it names, as the caller sets
+// them; the active one is the service the host exports.
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.Composition;
@@ -11,14 +11,24 @@ namespace NationalInstruments.InstrumentFramework
     {
         bool FileIsValid { get; }
 
+        /// <summary>Whether a pin map is active.</summary>
+        bool IsActive { get; }
+
         IEnumerable<string> Devices { get; }
+
+        /// <summary>The sites of the active pin map.</summary>
+        IEnumerable<int> Sites { get; }
     }
 
     public sealed class PinMapService : IPinMapService
     {
         public bool FileIsValid { get; set; }
 
+        public bool IsActive { get; set; }
+
         public IEnumerable<string> Devices { get; set; } = Enumerable.Empty<string>();
+
+        public IEnumerable<int> Sites { get; set; } = Enumerable.Empty<int>();
     }
 
     public static class PinMapServiceHelpers
