@@ -89,7 +89,7 @@ namespace Host
 
         /// <summary>
         /// The plug-in's types that load here and whose members MEF can read: under Mono the WPF ones do not (nor do
-        /// members that name a WPF type, such as a method taking WPF input bindings).
+        /// members that name a WPF type, such as a method taking WPF input bindings or a field holding a WPF element).
         /// </summary>
         private static Type[] LoadableTypes(Assembly assembly)
         {
@@ -110,10 +110,10 @@ namespace Host
             try
             {
                 type.GetMembers(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-                    .ToList().ForEach(m => m.IsDefined(typeof(ExportAttribute), false));
+                    .ToList().ForEach(m => { m.IsDefined(typeof(ExportAttribute), false); (m as FieldInfo)?.FieldType.ToString(); });
                 return true;
             }
-            catch (FileNotFoundException)
+            catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
             {
                 return false;
             }

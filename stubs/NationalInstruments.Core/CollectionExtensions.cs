@@ -1,6 +1,8 @@
 // Stands in for the host framework's collection extensions (NationalInstruments.Core): AddRange on any
-// collection.
+// collection, whether a sequence has more than a given number of items, and the index of an item in a read-only
+// list (-1 when it is not there).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace NationalInstruments.Core
 {
@@ -12,6 +14,20 @@ namespace NationalInstruments.Core
             {
                 collection.Add(item);
             }
+        }
+
+        public static bool HasMoreThan<T>(this IEnumerable<T> items, int count) => items.Skip(count).Any();
+
+        public static int IndexOf<T>(this IReadOnlyList<T> list, T item)
+        {
+            for (var i = 0; i < list.Count; i++)
+            {
+                if (EqualityComparer<T>.Default.Equals(list[i], item))
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
     }
 }

@@ -6,5 +6,8 @@ namespace NationalInstruments.FeatureToggles
     {
         /// <summary>Each project has its own pin map ("TaskPanels.PerProjectPinMap").</summary>
         public static bool IsPerProjectPinMapEnabled { get; set; }
+
+        /// <summary>The instrument picker groups its items as measurements, instruments, remote instruments and add-ons.</summary>
+        public static bool IsImprovedEditLayoutGroupingEnabled { get; set; }
     }
 }

@@ -4,5 +4,16 @@ namespace NationalInstruments.InstrumentFramework.Resources
     public static class Strings
     {
         public static string ExportTestStandConfigurationFile => "Export TestStand Configuration File";
+
+        /// <summary>The plug-in type of the providers of measurement panels.</summary>
+        public static string MeasurementPluginProviderName => "Measurement";
+
+        public static string Sites => "Sites ";
+
+        public static string SystemPinSite => "System";
+
+        public static string ItemSeparator => ", ";
+
+        public static string RemotePanelNameWithSuffix => "{0} (Remote)";
     }
 }

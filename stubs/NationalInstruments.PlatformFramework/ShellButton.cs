@@ -2,3 +2,7 @@
 using System.Runtime.CompilerServices;
 
 [assembly: TypeForwardedTo(typeof(NationalInstruments.Controls.Shell.ShellButton))]
+[assembly: TypeForwardedTo(typeof(NationalInstruments.Controls.Shell.SearchBox))]
+[assembly: TypeForwardedTo(typeof(NationalInstruments.Controls.Shell.ShellExpander))]
+[assembly: TypeForwardedTo(typeof(NationalInstruments.Controls.Shell.ShellComboBox))]
+[assembly: TypeForwardedTo(typeof(NationalInstruments.Controls.Shell.ShellToggleButton))]

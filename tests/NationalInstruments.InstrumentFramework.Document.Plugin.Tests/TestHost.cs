@@ -26,16 +26,16 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             return new CompositionHost(new TypeCatalog(types.Where(MembersLoad).Concat(hostParts)));
         }
 
-        /// <summary>Whether MEF can read the type's members: under Mono not those that name a WPF type.</summary>
+        /// <summary>Whether MEF can read the type's members: under Mono not those that name a WPF type (nor those of a type that holds one).</summary>
         private static bool MembersLoad(Type type)
         {
             try
             {
                 type.GetMembers(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-                    .ToList().ForEach(m => m.IsDefined(typeof(ExportAttribute), false));
+                    .ToList().ForEach(m => { m.IsDefined(typeof(ExportAttribute), false); (m as FieldInfo)?.FieldType.ToString(); });
                 return true;
             }
-            catch (FileNotFoundException)
+            catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)
             {
                 return false;
             }

@@ -1,7 +1,8 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): the instrument manager that
 // creates the instrument of a task through the driver factory of its instrument and driver and tells the caller how
-// that went; what a driver factory needs to create an instrument; the devices an instrument runs on and the unified
-// device manager whose observers hear of devices found; the pin map service and usage logger handed to an instrument;
+// that went; what a driver factory needs to create an instrument; the devices an instrument runs on (the unified
+// device manager, the devices it finds and the pin map service are in NationalInstruments.InstrumentFramework.Controls,
+// beside the device servers); the usage logger handed to an instrument;
 // (NationalInstruments.Core) the base
 // of the host's disposable parts, the service query, and the work sequencer and poll timer an instrument runs on.
 using System;
@@ -25,7 +26,7 @@ namespace NationalInstruments.InstrumentFramework
         void OnCreateInstrumentError(IInstrumentManager manager);
     }
 
-    public sealed class InstrumentFactoryInformation
+    public sealed partial class InstrumentFactoryInformation
     {
         public bool EnableUsageLogger { get; set; }
     }
@@ -74,7 +75,7 @@ namespace NationalInstruments.InstrumentFramework
         public ITask Task { get; }
     }
 
-    public interface IInstrumentManager
+    public partial interface IInstrumentManager
     {
         /// <summary>The soft front panel types (instrument names) that instruments can be created for.</summary>
         IEnumerable<string> GetSupportedSfpTypes();
@@ -89,7 +90,7 @@ namespace NationalInstruments.InstrumentFramework
     /// Creates instruments through the driver factories it imports (the first of the instrument and driver that creates
     /// one); keeps the factory information it is given.
     /// </summary>
-    public sealed class InstrumentManager : IInstrumentManager
+    public sealed partial class InstrumentManager : IInstrumentManager
     {
         [ImportMany]
         public IEnumerable<Lazy<IDriverFactory, IDriverFactoryInformation>> DriverFactories { get; set; } = Enumerable.Empty<Lazy<IDriverFactory, IDriverFactoryInformation>>();
@@ -143,12 +144,6 @@ namespace NationalInstruments.InstrumentFramework
         public string NewName { get; }
     }
 
-    /// <summary>A device found by discovery.</summary>
-    public interface IDeviceDescriptor
-    {
-        IDeviceCreationInformation FirstDeviceCreationInformation { get; }
-    }
-
     /// <summary>The devices an instrument runs on.</summary>
     public interface IDeviceManager
     {
@@ -172,34 +167,6 @@ namespace NationalInstruments.InstrumentFramework
         public void RemoveDevices(IEnumerable<IDeviceCreationInformation> devices) => devices.ToList().ForEach(d => DeviceNames.Remove(d.DeviceName));
     }
 
-    public interface IUnifiedDeviceDiscoveryObserver
-    {
-        void OnAddDevices(IReadOnlyList<IDeviceDescriptor> addedDevices);
-
-        void OnRenameDevices(IReadOnlyList<IDeviceDescriptor> renamedDevices, IReadOnlyList<string> originalNames, IReadOnlyList<string> newNames);
-
-        void OnRemoveDevices(IReadOnlyList<IDeviceDescriptor> removedDevices);
-
-        void OnUpdateDevices(IReadOnlyList<IDeviceDescriptor> updatedDevices);
-    }
-
-    /// <summary>The devices discovered, told to its observers.</summary>
-    public class UnifiedDeviceManager
-    {
-        private readonly List<IUnifiedDeviceDiscoveryObserver> observers = new List<IUnifiedDeviceDiscoveryObserver>();
-
-        public IReadOnlyList<IUnifiedDeviceDiscoveryObserver> Observers => observers;
-
-        public void AddObserver(IUnifiedDeviceDiscoveryObserver observer) => observers.Add(observer);
-
-        public void RemoveObserver(IUnifiedDeviceDiscoveryObserver observer) => observers.Remove(observer);
-    }
-
-    /// <summary>The pin map a task's instrument is handed.</summary>
-    public interface IPinMapService
-    {
-    }
-
     /// <summary>Logs the use of an instrument.</summary>
     public interface ICeipLogger
     {
@@ -211,6 +178,9 @@ namespace NationalInstruments.InstrumentFramework
         {
             InstrumentName = instrumentName;
         }
+
+        /// <summary>Gets the logger of the unified tasks' usage.</summary>
+        public static UnifiedTaskUsageLogger UnifiedTaskUsageLoggerInstance { get; } = new UnifiedTaskUsageLogger();
 
         public string InstrumentName { get; }
     }

@@ -269,10 +269,10 @@ namespace NationalInstruments.SourceModel.Persistence
         {
             try
             {
-                type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly).ToList().ForEach(m => m.IsDefined(typeof(Attribute), false));
+                type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly).ToList().ForEach(m => m.GetCustomAttributes(typeof(Attribute), false));
                 return true;
             }
-            catch (System.IO.FileNotFoundException)
+            catch (Exception e) when (e is System.IO.FileNotFoundException || e is TypeLoadException)
             {
                 return false;
             }

@@ -1,0 +1,34 @@
+// Stands in for the host shell's popup menus (NationalInstruments.Shell): a menu item that runs its command with a
+// command parameter that may be checked, and that shows as checked when asked to highlight a checked parameter.
+using System.Windows.Controls;
+using NationalInstruments.Composition;
+
+namespace NationalInstruments.Shell
+{
+    public sealed class CheckableCommandParameter : ICommandParameter
+    {
+        public object Parameter { get; set; }
+
+        public bool IsChecked { get; set; }
+
+        public ICompositionHost Host { get; set; }
+
+        public DocumentEditSite EditSite { get; set; }
+    }
+
+    public class PopupMenuItem : MenuItem
+    {
+        private bool _highlightCheckedStyle;
+
+        /// <summary>Gets or sets a value indicating whether the item shows as checked when its parameter is checked.</summary>
+        public bool HighlightCheckedStyle
+        {
+            get => _highlightCheckedStyle;
+            set
+            {
+                _highlightCheckedStyle = value;
+                IsChecked = value && CommandParameter is CheckableCommandParameter { IsChecked: true };
+            }
+        }
+    }
+}
