@@ -38,6 +38,12 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public ulong ProductIdentifier => DeviceLayoutInformation.ProductIdentifier;
 
         /// <summary>
+        /// Gets a value indicating whether the device is the master of the devices its panel takes in; the picker lists
+        /// masters first.
+        /// </summary>
+        public bool IsMaster => ExpansionSupport == ExpansionSupportType.Master;
+
+        /// <summary>
         /// Gets the device slot number.
         /// </summary>
         public int Index => DeviceLayoutInformation.Index;

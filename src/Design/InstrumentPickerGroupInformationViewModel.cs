@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Data;
+using NationalInstruments.Core;
 using NationalInstruments.InstrumentFramework.Document.Resources;
 
 namespace NationalInstruments.InstrumentFramework.Document.Design
@@ -19,10 +20,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 Source = DiscoveredItems
             };
 
-            // Items are sorted by Description before ServerName, while the grouping below is by
-            // ServerName then Description.
+            // Items are sorted by DisplayName before ServerName, while the grouping below is by
+            // ServerName then DisplayName.
             ItemsCollection.SortDescriptions.AddRange(SortingRules);
-            // Nested grouping puts server groups at the outer level and description groups inside
+            // Nested grouping puts server groups at the outer level and display name groups inside
             // them, which is the structure the view searches when it shows server tooltips.
             ItemsCollection.GroupDescriptions.AddRange(GroupingRules);
             // The shared filter handler is attached to every group, so one search filter covers
@@ -57,7 +58,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private static IEnumerable<GroupDescription> GroupingRules { get; } = new GroupDescription[]
         {
             new NationalInstruments.Design.GroupDefinition(nameof(PickerLayoutInformationViewModel.ServerName)),
-            new NationalInstruments.Design.GroupDefinition(nameof(PickerLayoutInformationViewModel.Description))
+            new NationalInstruments.Design.GroupDefinition(nameof(PickerLayoutInformationViewModel.DisplayName))
         };
 
         /// <summary>
@@ -65,7 +66,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         private static IEnumerable<SortDescription> SortingRules { get; } = new SortDescription[]
         {
-            new SortDescription(nameof(PickerLayoutInformationViewModel.Description), ListSortDirection.Ascending),
+            new SortDescription(nameof(PickerLayoutInformationViewModel.DisplayName), ListSortDirection.Ascending),
             new SortDescription(nameof(PickerLayoutInformationViewModel.ServerName), ListSortDirection.Ascending),
         };
     }

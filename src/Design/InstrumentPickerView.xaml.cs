@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.ComponentModel;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using NationalInstruments.Controls.Shell;
 using NationalInstruments.Core;
 using NationalInstruments.Design;
@@ -19,7 +20,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
     /// </summary>
     public partial class InstrumentPickerView : BaseWindow
     {
-        private readonly InstrumentPickerViewModel _instrumentPickerViewModel;
+        private readonly OldInstrumentPickerViewModel _instrumentPickerViewModel;
 
         // This control instance is lazily created because it will make the entire dialog take an
         // extra second or so to open, even if the user never opens the Add Remote Connection panel.
@@ -29,7 +30,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// Constructor for InstrumentPickerView.
         /// </summary>
         /// <param name="instrumentPickerViewModel">The view model for the view.</param>
-        public InstrumentPickerView(InstrumentPickerViewModel instrumentPickerViewModel)
+        public InstrumentPickerView(OldInstrumentPickerViewModel instrumentPickerViewModel)
         {
             InitializeComponent();
             _instrumentPickerViewModel = instrumentPickerViewModel;
@@ -140,7 +141,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         private void ViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(InstrumentPickerViewModel.ServerTooltip))
+            if (e.PropertyName == nameof(OldInstrumentPickerViewModel.ServerTooltip))
             {
                 // Fires only when the view model raises a change for ServerTooltip; a null or
                 // empty tooltip is ignored.

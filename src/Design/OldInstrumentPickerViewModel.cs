@@ -7,19 +7,18 @@ using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Document.Plugins;
 using NationalInstruments.InstrumentFramework.Document.Resources;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
-using NationalInstruments.InstrumentFramework.Internal;
-using NationalInstruments.InstrumentFramework.Internal.Diagnostics;
 using NationalInstruments.InstrumentFramework.Plugins;
-using NationalInstruments.PinMapFramework.PinMapEditor;
 using NationalInstruments.Restricted.Shell;
 using NationalInstruments.Shell;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -44,6 +43,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private readonly HashSet<PickerLayoutInformationViewModel> _assignedItems;
         private readonly IPinMapService _pinMapService;
         private readonly IGrpcDeviceServerManager _serverManager;
+        private readonly InstrumentPickerDiscoveredItems _discoveredItemGroups;
 
         private DebuggableDevicesChangeWatcher _debuggableDevicesChangeWatcher;
         /// <summary>
@@ -171,6 +171,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 NotifyPropertyChanged(nameof(IsFilterSelected));
                 NotifyPropertyChanged(nameof(FilterItemsSource));
                 ItemsCollectionViewSource?.View.Refresh();
+                _discoveredItemGroups.RefreshItemsCollections();
                 CeipLogger.UnifiedTaskUsageLoggerInstance.LogInstrumentPickerSearchAndFilter(_searchText, _selectedLayoutPanelType.Name, true);
             }
         }
@@ -193,6 +194,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 _searchText = value;
                 NotifyPropertyChanged(nameof(SearchText));
                 ItemsCollectionViewSource?.View.Refresh();
+                _discoveredItemGroups.RefreshItemsCollections();
                 CeipLogger.UnifiedTaskUsageLoggerInstance.LogInstrumentPickerSearchAndFilter(_searchText, _selectedLayoutPanelType.Name, false);
             }
         }
@@ -201,6 +203,12 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// The collection view source of picker's discovered items (grouped off LayoutTypeName).
         /// </summary>
         public CollectionViewSource ItemsCollectionViewSource { get; private set; }
+
+        /// <summary>
+        /// The discovered items as the new picker shows them: their outer groups (measurements, instruments, remote
+        /// instruments, add-ons), grouped by name, each holding its items grouped by server and name.
+        /// </summary>
+        public ICollectionView DiscoveredItemsView { get; private set; }
 
         /// <summary>
         /// The visibility of this control.
@@ -213,15 +221,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private static readonly PickerLayoutPanelTypeViewModel _showAllDiscoveredPanels = new PickerLayoutPanelTypeViewModel();
         /// <summary>
         /// Each well-known filter gets its own priority near Int32.MaxValue (MaxValue - 1 down to
-        /// MaxValue - 4). Per-instrument types use 1, so these sort apart from them.
+        /// MaxValue - 4) and no indentation. Per-instrument types use 1, so these sort apart from them.
         /// </summary>
-        private static readonly PickerLayoutPanelTypeViewModel _showAllInstrumentPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllInstrumentPanels, Int32.MaxValue - 1, Int32.MaxValue - 1);
-        private static readonly PickerLayoutPanelTypeViewModel _showAllMeasurementPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllMeasurementPanels, Int32.MaxValue - 2, Int32.MaxValue - 2);
-        private static readonly PickerLayoutPanelTypeViewModel _showAllAddOnPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllAddOnPanels, Int32.MaxValue - 3, Int32.MaxValue - 3);
-        private static readonly PickerLayoutPanelTypeViewModel _showAllRemoteServerPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllRemoteServerPanels, Int32.MaxValue - 4, Int32.MaxValue - 4);
+        private static readonly PickerLayoutPanelTypeViewModel _showAllInstrumentPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllInstrumentPanels, Int32.MaxValue - 1);
+        private static readonly PickerLayoutPanelTypeViewModel _showAllMeasurementPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllMeasurementPanels, Int32.MaxValue - 2);
+        private static readonly PickerLayoutPanelTypeViewModel _showAllAddOnPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllAddOnPanels, Int32.MaxValue - 3);
+        private static readonly PickerLayoutPanelTypeViewModel _showAllRemoteServerPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllRemoteServerPanels, Int32.MaxValue - 4);
         /// <summary>
         /// Items sort by priority first, then master devices before others, then group, panel type,
-        /// slot, nickname and name. The grouping rules below follow the same keys in order.
+        /// slot, display name and name. The grouping rules below follow the same keys in order.
         /// </summary>
         private static readonly IEnumerable<SortDescription> _discoveredItemsSortingRules = new[]
         {
@@ -229,8 +237,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             new SortDescription(nameof(DeviceLayoutInformationViewModel.IsMaster),ListSortDirection.Descending),
             new SortDescription(nameof(PickerLayoutInformationViewModel.ParentOrGroupNameUpperCase), ListSortDirection.Ascending),
             new SortDescription(nameof(PickerLayoutInformationViewModel.PanelTypeDisplayUpperCase), ListSortDirection.Ascending),
-            new SortDescription(nameof(PickerLayoutInformationViewModel.DeviceSlot), ListSortDirection.Ascending),
-            new SortDescription(nameof(PickerLayoutInformationViewModel.NickName), ListSortDirection.Ascending),
+            new SortDescription(nameof(PickerLayoutInformationViewModel.IdentificationNumber), ListSortDirection.Ascending),
+            new SortDescription(nameof(PickerLayoutInformationViewModel.DisplayName), ListSortDirection.Ascending),
             new SortDescription(nameof(PickerLayoutInformationViewModel.Name), ListSortDirection.Ascending),
         };
         private static readonly IEnumerable<GroupDescription> _discoveredItemsGroupingRules = new[]
@@ -239,7 +247,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.Priority)),
             new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.ParentOrGroupNameUpperCase)),
             new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.PanelTypeDisplayUpperCase)),
-            new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.DeviceSlot))
+            new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.DisplayIdentificationNumber))
         };
 
         /// <summary>
@@ -271,6 +279,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         {
             _prototypeContainerInformations = new List<PickerContainerLayoutInformationViewModel>();
             DiscoveredItems = new ObservableCollection<PickerLayoutInformationViewModel>();
+            _discoveredItemGroups = new InstrumentPickerDiscoveredItems(FilterPickerLayoutInformation);
+            DiscoveredItems.CollectionChanged += UpdateDiscoveredItemGroups;
             _pickerContainerLayoutInformationViewModels = new List<PickerContainerLayoutInformationViewModel>();
             _assignedItems = new HashSet<PickerLayoutInformationViewModel>();
             _pickerLayoutBuilder = new PickerLayoutBuilder(this);
@@ -296,6 +306,11 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             ItemsCollectionViewSource.SortDescriptions.AddRange(_discoveredItemsSortingRules);
             ItemsCollectionViewSource.GroupDescriptions.AddRange(_discoveredItemsGroupingRules);
             ItemsCollectionViewSource.Filter += FilterPickerLayoutInformation;
+            DiscoveredItemsView = new CollectionViewSource
+            {
+                Source = _discoveredItemGroups.Groups,
+                GroupDescriptions = { new PropertyGroupDescription(nameof(InstrumentPickerGroupInformationViewModel.GroupName)) }
+            }.View;
             UpdateDiscoveredItems();
             // Only update the viewmodel after the UpdateDiscoveredItems to avoid a refresh
             SelectedLayoutPanelType = DiscoveredLayoutPanelTypes.FirstOrDefault(panelType => panelType.Name == selectedPanelTypeName) ?? _showAllDiscoveredPanels;
@@ -366,8 +381,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public void AssignItemToContainer(PickerLayoutInformation itemToAssign, ContainerLayoutInformation containerToAssignTo)
         {
             // When assigning to the container that is already the parent of this item (a no-op), return early
-            // otherwise we'll delete it from the model.
-            if (itemToAssign.Parent == containerToAssignTo)
+            // otherwise we'll delete it from the model. A cleared selection (no container) leaves the item as it is.
+            if (containerToAssignTo == null || itemToAssign.Parent == containerToAssignTo)
             {
                 return;
             }
@@ -1155,8 +1170,27 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         {
             RefreshDiscoveredLayoutPanelTypes();
             ItemsCollectionViewSource?.View.Refresh();
+            _discoveredItemGroups.RefreshItemsCollections();
             NotifyPropertyChanged(nameof(ItemVisible));
             NotifyPropertyChanged(nameof(FilterItemsSource));
+        }
+
+        /// <summary>
+        /// Keeps the new picker's groups holding the discovered items.
+        /// </summary>
+        private void UpdateDiscoveredItemGroups(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                _discoveredItemGroups.Clear();
+                return;
+            }
+
+            foreach (var removedItem in e.OldItems?.Cast<PickerLayoutInformationViewModel>() ?? Enumerable.Empty<PickerLayoutInformationViewModel>())
+            {
+                _discoveredItemGroups.Remove(removedItem);
+            }
+            _discoveredItemGroups.AddRange(e.NewItems?.Cast<PickerLayoutInformationViewModel>() ?? Enumerable.Empty<PickerLayoutInformationViewModel>());
         }
 
         private void RefreshDiscoveredLayoutPanelTypes()

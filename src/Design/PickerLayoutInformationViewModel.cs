@@ -119,6 +119,16 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public string PanelTypeDisplay
             => !String.IsNullOrEmpty(SpecializedModelInformation.DisplayCategory) ? SpecializedModelInformation.DisplayCategory : PanelType;
 
+        /// <summary>
+        /// Gets the upper case version of the panel type display, which the picker sorts and groups by.
+        /// </summary>
+        public string PanelTypeDisplayUpperCase => PanelTypeDisplay?.ToUpperInvariant();
+
+        /// <summary>
+        /// Gets the name of the remote server the item is on; empty for an item of this machine.
+        /// </summary>
+        public string ServerName => IsRemote ? PickerLayoutInformation.Server.DisplayName : string.Empty;
+
 
         /// <summary>
         /// Gets or sets the expansion support of the layout item.

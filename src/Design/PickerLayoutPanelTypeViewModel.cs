@@ -28,6 +28,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         #region Construction
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="PickerLayoutPanelTypeViewModel"/> class: the filter that shows all
+        /// discovered panels.
+        /// </summary>
+        public PickerLayoutPanelTypeViewModel()
+            : this(Resources.Strings.ShowAllDiscoveredPanels, ShowAllDiscoveredPanelsPriorityGroup)
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="PickerLayoutPanelTypeViewModel"/> class with the given name, number,
         /// and indentation group.
         /// </summary>

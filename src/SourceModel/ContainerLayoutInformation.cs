@@ -20,6 +20,11 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         public ContainerLayoutInformation()
         { }
 
+        public ContainerLayoutInformation(string name)
+        {
+            Name = name;
+        }
+
         public ContainerLayoutInformation(string name, string modelDefinitionType, string type)
         {
             Name = name;

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 {
     /// <summary>
@@ -5,12 +8,69 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     /// </summary>
     public class DeviceLayoutInformation : PickerLayoutInformation
     {
+        private readonly IPinMapService _pinMapService;
+
+        /// <summary>
+        /// Initializes the panel of <paramref name="deviceDescriptor"/> of <paramref name="modelDefinitionType"/>: named after
+        /// the device, in its chassis slot, of the panel type, presentations and model the device gives that type; its
+        /// pin sites come from <paramref name="pinMapService"/>.
+        /// </summary>
+        public DeviceLayoutInformation(IDeviceDescriptor deviceDescriptor, string modelDefinitionType, IPinMapService pinMapService)
+            : base(null, deviceDescriptor.ChassisOrParentName, deviceDescriptor.DeviceName, deviceDescriptor.ChassisOrParentSlot, modelDefinitionType,
+                  null, null, deviceDescriptor.SpecializedSfpForSfpType(modelDefinitionType), deviceDescriptor.Server)
+        {
+            _pinMapService = pinMapService;
+            PanelType = deviceDescriptor.SfpNameForSfpType(modelDefinitionType);
+            DeviceFilterCategory = PanelType;
+            SupportedPresentations = deviceDescriptor.PresentationsForSfpType(modelDefinitionType);
+            ExpansionSupport = deviceDescriptor.SupportsExpansionForSfpType(modelDefinitionType);
+            Model = deviceDescriptor.ProductName;
+            ProductIdentifier = deviceDescriptor.ProductIdentifier;
+        }
+
         /// <summary>
         /// Initializes a copy of <paramref name="clone"/> in the container <paramref name="clonedParent"/>.
         /// </summary>
         public DeviceLayoutInformation(DeviceLayoutInformation clone, ContainerLayoutInformation clonedParent)
             : base(clone, clonedParent)
         {
+            _pinMapService = clone._pinMapService;
+            DeviceFilterCategory = clone.DeviceFilterCategory;
+            Model = clone.Model;
+            ProductIdentifier = clone.ProductIdentifier;
+            HasExternalSession = clone.HasExternalSession;
+        }
+
+        public string Model { get; }
+
+        public ulong ProductIdentifier { get; }
+
+        /// <summary>
+        /// Gets the kind of instrument the picker filters the device under: the name of its panel.
+        /// </summary>
+        public string DeviceFilterCategory { get; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether a debugging session uses the device.
+        /// </summary>
+        public bool HasExternalSession { get; set; }
+
+        /// <summary>
+        /// Gets the sites of the active pin map's connections on the device; none for a device read from JSON.
+        /// </summary>
+        public IEnumerable<int> PinSites => _pinMapService?.GetSitesOfDevice(Name) ?? Enumerable.Empty<int>();
+
+        /// <summary>
+        /// Gets a value indicating whether this is the panel of the device of that name, chassis, slot and server, of that
+        /// model definition type; a device read from JSON is on this machine's server.
+        /// </summary>
+        public bool IsEquivalent(string chassisOrParentName, string deviceName, ulong chassisOrParentSlot, string modelDefinitionType, GrpcDeviceServerIdentifier server)
+        {
+            return ParentOrGroupName == chassisOrParentName
+                && Name == deviceName
+                && IdentificationNumber == chassisOrParentSlot
+                && ModelDefinitionType == modelDefinitionType
+                && (Server ?? GrpcDeviceServerIdentifier.Default) == server;
         }
     }
 }

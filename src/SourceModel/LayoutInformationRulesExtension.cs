@@ -13,13 +13,13 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         private const int MaxAllowedSmallPanelsLimit = 4;
 
         /// <summary>
-        /// Only Large and Standard have limits; any other presentation value throws
+        /// Only Large and Small have limits; any other presentation value throws
         /// KeyNotFoundException when looked up.
         /// </summary>
         private readonly static IDictionary<PanelPresentation, int> _limitsBasedOnPanelPresentations = new Dictionary<PanelPresentation, int>
         {
             { PanelPresentation.Large, MaxAllowedLargePanelsLimit },
-            { PanelPresentation.Standard, MaxAllowedSmallPanelsLimit },
+            { PanelPresentation.Small, MaxAllowedSmallPanelsLimit },
         };
 
         /// <summary>

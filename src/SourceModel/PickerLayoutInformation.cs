@@ -1,3 +1,5 @@
+using NationalInstruments.InstrumentFramework.Document.Plugins;
+using NationalInstruments.InstrumentFramework.Plugins;
 using Newtonsoft.Json.Linq;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
@@ -21,6 +23,24 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         }
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="PickerLayoutInformation"/> class: a panel the instrument picker offers.
+        /// </summary>
+        public PickerLayoutInformation(string displayName, string parentOrGroupName, string name, ulong identificationNumber, string modelDefinitionType,
+            IPanelPluginInitializer panelInitializer, string panelConfiguration, SpecializedModelInformation specializedModelInformation = default,
+            GrpcDeviceServerIdentifier server = null)
+        {
+            DisplayName = displayName;
+            _parentOrGroupName = parentOrGroupName;
+            Name = name;
+            _identificationNumber = identificationNumber;
+            _modelDefinitionType = modelDefinitionType;
+            PanelInitializer = panelInitializer;
+            PanelConfiguration = panelConfiguration;
+            SpecializedModelInformation = specializedModelInformation;
+            Server = server;
+        }
+
+        /// <summary>
         /// Initializes a copy of <paramref name="clone"/> in the container <paramref name="clonedParent"/>.
         /// </summary>
         public PickerLayoutInformation(PickerLayoutInformation clone, ContainerLayoutInformation clonedParent)
@@ -31,6 +51,13 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             _identificationNumber = clone._identificationNumber;
             _panelType = clone._panelType;
             LayoutAssignmentState = clone.LayoutAssignmentState;
+            DisplayName = clone.DisplayName;
+            PanelInitializer = clone.PanelInitializer;
+            PanelConfiguration = clone.PanelConfiguration;
+            SpecializedModelInformation = clone.SpecializedModelInformation;
+            ExpansionSupport = clone.ExpansionSupport;
+            SupportedPresentations = clone.SupportedPresentations;
+            Server = clone.Server;
         }
 
         public string ModelDefinitionType => _modelDefinitionType;
@@ -54,9 +81,53 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         }
 
         /// <summary>
+        /// Gets or sets the name the picker shows; the name when empty.
+        /// </summary>
+        public string DisplayName { get; set; }
+
+        /// <summary>
+        /// Gets or sets what initializes the panel created for this item.
+        /// </summary>
+        public IPanelPluginInitializer PanelInitializer { get; set; }
+
+        /// <summary>
+        /// Gets or sets the configuration the new panel is initialized with.
+        /// </summary>
+        public string PanelConfiguration { get; set; }
+
+        public SpecializedModelInformation SpecializedModelInformation { get; set; }
+
+        public ExpansionSupportType ExpansionSupport { get; set; }
+
+        /// <summary>
+        /// Gets or sets the presentations the panel supports, as flags.
+        /// </summary>
+        public PanelPresentation SupportedPresentations { get; set; }
+
+        /// <summary>
+        /// Gets or sets the device server the item is on; null for a panel of no device.
+        /// </summary>
+        public GrpcDeviceServerIdentifier Server { get; set; }
+
+        /// <summary>
+        /// Gets a value indicating whether the item is on a server other than this machine's.
+        /// </summary>
+        public bool IsRemote => Server?.IsRemote ?? false;
+
+        /// <summary>
         /// Gets or sets the assignment state; a panel read from JSON has none yet (Unknown), the picker takes it as assigned.
         /// </summary>
         public LayoutAssignmentState LayoutAssignmentState { get; set; } = LayoutAssignmentState.Unknown;
+
+        /// <summary>
+        /// Gets a value indicating whether the item can go into <paramref name="containerLayoutInformation"/>: a container of
+        /// its model definition type, in a presentation the item supports.
+        /// </summary>
+        public bool IsCompatible(ContainerLayoutInformation containerLayoutInformation)
+        {
+            return containerLayoutInformation.ModelDefinitionType == ModelDefinitionType
+                && SupportedPresentations.HasFlag(containerLayoutInformation.PanelPresentation);
+        }
 
         /// <inheritdoc />
         public override bool IsEquivalent(ILayoutInformationComponent modifiedComponent)

@@ -312,12 +312,12 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			return instrumentPickerViewModel;
 		}
 		
-		internal static async Task<InstrumentPickerViewModel> CreateInstrumentPickerViewModelWithBusyDialogAsync(
+		internal static async Task<OldInstrumentPickerViewModel> CreateInstrumentPickerViewModelWithBusyDialogAsync(
 			ICompositionHost host,
 			UnifiedTaskLayoutInformation unifiedTaskLayoutInformation,
 			string selectedPanelTypeName = null)
 		{
-			InstrumentPickerViewModel instrumentPickerViewModel = null;
+			OldInstrumentPickerViewModel instrumentPickerViewModel = null;
 			// Same pattern as the old picker; the view model stays null if the activity never
 			// completes.
 			var activity = new BasicAsyncFuncActivity(
@@ -330,7 +330,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 				},
 				async () =>
 				{
-					instrumentPickerViewModel = await InstrumentPickerViewModel.CreateAsync(
+					instrumentPickerViewModel = await OldInstrumentPickerViewModel.CreateAsync(
 						host,
 						unifiedTaskLayoutInformation,
 						selectedPanelTypeName);

@@ -1,7 +1,7 @@
 // Stands in for the host shell's commands (NationalInstruments.Shell): a command runs its delegate with the command
 // parameter, the composition host and the edit site the parameter carries; the create-new command also keeps
 // the document type it creates. Push-command content adds commands to the menus through a presentation context. The
-// edit site names the active document; a command may have a shortcut.
+// edit site names the active document (the one the host exports is the one guessed); a command may have a shortcut.
 using System;
 using System.ComponentModel.Composition;
 using System.Windows.Input;
@@ -29,6 +29,9 @@ namespace NationalInstruments.Shell
     {
         /// <summary>The document being edited, the one the shell's commands act on.</summary>
         public Document ActiveDocument { get; set; }
+
+        /// <summary>The edit site the host exports, if any.</summary>
+        public static DocumentEditSite GuessEditSite(ICompositionHost host) => host.GetSharedExportedValue<DocumentEditSite>();
     }
 
     public enum EditDocumentInfo

@@ -92,11 +92,11 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         }
 
         [Fact]
-        public void TheLayoutHoldsOneLargePanelAndFourStandardPanels()
+        public void TheLayoutHoldsOneLargePanelAndFourSmallPanels()
         {
             var layout = new UnifiedTaskLayoutInformation();
             var large = Section(layout, PanelPresentation.Large);
-            var small = Section(layout, PanelPresentation.Standard);
+            var small = Section(layout, PanelPresentation.Small);
 
             Assert.False(layout.HasReachedMaxAllowedPanelsLimit(PanelPresentation.Large));
             large.AddNewContainerInColumn(Scope, "Oscilloscope");

@@ -1,8 +1,8 @@
 // Stands in for the host's instrument plug-in framework (NationalInstruments.InstrumentFramework.Plugins): how a
 // panel is presented. Default (zero) means it is not yet known, and in a layout "as the parent presents it"; the
 // other values are flags, so a panel's supported presentations combine them. The plug-in's code uses the large and
-// small panel under two names each (a layout section made as LargePanel is found again as Large; the small-panel
-// limit is kept under Standard and asked for as Small), so those names share a value.
+// small panel under two names each (a layout section made as LargePanel is found again as Large, one made as
+// SmallPanelWide as Small), so those names share a value.
 using System;
 
 namespace NationalInstruments.InstrumentFramework.Plugins
@@ -15,7 +15,6 @@ namespace NationalInstruments.InstrumentFramework.Plugins
         LargePanel = Large,
         Small = 2,
         SmallPanelWide = Small,
-        Standard = Small,
         Floating = 4,
         FullWidth = 8,
         Tab = 16,

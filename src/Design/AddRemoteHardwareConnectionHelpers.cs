@@ -1,0 +1,31 @@
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+
+namespace NationalInstruments.InstrumentFramework.Document.Design
+{
+    /// <summary>
+    /// Helpers of the instrument pickers' remote connections.
+    /// </summary>
+    internal static class AddRemoteHardwareConnectionHelpers
+    {
+        private const int TooltipDurationInMilliseconds = 3000;
+
+        /// <summary>
+        /// Shows <paramref name="tooltip"/> under <paramref name="target"/> for a few seconds.
+        /// </summary>
+        public static async Task DisplayTooltipAsync(FrameworkElement target, string tooltip)
+        {
+            var toolTip = new ToolTip
+            {
+                Content = tooltip,
+                PlacementTarget = target,
+                Placement = PlacementMode.Bottom,
+                IsOpen = true
+            };
+            await Task.Delay(TooltipDurationInMilliseconds);
+            toolTip.IsOpen = false;
+        }
+    }
+}
