@@ -8,6 +8,7 @@ using NationalInstruments.InstrumentFramework.Document.Plugins;
 using NationalInstruments.InstrumentFramework.Document.Resources;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.InstrumentFramework.Plugins;
+using NationalInstruments.MocCommon;
 using NationalInstruments.Restricted.Shell;
 using NationalInstruments.Shell;
 using System;

@@ -1,24 +1,27 @@
 using System.Collections.Generic;
 using System.Linq;
+using NationalInstruments.InstrumentFramework.Document.Plugins;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 {
     /// <summary>
-    /// A panel of a unified task's layout that stands for a hardware device.
+    /// A panel of a unified task's layout that stands for a hardware device; the panel created for it starts with the
+    /// device.
     /// </summary>
-    public class DeviceLayoutInformation : PickerLayoutInformation
+    public class DeviceLayoutInformation : PickerLayoutInformation, IPanelPluginInitializer
     {
         private readonly IPinMapService _pinMapService;
 
         /// <summary>
-        /// Initializes the panel of <paramref name="deviceDescriptor"/> of <paramref name="modelDefinitionType"/>: named after
-        /// the device, in its chassis slot, of the panel type, presentations and model the device gives that type; its
-        /// pin sites come from <paramref name="pinMapService"/>.
+        /// Initializes the panel of <paramref name="deviceDescriptor"/> in a container of <paramref name="modelDefinitionType"/>:
+        /// named after the device, in its chassis slot, on its server, of the panel type, presentations and model the
+        /// device gives that SFP type; its pin sites come from <paramref name="pinMapService"/>.
         /// </summary>
         public DeviceLayoutInformation(IDeviceDescriptor deviceDescriptor, string modelDefinitionType, IPinMapService pinMapService)
             : base(null, deviceDescriptor.ChassisOrParentName, deviceDescriptor.DeviceName, deviceDescriptor.ChassisOrParentSlot, modelDefinitionType,
                   null, null, deviceDescriptor.SpecializedSfpForSfpType(modelDefinitionType), deviceDescriptor.Server)
         {
+            PanelInitializer = this;
             _pinMapService = pinMapService;
             PanelType = deviceDescriptor.SfpNameForSfpType(modelDefinitionType);
             DeviceFilterCategory = PanelType;
@@ -71,6 +74,14 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 && IdentificationNumber == chassisOrParentSlot
                 && ModelDefinitionType == modelDefinitionType
                 && (Server ?? GrpcDeviceServerIdentifier.Default) == server;
+        }
+
+        /// <summary>
+        /// Adds the device to the devices the new panel's task starts with.
+        /// </summary>
+        public void InitializeNewPanel(PanelInitializationInfo initializationInfo)
+        {
+            (initializationInfo.Definition as TaskDefinition)?.AddStartupDevice(new DeviceIdentifier(Name));
         }
     }
 }

@@ -86,14 +86,14 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         public string DisplayName { get; set; }
 
         /// <summary>
-        /// Gets or sets what initializes the panel created for this item.
+        /// Sets up the panel that a new unified task creates for this item; none for a panel read from JSON.
         /// </summary>
         public IPanelPluginInitializer PanelInitializer { get; set; }
 
         /// <summary>
-        /// Gets or sets the configuration the new panel is initialized with.
+        /// The configuration (JSON) the new panel is set up with; none unless the item was given one.
         /// </summary>
-        public string PanelConfiguration { get; set; }
+        public string PanelConfiguration { get; }
 
         public SpecializedModelInformation SpecializedModelInformation { get; set; }
 

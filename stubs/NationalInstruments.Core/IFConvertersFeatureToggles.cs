@@ -9,5 +9,8 @@ namespace NationalInstruments.FeatureToggles
 
         /// <summary>The instrument picker groups its items as measurements, instruments, remote instruments and add-ons.</summary>
         public static bool IsImprovedEditLayoutGroupingEnabled { get; set; }
+
+        /// <summary>The instrument framework shows no hardware, only demo instruments.</summary>
+        public static bool IsForceDemoModeEnabled { get; set; }
     }
 }

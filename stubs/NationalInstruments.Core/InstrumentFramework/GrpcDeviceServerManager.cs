@@ -1,7 +1,8 @@
 // Stands in for the host framework's gRPC device server manager (IGrpcDeviceServerManager): the remote device
-// servers the user has stored, each named by a GrpcDeviceServerIdentifier (also the server a device was found on);
-// the local server is the default one, any other is remote. Connecting to a server stores it when it answers: the
-// servers that answer are those the caller names, with the devices each supports; the others are unavailable.
+// servers the user has stored, each named by a GrpcDeviceServerIdentifier (also the server a device was found on),
+// and the default server (the local one, GrpcDeviceServerIdentifier.Default, unless set); any server but the local
+// one is remote. Connecting to a server stores it when it answers: the servers that answer are those the caller
+// names, with the devices each supports; the others are unavailable.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -44,6 +45,8 @@ namespace NationalInstruments.InstrumentFramework
 
     public interface IGrpcDeviceServerManager
     {
+        GrpcDeviceServerIdentifier DefaultServer { get; }
+
         IEnumerable<GrpcDeviceServerIdentifier> GetAllServers();
 
         void RemoveServer(GrpcDeviceServerIdentifier server);
@@ -83,6 +86,8 @@ namespace NationalInstruments.InstrumentFramework
         {
             _servers = servers.ToList();
         }
+
+        public GrpcDeviceServerIdentifier DefaultServer { get; set; } = GrpcDeviceServerIdentifier.Default;
 
         public IEnumerable<GrpcDeviceServerIdentifier> GetAllServers() => _servers.ToList();
 
