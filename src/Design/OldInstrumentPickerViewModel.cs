@@ -1382,7 +1382,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 }
                 else
                 {
-                    placeholderItem.PanelType = Strings.EditLayout_StoredServerConnectionFailure;
+                    placeholderItem.PanelType = string.Format(Strings.EditLayout_StoredServerConnectionFailure, server.DisplayName, server.Port);
                     // Log that remote devices are not reachable.
                     CeipLogger.UnifiedTaskUsageLoggerInstance.LogRemoteServerDiscovered(server, placeholderItem.PanelTypeDisplay, Enumerable.Empty<(string, string)>());
                 }
@@ -1390,7 +1390,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             }
             else if (!serverInfo.SupportedDevices.Any(IsDeviceSupportedByPicker))
             {
-                placeholderItem.PanelType = Strings.EditLayout_RemoteServerNoDevices;
+                placeholderItem.PanelType = string.Format(Strings.EditLayout_RemoteServerNoDevices, server.DisplayName, server.Port);
                 CeipLogger.UnifiedTaskUsageLoggerInstance.LogRemoteServerDiscovered(server, placeholderItem.PanelTypeDisplay, Enumerable.Empty<(string, string)>());
             }
             else if (DiscoveredItems.Where(i => i.PickerLayoutInformation.Server == serverInfo.Server).HasMoreThan(1))
@@ -1421,7 +1421,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private void FindOrAddPlaceholderItemWithNoDevices(GrpcDeviceServerIdentifier server)
         {
             var placeholderItem = FindOrAddPlaceholderItem(server);
-            placeholderItem.PanelType = Strings.EditLayout_RemoteServerNoDevices;
+            placeholderItem.PanelType = string.Format(Strings.EditLayout_RemoteServerNoDevices, server.DisplayName, server.Port);
             CeipLogger.UnifiedTaskUsageLoggerInstance.LogRemoteServerDiscovered(
                 server,
                 placeholderItem.PanelTypeDisplay,
@@ -1435,7 +1435,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             var existingItem = DiscoveredItems.FirstOrDefault(i => i.Name == server.UniqueId && IsPlaceholderItem(i));
             if (existingItem != null)
             {
-                existingItem.PanelType = Strings.EditLayout_RemoteServerConnecting;
+                existingItem.PanelType = string.Format(Strings.EditLayout_RemoteServerConnecting, server.DisplayName, server.Port);
             }
             return existingItem ?? CreatePlaceholderItem(server);
         }
@@ -1446,7 +1446,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 new PickerLayoutInformation(" ", server.DisplayName, server.UniqueId,
                     4294963201UL, string.Empty,
                     NoOpPanelPluginInitializer.Instance, string.Empty, default, server)
-            { PanelType = Strings.EditLayout_RemoteServerConnecting });
+            { PanelType = string.Format(Strings.EditLayout_RemoteServerConnecting, server.DisplayName, server.Port) });
             DiscoveredItems.Add(placeholderItem);
             NotifyPropertyChanged(nameof(ItemVisible));
             return placeholderItem;
@@ -1465,11 +1465,12 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         private bool IsPlaceholderItem(PickerLayoutInformationViewModel item)
         {
-            // Placeholder status depends on these three resource strings; a real item whose panel
+            // Placeholder status depends on these three resource strings, formatted with the item's server; a real item whose panel
             // type shows one of them would be treated as a placeholder.
-            return item.PanelTypeDisplay == Strings.EditLayout_RemoteServerConnecting
-                || item.PanelTypeDisplay == Strings.EditLayout_RemoteServerNoDevices
-                || item.PanelTypeDisplay == Strings.EditLayout_StoredServerConnectionFailure;
+            var server = item.PickerLayoutInformation.Server;
+            return item.PanelTypeDisplay == string.Format(Strings.EditLayout_RemoteServerConnecting, server?.DisplayName, server?.Port)
+                || item.PanelTypeDisplay == string.Format(Strings.EditLayout_RemoteServerNoDevices, server?.DisplayName, server?.Port)
+                || item.PanelTypeDisplay == string.Format(Strings.EditLayout_StoredServerConnectionFailure, server?.DisplayName, server?.Port);
         }
 
         private void RemoveDiscoveredItemAndUpdateLayout(PickerLayoutInformationViewModel item)
