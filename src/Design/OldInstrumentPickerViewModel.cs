@@ -7,19 +7,19 @@ using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Document.Plugins;
 using NationalInstruments.InstrumentFramework.Document.Resources;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
-using NationalInstruments.InstrumentFramework.Internal;
-using NationalInstruments.InstrumentFramework.Internal.Diagnostics;
 using NationalInstruments.InstrumentFramework.Plugins;
-using NationalInstruments.PinMapFramework.PinMapEditor;
+using NationalInstruments.MocCommon;
 using NationalInstruments.Restricted.Shell;
 using NationalInstruments.Shell;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -44,6 +44,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private readonly HashSet<PickerLayoutInformationViewModel> _assignedItems;
         private readonly IPinMapService _pinMapService;
         private readonly IGrpcDeviceServerManager _serverManager;
+        private readonly InstrumentPickerDiscoveredItems _discoveredItemGroups;
 
         private DebuggableDevicesChangeWatcher _debuggableDevicesChangeWatcher;
         /// <summary>
@@ -171,6 +172,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 NotifyPropertyChanged(nameof(IsFilterSelected));
                 NotifyPropertyChanged(nameof(FilterItemsSource));
                 ItemsCollectionViewSource?.View.Refresh();
+                _discoveredItemGroups.RefreshItemsCollections();
                 CeipLogger.UnifiedTaskUsageLoggerInstance.LogInstrumentPickerSearchAndFilter(_searchText, _selectedLayoutPanelType.Name, true);
             }
         }
@@ -193,6 +195,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 _searchText = value;
                 NotifyPropertyChanged(nameof(SearchText));
                 ItemsCollectionViewSource?.View.Refresh();
+                _discoveredItemGroups.RefreshItemsCollections();
                 CeipLogger.UnifiedTaskUsageLoggerInstance.LogInstrumentPickerSearchAndFilter(_searchText, _selectedLayoutPanelType.Name, false);
             }
         }
@@ -201,6 +204,12 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// The collection view source of picker's discovered items (grouped off LayoutTypeName).
         /// </summary>
         public CollectionViewSource ItemsCollectionViewSource { get; private set; }
+
+        /// <summary>
+        /// The discovered items as the new picker shows them: their outer groups (measurements, instruments, remote
+        /// instruments, add-ons), grouped by name, each holding its items grouped by server and name.
+        /// </summary>
+        public ICollectionView DiscoveredItemsView { get; private set; }
 
         /// <summary>
         /// The visibility of this control.
@@ -213,15 +222,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private static readonly PickerLayoutPanelTypeViewModel _showAllDiscoveredPanels = new PickerLayoutPanelTypeViewModel();
         /// <summary>
         /// Each well-known filter gets its own priority near Int32.MaxValue (MaxValue - 1 down to
-        /// MaxValue - 4). Per-instrument types use 1, so these sort apart from them.
+        /// MaxValue - 4) and no indentation. Per-instrument types use 1, so these sort apart from them.
         /// </summary>
-        private static readonly PickerLayoutPanelTypeViewModel _showAllInstrumentPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllInstrumentPanels, Int32.MaxValue - 1, Int32.MaxValue - 1);
-        private static readonly PickerLayoutPanelTypeViewModel _showAllMeasurementPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllMeasurementPanels, Int32.MaxValue - 2, Int32.MaxValue - 2);
-        private static readonly PickerLayoutPanelTypeViewModel _showAllAddOnPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllAddOnPanels, Int32.MaxValue - 3, Int32.MaxValue - 3);
-        private static readonly PickerLayoutPanelTypeViewModel _showAllRemoteServerPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllRemoteServerPanels, Int32.MaxValue - 4, Int32.MaxValue - 4);
+        private static readonly PickerLayoutPanelTypeViewModel _showAllInstrumentPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllInstrumentPanels, Int32.MaxValue - 1);
+        private static readonly PickerLayoutPanelTypeViewModel _showAllMeasurementPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllMeasurementPanels, Int32.MaxValue - 2);
+        private static readonly PickerLayoutPanelTypeViewModel _showAllAddOnPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllAddOnPanels, Int32.MaxValue - 3);
+        private static readonly PickerLayoutPanelTypeViewModel _showAllRemoteServerPanels = new PickerLayoutPanelTypeViewModel(ResourceStrings.ShowAllRemoteServerPanels, Int32.MaxValue - 4);
         /// <summary>
         /// Items sort by priority first, then master devices before others, then group, panel type,
-        /// slot, nickname and name. The grouping rules below follow the same keys in order.
+        /// slot, display name and name. The grouping rules below follow the same keys in order.
         /// </summary>
         private static readonly IEnumerable<SortDescription> _discoveredItemsSortingRules = new[]
         {
@@ -229,8 +238,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             new SortDescription(nameof(DeviceLayoutInformationViewModel.IsMaster),ListSortDirection.Descending),
             new SortDescription(nameof(PickerLayoutInformationViewModel.ParentOrGroupNameUpperCase), ListSortDirection.Ascending),
             new SortDescription(nameof(PickerLayoutInformationViewModel.PanelTypeDisplayUpperCase), ListSortDirection.Ascending),
-            new SortDescription(nameof(PickerLayoutInformationViewModel.DeviceSlot), ListSortDirection.Ascending),
-            new SortDescription(nameof(PickerLayoutInformationViewModel.NickName), ListSortDirection.Ascending),
+            new SortDescription(nameof(PickerLayoutInformationViewModel.IdentificationNumber), ListSortDirection.Ascending),
+            new SortDescription(nameof(PickerLayoutInformationViewModel.DisplayName), ListSortDirection.Ascending),
             new SortDescription(nameof(PickerLayoutInformationViewModel.Name), ListSortDirection.Ascending),
         };
         private static readonly IEnumerable<GroupDescription> _discoveredItemsGroupingRules = new[]
@@ -239,7 +248,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.Priority)),
             new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.ParentOrGroupNameUpperCase)),
             new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.PanelTypeDisplayUpperCase)),
-            new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.DeviceSlot))
+            new PickerLayoutInformationGroupDescription(nameof(PickerLayoutInformationViewModel.DisplayIdentificationNumber))
         };
 
         /// <summary>
@@ -271,6 +280,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         {
             _prototypeContainerInformations = new List<PickerContainerLayoutInformationViewModel>();
             DiscoveredItems = new ObservableCollection<PickerLayoutInformationViewModel>();
+            _discoveredItemGroups = new InstrumentPickerDiscoveredItems(FilterPickerLayoutInformation);
+            DiscoveredItems.CollectionChanged += UpdateDiscoveredItemGroups;
             _pickerContainerLayoutInformationViewModels = new List<PickerContainerLayoutInformationViewModel>();
             _assignedItems = new HashSet<PickerLayoutInformationViewModel>();
             _pickerLayoutBuilder = new PickerLayoutBuilder(this);
@@ -296,6 +307,11 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             ItemsCollectionViewSource.SortDescriptions.AddRange(_discoveredItemsSortingRules);
             ItemsCollectionViewSource.GroupDescriptions.AddRange(_discoveredItemsGroupingRules);
             ItemsCollectionViewSource.Filter += FilterPickerLayoutInformation;
+            DiscoveredItemsView = new CollectionViewSource
+            {
+                Source = _discoveredItemGroups.Groups,
+                GroupDescriptions = { new PropertyGroupDescription(nameof(InstrumentPickerGroupInformationViewModel.GroupName)) }
+            }.View;
             UpdateDiscoveredItems();
             // Only update the viewmodel after the UpdateDiscoveredItems to avoid a refresh
             SelectedLayoutPanelType = DiscoveredLayoutPanelTypes.FirstOrDefault(panelType => panelType.Name == selectedPanelTypeName) ?? _showAllDiscoveredPanels;
@@ -366,8 +382,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public void AssignItemToContainer(PickerLayoutInformation itemToAssign, ContainerLayoutInformation containerToAssignTo)
         {
             // When assigning to the container that is already the parent of this item (a no-op), return early
-            // otherwise we'll delete it from the model.
-            if (itemToAssign.Parent == containerToAssignTo)
+            // otherwise we'll delete it from the model. A cleared selection (no container) leaves the item as it is.
+            if (containerToAssignTo == null || itemToAssign.Parent == containerToAssignTo)
             {
                 return;
             }
@@ -1155,8 +1171,27 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         {
             RefreshDiscoveredLayoutPanelTypes();
             ItemsCollectionViewSource?.View.Refresh();
+            _discoveredItemGroups.RefreshItemsCollections();
             NotifyPropertyChanged(nameof(ItemVisible));
             NotifyPropertyChanged(nameof(FilterItemsSource));
+        }
+
+        /// <summary>
+        /// Keeps the new picker's groups holding the discovered items.
+        /// </summary>
+        private void UpdateDiscoveredItemGroups(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                _discoveredItemGroups.Clear();
+                return;
+            }
+
+            foreach (var removedItem in e.OldItems?.Cast<PickerLayoutInformationViewModel>() ?? Enumerable.Empty<PickerLayoutInformationViewModel>())
+            {
+                _discoveredItemGroups.Remove(removedItem);
+            }
+            _discoveredItemGroups.AddRange(e.NewItems?.Cast<PickerLayoutInformationViewModel>() ?? Enumerable.Empty<PickerLayoutInformationViewModel>());
         }
 
         private void RefreshDiscoveredLayoutPanelTypes()
@@ -1347,7 +1382,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 }
                 else
                 {
-                    placeholderItem.PanelType = Strings.EditLayout_StoredServerConnectionFailure;
+                    placeholderItem.PanelType = string.Format(Strings.EditLayout_StoredServerConnectionFailure, server.DisplayName, server.Port);
                     // Log that remote devices are not reachable.
                     CeipLogger.UnifiedTaskUsageLoggerInstance.LogRemoteServerDiscovered(server, placeholderItem.PanelTypeDisplay, Enumerable.Empty<(string, string)>());
                 }
@@ -1355,7 +1390,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             }
             else if (!serverInfo.SupportedDevices.Any(IsDeviceSupportedByPicker))
             {
-                placeholderItem.PanelType = Strings.EditLayout_RemoteServerNoDevices;
+                placeholderItem.PanelType = string.Format(Strings.EditLayout_RemoteServerNoDevices, server.DisplayName, server.Port);
                 CeipLogger.UnifiedTaskUsageLoggerInstance.LogRemoteServerDiscovered(server, placeholderItem.PanelTypeDisplay, Enumerable.Empty<(string, string)>());
             }
             else if (DiscoveredItems.Where(i => i.PickerLayoutInformation.Server == serverInfo.Server).HasMoreThan(1))
@@ -1386,7 +1421,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private void FindOrAddPlaceholderItemWithNoDevices(GrpcDeviceServerIdentifier server)
         {
             var placeholderItem = FindOrAddPlaceholderItem(server);
-            placeholderItem.PanelType = Strings.EditLayout_RemoteServerNoDevices;
+            placeholderItem.PanelType = string.Format(Strings.EditLayout_RemoteServerNoDevices, server.DisplayName, server.Port);
             CeipLogger.UnifiedTaskUsageLoggerInstance.LogRemoteServerDiscovered(
                 server,
                 placeholderItem.PanelTypeDisplay,
@@ -1400,7 +1435,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             var existingItem = DiscoveredItems.FirstOrDefault(i => i.Name == server.UniqueId && IsPlaceholderItem(i));
             if (existingItem != null)
             {
-                existingItem.PanelType = Strings.EditLayout_RemoteServerConnecting;
+                existingItem.PanelType = string.Format(Strings.EditLayout_RemoteServerConnecting, server.DisplayName, server.Port);
             }
             return existingItem ?? CreatePlaceholderItem(server);
         }
@@ -1411,7 +1446,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 new PickerLayoutInformation(" ", server.DisplayName, server.UniqueId,
                     4294963201UL, string.Empty,
                     NoOpPanelPluginInitializer.Instance, string.Empty, default, server)
-            { PanelType = Strings.EditLayout_RemoteServerConnecting });
+            { PanelType = string.Format(Strings.EditLayout_RemoteServerConnecting, server.DisplayName, server.Port) });
             DiscoveredItems.Add(placeholderItem);
             NotifyPropertyChanged(nameof(ItemVisible));
             return placeholderItem;
@@ -1430,11 +1465,12 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         private bool IsPlaceholderItem(PickerLayoutInformationViewModel item)
         {
-            // Placeholder status depends on these three resource strings; a real item whose panel
+            // Placeholder status depends on these three resource strings, formatted with the item's server; a real item whose panel
             // type shows one of them would be treated as a placeholder.
-            return item.PanelTypeDisplay == Strings.EditLayout_RemoteServerConnecting
-                || item.PanelTypeDisplay == Strings.EditLayout_RemoteServerNoDevices
-                || item.PanelTypeDisplay == Strings.EditLayout_StoredServerConnectionFailure;
+            var server = item.PickerLayoutInformation.Server;
+            return item.PanelTypeDisplay == string.Format(Strings.EditLayout_RemoteServerConnecting, server?.DisplayName, server?.Port)
+                || item.PanelTypeDisplay == string.Format(Strings.EditLayout_RemoteServerNoDevices, server?.DisplayName, server?.Port)
+                || item.PanelTypeDisplay == string.Format(Strings.EditLayout_StoredServerConnectionFailure, server?.DisplayName, server?.Port);
         }
 
         private void RemoveDiscoveredItemAndUpdateLayout(PickerLayoutInformationViewModel item)

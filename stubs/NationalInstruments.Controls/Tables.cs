@@ -13,44 +13,8 @@ using System.Xml.Linq;
 using NationalInstruments.Controls;
 using NationalInstruments.Controls.Tables;
 using NationalInstruments.Controls.Tables.Model;
-
-namespace NationalInstruments
-{
-    /// <summary>The rows of one group: those whose grouping value is Value, in RowRange.</summary>
-    public class GroupDescription
-    {
-        public GroupDescription(string name, object value, DataRowRange rowRange)
-        {
-            Name = name;
-            Value = value;
-            RowRange = rowRange;
-        }
-
-        public string Name { get; }
-
-        public object Value { get; }
-
-        public DataRowRange RowRange { get; }
-
-        /// <summary>Which columns the group shows; all when null.</summary>
-        public Func<IDataColumn, bool> ColumnFilter { get; set; }
-
-        public bool EqualsNameAndValue(GroupDescription other) => other != null && Name == other.Name && Equals(Value, other.Value);
-    }
-
-    public sealed class SortDescription
-    {
-        public SortDescription(ColumnDescriptor column, ListSortDirection direction)
-        {
-            Column = column;
-            Direction = direction;
-        }
-
-        public ColumnDescriptor Column { get; }
-
-        public ListSortDirection Direction { get; }
-    }
-}
+using GroupDescription = NationalInstruments.Controls.Tables.Model.GroupDescription;
+using SortDescription = NationalInstruments.Controls.Tables.Model.SortDescription;
 
 namespace NationalInstruments.Restricted
 {
@@ -108,6 +72,41 @@ namespace NationalInstruments.Controls.Tables
 
 namespace NationalInstruments.Controls.Tables.Model
 {
+    /// <summary>The rows of one group: those whose grouping value is Value, in RowRange.</summary>
+    public class GroupDescription
+    {
+        public GroupDescription(string name, object value, DataRowRange rowRange)
+        {
+            Name = name;
+            Value = value;
+            RowRange = rowRange;
+        }
+
+        public string Name { get; }
+
+        public object Value { get; }
+
+        public DataRowRange RowRange { get; }
+
+        /// <summary>Which columns the group shows; all when null.</summary>
+        public Func<IDataColumn, bool> ColumnFilter { get; set; }
+
+        public bool EqualsNameAndValue(GroupDescription other) => other != null && Name == other.Name && Equals(Value, other.Value);
+    }
+
+    public sealed class SortDescription
+    {
+        public SortDescription(ColumnDescriptor column, ListSortDirection direction)
+        {
+            Column = column;
+            Direction = direction;
+        }
+
+        public ColumnDescriptor Column { get; }
+
+        public ListSortDirection Direction { get; }
+    }
+
     public interface IDataColumn
     {
         XName Name { get; }

@@ -1,5 +1,5 @@
 // Stands in for the host framework's collection extensions (NationalInstruments.Core): AddRange on any
-// collection.
+// collection, and the index of an item in a read-only list (-1 when it is not there).
 using System.Collections.Generic;
 
 namespace NationalInstruments.Core
@@ -12,6 +12,18 @@ namespace NationalInstruments.Core
             {
                 collection.Add(item);
             }
+        }
+
+        public static int IndexOf<T>(this IReadOnlyList<T> list, T item)
+        {
+            for (var i = 0; i < list.Count; i++)
+            {
+                if (EqualityComparer<T>.Default.Equals(list[i], item))
+                {
+                    return i;
+                }
+            }
+            return -1;
         }
     }
 }

@@ -8,6 +8,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition.Primitives;
 using System.Threading;
+using NationalInstruments.Core;
 
 namespace NationalInstruments.Composition
 {
@@ -35,12 +36,6 @@ namespace NationalInstruments.Composition
 
         /// <summary>Runs the action on the UI thread and waits for it.</summary>
         void InvokeIfNecessary(Action action, string name);
-    }
-
-    public enum AsyncTaskPriority
-    {
-        Background,
-        Normal
     }
 
     public class CompositionHost : ICompositionHost

@@ -120,7 +120,7 @@ namespace NationalInstruments.InstrumentFramework
         public ITask Task { get; }
     }
 
-    public interface IInstrumentManager
+    public partial interface IInstrumentManager
     {
         /// <summary>The soft front panel types (instrument names) that instruments can be created for.</summary>
         IEnumerable<string> GetSupportedSfpTypes();
@@ -140,7 +140,7 @@ namespace NationalInstruments.InstrumentFramework
     /// Creates instruments through the driver factories it imports (the first of the instrument and driver that creates
     /// one); keeps the instrument and driver information it is given.
     /// </summary>
-    public sealed class InstrumentManager : IInstrumentManager
+    public sealed partial class InstrumentManager : IInstrumentManager
     {
         private readonly IReadOnlyList<InstrumentFactoryInformation> instruments;
         private readonly IReadOnlyList<DriverFactoryInformation> drivers;
@@ -283,6 +283,9 @@ namespace NationalInstruments.InstrumentFramework
         {
             InstrumentName = instrumentName;
         }
+
+        /// <summary>Gets the logger of the unified tasks' usage.</summary>
+        public static UnifiedTaskUsageLogger UnifiedTaskUsageLoggerInstance { get; } = new UnifiedTaskUsageLogger();
 
         public string InstrumentName { get; }
     }

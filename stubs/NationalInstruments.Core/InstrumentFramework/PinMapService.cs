@@ -1,6 +1,6 @@
-// Stands in for the host framework's pin map service (NationalInstruments.InstrumentFramework): whether the active
-// pin map file is valid and the devices (instruments) it names, as the caller sets them; the active one is the
-// service the host exports.
+// Stands in for the host framework's pin map service (NationalInstruments.InstrumentFramework): whether a pin map is
+// active, whether the active pin map file is valid, the devices (instruments) it names and the sites of each device's
+// connections, as the caller sets them; the active one is the service the host exports.
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.Composition;
@@ -12,6 +12,11 @@ namespace NationalInstruments.InstrumentFramework
         bool FileIsValid { get; }
 
         IEnumerable<string> Devices { get; }
+
+        bool IsActive { get; }
+
+        /// <summary>The sites of the active pin map's connections on the device (-1 for a system connection).</summary>
+        IEnumerable<int> GetSitesOfDevice(string deviceName);
     }
 
     public sealed class PinMapService : IPinMapService
@@ -19,6 +24,12 @@ namespace NationalInstruments.InstrumentFramework
         public bool FileIsValid { get; set; }
 
         public IEnumerable<string> Devices { get; set; } = Enumerable.Empty<string>();
+
+        public bool IsActive { get; set; }
+
+        public IDictionary<string, IEnumerable<int>> SitesByDevice { get; } = new Dictionary<string, IEnumerable<int>>();
+
+        public IEnumerable<int> GetSitesOfDevice(string deviceName) => SitesByDevice.TryGetValue(deviceName, out var sites) ? sites : Enumerable.Empty<int>();
     }
 
     public static class PinMapServiceHelpers

@@ -1,17 +1,24 @@
 // Stands in for the host framework's unified device manager (NationalInstruments.InstrumentFramework): the devices
-// it lists (a plain list the caller fills) and the devices that can be debugged, also by the SFP type they
-// support; each device is described by its name, product, chassis, server, kind, whether it is simulated and the
-// SFP types it supports, with the name of its soft front panel for each.
+// it lists (a plain list the caller fills, handed to each observer it adds) and the devices that can be debugged,
+// also by the SFP type they support; each device is described by its name, product, chassis or parent and slot,
+// server, kind, whether it is simulated and the SFP types it supports, with the name of its soft front panel for each
+// (its presentations, expansion and model-specific panel the same for each).
 using System.Collections.Generic;
 using System.Linq;
+using NationalInstruments.InstrumentFramework.Plugins;
 
 namespace NationalInstruments.InstrumentFramework
 {
-    /// <summary>The kinds of device the device manager lists; only Dc devices are laid out in a new unified task.</summary>
+    /// <summary>
+    /// The kinds of device the device manager lists; only Dc devices are laid out in a new unified task, and only Device
+    /// ones (not a Chassis) are offered by the instrument picker.
+    /// </summary>
     public enum DeviceType
     {
         Dc,
-        Interactive
+        Interactive,
+        Device,
+        Chassis
     }
 
     public interface IDeviceDescriptor
@@ -20,7 +27,11 @@ namespace NationalInstruments.InstrumentFramework
 
         string ProductName { get; }
 
+        ulong ProductIdentifier { get; }
+
         string ChassisOrParentName { get; }
+
+        ulong ChassisOrParentSlot { get; }
 
         GrpcDeviceServerIdentifier Server { get; }
 
@@ -36,6 +47,12 @@ namespace NationalInstruments.InstrumentFramework
         /// <summary>The name of the device's soft front panel of the SFP type; empty for a type it does not support.</summary>
         string SfpNameForSfpType(string sfpType);
 
+        PanelPresentation PresentationsForSfpType(string sfpType);
+
+        ExpansionSupportType SupportsExpansionForSfpType(string sfpType);
+
+        SpecializedModelInformation SpecializedSfpForSfpType(string sfpType);
+
         IDeviceCreationInformation FirstDeviceCreationInformation { get; }
     }
 
@@ -50,7 +67,11 @@ namespace NationalInstruments.InstrumentFramework
 
         public string ProductName { get; set; } = string.Empty;
 
+        public ulong ProductIdentifier { get; set; }
+
         public string ChassisOrParentName { get; set; } = string.Empty;
+
+        public ulong ChassisOrParentSlot { get; set; }
 
         public GrpcDeviceServerIdentifier Server { get; set; } = GrpcDeviceServerIdentifier.Default;
 
@@ -66,6 +87,18 @@ namespace NationalInstruments.InstrumentFramework
         public IEnumerable<string> PrioritizedSfpTypes { get; set; } = Enumerable.Empty<string>();
 
         public string SfpNameForSfpType(string sfpType) => SfpNames.TryGetValue(sfpType, out var name) ? name : string.Empty;
+
+        public PanelPresentation Presentations { get; set; }
+
+        public ExpansionSupportType ExpansionSupport { get; set; }
+
+        public SpecializedModelInformation SpecializedModel { get; set; }
+
+        public PanelPresentation PresentationsForSfpType(string sfpType) => SfpNames.ContainsKey(sfpType) ? Presentations : PanelPresentation.Default;
+
+        public ExpansionSupportType SupportsExpansionForSfpType(string sfpType) => SfpNames.ContainsKey(sfpType) ? ExpansionSupport : ExpansionSupportType.None;
+
+        public SpecializedModelInformation SpecializedSfpForSfpType(string sfpType) => SfpNames.ContainsKey(sfpType) ? SpecializedModel : default;
 
         public IDeviceCreationInformation FirstDeviceCreationInformation => new DeviceCreationInformation(DeviceName);
     }
@@ -104,9 +137,9 @@ namespace NationalInstruments.InstrumentFramework
 
         public IList<IDeviceDescriptor> DebuggableDevices { get; } = new List<IDeviceDescriptor>();
 
-        public IReadOnlyDictionary<string, IReadOnlyList<IDeviceDescriptor>> DebuggableDevicesBySfpType =>
+        public IDictionary<string, IEnumerable<IDeviceDescriptor>> DebuggableDevicesBySfpType =>
             DebuggableDevices.SelectMany(device => device.SupportedSfpTypes.Select(sfpType => (SfpType: sfpType, Device: device)))
                 .GroupBy(entry => entry.SfpType)
-                .ToDictionary(group => group.Key, group => (IReadOnlyList<IDeviceDescriptor>)group.Select(entry => entry.Device).ToList());
+                .ToDictionary(group => group.Key, group => (IEnumerable<IDeviceDescriptor>)group.Select(entry => entry.Device).ToList());
     }
 }
