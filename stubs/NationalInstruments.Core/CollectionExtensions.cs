@@ -1,19 +1,11 @@
-// Stands in for the host framework's collection extensions (NationalInstruments.Core): AddRange on any
-// collection, and the index of an item in a read-only list (-1 when it is not there).
+// Stands in for the host framework's collection extensions (NationalInstruments.Core): the index of an item in a
+// read-only list (-1 when it is not there).
 using System.Collections.Generic;
 
 namespace NationalInstruments.Core
 {
     public static class CollectionExtensions
     {
-        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
-        {
-            foreach (T item in items)
-            {
-                collection.Add(item);
-            }
-        }
-
         public static int IndexOf<T>(this IReadOnlyList<T> list, T item)
         {
             for (var i = 0; i < list.Count; i++)
