@@ -9,6 +9,8 @@ using System.Windows;
 using NationalInstruments.Controls.Tables;
 using NationalInstruments.Controls.Tables.Model;
 using NationalInstruments.Restricted;
+using GroupDescription = NationalInstruments.Controls.Tables.Model.GroupDescription;
+using SortDescription = NationalInstruments.Controls.Tables.Model.SortDescription;
 
 namespace NationalInstruments.InstrumentFramework.Document.Design
 {

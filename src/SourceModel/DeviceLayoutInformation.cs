@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using NationalInstruments.InstrumentFramework.Document.Plugins;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
@@ -8,14 +10,25 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     /// </summary>
     public class DeviceLayoutInformation : PickerLayoutInformation, IPanelPluginInitializer
     {
+        private readonly IPinMapService _pinMapService;
+
         /// <summary>
         /// Initializes the panel of <paramref name="deviceDescriptor"/> in a container of <paramref name="modelDefinitionType"/>:
-        /// named after the device, in its chassis, of the panel type the device gives that SFP type.
+        /// named after the device, in its chassis slot, on its server, of the panel type, presentations and model the
+        /// device gives that SFP type; its pin sites come from <paramref name="pinMapService"/>.
         /// </summary>
         public DeviceLayoutInformation(IDeviceDescriptor deviceDescriptor, string modelDefinitionType, IPinMapService pinMapService)
-            : base(deviceDescriptor.DeviceName, deviceDescriptor.ChassisOrParentName, modelDefinitionType, deviceDescriptor.SfpNameForSfpType(modelDefinitionType))
+            : base(null, deviceDescriptor.ChassisOrParentName, deviceDescriptor.DeviceName, deviceDescriptor.ChassisOrParentSlot, modelDefinitionType,
+                  null, null, deviceDescriptor.SpecializedSfpForSfpType(modelDefinitionType), deviceDescriptor.Server)
         {
             PanelInitializer = this;
+            _pinMapService = pinMapService;
+            PanelType = deviceDescriptor.SfpNameForSfpType(modelDefinitionType);
+            DeviceFilterCategory = PanelType;
+            SupportedPresentations = deviceDescriptor.PresentationsForSfpType(modelDefinitionType);
+            ExpansionSupport = deviceDescriptor.SupportsExpansionForSfpType(modelDefinitionType);
+            Model = deviceDescriptor.ProductName;
+            ProductIdentifier = deviceDescriptor.ProductIdentifier;
         }
 
         /// <summary>
@@ -24,6 +37,43 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         public DeviceLayoutInformation(DeviceLayoutInformation clone, ContainerLayoutInformation clonedParent)
             : base(clone, clonedParent)
         {
+            _pinMapService = clone._pinMapService;
+            DeviceFilterCategory = clone.DeviceFilterCategory;
+            Model = clone.Model;
+            ProductIdentifier = clone.ProductIdentifier;
+            HasExternalSession = clone.HasExternalSession;
+        }
+
+        public string Model { get; }
+
+        public ulong ProductIdentifier { get; }
+
+        /// <summary>
+        /// Gets the kind of instrument the picker filters the device under: the name of its panel.
+        /// </summary>
+        public string DeviceFilterCategory { get; }
+
+        /// <summary>
+        /// Gets or sets a value indicating whether a debugging session uses the device.
+        /// </summary>
+        public bool HasExternalSession { get; set; }
+
+        /// <summary>
+        /// Gets the sites of the active pin map's connections on the device; none for a device read from JSON.
+        /// </summary>
+        public IEnumerable<int> PinSites => _pinMapService?.GetSitesOfDevice(Name) ?? Enumerable.Empty<int>();
+
+        /// <summary>
+        /// Gets a value indicating whether this is the panel of the device of that name, chassis, slot and server, of that
+        /// model definition type; a device read from JSON is on this machine's server.
+        /// </summary>
+        public bool IsEquivalent(string chassisOrParentName, string deviceName, ulong chassisOrParentSlot, string modelDefinitionType, GrpcDeviceServerIdentifier server)
+        {
+            return ParentOrGroupName == chassisOrParentName
+                && Name == deviceName
+                && IdentificationNumber == chassisOrParentSlot
+                && ModelDefinitionType == modelDefinitionType
+                && (Server ?? GrpcDeviceServerIdentifier.Default) == server;
         }
 
         /// <summary>

@@ -1,17 +1,21 @@
-// Stands in for the host framework's collection extensions (NationalInstruments.Core): AddRange on any
-// collection.
+// Stands in for the host framework's collection extensions (NationalInstruments.Core): the index of an item in a
+// read-only list (-1 when it is not there).
 using System.Collections.Generic;
 
 namespace NationalInstruments.Core
 {
     public static class CollectionExtensions
     {
-        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        public static int IndexOf<T>(this IReadOnlyList<T> list, T item)
         {
-            foreach (T item in items)
+            for (var i = 0; i < list.Count; i++)
             {
-                collection.Add(item);
+                if (EqualityComparer<T>.Default.Equals(list[i], item))
+                {
+                    return i;
+                }
             }
+            return -1;
         }
     }
 }

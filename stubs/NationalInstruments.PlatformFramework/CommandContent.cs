@@ -1,6 +1,6 @@
 // Stands in for the host shell's command content (NationalInstruments.Shell): routed commands that run through the
 // command bindings of the element they reach (the debugging commands Run and Abort, the document's Delete), command
-// instances and commands bound to a parameter, checkable parameters, the tool bar's groups, the areas content goes
+// instances and commands bound to a parameter, the tool bar's groups, the areas content goes
 // into (menus, the document tool bar, the configuration pane), separators and identifiers, the tool windows an edit
 // site shows; (NationalInstruments.PlatformFramework.Design) the keys of the platform's styles and images.
 using System;
@@ -64,29 +64,6 @@ namespace NationalInstruments.Shell
         public bool CanExecute(object parameter) => Command.CanExecute(parameter);
 
         public void Execute(object parameter) => Command.Execute(parameter);
-    }
-
-    /// <summary>A parameter whose command shows checked or not.</summary>
-    public class CheckableCommandParameter : ICommandParameter
-    {
-        public CheckableCommandParameter(object parameter, ICompositionHost host, DocumentEditSite editSite)
-        {
-            Parameter = parameter;
-            Host = host;
-            EditSite = editSite;
-        }
-
-        public object Parameter { get; }
-
-        public ICompositionHost Host { get; }
-
-        public DocumentEditSite EditSite { get; }
-
-        public bool Visible { get; set; } = true;
-
-        public object AssociatedVisual { get; set; }
-
-        public bool IsChecked { get; set; }
     }
 
     public static class ShellToolBar
@@ -182,7 +159,7 @@ namespace NationalInstruments.Shell
             private ICommandParameter Bind(object commandParameter)
             {
                 var given = (ICommandParameter)commandParameter;
-                return new CheckableCommandParameter(parameter, given.Host, given.EditSite) { AssociatedVisual = given.AssociatedVisual };
+                return new CheckableCommandParameter { Parameter = parameter, Host = given.Host, EditSite = given.EditSite, AssociatedVisual = given.AssociatedVisual };
             }
         }
     }

@@ -2,7 +2,7 @@
 // parameter, the composition host and the edit site the parameter carries; the create-new command also keeps
 // the document type it creates. Push-command content adds commands to the menus through a presentation context. The
 // edit site names the active document (telling when it changes), the editor it shows and the tool windows it
-// showed; a command may have a shortcut.
+// showed (the one the host exports is the one guessed); a command may have a shortcut.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -61,6 +61,9 @@ namespace NationalInstruments.Shell
         public void SwitchToEditor(IDocumentEditControlInfo editor) => ActiveEditor = editor;
 
         public void ShowToolWindow(string toolWindowId, bool activate) => ShownToolWindows.Add(toolWindowId);
+
+        /// <summary>The edit site the host exports, if any.</summary>
+        public static DocumentEditSite GuessEditSite(ICompositionHost host) => host.GetSharedExportedValue<DocumentEditSite>();
     }
 
     public enum EditDocumentInfo

@@ -1,6 +1,6 @@
-// Stands in for the host framework's pin map service (NationalInstruments.InstrumentFramework): whether the active
-// pin map file is valid, whether one is active, the devices (instruments) and sites it names, as the caller sets
-// them; the active one is the service the host exports.
+// Stands in for the host framework's pin map service (NationalInstruments.InstrumentFramework): whether a pin map is
+// active, whether the active pin map file is valid, the devices (instruments) it names, its sites and the sites of each
+// device's connections, as the caller sets them; the active one is the service the host exports.
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.Composition;
@@ -18,6 +18,9 @@ namespace NationalInstruments.InstrumentFramework
 
         /// <summary>The sites of the active pin map.</summary>
         IEnumerable<int> Sites { get; }
+
+        /// <summary>The sites of the active pin map's connections on the device (-1 for a system connection).</summary>
+        IEnumerable<int> GetSitesOfDevice(string deviceName);
     }
 
     public sealed class PinMapService : IPinMapService
@@ -29,6 +32,10 @@ namespace NationalInstruments.InstrumentFramework
         public IEnumerable<string> Devices { get; set; } = Enumerable.Empty<string>();
 
         public IEnumerable<int> Sites { get; set; } = Enumerable.Empty<int>();
+
+        public IDictionary<string, IEnumerable<int>> SitesByDevice { get; } = new Dictionary<string, IEnumerable<int>>();
+
+        public IEnumerable<int> GetSitesOfDevice(string deviceName) => SitesByDevice.TryGetValue(deviceName, out var sites) ? sites : Enumerable.Empty<int>();
     }
 
     public static class PinMapServiceHelpers

@@ -269,14 +269,10 @@ namespace NationalInstruments.SourceModel.Persistence
         {
             try
             {
-                type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly).ToList().ForEach(m => m.GetCustomAttributes(false));
+                type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly).ToList().ForEach(m => m.GetCustomAttributes(typeof(Attribute), false));
                 return true;
             }
-            catch (System.IO.FileNotFoundException)
-            {
-                return false;
-            }
-            catch (TypeLoadException)
+            catch (Exception e) when (e is System.IO.FileNotFoundException || e is TypeLoadException)
             {
                 return false;
             }
