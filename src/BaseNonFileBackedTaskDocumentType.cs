@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
 using NationalInstruments.SourceModel.Envoys;
+using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.Shell;
 using NationalInstruments.Composition;
 using NationalInstruments.DataManagement;

@@ -1,5 +1,6 @@
 using NationalInstruments.Shell;
 using NationalInstruments.SourceModel.Envoys;
+using NationalInstruments.InstrumentFramework.Document.SourceModel;
 
 namespace NationalInstruments.InstrumentFramework.Document
 {

@@ -101,12 +101,10 @@ namespace NationalInstruments.InstrumentFramework.Document
             return unifiedTaskEnvoy;
         }
 
-#if UNIFIED_TASK_DOCUMENT // The document editor waits for UnifiedTaskDocument (left out); until then the host's default document.
         protected override NationalInstruments.Shell.Document CreateDocumentCore(Envoy envoy)
         {
             return new UnifiedTaskDocument(Host, envoy);
         }
-#endif
         
         protected override ILockedSourceFile AddNewEnvoyCore(Element parent, EnvoyCreateInfo createInfo)
         {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Media;
 using NationalInstruments.Core;
 using NationalInstruments.InstrumentFramework.TestStandIntegration;
 using NationalInstruments.SourceModel.Envoys;
@@ -16,7 +15,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
     {
         private readonly ExportTestStandConfigurationPreferences _preferences = new ExportTestStandConfigurationPreferences();
 
-        protected ExportTestStandConfigurationViewModel(string documentName, ImageSource icon, string exportDirectory)
+        protected ExportTestStandConfigurationViewModel(string documentName, PlatformImage icon, string exportDirectory)
         {
             DocumentName = documentName;
             Icon = icon;
@@ -27,7 +26,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         public string DocumentName { get; }
 
-        public ImageSource Icon { get; }
+        public PlatformImage Icon { get; }
 
         public string ConfigurationName { get; set; }
 
@@ -61,7 +60,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
     /// </summary>
     public sealed class SessionCentricExportTestStandConfigurationViewModel : ExportTestStandConfigurationViewModel
     {
-        public SessionCentricExportTestStandConfigurationViewModel(string documentName, ImageSource icon, string exportDirectory)
+        public SessionCentricExportTestStandConfigurationViewModel(string documentName, PlatformImage icon, string exportDirectory)
             : base(documentName, icon, exportDirectory)
         {
         }
@@ -72,7 +71,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
     /// </summary>
     public sealed class PinCentricExportTestStandConfigurationViewModel : ExportTestStandConfigurationViewModel
     {
-        public PinCentricExportTestStandConfigurationViewModel(string documentName, ImageSource icon, Project project, IPinMapService pinMapService, System.Predicate<IChannel> channelFilter)
+        public PinCentricExportTestStandConfigurationViewModel(string documentName, PlatformImage icon, Project project, IPinMapService pinMapService, System.Predicate<IChannel> channelFilter)
             : base(documentName, icon, Path.GetDirectoryName(project.StoragePath))
         {
             PinMapService = pinMapService;

@@ -19,7 +19,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
     /// hosted documents in step with the layout's containers and devices, and handles the editor's tool bar commands
     /// (data capture, screenshot, site filter, stop all outputs, small panels, edit workspace, API guide).
     /// </summary>
-    public sealed class UnifiedTaskViewModel : DocumentEditControlViewModel, IMenuDataProvider, IContextMenuDataProvider, ILayoutInformationChangeObserver
+    public sealed class UnifiedTaskViewModel : DocumentEditControlViewModel, IMenuDataProvider, IContextMenuDataProvider, ILayoutInformationChangeObserver, IContainerLayoutSource
     {
         /// <summary>
         /// The site the site filter gives for all sites.
@@ -88,6 +88,14 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 NotifyPropertyChanged(nameof(SmallPanelsVisible));
             }
         }
+
+        /// <summary>
+        /// The hosted editor of the container.
+        /// </summary>
+        public FrameworkElement GetContainerLayoutVisual(ContainerLayoutInformation containerLayoutInformation) =>
+            (FrameworkElement)UnifiedTaskDocument.GetDocumentEditorForContainer(containerLayoutInformation).Editor.Visual;
+
+        public FrameworkElement GetDefaultContainerLayoutVisual(PanelPresentation panelPresentation) => new DefaultLayoutComponentControl(panelPresentation);
 
         public static void ShowApiGuideWindow(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
         {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.InstrumentFramework.Document.Plugins;
+using NationalInstruments.InstrumentFramework.Plugins;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 {
@@ -29,6 +30,23 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             ExpansionSupport = deviceDescriptor.SupportsExpansionForSfpType(modelDefinitionType);
             Model = deviceDescriptor.ProductName;
             ProductIdentifier = deviceDescriptor.ProductIdentifier;
+        }
+
+        /// <summary>
+        /// Initializes the panel of a device as the instrument running on it knows it: named after the device, in its
+        /// chassis slot, on its server, of the panel type and model given.
+        /// </summary>
+        public DeviceLayoutInformation(string chassisOrParentName, string deviceName, string productName, ulong productIdentifier, string busType,
+            ulong chassisOrParentSlot, bool isSimulated, string modelDefinitionType, string panelType, SpecializedModelInformation specializedModelInformation,
+            IPinMapService pinMapService, GrpcDeviceServerIdentifier server)
+            : base(null, chassisOrParentName, deviceName, chassisOrParentSlot, modelDefinitionType, null, null, specializedModelInformation, server)
+        {
+            PanelInitializer = this;
+            _pinMapService = pinMapService;
+            PanelType = panelType;
+            DeviceFilterCategory = panelType;
+            Model = productName;
+            ProductIdentifier = productIdentifier;
         }
 
         /// <summary>

@@ -1,4 +1,3 @@
-using System.Threading.Tasks;
 using NationalInstruments.Composition;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
@@ -8,7 +7,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     /// </summary>
     public interface ICustomDataCapture
     {
-        Task PerformCustomDataCaptureAsync(ICompositionHost host, string directory, string filePrefix, DataCaptureFormat dataFormat);
+        System.Threading.Tasks.Task PerformCustomDataCaptureAsync(ICompositionHost host, string directory, string filePrefix, DataCaptureFormat dataFormat);
 
         /// <summary>
         /// The message to show after a capture in the format; empty for none.

@@ -1,17 +1,10 @@
 using NationalInstruments.Core;
 using NationalInstruments.Composition;
-#if UNIFIED_TASK_DOCUMENT // These usings and the members up to the pin-map one wait for UnifiedTaskDocument (left out).
 using NationalInstruments.ModelFramework;
-#endif
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
-#if UNIFIED_TASK_DOCUMENT
-using NationalInstruments.Settings;
-#endif
 using NationalInstruments.Shell;
-#if UNIFIED_TASK_DOCUMENT
 using NationalInstruments.Verification;
-#endif
 using NationalInstruments.FeatureToggles;
 
 using System;
@@ -22,11 +15,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using NationalInstruments.InstrumentFramework.Document.Design;
 using NationalInstruments.InstrumentFramework.Document.Resources;
-#if UNIFIED_TASK_DOCUMENT
 using NationalInstruments.InstrumentFramework.Document.Utilities;
-using NationalInstruments.I18N;
-using NationalInstruments.SemiconductorModuleFramework.SourceModel;
-#endif
 using Newtonsoft.Json.Linq;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
@@ -36,7 +25,6 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 	/// </summary>
 	public static class ShellUtilities
 	{
-#if UNIFIED_TASK_DOCUMENT
 		/// <summary>
 		/// Create a new document that is a unified task with the given configuration.
 		/// This API will cause a document to open for editing.
@@ -497,7 +485,6 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 				document.RemoveAlert(alertId);
 			}
 		}
-#endif
 
 		/// <summary>
 		/// Search the project to see if a pin map exists, if not add one, and set it to active.

@@ -322,6 +322,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         public void RegisterInstrumentViewModel(IInstrumentViewModel instrumentViewModel)
         {
             _instrumentViewModelList.Add(instrumentViewModel);
+            _taskMediator?.UpdateInstrumentViewModel(InstrumentViewModel);
         }
 
         public void UnregisterInstrumentViewModel(IInstrumentViewModel instrumentViewModel)
@@ -492,6 +493,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
             _instrument = taskInstrumentManager.Instrument;
             _instrument.AddStateObserver(this);
+            ObserveInstrumentState();
 
             // Subscribed only after successful creation; unsubscribed in FinalizeTaskDocument.
             Task.SaveConfiguration += SaveConfiguration;
@@ -504,6 +506,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             {
                 // Set before teardown so OnStop raised by the shutdown leaves IsRunning unchanged.
                 State = TaskDocumentState.Finalizing;
+                _stateObserver?.StartFinalizing();
                 foreach (var asyncDecimatedBuffer in _buffers)
                 {
                     asyncDecimatedBuffer.Dispose();
@@ -525,6 +528,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 }
 
                 _instrumentViewModelList.Clear();
+                FinalizeInstrumentStateObservation();
 
                 if (Task != null)
                 {

@@ -1,5 +1,6 @@
 // Stands in for the host framework's scheduled activities (NationalInstruments.Core): an activity that runs an
-// asynchronous function when its check allows, with the resources it needs and its priority.
+// asynchronous function when its check allows, with the resources it needs and its priority; work begun on the host's UI
+// thread at a priority.
 using System;
 using System.Threading.Tasks;
 
@@ -13,6 +14,7 @@ namespace NationalInstruments.Core
     public enum AsyncTaskPriority
     {
         Background,
+        Medium,
         UserAction
     }
 
@@ -32,5 +34,12 @@ namespace NationalInstruments.Core
 
         /// <summary>Runs the function when the check allows; false when it does not.</summary>
         public async Task<bool> RunAsync() => _canRun() && await _run();
+    }
+
+    public static class CompositionHostInvokeExtensions
+    {
+        /// <summary>Runs the action later on the host's UI thread (the stand-in host runs work in the order it is begun).</summary>
+        public static void BeginInvoke(this NationalInstruments.Composition.ICompositionHost host, AsyncTaskPriority priority, Action action, string name) =>
+            host.BeginInvoke(action, name);
     }
 }

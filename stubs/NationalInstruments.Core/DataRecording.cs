@@ -65,6 +65,9 @@ namespace NationalInstruments.DataManagement.Design
 
         /// <summary>The seconds since the recording started.</summary>
         double TimeElapsed { get; }
+
+        /// <summary>Whether a recording started and has not finished.</summary>
+        bool IsRecording { get; }
     }
 
     public interface IDataRecordingProvider
@@ -84,7 +87,7 @@ namespace NationalInstruments.DataManagement.Design
         void StopRecording();
     }
 
-    /// <summary>The status of a provider's recordings: the mode chosen for the next one, its duration, and the time since it started.</summary>
+    /// <summary>The status of a provider's recordings: the mode chosen for the next one, its duration, the time since it started and whether it runs.</summary>
     public sealed class RecordingManager : IRecordingStatus, IDisposable
     {
         private readonly Stopwatch elapsed = new Stopwatch();
@@ -105,6 +108,8 @@ namespace NationalInstruments.DataManagement.Design
         public double Duration { get; set; }
 
         public double TimeElapsed => elapsed.Elapsed.TotalSeconds;
+
+        public bool IsRecording => elapsed.IsRunning;
 
         public void Start(RecordingCompleteCallback onComplete)
         {

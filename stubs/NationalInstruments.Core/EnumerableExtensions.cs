@@ -1,6 +1,6 @@
 // Stands in for the host framework's enumerable helpers (NationalInstruments): one item as a sequence, ForEach over any
 // sequence, FindIndex in any list, AddRange to any collection, whether a sequence is empty, removing the keys of a
-// dictionary that match, the items not of a type, whether a sequence has exactly a count of items, running an action on
+// dictionary that match, the first item or a default given, the items not of a type, whether a sequence has exactly a count of items, running an action on
 // an item; (NationalInstruments.MocCommon) whether a sequence has more items than a count.
 using System;
 using System.Collections.Generic;
@@ -14,6 +14,16 @@ namespace NationalInstruments
 
         /// <summary>The items that are not of type <typeparamref name="TExcluded"/>.</summary>
         public static IEnumerable<T> NotOfType<TExcluded, T>(this IEnumerable<T> items) => items.Where(i => !(i is TExcluded));
+
+        /// <summary>The first item, or the default given when there is none.</summary>
+        public static T FirstOrDefault<T>(this IEnumerable<T> items, T defaultValue)
+        {
+            foreach (var item in items)
+            {
+                return item;
+            }
+            return defaultValue;
+        }
 
         public static bool HasExactly<T>(this IEnumerable<T> items, int count) => items.Take(count + 1).Count() == count;
 

@@ -14,6 +14,8 @@ namespace NationalInstruments.Core
             }
         }
 
+        public static void Assert(bool condition, string message) => Assert(0, condition, message);
+
         public static void ReportErrorInternal(uint id, string message) => Trace.TraceError($"Error {id}: {message}");
     }
 }

@@ -7,7 +7,7 @@ namespace NationalInstruments
 {
     public static class StringExtensions
     {
-        public static string NotLocalized(string value) => value;
+        public static string NotLocalized(this string value) => value;
 
         public static string RemoveAllWhiteSpace(this string value) => new string(value.Where(c => !char.IsWhiteSpace(c)).ToArray());
 

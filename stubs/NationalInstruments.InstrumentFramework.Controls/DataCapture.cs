@@ -36,7 +36,7 @@ namespace NationalInstruments.InstrumentFramework.DataCapture
             this.workProviders = workProviders;
         }
 
-        public Task CaptureDataAsync(IEnumerable<IInstrument> instruments)
+        public System.Threading.Tasks.Task CaptureDataAsync(IEnumerable<IInstrument> instruments)
         {
             foreach (var instrument in instruments)
             {
@@ -45,7 +45,7 @@ namespace NationalInstruments.InstrumentFramework.DataCapture
                 workProviders.ForEach(p => p.Write(instrument, items));
             }
 
-            return Task.CompletedTask;
+            return System.Threading.Tasks.Task.CompletedTask;
         }
     }
 

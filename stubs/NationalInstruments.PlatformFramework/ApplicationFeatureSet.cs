@@ -1,6 +1,6 @@
 // Stands in for the host shell's NationalInstruments.Shell.IApplicationFeatureSet: facts about the running
 // application that the shell exports: the directory new projects are saved to, the application's name and icon.
-using System.Windows.Media;
+using NationalInstruments.Core;
 
 namespace NationalInstruments.Shell
 {
@@ -10,14 +10,11 @@ namespace NationalInstruments.Shell
 
         string ApplicationDisplayName { get; }
 
-        ImageSource ApplicationIcon { get; }
+        PlatformImage ApplicationIcon { get; }
     }
 
     public sealed class ApplicationFeatureSet : IApplicationFeatureSet
     {
-        // Held as an object so that the feature set loads where WPF's PresentationCore does not (Mono).
-        private object applicationIcon;
-
         public ApplicationFeatureSet(string defaultProjectSaveDirectory)
         {
             DefaultProjectSaveDirectory = defaultProjectSaveDirectory;
@@ -27,10 +24,6 @@ namespace NationalInstruments.Shell
 
         public string ApplicationDisplayName { get; set; } = "Instrument Studio";
 
-        public ImageSource ApplicationIcon
-        {
-            get => (ImageSource)applicationIcon;
-            set => applicationIcon = value;
-        }
+        public PlatformImage ApplicationIcon { get; set; }
     }
 }

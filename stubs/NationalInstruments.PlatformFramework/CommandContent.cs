@@ -11,22 +11,55 @@ using NationalInstruments.Composition;
 
 namespace NationalInstruments.Shell
 {
-    /// <summary>A command that runs through the command bindings of the element it is sent to.</summary>
-    public class ShellRoutedCommand : RoutedCommand, ICommandEx
+    /// <summary>
+    /// A command that runs through the command bindings of the element it is sent to (the focused one when none is
+    /// named): the bindings are made for its WPF routed command.
+    /// </summary>
+    public class ShellRoutedCommand : ICommandEx
     {
+        // Held as objects so that commands load where WPF's PresentationCore does not (Mono).
+        private object largeImageSource;
+        private object smallImageSource;
+        private object routedCommand;
+
+        public event EventHandler CanExecuteChanged
+        {
+            add => CommandManager.RequerySuggested += value;
+            remove => CommandManager.RequerySuggested -= value;
+        }
+
         public string UniqueId { get; set; }
 
         public string LabelTitle { get; set; }
 
-        public ImageSource LargeImageSource { get; set; }
+        public ImageSource LargeImageSource
+        {
+            get => (ImageSource)largeImageSource;
+            set => largeImageSource = value;
+        }
 
-        public ImageSource SmallImageSource { get; set; }
+        public ImageSource SmallImageSource
+        {
+            get => (ImageSource)smallImageSource;
+            set => smallImageSource = value;
+        }
+
+        /// <summary>The routed command that the elements' command bindings are made for.</summary>
+        public RoutedCommand RoutedCommand => (RoutedCommand)(routedCommand ??= new RoutedCommand(UniqueId, typeof(ShellRoutedCommand)));
 
         public string MenuParent { get; set; }
 
         public ShellKeyGesture Shortcut { get; set; }
 
         public double Weight { get; set; }
+
+        public bool CanExecute(object parameter) => CanExecute(parameter, Keyboard.FocusedElement);
+
+        public void Execute(object parameter) => Execute(parameter, Keyboard.FocusedElement);
+
+        public bool CanExecute(object parameter, IInputElement target) => RoutedCommand.CanExecute(parameter, target);
+
+        public void Execute(object parameter, IInputElement target) => RoutedCommand.Execute(parameter, target);
     }
 
     public static class DebuggingCommands
@@ -108,17 +141,17 @@ namespace NationalInstruments.Shell
         public static IDisposable AddConfigurationPaneContent(this ICommandPresentationContext context) => context.AddGroup(ConfigurationPaneCommand);
 
         /// <summary>The command sent to the edit control: it runs through the control's command bindings.</summary>
-        public static ICommandEx RouteThroughDesigner(this RoutedCommand command, IInputElement target) => new RoutedToTarget(command, target);
+        public static ICommandEx RouteThroughDesigner(this ShellRoutedCommand command, IInputElement target) => new RoutedToTarget(command, target);
 
         /// <summary>The command run with the parameter given.</summary>
         public static ICommandEx SetParameter(this ShellRelayCommand command, object parameter) => new WithParameter(command, parameter);
 
         private sealed class RoutedToTarget : ICommandEx
         {
-            private readonly RoutedCommand command;
+            private readonly ShellRoutedCommand command;
             private readonly IInputElement target;
 
-            public RoutedToTarget(RoutedCommand command, IInputElement target)
+            public RoutedToTarget(ShellRoutedCommand command, IInputElement target)
             {
                 this.command = command;
                 this.target = target;

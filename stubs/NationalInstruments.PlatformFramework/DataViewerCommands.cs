@@ -2,6 +2,7 @@
 // modes and the flag that offers the empty one, the graph view model of the edit site's active editor, the data
 // viewer's commands, the recording commands (routed to the document's editor) and the view model of a recording
 // provider that the recording buttons show, the data viewer's strings.
+using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.Shell;
 
@@ -66,7 +67,8 @@ namespace NationalInstruments.DataManagement.Design
         public IDataRecordingProvider Provider { get; }
     }
 
-    public class StartRecordingButtonLayoutFactory : NationalInstruments.Controls.Shell.CommandVisualFactory
+    /// <summary>Lays the ways to start a recording out beside each other.</summary>
+    public class StartRecordingButtonLayoutFactory : ICommandVisualLayoutFactory
     {
         public StartRecordingButtonLayoutFactory(DataRecordingProviderViewModel viewModel)
         {
@@ -74,9 +76,16 @@ namespace NationalInstruments.DataManagement.Design
         }
 
         public DataRecordingProviderViewModel ViewModel { get; }
+
+        public System.Windows.FrameworkElement CreateLayout(ICommandEx groupCommand, IEnumerable<System.Windows.FrameworkElement> children)
+        {
+            var panel = new System.Windows.Controls.StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal, DataContext = ViewModel };
+            children.ForEach(child => panel.Children.Add(child));
+            return panel;
+        }
     }
 
-    public class StopRecordingButtonFactory : NationalInstruments.Controls.Shell.CommandVisualFactory
+    public class StopRecordingButtonFactory : ICommandVisualFactory
     {
         public StopRecordingButtonFactory(DataRecordingProviderViewModel viewModel)
         {
@@ -84,6 +93,9 @@ namespace NationalInstruments.DataManagement.Design
         }
 
         public DataRecordingProviderViewModel ViewModel { get; }
+
+        public System.Windows.FrameworkElement CreateVisual(ICommandEx command) =>
+            new System.Windows.Controls.Button { Command = command, Content = (command as ShellRoutedCommand)?.LabelTitle, DataContext = ViewModel };
     }
 }
 

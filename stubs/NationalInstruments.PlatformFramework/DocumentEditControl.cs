@@ -1,9 +1,10 @@
 // Stands in for the host shell's document edit controls (NationalInstruments.Shell): the information the shell makes an
 // edit control from (its view model and view types), the edit control and its view model, the editors open on a
-// document and the editors another document hosts, the document's tool bar view model, edit-site events, close
+// document and the editors another document hosts (the first edit control of the hosted document), the document's tool bar view model, edit-site events, close
 // handlers; (NationalInstruments.Design) the header that shows a document's notifications.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Controls;
 using NationalInstruments.Core;
@@ -32,6 +33,9 @@ namespace NationalInstruments.Shell
         Document Document { get; }
 
         DocumentEditControlViewModel CreateEditorViewModel();
+
+        /// <summary>The edit control of the information's view type, with the view model given, attached to the site.</summary>
+        DocumentEditControl CreateEditControl(DocumentEditControlViewModel viewModel, DocumentEditSite editSite);
     }
 
     public class DocumentEditControlViewModel : BaseViewModel
@@ -69,11 +73,10 @@ namespace NationalInstruments.Shell
 
         public virtual DocumentEditControlViewModel CreateEditorViewModel() => new TViewModel { Document = Document, EditorInfo = this };
 
-        /// <summary>The edit control of the information's view type, with a new view model, initialized.</summary>
-        public TView CreateEditControl(DocumentEditSite editSite)
+        public DocumentEditControl CreateEditControl(DocumentEditControlViewModel viewModel, DocumentEditSite editSite)
         {
             var view = new TView();
-            view.Attach(this, CreateEditorViewModel(), editSite);
+            view.Attach(this, viewModel, editSite);
             return view;
         }
     }
@@ -96,6 +99,51 @@ namespace NationalInstruments.Shell
         PlatformVisual Editor { get; }
 
         void Close();
+    }
+
+    /// <summary>
+    /// The editor of a document's first edit control, hosted at an edit site: its view model is made at once, its control
+    /// when first asked for; it is among the document's editors until closed.
+    /// </summary>
+    public sealed class HostedDocumentEditor : IHostedDocumentEditor
+    {
+        private readonly IDocumentEditControlInfo info;
+        private readonly DocumentEditSite editSite;
+
+        // Held as an object so that the editor loads where WPF's PresentationFramework does not (Mono).
+        private object editControl;
+
+        public HostedDocumentEditor(Document document, DocumentEditSite editSite)
+        {
+            Document = document;
+            this.editSite = editSite;
+            info = document.GetEditControls().FirstOrDefault();
+            ViewModel = info?.CreateEditorViewModel();
+            document.Editors.Add(this);
+        }
+
+        public Document Document { get; }
+
+        public string Status { get; set; }
+
+        public DocumentEditControlViewModel ViewModel { get; }
+
+        public DocumentEditControl EditControl => (DocumentEditControl)(editControl ??= info?.CreateEditControl(ViewModel, editSite));
+
+        public PlatformVisual Editor => EditControl;
+
+        public bool IsClosed { get; private set; }
+
+        public void Close()
+        {
+            (editControl as DocumentEditControl)?.Cleanup();
+            Document.Editors.Remove(this);
+            IsClosed = true;
+        }
+
+        public void Dispose()
+        {
+        }
     }
 
     public class ActiveDocumentChangedEventArgs : EventArgs

@@ -1,7 +1,8 @@
 // Stands in for the host shell's document manager (NationalInstruments.Shell.IDocumentManager): it creates projects
 // in the directory it was given, running the exported project initializations in priority order (the first
 // project also gets the command line the host was started with), adds existing files and creates new ones in the
-// active project, binds documents to envoys and keeps the documents opened for editing.
+// active project, binds documents to envoys (each made by the document type of its definition type, if any, and
+// initialized to its envoy), keeps the documents opened for editing and makes the editors a document hosts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,16 +29,22 @@ namespace NationalInstruments.Shell
 
         Document BindDocument(Envoy envoy);
 
+        /// <summary>The name a new file of the document type gets: the type's name and the first number no file of the active project has.</summary>
+        string GetDefaultDocumentFileName(string documentType);
+
         /// <summary>The document bound to the envoy; null when none is.</summary>
         Document GetAlreadyBoundDocument(Envoy envoy);
 
         void EditDocument(Document document, bool activate);
 
+        /// <summary>An editor of the document, hosted in another document's editor at the edit site.</summary>
+        IHostedDocumentEditor CreateHostedEditor(Document document, DocumentEditSite editSite);
+
         /// <summary>The documents opened for editing.</summary>
         IList<Document> EditedDocuments { get; }
     }
 
-    public sealed class DocumentManager : IDocumentManager
+    public sealed class DocumentManager : IDocumentManager, IDocumentTypeManager
     {
         private readonly ICompositionHost host;
         private readonly string projectDirectory;
@@ -54,6 +61,9 @@ namespace NationalInstruments.Shell
 
         /// <summary>The definition type of each file extension (".ext").</summary>
         public IDictionary<string, BindingKeyword> FileTypes { get; } = new Dictionary<string, BindingKeyword>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The document type of each definition type; an envoy of another type gets the plain document.</summary>
+        public IDictionary<BindingKeyword, IDocumentType> DocumentTypes { get; } = new Dictionary<BindingKeyword, IDocumentType>();
 
         public Project ActiveProject { get; private set; }
 
@@ -93,6 +103,13 @@ namespace NationalInstruments.Shell
             return Task.FromResult(envoy);
         }
 
+        public string GetDefaultDocumentFileName(string documentType)
+        {
+            var name = documentType.Split('.').Last();
+            var extension = FileTypes.FirstOrDefault(f => f.Value == (BindingKeyword)documentType).Key ?? string.Empty;
+            return Enumerable.Range(1, int.MaxValue).Select(n => name + n + extension).First(n => ActiveProject.EnvoysInSourceFile.All(e => e.Name.Last != n));
+        }
+
         public Task<Document> CreateNewDocumentAsync(BindingKeyword modelDefinitionType, string fileName = null, Project project = null)
         {
             project = project ?? ActiveProject;
@@ -114,10 +131,16 @@ namespace NationalInstruments.Shell
             var document = documents.FirstOrDefault(d => d.Envoy == envoy);
             if (document == null)
             {
-                documents.Add(document = new Document(envoy));
+                documents.Add(document = GetDocumentTypeInfo(envoy)?.CreateDocument(envoy) ?? new Document(envoy));
+                document.Host ??= host;
+                document.InitializeToEnvoy(envoy);
             }
             return document;
         }
+
+        public IDocumentType GetDocumentTypeInfo(Envoy envoy) => DocumentTypes.TryGetValue(envoy.ModelDefinitionType, out var documentType) ? documentType : null;
+
+        public IHostedDocumentEditor CreateHostedEditor(Document document, DocumentEditSite editSite) => new HostedDocumentEditor(document, editSite);
 
         public Document GetAlreadyBoundDocument(Envoy envoy) => documents.FirstOrDefault(d => d.Envoy == envoy);
 

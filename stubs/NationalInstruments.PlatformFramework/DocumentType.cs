@@ -53,7 +53,7 @@ namespace NationalInstruments.Shell
         public string FileExtension { get; }
     }
 
-    public abstract class EnvoyManagerDocumentType : IDocumentType
+    public abstract partial class EnvoyManagerDocumentType : IDocumentType
     {
         [Import]
         public ICompositionHost Host { get; set; }

@@ -31,8 +31,8 @@ namespace NationalInstruments
         }
 
         /// <summary>The image at the path among the WPF resources of <paramref name="resourceType"/>'s assembly.</summary>
-        public static ImageSource LoadImage(Type resourceType, string path) =>
-            GetImageFromSerializedImageString(GetSerializedImageString(resourceType, $"pack://application:,,,/{resourceType.Assembly.GetName().Name};component/{path}", out _));
+        public static NationalInstruments.Core.PlatformImage LoadImage(Type resourceType, string path) =>
+            new NationalInstruments.Core.PlatformImage(GetImageFromSerializedImageString(GetSerializedImageString(resourceType, $"pack://application:,,,/{resourceType.Assembly.GetName().Name};component/{path}", out _)));
 
         public static ImageSource GetImageFromSerializedImageString(string serializedImage)
         {

@@ -23,6 +23,8 @@ namespace NationalInstruments.InstrumentFramework
 
         public int Port { get; }
 
+        public string Hostname => DisplayName;
+
         public static GrpcDeviceServerIdentifier FromDevice(HardwareInformation hardware) => hardware.Server;
 
         /// <summary>The local machine's server.</summary>

@@ -5,7 +5,8 @@
 // (whether it works with offline devices), as lists the caller gives; the constants of instrument creation; what a
 // driver factory needs to create an instrument; the devices an instrument runs on; the usage logger handed to an
 // instrument; (NationalInstruments.Core) the base of the host's disposable parts, the service query, and the work
-// sequencer and poll timer an instrument runs on.
+// sequencer and poll timer an instrument runs on (each keeps what it was made with). The device manager knows its
+// devices; the usage logger counts the saves of the task.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -358,5 +359,34 @@ namespace NationalInstruments.Core
     /// <summary>Polls an instrument at intervals.</summary>
     public interface IPollTimer
     {
+    }
+
+    /// <summary>A work sequencer that schedules its work with the activity manager it was made with.</summary>
+    public sealed class WorkSequencer : IWorkSequencer
+    {
+        private WorkSequencer(IScheduledActivityManager scheduledActivityManager)
+        {
+            ScheduledActivityManager = scheduledActivityManager;
+        }
+
+        public IScheduledActivityManager ScheduledActivityManager { get; }
+
+        public static IWorkSequencer CreateAsynchronousWorkSequencer(IScheduledActivityManager scheduledActivityManager) => new WorkSequencer(scheduledActivityManager);
+    }
+
+    /// <summary>A poll timer that polls on the work sequencer it was made with.</summary>
+    public sealed class PollTimer : IPollTimer
+    {
+        private PollTimer(IWorkSequencer workSequencer, bool isEnabled)
+        {
+            WorkSequencer = workSequencer;
+            IsEnabled = isEnabled;
+        }
+
+        public IWorkSequencer WorkSequencer { get; }
+
+        public bool IsEnabled { get; }
+
+        public static IPollTimer CreateAsynchronousPollTimer(IWorkSequencer workSequencer, bool isEnabled) => new PollTimer(workSequencer, isEnabled);
     }
 }

@@ -21,6 +21,9 @@ namespace NationalInstruments.InstrumentFramework
 
         /// <summary>The sites of the active pin map's connections on the device (-1 for a system connection).</summary>
         IEnumerable<int> GetSitesOfDevice(string deviceName);
+
+        /// <summary>Ends once the active pin map is loaded.</summary>
+        System.Threading.Tasks.Task WaitForLoadedAsync();
     }
 
     public sealed class PinMapService : IPinMapService
@@ -34,6 +37,9 @@ namespace NationalInstruments.InstrumentFramework
         public IEnumerable<int> Sites { get; set; } = Enumerable.Empty<int>();
 
         public IDictionary<string, IEnumerable<int>> SitesByDevice { get; } = new Dictionary<string, IEnumerable<int>>();
+
+        /// <summary>The stand-in's pin map is held in memory: it is loaded.</summary>
+        public System.Threading.Tasks.Task WaitForLoadedAsync() => System.Threading.Tasks.Task.CompletedTask;
 
         public IEnumerable<int> GetSitesOfDevice(string deviceName) => SitesByDevice.TryGetValue(deviceName, out var sites) ? sites : Enumerable.Empty<int>();
     }

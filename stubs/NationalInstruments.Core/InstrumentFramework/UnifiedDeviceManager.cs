@@ -110,6 +110,10 @@ namespace NationalInstruments.InstrumentFramework
 
         public IReadOnlyList<IUnifiedDeviceDiscoveryObserver> Observers => observers;
 
+        /// <summary>The device of that name on that server; null when none was discovered.</summary>
+        public IDeviceDescriptor GetDeviceDescriptor(string deviceName, GrpcDeviceServerIdentifier server) =>
+            Devices.FirstOrDefault(d => d.DeviceName == deviceName && d.Server == server);
+
         /// <summary>Adds the observer; returns the devices discovered so far.</summary>
         public IReadOnlyList<IDeviceDescriptor> AddObserver(IUnifiedDeviceDiscoveryObserver observer)
         {

@@ -19,6 +19,11 @@ namespace NationalInstruments.InstrumentFramework
             Log("REMOTE_SERVER_DISCOVERED", ("Server", server.ToString()), ("Status", status), ("Devices", string.Join(";", devices.Select(d => d.Name + ":" + d.Model))));
         }
 
+        public void LogExportToTestStandUsed()
+        {
+            Log("EXPORT_TO_TESTSTAND");
+        }
+
         public void LogRemoteServerCount(int count)
         {
             Log("REMOTE_SERVER_COUNT", ("Count", count));

@@ -1,7 +1,7 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): what the view-model
 // attributes of an instrument's channels and settings tell their editors (how each is shown in the table and the
 // configuration pane, its value as an object and the model attributes behind it), by kind of value, and the enum
-// choices with their information; (NationalInstruments.Core) help sources and images.
+// choices with their information; (NationalInstruments.Core) help sources and images (a WPF image's taken as one).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -237,5 +237,10 @@ namespace NationalInstruments.Core
         }
 
         public object Source { get; }
+
+        /// <summary>The image, when its source is a WPF image.</summary>
+        public System.Windows.Media.ImageSource Image => Source as System.Windows.Media.ImageSource;
+
+        public static implicit operator System.Windows.Media.ImageSource(PlatformImage image) => image?.Image;
     }
 }

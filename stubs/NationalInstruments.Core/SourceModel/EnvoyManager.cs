@@ -1,5 +1,5 @@
 // Stands in for the host framework's envoy manager files (NationalInstruments.SourceModel.Envoys): the creation
-// info of a new item (its type, its name and the services attached to it), the locked source file the host hands
+// info of a new item (its type, its name, the services attached to it and, from a stream, its content), the locked source file the host hands
 // back for a new envoy, the envoys that an envoy's file embeds (each added as a new project item is made, named
 // apart from the others), and the host's referenced-file service of a source file, which saves the envoy's
 // definition holding each embedded definition (a Name attribute gives its envoy's name) and loads it back.
@@ -30,6 +30,12 @@ namespace NationalInstruments.SourceModel.Envoys
 
         public static EnvoyCreateInfo CreateForNew(string modelDefinitionType, string name) => new EnvoyCreateInfo(modelDefinitionType, name);
 
+        /// <summary>The creation of an item from a file's content given as a stream.</summary>
+        public static EnvoyCreateInfo CreateForStream(string modelDefinitionType, string name, System.IO.Stream stream) => new EnvoyCreateInfo(modelDefinitionType, name) { Stream = stream };
+
+        /// <summary>The content of the file, for an item made from a stream.</summary>
+        public System.IO.Stream Stream { get; private set; }
+
         /// <summary>Gives the creation a service (such as create options) that the new item's type asks for.</summary>
         public void AttachService(object service) => services.Add(service);
 
@@ -56,6 +62,10 @@ namespace NationalInstruments.SourceModel.Envoys
         public override XName XmlElementName => "EnvoyManagerFile";
 
         public IEnumerable<Envoy> GetDescendantEnvoys() => Components.OfType<Envoy>();
+
+        public IEnumerable<Envoy> Envoys => GetDescendantEnvoys();
+
+        public IEnumerable<Envoy> EnvoysInSourceFile => GetDescendantEnvoys();
 
         /// <summary>
         /// Embeds a new item: an envoy of the type asked for, whose definition is made as a new project item's is; a

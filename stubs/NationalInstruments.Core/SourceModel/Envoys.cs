@@ -3,7 +3,8 @@
 // to its model definition type or keywords, creating and attaching each service once (the services of
 // [ImmediateBind] factories as soon as the envoy joins a project), and holds the attached property values set on
 // it. It holds what the host gives it: the envoys linked to it (the same item under other targets), whether it is
-// under the null target, the loader of its definition and the caches of its definition kept in the user settings.
+// under the null target, the loader of its definition and the caches of its definition kept in the user settings. An
+// envoy deletes itself from its owner.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -79,6 +80,9 @@ namespace NationalInstruments.SourceModel.Envoys
 
         /// <summary>The element the envoy is in, such as the envoy manager of the file that embeds it.</summary>
         public Element Owner => Parent;
+
+        /// <summary>Takes the envoy out of its owner, in the open transaction.</summary>
+        public void Delete() => Parent?.RemoveComponent(this);
 
         /// <summary>The transactions of its definition, or of its project while it has none loaded.</summary>
         public new TransactionManager TransactionManager => ReferenceDefinition?.TransactionManager ?? Project?.TransactionManager;

@@ -47,6 +47,9 @@ namespace NationalInstruments.SourceModel.Envoys
 
         public ITargetScopeService ActiveTarget { get; set; }
 
+        /// <summary>The envoy of the active target, under which new items go.</summary>
+        public Envoy ActiveTargetEnvoy { get; set; }
+
         public bool IsClosing { get; set; }
 
         public bool IsDefault { get; set; }

@@ -1,6 +1,7 @@
 // Stands in for the host framework's source-model transactions: a definition's transaction manager, the
 // recruiter that records property changes into the open transaction (as the elements record inserted and removed
-// components), side effects run after it, undo and redo of committed ones, and the notice of them to model observers.
+// components), side effects run after it, undo and redo of committed ones, and the notice of them to model observers;
+// the tags that mark a transaction.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,7 +74,32 @@ namespace NationalInstruments.SourceModel
 
     public interface IActiveTransaction : IDisposable
     {
+        /// <summary>The tags that mark what the transaction is for.</summary>
+        IList<BasicTag> Tags { get; }
+
         void Commit();
+    }
+
+    /// <summary>A tag of a transaction, by name.</summary>
+    public sealed class BasicTag
+    {
+        public BasicTag(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+    }
+
+    public static class TransactionTagNames
+    {
+        /// <summary>The new item may be renamed from its document's tab.</summary>
+        public const string RenameProjectItemInDocumentTabTag = "RenameProjectItemInDocumentTab";
+    }
+
+    public static class TagCollectionHelpers
+    {
+        public static void AddTag(IActiveTransaction transaction, BasicTag tag) => transaction.Tags.Add(tag);
     }
 
     public class TransactionEventArgs : EventArgs
@@ -152,6 +178,16 @@ namespace NationalInstruments.SourceModel
             }
             open = new Transaction(this, name, purpose, nested: false);
             return open;
+        }
+
+        /// <summary>Runs the action in a user transaction of its own and commits it.</summary>
+        public void TransactUser(string name, Action action)
+        {
+            using (var transaction = BeginTransaction(name, TransactionPurpose.User))
+            {
+                action();
+                transaction.Commit();
+            }
         }
 
         /// <summary>Runs the action in a transaction now, or once the open one has ended.</summary>
@@ -258,6 +294,8 @@ namespace NationalInstruments.SourceModel
             public bool Undoable { get; set; } = true;
 
             public List<TransactionItem> Items { get; } = new List<TransactionItem>();
+
+            public IList<BasicTag> Tags { get; } = new List<BasicTag>();
 
             public void Commit()
             {
