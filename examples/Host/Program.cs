@@ -46,7 +46,7 @@ namespace Host
             Console.WriteLine($"Composed {host.Container.Catalog.Parts.Count()} plug-in parts.");
             if (args.Length < 2)
             {
-                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | layout FILE.sfp | task FILE | compile FILE | run FILE.task SAMPLES [MILLISECONDS] | undo FILE.sfp | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY | new OUT.sfp [NAME:INSTRUMENT ...]");
+                Console.WriteLine("usage: Host.exe config FILE.json | open FILE | layout FILE.sfp | task FILE | compile FILE | run FILE.task SAMPLES [MILLISECONDS] | undo FILE.sfp | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY | new OUT.sfp [NAME:INSTRUMENT ...] | document FILE.sfp DIRECTORY");
                 return 2;
             }
             switch (args[0])
@@ -83,6 +83,9 @@ namespace Host
                     return 0;
                 case "new":
                     PrintNewUnifiedTask(host, args[1], args.Skip(2).ToList());
+                    return 0;
+                case "document" when args.Length > 2:
+                    OpenUnifiedTaskFromStream(host, args[1], args[2]);
                     return 0;
                 default:
                     Console.WriteLine($"unknown command {args[0]}");
@@ -229,6 +232,36 @@ namespace Host
             service.LoadAsync().Wait();
             Console.WriteLine("Reopened:");
             PrintUnifiedTask(reopened);
+        }
+
+        /// <summary>
+        /// Opens a .sfp in the stand-in shell as the plug-in's shell utilities do from a stream: a new project in DIRECTORY
+        /// gets the file, which is loaded, its document bound with every embedded task stopped, then edited. The unified
+        /// task's editor document cannot be made under Mono (its constructor makes WPF key bindings and command images),
+        /// so the shell's default document is bound to it here.
+        /// </summary>
+        private static void OpenUnifiedTaskFromStream(CompositionHost host, string path, string projectDirectory)
+        {
+            InstrumentPlugins.ComposeHardware(host, Enumerable.Empty<string>());
+            Directory.CreateDirectory(projectDirectory);
+            var documentManager = ComposeDocumentManager(host, projectDirectory, null);
+            documentManager.FileTypes[UnifiedTask.FileExtension] = UnifiedTask.DefinitionType;
+            var fileTypes = new FileTypeManager();
+            fileTypes.FileTypes[UnifiedTask.DefinitionType] = (IFileType)host.Container.GetExports<IDocumentType, IDictionary<string, object>>()
+                .Single(type => (string)type.Metadata["FileExtension"] == UnifiedTask.FileExtension).Value;
+            host.Container.ComposeExportedValue<IFileTypeManager>(fileTypes);
+            documentManager.NewProjectAsync(new ProjectCreateInfo()).Wait();
+            NationalInstruments.Shell.Document document;
+            using (var stream = File.OpenRead(path))
+            {
+                document = ShellUtilities.LoadUnifiedTaskDocumentInActiveProjectFromStreamAsync(host, documentManager, stream, Path.GetFileName(path)).Result;
+            }
+            Console.WriteLine($"Project {documentManager.ActiveProject.StoragePath}: {List(documentManager.ActiveProject.EnvoysInSourceFile.Select(e => e.Name.Last), ", ")}");
+            Console.WriteLine($"Document {document.DocumentName} ({document.GetType().Name}), edited: {documentManager.EditedDocuments.Contains(document)}");
+            foreach (var task in ShellUtilities.GetTasksFromEnvoy(document.Envoy))
+            {
+                Console.WriteLine($"  task {task.ReferencingEnvoy.Name.Last}: instrument {task.InstrumentName}, stopped {task.IsStopped}");
+            }
         }
 
         private static void PrintUnifiedTask(Envoy envoy)

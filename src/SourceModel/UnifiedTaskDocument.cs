@@ -1102,9 +1102,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
 		private void ExportTestStandConfigurationFileCommandHandler(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
 		{
-			// FirstOrDefault yields 0, not the all-sites sentinel, when no site is selected. The
-			// export filter then keeps only site 0 and system pins.
-			var activeSite = UnifiedTask.UnifiedTaskPinAwareInformation.SelectedSites.FirstOrDefault();
+			// With no site selected the all-sites sentinel is used, so the export filter keeps
+			// every site.
+			var activeSite = UnifiedTask.UnifiedTaskPinAwareInformation.SelectedSites.FirstOrDefault(AllSites);
 			var createExportTestStandConfigurationViewModel = CreateExportTestStandConfigurationViewModel(activeSite);
 			var testStandIntegrationOperationsProviders = CollectTestStandIntegrationOperationsProviders();
 			createExportTestStandConfigurationViewModel.InitializeData(testStandIntegrationOperationsProviders);

@@ -53,14 +53,9 @@ namespace NationalInstruments.Shell
             {
                 createInfo.Stream.CopyTo(file);
             }
+            // The project loads the file it adds.
             var envoy = project.AddExistingFile(null, path);
-            return new EnvoyAndLoadResult(envoy, LoadAsync(envoy));
-        }
-
-        private static async Task<ILockedSourceFile> LoadAsync(Envoy envoy)
-        {
-            await envoy.GetReferencedFileService().LoadAsync();
-            return new LockedSourceFile(envoy);
+            return new EnvoyAndLoadResult(envoy, Task.FromResult<ILockedSourceFile>(new LockedSourceFile(envoy)));
         }
     }
 }

@@ -72,7 +72,7 @@ namespace NationalInstruments.SourceModel.Envoys
         public Envoy AddExistingFile(Envoy parent, string filePath)
         {
             var envoy = AddFile(filePath, null);
-            envoy.GetReferencedFileService().LoadAsync().IgnoreAwait(nameof(AddExistingFile));
+            ReferencedFileServiceHelpers.GetReferencedFileService(envoy).LoadAsync().IgnoreAwait(nameof(AddExistingFile));
             return envoy;
         }
 
@@ -90,7 +90,7 @@ namespace NationalInstruments.SourceModel.Envoys
                 envoy.ReferenceDefinition = newDefinition;
                 envoy.IsNewAndUnsaved = true;
             }
-            envoy.GetReferencedFileService().StoragePath = Path.GetFullPath(filePath);
+            ReferencedFileServiceHelpers.GetReferencedFileService(envoy).StoragePath = Path.GetFullPath(filePath);
             var oldEnvoys = envoys;
             envoys = envoys.Concat(new[] { envoy }).ToList();
             TransactionManager.Recruiter.EnlistPropertyItem(null, nameof(EnvoysInSourceFile), oldEnvoys, envoys, (value, reason) => envoys = value, TransactionHints.Semantic);
