@@ -1,4 +1,5 @@
-// The shell's controls live in NationalInstruments.Controls; XAML that names this assembly finds them here.
+// Stands in for the platform framework assembly's forwards of the shell controls: they live in NationalInstruments.Controls,
+// and XAML that names this assembly finds them here.
 using System.Runtime.CompilerServices;
 
 [assembly: TypeForwardedTo(typeof(NationalInstruments.Controls.Shell.ShellButton))]
