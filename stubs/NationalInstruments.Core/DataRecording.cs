@@ -1,7 +1,7 @@
 // Stands in for the host framework's data recording (NationalInstruments.DataManagement.Design): what records data (an
 // instrument, as a data recorder that hands each new batch to its observer), the recording provider the data viewer
-// drives, and the recording manager that keeps the mode, duration and elapsed time of a recording and calls back when
-// it is finished; (NationalInstruments.DataManagement.IO) the data log writer, kept in memory: each session holds the
+// drives, and the recording manager that keeps the mode, duration and elapsed time of a recording, whether it runs,
+// and calls back when it is finished; (NationalInstruments.DataManagement.IO) the data log writer, kept in memory: each session holds the
 // records written to it; (NationalInstruments.DataTypes) the data type of a value.
 using System;
 using System.Collections.Generic;

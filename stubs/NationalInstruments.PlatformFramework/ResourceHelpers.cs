@@ -1,6 +1,6 @@
 // Stands in for the host framework's NationalInstruments.ResourceHelpers: an image that a pack URI names among an
 // assembly's WPF resources, read as a serialized (base64) string, and the image made from such a string; an image
-// loaded by its path among a type's assembly's resources.
+// loaded by its path among a type's assembly's resources (as a platform image).
 using System;
 using System.IO;
 using System.IO.Packaging;

@@ -2,7 +2,7 @@
 // it lists (a plain list the caller fills, handed to each observer it adds) and the devices that can be debugged,
 // also by the SFP type they support; each device is described by its name, product, chassis or parent and slot,
 // server, kind, whether it is simulated and the SFP types it supports, with the name of its soft front panel for each
-// (its presentations, expansion and model-specific panel the same for each).
+// (its presentations, expansion and model-specific panel the same for each); a device found by name and server.
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.InstrumentFramework.Plugins;

@@ -1,5 +1,5 @@
 // Stands in for the host framework's project (NationalInstruments.SourceModel.Envoys.Project): the element of a
-// project, with its files as envoys, its transactions, its active target, its storage (paths relative to the
+// project (the project of an envoy), with its files as envoys, its transactions, its active target (and its envoy), its storage (paths relative to the
 // project's folder) and the user settings attached to it, one per element name. A file is added by path; its
 // extension names its definition type (the file types the host was given), the envoy's referenced-file service
 // takes the path, the services of [ImmediateBind] factories bind at once, and an existing file is loaded.
