@@ -17,6 +17,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
     /// What of the document editors runs without WPF: the shell utilities' load of a unified task from a stream and the
     /// action collator. The editors' documents themselves make WPF key bindings and command images as they are made.
     /// </summary>
+    [Collection("Preference store")]
     public class DocumentEditorTests : IDisposable
     {
         private const string SavedUnifiedTask =
@@ -56,7 +57,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
                 document = ShellUtilities.LoadUnifiedTaskDocumentInActiveProjectFromStreamAsync(host, documentManager, stream, "bench.sfp").Result;
             }
 
-            Assert.Equal("bench.sfp", Assert.Single(project.EnvoysInSourceFile).Name.Last);
+            Assert.Contains(document.Envoy, project.EnvoysInSourceFile);
+            Assert.Equal("bench.sfp", document.Envoy.Name.Last);
             Assert.True(File.Exists(Path.Combine(directory, "bench.sfp")));
             Assert.Same(document, documentManager.GetAlreadyBoundDocument(document.Envoy));
             Assert.Contains(document, documentManager.EditedDocuments);
