@@ -55,7 +55,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             base.OnCleanup();
             ((UnifiedTaskDocument)Document).DocumentLoaded -= OnLayoutChanged;
             UnifiedTaskViewModel.PropertyChanged -= OnViewModelPropertyChanged;
-            ((UnifiedTaskDocument)Document).UnifiedTask.UnifiedTaskLayoutInformation.Observer = null;
+            UnifiedTaskViewModel.LayoutInformation.Observer = null;
         }
 
         private void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e) => OnLayoutChanged(sender, e);
@@ -65,8 +65,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         private void OnLayoutChanged(object sender, EventArgs e)
         {
-            var layoutInformation = ((UnifiedTaskDocument)Document).UnifiedTask.UnifiedTaskLayoutInformation;
-            LayoutContent.Content = new TaskLayoutBuilder(UnifiedTaskViewModel).ConstructLayout(layoutInformation);
+            LayoutContent.Content = new TaskLayoutBuilder(UnifiedTaskViewModel).ConstructLayout(UnifiedTaskViewModel.LayoutInformation);
         }
     }
 }

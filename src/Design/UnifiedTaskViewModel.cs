@@ -59,6 +59,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         public UnifiedTaskDocument UnifiedTaskDocument => (UnifiedTaskDocument)Document;
 
+        public UnifiedTaskLayoutInformation LayoutInformation => UnifiedTaskDocument.UnifiedTask.UnifiedTaskLayoutInformation;
+
         /// <summary>
         /// Gets or sets the site the editor is shown in; the view sets it.
         /// </summary>
@@ -108,13 +110,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public override void Initialize()
         {
             base.Initialize();
-            foreach (var container in UnifiedTaskDocument.UnifiedTask.UnifiedTaskLayoutInformation.ContainersInLayoutInformation.ToList())
-            {
-                UnifiedTaskDocument.AddHostedDocumentForContainerAsync(container, this, EditSite).IgnoreAwait(nameof(Initialize));
-            }
-
-            UnifiedTaskDocument.UnifiedTask.UnifiedTaskLayoutInformation.Observer = this;
-            UnifiedTaskDocument.OnDocumentLoaded();
+            HostContainersAsync().IgnoreAwait(nameof(Initialize));
         }
 
         public bool CanCaptureUnifiedSfpData(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site) =>
@@ -159,7 +155,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 frameworkElement.ToolTip = SmallPanelsVisible ? Strings.HideSmalls : Strings.ShowSmalls;
             }
 
-            return UnifiedTaskDocument.UnifiedTask.UnifiedTaskLayoutInformation.ContainersInLayoutInformation.Any(c => c.PanelPresentation == PanelPresentation.Small);
+            return LayoutInformation.ContainersInLayoutInformation.Any(c => c.PanelPresentation == PanelPresentation.Small);
         }
 
         public bool CanExecuteShowApiGuideCommand(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site) =>
@@ -180,13 +176,13 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public void OnContainerAdded(ColumnLayoutInformation parent, ContainerLayoutInformation containerLayoutInformation)
         {
             UnifiedTaskDocument.OnContainerAdded(containerLayoutInformation, this, EditSite);
-            NotifyPropertyChanged(nameof(UnifiedTaskDocument.UnifiedTask.UnifiedTaskLayoutInformation));
+            NotifyPropertyChanged(nameof(LayoutInformation));
         }
 
         public void OnContainerRemoved(ColumnLayoutInformation parent, ContainerLayoutInformation containerLayoutInformation)
         {
             UnifiedTaskDocument.OnContainerRemoved(containerLayoutInformation);
-            NotifyPropertyChanged(nameof(UnifiedTaskDocument.UnifiedTask.UnifiedTaskLayoutInformation));
+            NotifyPropertyChanged(nameof(LayoutInformation));
         }
 
         public void OnItemAdded(ContainerLayoutInformation parent, PickerLayoutInformation pickerLayoutInformation)
@@ -230,14 +226,28 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             return show;
         }
 
+        /// <summary>
+        /// The document is loaded once every container hosts its document.
+        /// </summary>
+        private async System.Threading.Tasks.Task HostContainersAsync()
+        {
+            foreach (var container in LayoutInformation.ContainersInLayoutInformation.ToList())
+            {
+                await UnifiedTaskDocument.AddHostedDocumentForContainerAsync(container, this, EditSite);
+            }
+
+            LayoutInformation.Observer = this;
+            UnifiedTaskDocument.OnDocumentLoaded();
+        }
+
         private async System.Threading.Tasks.Task EditWorkspaceAsync(ICompositionHost host)
         {
-            var layoutInformation = UnifiedTaskDocument.UnifiedTask.UnifiedTaskLayoutInformation;
+            var layoutInformation = LayoutInformation;
             var pickerViewModel = await ShellUtilities.CreateInstrumentPickerViewModelWithBusyDialogAsync(host, layoutInformation.Clone());
             var dialog = new InstrumentPickerView(pickerViewModel) { Owner = Application.Current.MainWindow };
             if (dialog.ShowDialog() == true)
             {
-                UnifiedTaskDocument.UnifiedTask.UnifiedTaskLayoutInformation.ApplyLayoutModifications(pickerViewModel.LayoutInformationMemento);
+                LayoutInformation.ApplyLayoutModifications(pickerViewModel.LayoutInformationMemento);
             }
 
             pickerViewModel.CleanupPickerLayout();

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using NationalInstruments.Core;
 using NationalInstruments.DataManagement.Design;
+using NationalInstruments.InstrumentFramework.Plugins;
 using NationalInstruments.Shell;
 
 namespace NationalInstruments.InstrumentFramework.Document.SourceModel
@@ -10,9 +11,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     /// <summary>
     /// The task document's instrument state: the state observer keeps the document's lock, recording and editor status
     /// in step with the instrument, the recording provider records the instrument's data, and the mediator keeps the
-    /// task and the active instrument view model in step.
+    /// task and the active instrument view model in step. The instrument view models its editors are made with are kept.
     /// </summary>
-    public partial class TaskDocument : ITaskRecorderObserver
+    public partial class TaskDocument : ITaskRecorderObserver, IInstrumentViewModelHost
     {
         private TaskDocumentInstrumentStateObserver _stateObserver;
         private TaskMediator _taskMediator;

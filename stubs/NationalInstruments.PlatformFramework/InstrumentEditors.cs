@@ -1,5 +1,6 @@
 // Stands in for the host's instrument editors (NationalInstruments.InstrumentFramework.Plugins): the information that
-// makes the edit control of an instrument document (NationalInstruments.Shell: its view model shows an instrument's),
+// makes the edit control of an instrument document (NationalInstruments.Shell: its view model shows an instrument's,
+// which the document keeps),
 // the view model of instruments shown as panels (site filter, menus, active document, height), the instrument view
 // and the panels container; (NationalInstruments.InstrumentFramework.Controls.Menu) the menu providers;
 // (NationalInstruments.Shell) command content factories, chained and weighted services, the document types the shell
@@ -17,6 +18,14 @@ using NationalInstruments.SourceModel.Envoys;
 
 namespace NationalInstruments.InstrumentFramework.Plugins
 {
+    /// <summary>A document that keeps the instrument view models made for its editors.</summary>
+    public interface IInstrumentViewModelHost
+    {
+        void RegisterInstrumentViewModel(IInstrumentViewModel instrumentViewModel);
+
+        void UnregisterInstrumentViewModel(IInstrumentViewModel instrumentViewModel);
+    }
+
     /// <summary>Makes the edit control of an instrument document for its instrument and presentation.</summary>
     public class BaseDocumentEditControlViewModelInfo<TViewModel, TView> : DocumentEditControlViewModelInfo<TViewModel, TView>
         where TViewModel : BaseDocumentEditControlViewModel, new()
@@ -33,11 +42,15 @@ namespace NationalInstruments.InstrumentFramework.Plugins
 
         public PanelPresentation PanelPresentation { get; }
 
-        /// <summary>The view model, showing the instrument's view model that the instrument offers.</summary>
+        /// <summary>The view model, showing the instrument's view model that the instrument offers; the document keeps it.</summary>
         public override DocumentEditControlViewModel CreateEditorViewModel()
         {
             var viewModel = (BaseDocumentEditControlViewModel)base.CreateEditorViewModel();
             viewModel.InstrumentViewModel = Instrument.QueryService<IInstrumentViewModel>().FirstOrDefault();
+            if (viewModel.InstrumentViewModel != null)
+            {
+                (Document as IInstrumentViewModelHost)?.RegisterInstrumentViewModel(viewModel.InstrumentViewModel);
+            }
             return viewModel;
         }
     }
