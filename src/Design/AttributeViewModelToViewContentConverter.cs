@@ -171,7 +171,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// <param name="viewModelAttribute">The view model attribute from which the view will be created.</param>
         public static FrameworkElement GetViewModelControlForSelectableItem(IViewModelAttribute viewModelAttribute)
         {
-            Type viewModelInterface = ViewModelAttributeUtility.GetViewModelInterfaceTypeForContentCreator(viewModelAttribute);
+            Type viewModelInterface = GetViewModelInterfaceTypeForContentCreator(viewModelAttribute);
             // Null when the attribute is null or implements no registered interface, so the
             // indexer below cannot miss.
             if (viewModelInterface == null) { return null; }

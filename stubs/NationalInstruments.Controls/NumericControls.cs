@@ -49,6 +49,12 @@ namespace NationalInstruments.Controls
 
 namespace NationalInstruments.Controls.Primitives
 {
+    /// <summary>A double text box that, when the shown value's metric prefix changes, may keep the selection on the same digits.</summary>
+    public class NumericTextBoxDoubleWithSelectionRecall : NationalInstruments.Controls.NumericTextBoxDouble
+    {
+        public bool ShouldAdjustSelectionForMetricExponentChange { get; set; }
+    }
+
     public enum MetricValueFormat
     {
         Disabled,

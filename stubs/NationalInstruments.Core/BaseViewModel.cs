@@ -21,6 +21,8 @@ namespace NationalInstruments.Core
     /// <summary>The base of the instrument framework's view models; as <see cref="BaseViewModel"/>.</summary>
     public abstract class ViewModelBase : BaseViewModel
     {
+        /// <summary>The view model this one belongs to.</summary>
+        public ViewModelBase ParentViewModel { get; set; }
     }
 }
 

@@ -12,5 +12,8 @@ namespace NationalInstruments.FeatureToggles
 
         /// <summary>The instrument framework shows no hardware, only demo instruments.</summary>
         public static bool IsForceDemoModeEnabled { get; set; }
+
+        /// <summary>The channel views show the minimal cards instead of the full ones.</summary>
+        public static bool IsUseMinimalCardsPanelEnabled { get; set; }
     }
 }

@@ -17,6 +17,16 @@ namespace NationalInstruments.InstrumentFramework.Controls
             splitterStyle.Setters.Add(new Setter(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Stretch));
             Add("SmallPanelsSplitterStyle", splitterStyle);
             Add("BackgroundDisplayTextBrush", new SolidColorBrush(Colors.Gray));
+            Add("ControlLabelBrush", new SolidColorBrush(Colors.Black));
+            Add("SettingsPanelStringControlStyle", new Style(typeof(TextBox)));
+            Add("SettingsPanelNumericTextBoxInt64ControlStyle", new Style(typeof(TextBox)));
+            Add("SettingsPanelNumericTextBoxDoubleStyle", new Style(typeof(TextBox)));
+            Add("SettingsPanelComboBoxStyle", new Style(typeof(ComboBox)));
+            Add("SettingsPanelComboBoxPadding", new Thickness(4, 2, 4, 2));
+            Add("SettingsPanelColorAttributeBorderStyle", new Style(typeof(Border)));
+            Add("SettingsPanelColorAttributeTextBlockStyle", new Style(typeof(TextBlock)));
+            Add("TierTwoContentMarginWithLeftPane", new Thickness(8, 0, 0, 0));
+            Add("TierTwoContentMarginWithoutLeftPane", new Thickness(0));
         }
 
         public static InstrumentPanelsResources Instance => _instance ?? (_instance = new InstrumentPanelsResources());

@@ -14,6 +14,10 @@ namespace NationalInstruments.Shell
         public ICompositionHost Host { get; set; }
 
         public DocumentEditSite EditSite { get; set; }
+
+        public bool Visible { get; set; }
+
+        public System.Collections.Generic.IEnumerable<T> QueryService<T>() => System.Linq.Enumerable.OfType<T>(new[] { Parameter });
     }
 
     public class PopupMenuItem : MenuItem

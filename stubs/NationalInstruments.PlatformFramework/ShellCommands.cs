@@ -22,6 +22,12 @@ namespace NationalInstruments.Shell
         ICompositionHost Host { get; }
 
         DocumentEditSite EditSite { get; }
+
+        /// <summary>Whether the command shows.</summary>
+        bool Visible { get; set; }
+
+        /// <summary>The services the parameter carries.</summary>
+        System.Collections.Generic.IEnumerable<T> QueryService<T>();
     }
 
     /// <summary>Where a document is edited.</summary>
@@ -29,6 +35,9 @@ namespace NationalInstruments.Shell
     {
         /// <summary>The document being edited, the one the shell's commands act on.</summary>
         public Document ActiveDocument { get; set; }
+
+        /// <summary>The items selected in the document's editor.</summary>
+        public System.Collections.Generic.IEnumerable<NationalInstruments.Design.IViewModel> Selection { get; set; }
 
         /// <summary>The edit site the host exports, if any.</summary>
         public static DocumentEditSite GuessEditSite(ICompositionHost host) => host.GetSharedExportedValue<DocumentEditSite>();
@@ -74,6 +83,11 @@ namespace NationalInstruments.Shell
         // The images are held as objects so that commands load where WPF's PresentationCore does not (Mono).
         private object smallImageSource;
         private object largeImageSource;
+
+        public ShellRelayCommand()
+            : this((parameter, host, site) => { })
+        {
+        }
 
         public ShellRelayCommand(Action<ICommandParameter, ICompositionHost, DocumentEditSite> execute, Func<ICommandParameter, ICompositionHost, DocumentEditSite, bool> canExecute = null)
         {
@@ -161,6 +175,12 @@ namespace NationalInstruments.Shell
 
         /// <summary>Opens a group of commands laid out by the factory, closed when the result is disposed.</summary>
         IDisposable AddGroup(ICommandEx groupCommand, ICommandVisualLayoutFactory layoutFactory);
+
+        /// <summary>The items selected where the content is asked for.</summary>
+        System.Collections.Generic.IEnumerable<NationalInstruments.Design.IViewModel> Selection { get; }
+
+        /// <summary>Opens the configuration pane's section of the name given, closed when the result is disposed.</summary>
+        IDisposable AddConfigurationPaneContent(string sectionName);
     }
 
     /// <summary>Content the shell asks for when it builds its menus.</summary>

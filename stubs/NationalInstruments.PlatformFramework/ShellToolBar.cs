@@ -102,6 +102,10 @@ namespace NationalInstruments.Shell
 
         public IDisposable AddGroup(ICommandEx groupCommand) => AddGroup(groupCommand, null);
 
+        public IEnumerable<NationalInstruments.Design.IViewModel> Selection { get; set; } = Enumerable.Empty<NationalInstruments.Design.IViewModel>();
+
+        public IDisposable AddConfigurationPaneContent(string sectionName) => AddGroup(new ShellRelayCommand { LabelTitle = sectionName });
+
         public IDisposable AddGroup(ICommandEx groupCommand, ICommandVisualLayoutFactory layoutFactory)
         {
             var group = new VisualLayoutCommandContent(groupCommand, layoutFactory);

@@ -69,6 +69,16 @@ namespace NationalInstruments.InstrumentFramework
         }
     }
 
+    /// <summary>Gives the action lists that tell it of changed attributes.</summary>
+    public interface IViewModelAttributeActionListProvider
+    {
+        IViewModelAttributeActionList ViewModelAttributeActionList { get; }
+
+        IEnumerable<IViewModelAttributeActionList> CreateViewModelAttributeActionLists();
+
+        IEnumerable<IViewModelAttributeActionList> CreateThrottledViewModelAttributeActionLists();
+    }
+
     public interface IFinalizeViewModelObserver
     {
         /// <summary>The view model is going away: let go of what it observes.</summary>
