@@ -27,6 +27,11 @@ namespace NationalInstruments.InstrumentFramework.Controls
             Add("SettingsPanelColorAttributeTextBlockStyle", new Style(typeof(TextBlock)));
             Add("TierTwoContentMarginWithLeftPane", new Thickness(8, 0, 0, 0));
             Add("TierTwoContentMarginWithoutLeftPane", new Thickness(0));
+            Add("TierTwoControlWidth", 200.0);
+            Add("TierTwoPopupControlWidth", 160.0);
+            Add("TierTwoPopupStyle", new Style(typeof(System.Windows.Controls.Primitives.Popup)));
+            Add("TierTwoPopupBorderStyle", new Style(typeof(Border)));
+            Add("SettingsButtonStyle", new Style(typeof(System.Windows.Controls.Primitives.ButtonBase)));
         }
 
         public static InstrumentPanelsResources Instance => _instance ?? (_instance = new InstrumentPanelsResources());
