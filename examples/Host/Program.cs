@@ -114,6 +114,7 @@ namespace Host
             {
                 type.GetMembers(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
                     .ToList().ForEach(m => { m.IsDefined(typeof(ExportAttribute), false); (m as FieldInfo)?.FieldType.ToString(); });
+                type.GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                 return true;
             }
             catch (Exception e) when (e is FileNotFoundException || e is TypeLoadException)

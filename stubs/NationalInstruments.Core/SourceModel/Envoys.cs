@@ -4,6 +4,7 @@
 // [ImmediateBind] factories as soon as the envoy joins a project), and holds the attached property values set on
 // it. It holds what the host gives it: the envoys linked to it (the same item under other targets), whether it is
 // under the null target, the loader of its definition and the caches of its definition kept in the user settings.
+// (NationalInstruments.Core) the attribute that binds a part to a keyword.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -248,17 +249,6 @@ namespace NationalInstruments.SourceModel.Envoys
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class BindsToKeywordAttribute : Attribute
-    {
-        public BindsToKeywordAttribute(string keyword, string namespaceName = "")
-        {
-            Keyword = new BindingKeyword(keyword, namespaceName);
-        }
-
-        public BindingKeyword Keyword { get; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class ProvidedInterfaceAttribute : Attribute
     {
         public ProvidedInterfaceAttribute(Type providedInterface)
@@ -282,5 +272,21 @@ namespace NationalInstruments.SourceModel.Envoys
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class BindOnLoadedAttribute : Attribute
     {
+    }
+}
+
+namespace NationalInstruments.Core
+{
+    using NationalInstruments.SourceModel.Envoys;
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class BindsToKeywordAttribute : Attribute
+    {
+        public BindsToKeywordAttribute(string keyword, string namespaceName = "")
+        {
+            Keyword = new BindingKeyword(keyword, namespaceName);
+        }
+
+        public BindingKeyword Keyword { get; }
     }
 }
