@@ -1,5 +1,5 @@
 // Stands in for the host framework's analog waveform (NationalInstruments.AnalogWaveform<T>): samples with
-// a channel name, unit, precision timing (a regular sample interval) and extended properties.
+// a channel name, unit, precision timing (a regular sample interval, and the start when known) and extended properties.
 using System;
 using System.Collections;
 
@@ -32,6 +32,8 @@ namespace NationalInstruments
 
         public PrecisionWaveformTiming PrecisionTiming { get; set; }
 
+        public bool IsPrecisionTimingInitialized => PrecisionTiming != null;
+
         public Hashtable ExtendedProperties { get; } = new Hashtable();
 
         /// <summary>Copies the first <paramref name="sampleCount"/> samples of the source into the destination.</summary>
@@ -43,14 +45,20 @@ namespace NationalInstruments
 
     public class PrecisionWaveformTiming
     {
-        private PrecisionWaveformTiming(PrecisionTimeSpan sampleInterval)
+        private PrecisionWaveformTiming(PrecisionTimeSpan sampleInterval, PrecisionDateTime? startTime = null)
         {
             SampleInterval = sampleInterval;
+            StartTime = startTime;
         }
+
+        /// <summary>The time of the first sample, when known.</summary>
+        public PrecisionDateTime? StartTime { get; }
 
         /// <summary>The time between two samples.</summary>
         public PrecisionTimeSpan SampleInterval { get; }
 
         public static PrecisionWaveformTiming CreateWithRegularInterval(PrecisionTimeSpan sampleInterval) => new PrecisionWaveformTiming(sampleInterval);
+
+        public static PrecisionWaveformTiming CreateWithRegularInterval(PrecisionTimeSpan sampleInterval, PrecisionDateTime startTime) => new PrecisionWaveformTiming(sampleInterval, startTime);
     }
 }

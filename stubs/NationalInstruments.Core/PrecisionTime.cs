@@ -39,7 +39,29 @@ namespace NationalInstruments
             seconds = dateTime.ToUniversalTime().Ticks / (decimal)TimeSpan.TicksPerSecond;
         }
 
+        private PrecisionDateTime(decimal seconds)
+        {
+            this.seconds = seconds;
+        }
+
         public static PrecisionDateTime Now => new PrecisionDateTime(DateTime.UtcNow);
+
+        /// <summary>Seconds since 0001-01-01 UTC, as a graph's time axis counts them.</summary>
+        public double TotalSeconds => (double)seconds;
+
+        public static PrecisionDateTime FromTotalSeconds(double seconds) => new PrecisionDateTime((decimal)seconds);
+
+        public static PrecisionDateTime operator +(PrecisionDateTime time, PrecisionTimeSpan span) => new PrecisionDateTime(time.seconds + (decimal)span.TotalSeconds);
+
+        public static PrecisionTimeSpan operator -(PrecisionDateTime left, PrecisionDateTime right) => PrecisionTimeSpan.FromSeconds((double)(left.seconds - right.seconds));
+
+        public static bool operator ==(PrecisionDateTime left, PrecisionDateTime right) => left.seconds == right.seconds;
+
+        public static bool operator !=(PrecisionDateTime left, PrecisionDateTime right) => left.seconds != right.seconds;
+
+        public override bool Equals(object obj) => obj is PrecisionDateTime other && other.seconds == seconds;
+
+        public override int GetHashCode() => seconds.GetHashCode();
 
         public DateTime ToDateTime() => new DateTime((long)(seconds * TimeSpan.TicksPerSecond), DateTimeKind.Utc);
 

@@ -1,5 +1,5 @@
 // Stands in for the host shell's NationalInstruments.Shell.Document: the document the shell binds to an envoy to
-// edit it.
+// edit it, its name (its envoy's) and its host.
 using NationalInstruments.SourceModel.Envoys;
 
 namespace NationalInstruments.Shell
@@ -12,5 +12,9 @@ namespace NationalInstruments.Shell
         }
 
         public Envoy Envoy { get; }
+
+        public NationalInstruments.Composition.ICompositionHost Host { get; set; }
+
+        public string DocumentName => Envoy?.Name.Last;
     }
 }

@@ -39,6 +39,9 @@ namespace NationalInstruments.Shell
         /// <summary>The items selected in the document's editor.</summary>
         public System.Collections.Generic.IEnumerable<NationalInstruments.Design.IViewModel> Selection { get; set; }
 
+        /// <summary>The editor of the edit site.</summary>
+        public DocumentEditControl EditControl { get; set; }
+
         /// <summary>The root of the edit site's visuals.</summary>
         public EditSiteRootVisual RootVisual { get; set; }
 

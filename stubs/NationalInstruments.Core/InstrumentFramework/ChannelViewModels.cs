@@ -79,6 +79,11 @@ namespace NationalInstruments.InstrumentFramework
         IEnumerable<IViewModelAttributeActionList> CreateThrottledViewModelAttributeActionLists();
     }
 
+    /// <summary>A view that shows an instrument view model.</summary>
+    public interface IInstrumentView
+    {
+    }
+
     public interface IFinalizeViewModelObserver
     {
         /// <summary>The view model is going away: let go of what it observes.</summary>
