@@ -1,7 +1,8 @@
 // Stands in for the host shell's commands (NationalInstruments.Shell): a command runs its delegate with the command
 // parameter, the composition host and the edit site the parameter carries; the create-new command also keeps
 // the document type it creates. Push-command content adds commands to the menus through a presentation context. The
-// edit site names the active document (the one the host exports is the one guessed); a command may have a shortcut.
+// edit site names the active document (the one the host exports is the one guessed), the items selected in it, its editor
+// and its root visual; a command may have a shortcut, a command parameter whether it shows and the services it carries.
 using System;
 using System.ComponentModel.Composition;
 using System.Windows.Input;

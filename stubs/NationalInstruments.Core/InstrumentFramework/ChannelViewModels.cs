@@ -1,6 +1,6 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): the channels an
 // instrument view model shows as cards (selectable items) and table rows, the observers of their selection, the
-// action lists that tell views of changed attributes, the locks on channel selection and instrument writes; a plain
+// action lists that tell views of changed attributes (and who provides them), the views that show an instrument, the locks on channel selection and instrument writes; a plain
 // instrument view model and channel (as a driver gives them) that keep what they are given: selecting channels marks
 // them and tells the observers. (NationalInstruments.DataManagement.Design) the binder of a channel to its graph plot.
 using System;
