@@ -70,7 +70,7 @@ namespace NationalInstruments.Shell
 
         public DocumentEditSite EditSite { get; set; }
 
-        public bool Visible { get; set; }
+        public bool Visible { get; set; } = true;
 
         public void AttachService(object service) => services.Add(service);
 

@@ -1,7 +1,6 @@
 // Stands in for the host framework's contextual help (NationalInstruments.ContextualHelp, SystemDiagram.Design): the help
 // identifier of an element, the specification and manual links known for an identifier (as the host is given them), the
-// links opened, the info tip of an element (its title, and the help identifier it names), and the pinout command of the
-// configuration pane.
+// links opened, and the pinout command of the configuration pane.
 using System.Collections.Generic;
 using System.Windows;
 using NationalInstruments.Composition;
@@ -35,20 +34,6 @@ namespace NationalInstruments.ContextualHelp
     {
         /// <summary>The help of the element, when it gives its own.</summary>
         public static IContextHelpInfoService GetContextHelpIdInfo(string helpId, object view, object element) => element as IContextHelpInfoService;
-    }
-
-    public static class InfoTipHelper
-    {
-        public static readonly DependencyProperty HelpIdProperty = DependencyProperty.RegisterAttached("HelpId", typeof(string), typeof(InfoTipHelper));
-
-        public static string GetHelpId(DependencyObject element) => (string)element.GetValue(HelpIdProperty);
-
-        /// <summary>Shows the title as the element's tool tip; the element names the help identifier given.</summary>
-        public static void SetupInfoTip(FrameworkElement element, string title, string helpId)
-        {
-            element.ToolTip = title;
-            element.SetValue(HelpIdProperty, helpId);
-        }
     }
 
     public static class HelpCommonHelpers

@@ -15,7 +15,7 @@ namespace NationalInstruments.Shell
 
         public DocumentEditSite EditSite { get; set; }
 
-        public bool Visible { get; set; }
+        public bool Visible { get; set; } = true;
 
         public System.Collections.Generic.IEnumerable<T> QueryService<T>() => System.Linq.Enumerable.OfType<T>(new[] { Parameter });
     }
