@@ -73,7 +73,7 @@ namespace NationalInstruments.DataManagement.Design
                 kept.ChannelName = waveform.ChannelName;
                 kept.PrecisionTiming = PrecisionWaveformTiming.CreateWithRegularInterval(PrecisionTimeSpan.FromSeconds(interval), startTime.Value + PrecisionTimeSpan.FromSeconds(start));
                 blocks[channel].Add(kept);
-                while (blocks[channel].Sum(block => block.SampleCount) - blocks[channel][0].SampleCount >= sampleCapacity)
+                while (blocks[channel].Count > 1 && blocks[channel].Sum(block => block.SampleCount) - blocks[channel][0].SampleCount >= sampleCapacity)
                 {
                     blocks[channel].RemoveAt(0);
                 }
@@ -115,11 +115,12 @@ namespace NationalInstruments.DataManagement.Design
         public int[] GetDecimatedDataMaxSizes() =>
             rangeMappers.Select((_, graph) => 2 * (int)screenSizes[Math.Min(graph, screenSizes.Count - 1)].Width).ToArray();
 
-        /// <summary>The samples held, block by block: each block one waveform per channel.</summary>
-        public IList<AnalogWaveform<double>[]> GetCompleteBufferCopy() =>
-            blocks.Count == 0
-                ? new List<AnalogWaveform<double>[]>()
-                : Enumerable.Range(0, blocks.Min(channel => channel.Count)).Select(block => blocks.Select(channel => channel[block]).ToArray()).ToList();
+        /// <summary>The samples held, block by block (the latest blocks all channels hold): each block one waveform per channel.</summary>
+        public IList<AnalogWaveform<double>[]> GetCompleteBufferCopy()
+        {
+            var count = blocks.Count == 0 ? 0 : blocks.Min(channel => channel.Count);
+            return Enumerable.Range(0, count).Select(block => blocks.Select(channel => channel[channel.Count - count + block]).ToArray()).ToList();
+        }
 
         public void Dispose() => DecimatedData.Dispose();
 
