@@ -18,5 +18,7 @@ namespace NationalInstruments.FeatureToggles
 
         /// <summary>The TestStand export is offered where TestStand is not installed.</summary>
         public static bool IsAllowExportToTestStandWithoutInstallationEnabled { get; set; }
+        /// <summary>The channel views show the minimal cards instead of the full ones.</summary>
+        public static bool IsUseMinimalCardsPanelEnabled { get; set; }
     }
 }

@@ -82,6 +82,13 @@ namespace NationalInstruments.Shell
             Command = command;
         }
 
+        /// <summary>A command that always runs with the parameter it was made with.</summary>
+        public ShellCommandInstance(ICommandEx command, ICommandParameter parameter)
+            : this(command)
+        {
+            CommandParameter = parameter;
+        }
+
         public event EventHandler CanExecuteChanged
         {
             add => Command.CanExecuteChanged += value;
@@ -90,13 +97,15 @@ namespace NationalInstruments.Shell
 
         public ICommandEx Command { get; }
 
+        public ICommandParameter CommandParameter { get; }
+
         public double Weight { get; set; }
 
         public string MenuParent { get; set; }
 
-        public bool CanExecute(object parameter) => Command.CanExecute(parameter);
+        public bool CanExecute(object parameter) => Command.CanExecute(CommandParameter ?? parameter);
 
-        public void Execute(object parameter) => Command.Execute(parameter);
+        public void Execute(object parameter) => Command.Execute(CommandParameter ?? parameter);
     }
 
     public static class ShellToolBar

@@ -1,5 +1,6 @@
 // Stands in for the host's data viewer and recording commands (NationalInstruments.DataManagement): the graph view
-// modes and the flag that offers the empty one, the graph view model of the edit site's active editor, the data
+// modes and the flag that offers the empty one, the graph panel's view model (and the one of the edit site's active
+// editor), the data
 // viewer's commands, the recording commands (routed to the document's editor) and the view model of a recording
 // provider that the recording buttons show, the data viewer's strings.
 using System.Collections.Generic;
@@ -12,7 +13,8 @@ namespace NationalInstruments.DataManagement.Design
     {
         TimeDomain,
         Statistics,
-        Empty
+        Empty,
+        FreeWell
     }
 
     public static class GraphDataViewerFactory
@@ -21,10 +23,14 @@ namespace NationalInstruments.DataManagement.Design
         public static bool EnableEmptyMode { get; set; }
     }
 
-    /// <summary>The view model of a graph: the mode it shows.</summary>
-    public interface IGraphViewModel
+    /// <summary>The view model of a graph panel: its time-domain graph, the mode it shows, whether its data is live.</summary>
+    public interface IGraphPanelViewModel
     {
+        NationalInstruments.Controls.Graph TimeDomainGraph { get; }
+
         GraphViewerMode CurrentMode { get; set; }
+
+        bool LiveData { get; set; }
     }
 
     public static class DataViewerDocumentCommands
@@ -38,7 +44,7 @@ namespace NationalInstruments.DataManagement.Design
         public static readonly ShellRoutedCommand ShowAbsoluteTimeCommand = new ShellRoutedCommand { UniqueId = "NI.DataViewer:ShowAbsoluteTime", LabelTitle = "Show Absolute Time" };
 
         /// <summary>The graph view model of the site's active editor; null when it shows no graph.</summary>
-        public static IGraphViewModel GetGraphViewModelFromEditSite(DocumentEditSite site) => site?.ActiveDocument?.Editors.Select(e => e.ViewModel).OfType<IGraphViewModel>().FirstOrDefault();
+        public static IGraphPanelViewModel GetGraphViewModelFromEditSite(DocumentEditSite site) => site?.ActiveDocument?.Editors.Select(e => e.ViewModel).OfType<IGraphPanelViewModel>().FirstOrDefault();
     }
 
     public static class RecordingDataCommands

@@ -55,49 +55,26 @@ namespace NationalInstruments.InstrumentFramework.Plugins
         }
     }
 
-    /// <summary>The view model of an instrument shown as panels.</summary>
-    public interface IInstrumentPanelsInstrumentViewModel : IInstrumentViewModel
-    {
-        ICompositionHost Host { get; }
-
-        double MinimumHeight { get; }
-
-        MenuProvider MenuProvider { get; }
-
-        ContextMenuProvider ContextMenuProvider { get; }
-
-        void OnSiteFilterChanged(int chosenSite);
-
-        void OnPinSiteAwarePreferencesChanged();
-
-        void OnActiveDocumentChanged(object sender, ActiveDocumentChangedEventArgs e);
-    }
-
-    /// <summary>The view an instrument shows in its document.</summary>
-    public interface IInstrumentView
-    {
-    }
-
     /// <summary>The container of an instrument's panels.</summary>
-    public class InstrumentPanelsContainerView : ContentControl, IInstrumentView
+    public class InstrumentPanelsContainerView : ContentControl, NationalInstruments.InstrumentFramework.IInstrumentView
     {
-        public InstrumentPanelsContainerView(IInstrumentPanelsInstrumentViewModel instrumentViewModel)
+        public InstrumentPanelsContainerView(IInstrumentViewModel instrumentViewModel)
         {
             InstrumentViewModel = instrumentViewModel;
         }
 
-        public IInstrumentPanelsInstrumentViewModel InstrumentViewModel { get; }
+        public IInstrumentViewModel InstrumentViewModel { get; }
     }
 
     public class InstrumentPanelsContainerViewModel
     {
-        public InstrumentPanelsContainerViewModel(IInstrumentPanelsInstrumentViewModel instrumentViewModel, IPinMapService pinMapService)
+        public InstrumentPanelsContainerViewModel(IInstrumentViewModel instrumentViewModel, IPinMapService pinMapService)
         {
             InstrumentViewModel = instrumentViewModel;
             PinMapService = pinMapService;
         }
 
-        public IInstrumentPanelsInstrumentViewModel InstrumentViewModel { get; }
+        public IInstrumentViewModel InstrumentViewModel { get; }
 
         public IPinMapService PinMapService { get; }
     }

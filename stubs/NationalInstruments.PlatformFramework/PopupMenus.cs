@@ -18,6 +18,8 @@ namespace NationalInstruments.Shell
         public bool Visible { get; set; } = true;
 
         public object AssociatedVisual { get; set; }
+
+        public System.Collections.Generic.IEnumerable<T> QueryService<T>() => System.Linq.Enumerable.OfType<T>(new[] { Parameter });
     }
 
     public class PopupMenuItem : MenuItem

@@ -1,8 +1,9 @@
 // Stands in for the host shell's commands (NationalInstruments.Shell): a command runs its delegate with the command
 // parameter, the composition host and the edit site the parameter carries; the create-new command also keeps
 // the document type it creates. Push-command content adds commands to the menus through a presentation context. The
-// edit site names the active document (telling when it changes), the editor it shows and the tool windows it
-// showed (the one the host exports is the one guessed); a command may have a shortcut.
+// edit site names the active document (telling when it changes; the one the host exports is the one guessed), the
+// items selected in it, its editor, its root visual and the tool windows it showed; a command may have a shortcut, a
+// command parameter whether it shows, the visual it is shown by and the services it carries.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -30,6 +31,9 @@ namespace NationalInstruments.Shell
 
         /// <summary>The visual the command is shown by, if any.</summary>
         object AssociatedVisual { get; }
+
+        /// <summary>The services the parameter carries.</summary>
+        System.Collections.Generic.IEnumerable<T> QueryService<T>();
     }
 
     /// <summary>Where a document is edited.</summary>
@@ -61,6 +65,15 @@ namespace NationalInstruments.Shell
         public void SwitchToEditor(IDocumentEditControlInfo editor) => ActiveEditor = editor;
 
         public void ShowToolWindow(string toolWindowId, bool activate) => ShownToolWindows.Add(toolWindowId);
+
+        /// <summary>The items selected in the document's editor.</summary>
+        public System.Collections.Generic.IEnumerable<NationalInstruments.Design.IViewModel> Selection { get; set; }
+
+        /// <summary>The editor of the edit site.</summary>
+        public DocumentEditControl EditControl { get; set; }
+
+        /// <summary>The root of the edit site's visuals.</summary>
+        public EditSiteRootVisual RootVisual { get; set; }
 
         /// <summary>The edit site the host exports, if any.</summary>
         public static DocumentEditSite GuessEditSite(ICompositionHost host) => host.GetSharedExportedValue<DocumentEditSite>();
@@ -205,6 +218,12 @@ namespace NationalInstruments.Shell
 
         /// <summary>Opens a group of commands laid out by the factory, closed when the result is disposed.</summary>
         IDisposable AddGroup(ICommandEx groupCommand, ICommandVisualLayoutFactory layoutFactory);
+
+        /// <summary>The items selected where the content is asked for.</summary>
+        System.Collections.Generic.IEnumerable<NationalInstruments.Design.IViewModel> Selection { get; }
+
+        /// <summary>Opens the configuration pane's section of the name given, closed when the result is disposed.</summary>
+        IDisposable AddConfigurationPaneContent(string sectionName);
     }
 
     /// <summary>Content the shell asks for when it builds its menus.</summary>

@@ -1,6 +1,6 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): the channels an
 // instrument view model shows as cards (selectable items) and table rows, the observers of their selection, the
-// action lists that tell views of changed attributes, the locks on channel selection and instrument writes; a plain
+// action lists that tell views of changed attributes (and who provides them), the views that show an instrument, the locks on channel selection and instrument writes; a plain
 // instrument view model and channel (as a driver gives them) that keep what they are given: selecting channels marks
 // them and tells the observers; it starts and stops its instrument. A channel's pin map site (or system pin) and the
 // filter that keeps a chosen site's channels. (NationalInstruments.DataManagement.Design) the binder of a channel to its graph plot.
@@ -68,6 +68,21 @@ namespace NationalInstruments.InstrumentFramework
                 return () => _notifyPropertyChanged(propertyName);
             }
         }
+    }
+
+    /// <summary>Gives the action lists that tell it of changed attributes.</summary>
+    public interface IViewModelAttributeActionListProvider
+    {
+        IViewModelAttributeActionList ViewModelAttributeActionList { get; }
+
+        IEnumerable<IViewModelAttributeActionList> CreateViewModelAttributeActionLists();
+
+        IEnumerable<IViewModelAttributeActionList> CreateThrottledViewModelAttributeActionLists();
+    }
+
+    /// <summary>A view that shows an instrument view model.</summary>
+    public interface IInstrumentView
+    {
     }
 
     public interface IFinalizeViewModelObserver
