@@ -49,6 +49,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 // fall back on default behavior
                 TaskCommandUtility.AddDefaultToolBarCommands(context, this);
             }
+
+            // The channel views' own tool bar.
+            ChannelViewContainerViewModel.CreateCommandContent(context, this);
         }
 
         /// <summary>
@@ -94,12 +97,14 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             var document = (Document.SourceModel.TaskDocument)EditorInfo.Document;
             // A document already being finalized gets no bindings, data context or finalize
             // observer, so nothing is registered that would later need undoing.
-            if (document.State == Document.SourceModel.TaskDocumentState.Finalizing)
+            if (document.State == NationalInstruments.InstrumentFramework.Document.SourceModel.TaskDocumentState.Finalizing)
             {
                 return;
             }
 
             ViewModel.BindToView(this);
+            ChannelViewContainerViewModel.Logger = document.Logger;
+            ChannelViewContainerViewModel.Initialize();
 
             // I/O List handles some of the commands in the toolbar so bindings need to be added.
             document.AddCommandBindings(this);

@@ -1,3 +1,4 @@
+using NationalInstruments.InstrumentFramework.Plugins;
 using NationalInstruments.Shell;
 
 namespace NationalInstruments.InstrumentFramework.Document.Design
@@ -9,7 +10,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// <inheritdoc />
         public ChannelViewContainerViewInformation(Shell.Document document, IInstrument instrument)
             : base(ChannelViewContainerView.UniqueId, document, Resources.Strings.Channels, instrument,
-                Plugins.PanelPresentation.Dockable)
+                PanelPresentation.Dockable)
         {
         }
     }

@@ -128,6 +128,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
         private IScheduledActivityManager ScheduledActivityManager => _scheduledActivityManager.Value;
 
+        internal ICeipLogger Logger => _logger;
+
         /// <summary>
         /// Runs once per document; later calls return immediately. Requires both _instrument and a
         /// registered InstrumentViewModel.
@@ -451,9 +453,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 return Enumerable.Empty<IDocumentEditControlInfo>();
             }
 
-            var supportedInformation = CreatePanelsViewInformation();
-            // Instruments without panel support yield no view.
-            return supportedInformation != null ? new[] { supportedInformation } : Enumerable.Empty<IDocumentEditControlInfo>();
+            // Instruments without panel support show their channels.
+            return new[] { (IDocumentEditControlInfo)CreatePanelsViewInformation() ?? new ChannelViewContainerViewInformation(this, _instrument) };
         }
 
         private TaskViewInformation CreatePanelsViewInformation()

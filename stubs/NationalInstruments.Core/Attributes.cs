@@ -2,25 +2,35 @@
 // preferences object exposes for editing, made by AttributeFactory, and the observer/updater pair that tells
 // of changed values.
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using NationalInstruments.InstrumentFramework;
 
 namespace NationalInstruments.Core
 {
     public enum AttributeAccessBehavior
     {
-        AlwaysReadWrite
+        AlwaysReadWrite,
+        MonitorModeReadOnly
     }
 
     public enum UpdateBehavior
     {
         AutomaticallyApplied,
         CommitChanges,
-        Implicit
+        Implicit,
+        NotReentrant
     }
 
     /// <summary>Names the object an attribute belongs to and the attribute's name in it; none for a bare help source.</summary>
     public sealed class HelpSource : IHelpSource
     {
         public HelpSource()
+        {
+        }
+
+        public HelpSource(string name)
+            : this(null, name)
         {
         }
 
@@ -62,6 +72,12 @@ namespace NationalInstruments.Core
     {
         /// <summary>The values offered, each with its display name.</summary>
         IDictionary<T, string> Choices { get; }
+
+        /// <summary>The values offered, each with how it is shown.</summary>
+        ReadOnlyDictionary<T, IEnumValueInformation> SupportedEnumValueInformationPairs { get; }
+
+        /// <summary>How the current value is shown.</summary>
+        string CurrentValueAsString { get; }
     }
 
     public interface IAttributeObserver
@@ -88,7 +104,20 @@ namespace NationalInstruments.Core
 
         public static IEnumAttribute<T> CreateEnumAttribute<T>(AttributeAccessBehavior accessBehavior, UpdateBehavior updateBehavior,
             HelpSource helpSource, IDictionary<T, string> choices, T value) =>
-            new EnumAttribute<T> { HelpSource = helpSource, Choices = choices, CurrentValue = value };
+            new EnumAttribute<T>
+            {
+                HelpSource = helpSource, Choices = choices, CurrentValue = value,
+                SupportedEnumValueInformationPairs = new ReadOnlyDictionary<T, IEnumValueInformation>(
+                    choices.ToDictionary(pair => pair.Key, pair => (IEnumValueInformation)new EnumValueInformation { ValueAsString = pair.Value, Enabled = true }))
+            };
+
+        public static IEnumAttribute<T> CreateEnumAttribute<T>(AttributeAccessBehavior accessBehavior, UpdateBehavior updateBehavior,
+            HelpSource helpSource, IDictionary<T, IEnumValueInformation> valueInformation, T value) =>
+            new EnumAttribute<T>
+            {
+                HelpSource = helpSource, Choices = valueInformation.ToDictionary(pair => pair.Key, pair => pair.Value.ValueAsString), CurrentValue = value,
+                SupportedEnumValueInformationPairs = new ReadOnlyDictionary<T, IEnumValueInformation>(valueInformation)
+            };
 
         private class Attribute<T> : IAttribute<T>
         {
@@ -108,6 +137,10 @@ namespace NationalInstruments.Core
         private sealed class EnumAttribute<T> : Attribute<T>, IEnumAttribute<T>
         {
             public IDictionary<T, string> Choices { get; set; }
+
+            public ReadOnlyDictionary<T, IEnumValueInformation> SupportedEnumValueInformationPairs { get; set; }
+
+            public string CurrentValueAsString => Choices.TryGetValue(CurrentValue, out var name) ? name : CurrentValue?.ToString();
         }
     }
 }

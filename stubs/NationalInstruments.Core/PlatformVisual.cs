@@ -13,6 +13,9 @@ namespace NationalInstruments.Core
 
         public DependencyObject Visual { get; }
 
+        /// <summary>No visual.</summary>
+        public static PlatformVisual NullVisual => default;
+
         public static implicit operator PlatformVisual(DependencyObject visual) => new PlatformVisual(visual);
     }
 }

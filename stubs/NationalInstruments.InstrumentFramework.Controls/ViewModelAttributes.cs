@@ -139,6 +139,11 @@ namespace NationalInstruments.InstrumentFramework.Converters
             : base(attribute, changeStrategy, isValid)
         {
         }
+
+        /// <summary>Whether a value written is not yet the one the instrument holds.</summary>
+        public bool Pending { get; set; }
+
+        public FontStyle FontStyle { get; set; }
     }
 
     public sealed class BooleanViewModelAttribute : ViewModelAttribute<bool>, IBooleanViewModelAttribute

@@ -97,9 +97,25 @@ namespace NationalInstruments.Shell
 
         public ICommandEx Command { get; }
 
-        public ICommandParameter CommandParameter { get; }
+        public ICommandParameter CommandParameter { get; private set; }
 
         public double Weight { get; set; }
+
+        public string UniqueId { get; set; }
+
+        public string LabelTitle { get; set; }
+
+        public ImageSource SmallImageSource
+        {
+            get => (ImageSource)smallImageSource;
+            set => smallImageSource = value;
+        }
+
+        // Held as an object so that commands load where WPF's PresentationCore does not (Mono).
+        private object smallImageSource;
+
+        /// <summary>The command runs with this parameter from now on.</summary>
+        public void SetParameter(ICommandParameter parameter) => CommandParameter = parameter;
 
         public string MenuParent { get; set; }
 
@@ -108,7 +124,8 @@ namespace NationalInstruments.Shell
         public void Execute(object parameter) => Command.Execute(CommandParameter ?? parameter);
     }
 
-    public static class ShellToolBar
+    /// <summary>A document's own tool bar: shows the groups its view model is given; its left and right groups.</summary>
+    public class ShellToolBar : System.Windows.Controls.ItemsControl
     {
         public static readonly ICommandEx LeftGroupCommand = new ShellRelayCommand { UniqueId = "NI.ShellToolBar:LeftGroup" };
 

@@ -20,7 +20,7 @@ namespace NationalInstruments.Controls.Shell
         /// <summary>The command's label, if it has one.</summary>
         protected static string LabelOf(ICommandEx command) => command switch
         {
-            ShellCommandInstance instance => LabelOf(instance.Command),
+            ShellCommandInstance instance => instance.LabelTitle ?? LabelOf(instance.Command),
             ShellRelayCommand relayCommand => relayCommand.LabelTitle,
             ShellRoutedCommand routedCommand => routedCommand.LabelTitle,
             _ => null
@@ -45,8 +45,11 @@ namespace NationalInstruments.Controls.Shell
         /// <summary>Whether the button shows its label text rather than its image.</summary>
         public bool ShowText { get; set; }
 
+        /// <summary>Whether the button shows its label beside its image.</summary>
+        public bool ShowContentLabel { get; set; }
+
         public override FrameworkElement CreateVisual(ICommandEx command) =>
-            WithToolTip(new Button { Command = command, Content = ShowText ? LabelOf(command) : (object)(command as ShellRelayCommand)?.SmallImageSource }, command);
+            WithToolTip(new Button { Command = command, Content = ShowText || ShowContentLabel ? LabelOf(command) : (object)(command as ShellRelayCommand)?.SmallImageSource }, command);
     }
 
     public class ChoiceComboBoxFactory : CommandVisualFactory
@@ -84,7 +87,11 @@ namespace NationalInstruments.Controls.Shell
 
         public bool IsReadOnly { get; set; }
 
-        public override FrameworkElement CreateVisual(ICommandEx command) => WithToolTip(new TextBox { Text = LabelOf(command), Width = Width, IsReadOnly = IsReadOnly }, command);
+        public int MaxLength { get; set; }
+
+        public System.Windows.Data.UpdateSourceTrigger UpdateSourceTrigger { get; set; }
+
+        public override FrameworkElement CreateVisual(ICommandEx command) => WithToolTip(new TextBox { Text = LabelOf(command), Width = Width, IsReadOnly = IsReadOnly, MaxLength = MaxLength }, command);
     }
 
     public class SeparatorFactory : CommandVisualFactory
@@ -97,6 +104,9 @@ namespace NationalInstruments.Controls.Shell
     /// <summary>Lays a group's commands out in the drop-down of a button.</summary>
     public class DropDownButtonLayoutFactory : ICommandVisualLayoutFactory
     {
+        /// <summary>A drop-down button in a tool bar, labelled with its group's command.</summary>
+        public static readonly DropDownButtonLayoutFactory ForToolBar = new DropDownButtonLayoutFactory { ShowContentLabel = true };
+
         public bool CreateLabel { get; set; }
 
         public bool ShowToolTip { get; set; }

@@ -23,6 +23,22 @@ namespace NationalInstruments.Design
         public DependencyObject Visual { get; }
 
         public bool IsEmpty => Visual == null;
+
+        /// <summary>Views are the same when they show the same visual (none for a null view).</summary>
+        public static bool operator ==(PlatformView left, PlatformView right) => left?.Visual == right?.Visual;
+
+        public static bool operator !=(PlatformView left, PlatformView right) => !(left == right);
+
+        public override bool Equals(object obj) => obj is PlatformView other && this == other;
+
+        public override int GetHashCode() => Visual?.GetHashCode() ?? 0;
+
+        public static implicit operator PlatformView(NationalInstruments.Core.PlatformVisual visual) => new PlatformView(visual.Visual);
+
+        public static explicit operator FrameworkElement(PlatformView view) => (FrameworkElement)view?.Visual;
+
+        /// <summary>Raises the routed event on the visual.</summary>
+        public void RaiseEvent(RoutedEventArgs e) => ((UIElement)Visual).RaiseEvent(e);
     }
 
     /// <summary>An item of an editor that can be selected.</summary>
@@ -75,6 +91,15 @@ namespace NationalInstruments.Shell
         public object AssociatedVisual { get; set; }
 
         public void AttachService(object service) => services.Add(service);
+
+        // Held as an object so that parameters load where WPF's PresentationCore does not (Mono).
+        private object smallImageSource;
+
+        public System.Windows.Media.ImageSource SmallImageSource
+        {
+            get => (System.Windows.Media.ImageSource)smallImageSource;
+            set => smallImageSource = value;
+        }
 
         public IEnumerable<T> QueryService<T>() => services.OfType<T>();
     }

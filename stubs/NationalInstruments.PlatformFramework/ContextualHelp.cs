@@ -8,6 +8,13 @@ using NationalInstruments.Shell;
 
 namespace NationalInstruments.ContextualHelp
 {
+    /// <summary>Marks the services the shell asks an editor for to show context help.</summary>
+    [System.AttributeUsage(System.AttributeTargets.Interface | System.AttributeTargets.Class, Inherited = true)]
+    public sealed class ContextHelpServiceAttribute : System.Attribute
+    {
+    }
+
+    [ContextHelpService]
     public interface IContextHelpInfoService
     {
         string GetHelpId();

@@ -34,6 +34,9 @@ namespace NationalInstruments.Shell
 
         public ICompositionHost Host { get; set; }
 
+        /// <summary>The edit site the document's editor was last attached to.</summary>
+        public DocumentEditSite EditSite { get; set; }
+
         public InputBindingCollection InputBindings => (InputBindingCollection)(inputBindings ??= new InputBindingCollection());
 
         /// <summary>The editors open on the document.</summary>

@@ -38,16 +38,21 @@ namespace NationalInstruments.Shell
         DocumentEditControl CreateEditControl(DocumentEditControlViewModel viewModel, DocumentEditSite editSite);
     }
 
-    public class DocumentEditControlViewModel : BaseViewModel
+    public class DocumentEditControlViewModel : BaseViewModel, NationalInstruments.Design.IViewModel
     {
         public Document Document { get; set; }
 
         public IDocumentEditControlInfo EditorInfo { get; set; }
 
         /// <summary>The view this view model is bound to (a <see cref="DocumentEditControl"/>).</summary>
-        public object View { get; private set; }
+        public NationalInstruments.Design.PlatformView View { get; private set; }
 
-        public void BindToView(object view) => View = view;
+        /// <summary>The edit control the view model is bound to.</summary>
+        public DocumentEditControl EditControl => View?.Visual as DocumentEditControl;
+
+        public NationalInstruments.Composition.ICompositionHost Host => Document?.Host;
+
+        public void BindToView(object view) => View = new NationalInstruments.Design.PlatformView((System.Windows.DependencyObject)view);
 
         public virtual void Initialize()
         {
@@ -170,12 +175,26 @@ namespace NationalInstruments.Shell
         {
         }
 
+        /// <summary>The shell activates the control as its document becomes the active one.</summary>
+        public virtual void Activate()
+        {
+        }
+
+        /// <summary>The edit control of the document active at the host's edit site; null when none.</summary>
+        public static DocumentEditControl GetActiveDocumentEditControl(NationalInstruments.Composition.ICompositionHost host) =>
+            DocumentEditSite.GuessEditSite(host)?.ActiveDocument?.ActiveEditControl;
+
         /// <summary>The shell attaches the control to its information, view model and site, then initializes it.</summary>
         public void Attach(IDocumentEditControlInfo editorInfo, DocumentEditControlViewModel viewModel, DocumentEditSite editSite)
         {
             EditorInfo = editorInfo;
             ViewModel = viewModel;
             EditSite = editSite;
+            if (editorInfo.Document != null)
+            {
+                editorInfo.Document.EditSite = editSite;
+                editorInfo.Document.ActiveEditControl = this;
+            }
             Initialize();
         }
 

@@ -117,7 +117,22 @@ namespace NationalInstruments.Shell
     /// <summary>The view model of an instrument document's edit control: it shows an instrument view model.</summary>
     public class BaseDocumentEditControlViewModel : DocumentEditControlViewModel
     {
+        private readonly List<object> services = new List<object>();
+
         public IInstrumentViewModel InstrumentViewModel { get; set; }
+
+        /// <summary>Whether the context help services of the editor were made.</summary>
+        protected bool ContextHelpServicesCreated { get; private set; }
+
+        /// <summary>The view model itself when it is one, then the services made for it.</summary>
+        public virtual NationalInstruments.Core.QueryResult<T> QueryService<T>() => new NationalInstruments.Core.QueryResult<T>((this is T self ? new[] { self } : Enumerable.Empty<T>()).Concat(services.OfType<T>()));
+
+        /// <summary>Makes the editor's context help: the help of its edit control's identifier.</summary>
+        protected void CreateContextHelpServices()
+        {
+            services.Add(new NationalInstruments.ContextualHelp.DefaultContextHelpInfoService(EditorInfo?.UniqueId, null, true));
+            ContextHelpServicesCreated = true;
+        }
     }
 
 
@@ -134,8 +149,6 @@ namespace NationalInstruments.Shell
         string EditingContext { get; }
 
         void CreateCommandContent(ICommandPresentationContext context);
-
-        void GetEditingContexts(ICommandPresentationContext context);
     }
 
     /// <summary>A service asked in turn with others of its kind, until one handles the request.</summary>

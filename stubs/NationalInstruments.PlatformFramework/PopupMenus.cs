@@ -20,6 +20,15 @@ namespace NationalInstruments.Shell
         public object AssociatedVisual { get; set; }
 
         public System.Collections.Generic.IEnumerable<T> QueryService<T>() => System.Linq.Enumerable.OfType<T>(new[] { Parameter });
+
+        // Held as an object so that parameters load where WPF's PresentationCore does not (Mono).
+        private object smallImageSource;
+
+        public System.Windows.Media.ImageSource SmallImageSource
+        {
+            get => (System.Windows.Media.ImageSource)smallImageSource;
+            set => smallImageSource = value;
+        }
     }
 
     public class PopupMenuItem : MenuItem

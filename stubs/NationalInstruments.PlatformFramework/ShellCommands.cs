@@ -34,6 +34,9 @@ namespace NationalInstruments.Shell
 
         /// <summary>The services the parameter carries.</summary>
         System.Collections.Generic.IEnumerable<T> QueryService<T>();
+
+        /// <summary>The image the command is shown with; the command's can-execute handler may set it.</summary>
+        ImageSource SmallImageSource { get; set; }
     }
 
     /// <summary>Where a document is edited.</summary>
@@ -51,6 +54,7 @@ namespace NationalInstruments.Shell
             {
                 activeDocument = value;
                 ActiveDocumentChanged?.Invoke(this, new ActiveDocumentChangedEventArgs(value));
+                value?.ActiveEditControl?.Activate();
             }
         }
 
@@ -63,6 +67,21 @@ namespace NationalInstruments.Shell
         public IList<string> ShownToolWindows { get; } = new List<string>();
 
         public void SwitchToEditor(IDocumentEditControlInfo editor) => ActiveEditor = editor;
+
+        /// <summary>What the shell built when it last asked the active editor and document for their command content.</summary>
+        public CommandContentManager CommandContentManager { get; } = new CommandContentManager();
+
+        /// <summary>Asks the active editor and its document for their command content again.</summary>
+        public void RefreshCommandContent(RefreshCommandOption option)
+        {
+            var builder = new CommandContentBuilder();
+            EditControl?.CreateCommandContentForDocument(builder, EditControl.Document);
+            if (option == RefreshCommandOption.DocumentAndItems)
+            {
+                EditControl?.Document?.CreateCommandContent(builder);
+            }
+            CommandContentManager.ActiveEditControlContext = builder;
+        }
 
         public void ShowToolWindow(string toolWindowId, bool activate) => ShownToolWindows.Add(toolWindowId);
 
@@ -77,6 +96,18 @@ namespace NationalInstruments.Shell
 
         /// <summary>The edit site the host exports, if any.</summary>
         public static DocumentEditSite GuessEditSite(ICompositionHost host) => host.GetSharedExportedValue<DocumentEditSite>();
+    }
+
+    public enum RefreshCommandOption
+    {
+        OnlyItems,
+        DocumentAndItems
+    }
+
+    public sealed class CommandContentManager
+    {
+        /// <summary>The command content of the active editor.</summary>
+        public ICommandContentManager ActiveEditControlContext { get; set; } = new CommandContentBuilder();
     }
 
     public enum EditDocumentInfo
@@ -117,8 +148,8 @@ namespace NationalInstruments.Shell
 
     public class ShellRelayCommand : ICommandEx
     {
-        private readonly Action<ICommandParameter, ICompositionHost, DocumentEditSite> execute;
-        private readonly Func<ICommandParameter, ICompositionHost, DocumentEditSite, bool> canExecute;
+        private readonly ExecuteHandler execute;
+        private readonly CanExecuteHandler canExecute;
 
         // The images are held as objects so that commands load where WPF's PresentationCore does not (Mono).
         private object smallImageSource;
@@ -129,11 +160,15 @@ namespace NationalInstruments.Shell
         {
         }
 
-        public ShellRelayCommand(Action<ICommandParameter, ICompositionHost, DocumentEditSite> execute, Func<ICommandParameter, ICompositionHost, DocumentEditSite, bool> canExecute = null)
+        public ShellRelayCommand(ExecuteHandler execute, CanExecuteHandler canExecute = null)
         {
             this.execute = execute;
             this.canExecute = canExecute;
         }
+
+        public delegate void ExecuteHandler(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site);
+
+        public delegate bool CanExecuteHandler(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site);
 
         public event EventHandler CanExecuteChanged
         {
@@ -195,7 +230,7 @@ namespace NationalInstruments.Shell
     public class CreateNewShellCommand : ShellRelayCommand
     {
         public CreateNewShellCommand(Action<ICommandParameter, ICompositionHost, DocumentEditSite> execute, Func<ICommandParameter, ICompositionHost, DocumentEditSite, bool> canExecute, DocumentTypeInfo documentTypeInfo, ICompositionHost host)
-            : base(execute, canExecute)
+            : base(new ExecuteHandler(execute), canExecute == null ? null : new CanExecuteHandler(canExecute))
         {
             DocumentTypeInfo = documentTypeInfo;
             Host = host;

@@ -137,6 +137,19 @@ namespace NationalInstruments.Shell
     {
         public ObservableCollection<VisualLayoutCommandContent> Items { get; } = new ObservableCollection<VisualLayoutCommandContent>();
 
+        /// <summary>The edit site whose command content the tool bar shows.</summary>
+        public DocumentEditSite EditSite { get; private set; }
+
+        /// <summary>The tool bar shows this view model's groups.</summary>
+        public void Initialize(DocumentEditSite editSite, ShellToolBar toolBar)
+        {
+            EditSite = editSite;
+            toolBar.ItemsSource = Items;
+        }
+
+        /// <summary>Shows the content the shell built anew.</summary>
+        public void UpdateCommands(ICommandContentManager commandContentManager) => OnEditControlContentChanged(commandContentManager, true);
+
         protected virtual void OnEditControlContentChanged(ICommandContentManager commandContentManager, bool forceRefreshCommands)
         {
             Items.Clear();

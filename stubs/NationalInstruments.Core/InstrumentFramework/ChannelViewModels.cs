@@ -318,7 +318,55 @@ namespace NationalInstruments.InstrumentFramework
                 row.Selected = selected.Contains(row);
             }
             channelObservers.ToList().ForEach(observer => observer.OnSelectChannels(this));
+            RaiseSelectionChangedDelegateForConfigurationPane?.Invoke();
         }
+
+        public bool SupportsRecording { get; set; }
+
+        public string ChannelType { get; set; } = "Channel";
+
+        public IEnumerable<IViewModelAttribute> ConfigurationPaneViewModelAttributesForSelectedChannels =>
+            SelectedChannels.OfType<ChannelViewModel>().SelectMany(channel => channel.ChannelSpecificAttributeCollection).Where(attribute => attribute.ShowInConfigurationPane).ToList();
+
+        public Action RaiseSelectionChangedDelegateForConfigurationPane { get; set; }
+
+        public Action RedrawItemConfigurationPaneDelegate { get; set; }
+
+        public Action RedrawDocumentConfigurationPaneDelegate { get; set; }
+
+        public Action RefreshConfigurationPaneDelegate { get; set; }
+
+        public bool CanAddChannel { get; set; }
+
+        public bool CanRemoveChannel { get; set; }
+
+        public bool CanDuplicateChannel { get; set; }
+
+        public bool CanShowChannel { get; set; }
+
+        public bool CanHideChannel { get; set; }
+
+        /// <summary>How many channels the driver was asked to add, and to duplicate.</summary>
+        public int AddChannelRequests { get; private set; }
+
+        public int DuplicateChannelRequests { get; private set; }
+
+        public void AddChannel() => AddChannelRequests++;
+
+        public void DuplicateSelectedChannels() => DuplicateChannelRequests += SelectedChannels.Count();
+
+        /// <summary>The selected channels leave the cards and the table; the channel observers are told.</summary>
+        public void RemoveSelectedChannels()
+        {
+            var removed = SelectedChannels.ToList();
+            SelectableItems.Where(removed.Contains).ToList().ForEach(item => SelectableItems.Remove(item));
+            TableRows.Where(removed.Contains).ToList().ForEach(row => TableRows.Remove(row));
+            channelObservers.ToList().ForEach(observer => observer.OnRemoveChannels(this, removed));
+        }
+
+        public void ShowSelectedChannels() => SelectedChannels.OfType<ChannelViewModel>().ToList().ForEach(channel => channel.IsPlotVisible = true);
+
+        public void HideSelectedChannels() => SelectedChannels.OfType<ChannelViewModel>().ToList().ForEach(channel => channel.IsPlotVisible = false);
 
         /// <summary>Tells the action lists that the instrument changed these model attributes.</summary>
         public void NotifyChangedAttributes(params IAttribute[] attributes) =>

@@ -293,6 +293,9 @@ namespace NationalInstruments.InstrumentFramework
     public interface ICeipLogger
     {
         void LogTaskSaved();
+
+        /// <summary>Logs the channel view (cards or table) chosen.</summary>
+        void LogTableVsSCTUsed(string channelViewMode);
     }
 
     public sealed class CeipLogger : ICeipLogger
@@ -311,6 +314,11 @@ namespace NationalInstruments.InstrumentFramework
         public int TasksSaved { get; private set; }
 
         public void LogTaskSaved() => TasksSaved++;
+
+        /// <summary>The channel views chosen, in order.</summary>
+        public IList<string> ChannelViewsUsed { get; } = new List<string>();
+
+        public void LogTableVsSCTUsed(string channelViewMode) => ChannelViewsUsed.Add(channelViewMode);
     }
 
     /// <summary>A logger that logs nothing.</summary>
@@ -319,6 +327,10 @@ namespace NationalInstruments.InstrumentFramework
         public static NullLogger Instance { get; } = new NullLogger();
 
         public void LogTaskSaved()
+        {
+        }
+
+        public void LogTableVsSCTUsed(string channelViewMode)
         {
         }
     }

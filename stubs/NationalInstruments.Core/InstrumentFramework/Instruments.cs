@@ -5,6 +5,7 @@
 // the instrument), whether the user may interact with the instrument. The instrument supports panels, keeps the devices
 // it is given, counts its saves and output stops, and offers the services it is given. The stand-in Instrument is a
 // device: it raises what its caller gives it.
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -176,6 +177,43 @@ namespace NationalInstruments.InstrumentFramework
 
         /// <summary>Selects the channels given, and no others.</summary>
         void SelectChannels(IEnumerable<IChannelViewModel> channels);
+
+        bool SupportsRecording { get; }
+
+        /// <summary>What a channel of the instrument is called (as "Channel").</summary>
+        string ChannelType { get; }
+
+        /// <summary>The attributes the configuration pane shows for the channels selected.</summary>
+        IEnumerable<IViewModelAttribute> ConfigurationPaneViewModelAttributesForSelectedChannels { get; }
+
+        /// <summary>Called when the channels selected change, to show them in the configuration pane.</summary>
+        Action RaiseSelectionChangedDelegateForConfigurationPane { get; set; }
+
+        Action RedrawItemConfigurationPaneDelegate { get; set; }
+
+        Action RedrawDocumentConfigurationPaneDelegate { get; set; }
+
+        Action RefreshConfigurationPaneDelegate { get; set; }
+
+        bool CanAddChannel { get; }
+
+        bool CanRemoveChannel { get; }
+
+        bool CanDuplicateChannel { get; }
+
+        bool CanShowChannel { get; }
+
+        bool CanHideChannel { get; }
+
+        void AddChannel();
+
+        void RemoveSelectedChannels();
+
+        void DuplicateSelectedChannels();
+
+        void ShowSelectedChannels();
+
+        void HideSelectedChannels();
     }
 
     public enum NotificationIdentifier

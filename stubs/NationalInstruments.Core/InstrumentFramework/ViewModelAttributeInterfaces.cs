@@ -56,6 +56,18 @@ namespace NationalInstruments.InstrumentFramework
     public interface IStringViewModelAttribute : IViewModelAttribute
     {
         string CurrentValue { get; set; }
+
+        /// <summary>Whether a value written is not yet the one the instrument holds.</summary>
+        bool Pending { get; }
+
+        /// <summary>How the value's text is shown.</summary>
+        FontStyle FontStyle { get; }
+    }
+
+    public enum FontStyle
+    {
+        Normal,
+        Italic
     }
 
     public interface IBooleanViewModelAttribute : IViewModelAttribute
@@ -240,6 +252,8 @@ namespace NationalInstruments.Core
 
         /// <summary>The image, when its source is a WPF image.</summary>
         public System.Windows.Media.ImageSource Image => Source as System.Windows.Media.ImageSource;
+
+        public static implicit operator PlatformImage(System.Windows.Media.ImageSource image) => new PlatformImage(image);
 
         public static implicit operator System.Windows.Media.ImageSource(PlatformImage image) => image?.Image;
     }

@@ -99,19 +99,41 @@ namespace NationalInstruments.PanelCommon.SourceModel
 
 namespace NationalInstruments.Core
 {
-    public sealed class RenderDataCollection
+    public sealed class RenderDataCollection : System.Collections.IEnumerable
     {
+        private readonly List<object> renderData;
+
         public RenderDataCollection(params object[] renderData)
         {
-            RenderData = renderData;
+            this.renderData = renderData.ToList();
         }
 
-        public IReadOnlyList<object> RenderData { get; }
+        public IReadOnlyList<object> RenderData => renderData;
+
+        public void Add(object data) => renderData.Add(data);
+
+        public System.Collections.IEnumerator GetEnumerator() => renderData.GetEnumerator();
     }
 
     public sealed class NineGridData
     {
+        // Held as objects so that render data loads where WPF's PresentationCore and PresentationFramework do not (Mono).
+        private object imageSource;
+        private object verticalAlignment;
+
         public VectorImage VectorSource { get; set; }
+
+        public System.Windows.Media.ImageSource ImageSource
+        {
+            get => (System.Windows.Media.ImageSource)imageSource;
+            set => imageSource = value;
+        }
+
+        public System.Windows.VerticalAlignment VerticalAlignment
+        {
+            get => (System.Windows.VerticalAlignment)(verticalAlignment ?? System.Windows.VerticalAlignment.Top);
+            set => verticalAlignment = value;
+        }
     }
 
     public sealed class VectorImage
