@@ -1,6 +1,6 @@
 // Stands in for the host framework's model attributes (NationalInstruments.Core): typed values that a
-// preferences object exposes for editing, made by AttributeFactory, and the observer/updater pair that tells
-// of changed values.
+// preferences object exposes for editing, made by AttributeFactory (an enum's values with how each is shown), and the
+// observer/updater pair that tells of changed values.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Stands in for the host framework's NationalInstruments.Core.PlatformVisual: the visual content a page or
-// editor hands to the shell, made from any WPF element.
+// editor hands to the shell, made from any WPF element (or none).
 using System.Windows;
 
 namespace NationalInstruments.Core

@@ -1,6 +1,6 @@
 // Stands in for the host framework's view-model attributes (NationalInstruments.InstrumentFramework.Converters):
 // bindable wrappers of model attributes that push each valid edit to the model through a change strategy (which also
-// applies update actions, as undo and redo do); their interfaces and action lists are in NationalInstruments.Core's
+// applies update actions, as undo and redo do; a string's pending state and font style are set); their interfaces and action lists are in NationalInstruments.Core's
 // InstrumentFramework/ViewModelAttributeInterfaces.cs and ChannelViewModels.cs.
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 // Stands in for the host shell's command content (NationalInstruments.Shell): routed commands that run through the
 // command bindings of the element they reach (the debugging commands Run and Abort, the document's Delete), command
-// instances and commands bound to a parameter, the tool bar's groups, the areas content goes
+// instances (with their own id, label, image and a parameter set later) and commands bound to a parameter, the tool
+// bar control of a document's own commands and its groups, the areas content goes
 // into (menus, the document tool bar, the configuration pane), separators and identifiers, the tool windows an edit
 // site shows; (NationalInstruments.PlatformFramework.Design) the keys of the platform's styles and images.
 using System;

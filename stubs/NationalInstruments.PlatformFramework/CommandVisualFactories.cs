@@ -1,6 +1,6 @@
 // Stands in for the host's shell controls (NationalInstruments.Controls.Shell): the factories that make the visual of
 // a command in a tool bar or pane (buttons, combo boxes, static text, text boxes, separators) or lay out a group's
-// (drop-down buttons) with the settings they are given, and the designs they take.
+// (drop-down buttons, one for tool bars) with the settings they are given, and the designs they take.
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

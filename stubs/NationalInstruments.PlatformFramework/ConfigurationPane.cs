@@ -1,5 +1,6 @@
 // Stands in for the host shell's configuration pane (NationalInstruments.Shell, .Design, .PropertyBinding.Design): the
-// view models selected in an editor with their views, commands that act on that selection, a command parameter that
+// view models selected in an editor with their views (the same when they show the same visual; routed events raised on
+// them), commands that act on that selection, a command parameter that
 // carries services, the pane's default and documentation groups with their layouts and margins.
 using System;
 using System.Collections.Generic;

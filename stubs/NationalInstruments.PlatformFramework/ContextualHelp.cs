@@ -1,6 +1,6 @@
 // Stands in for the host framework's contextual help (NationalInstruments.ContextualHelp, SystemDiagram.Design): the help
 // identifier of an element, the specification and manual links known for an identifier (as the host is given them), the
-// links opened, and the pinout command of the configuration pane.
+// links opened, the mark of the services that give context help, and the pinout command of the configuration pane.
 using System.Collections.Generic;
 using System.Windows;
 using NationalInstruments.Composition;

@@ -1,5 +1,5 @@
 // Stands in for the host shell's NationalInstruments.Shell.Document: the document the shell binds to an envoy to
-// edit it. It keeps its host, its key bindings, the editors open on it, the alerts it shows and its property changes;
+// edit it. It keeps its host, the edit site its editor is attached to, its key bindings, the editors open on it, the alerts it shows and its property changes;
 // the shell calls its overridable steps: initialize to the envoy, create the edit controls, add command content,
 // save, close.
 using System.Collections.Generic;

@@ -1,7 +1,8 @@
 // Stands in for the host shell's document edit controls (NationalInstruments.Shell): the information the shell makes an
 // edit control from (its view model and view types), the edit control and its view model, the editors open on a
 // document and the editors another document hosts (the first edit control of the hosted document), the document's tool bar view model, edit-site events, close
-// handlers; (NationalInstruments.Design) the header that shows a document's notifications.
+// handlers; an edit control attached to a site is its document's active one and is activated with it; the view
+// model's view, edit control and host; (NationalInstruments.Design) the header that shows a document's notifications.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 // Stands in for the host's instrument editors (NationalInstruments.InstrumentFramework.Plugins): the information that
 // makes the edit control of an instrument document (NationalInstruments.Shell: its view model shows an instrument's,
-// which the document keeps),
+// which the document keeps, and offers itself and its context help as services),
 // the view model of instruments shown as panels (site filter, menus, active document, height), the instrument view
 // and the panels container; (NationalInstruments.InstrumentFramework.Controls.Menu) the menu providers;
 // (NationalInstruments.Shell) command content factories, chained and weighted services, the document types the shell

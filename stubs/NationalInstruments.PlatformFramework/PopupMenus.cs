@@ -1,5 +1,5 @@
 // Stands in for the host shell's popup menus (NationalInstruments.Shell): a menu item that runs its command with a
-// command parameter that may be checked, and that shows as checked when asked to highlight a checked parameter.
+// command parameter that may be checked (and given an image), and that shows as checked when asked to highlight a checked parameter.
 using System.Windows.Controls;
 using NationalInstruments.Composition;
 

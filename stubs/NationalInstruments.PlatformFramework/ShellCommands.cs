@@ -3,7 +3,9 @@
 // the document type it creates. Push-command content adds commands to the menus through a presentation context. The
 // edit site names the active document (telling when it changes; the one the host exports is the one guessed), the
 // items selected in it, its editor, its root visual and the tool windows it showed; a command may have a shortcut, a
-// command parameter whether it shows, the visual it is shown by and the services it carries.
+// command parameter whether it shows, the visual it is shown by, the services it carries and the image the command
+// shows. The edit site asks its editor and document for their command content again when told to (what it built is
+// kept), and activates the active document's editor.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -1,6 +1,7 @@
 // Stands in for the host shell's command content and toolbars (NationalInstruments.Shell): the builder that gathers the
 // commands a presentation context is given into groups (a tree of command content), under root builders that turn their
-// groups into toolbar content, and the toolbar view model that shows the groups of the toolbar content of its type.
+// groups into toolbar content, and the toolbar view model that shows the groups of the toolbar content of its type in
+// the tool bar it is given, for the edit site it is given.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

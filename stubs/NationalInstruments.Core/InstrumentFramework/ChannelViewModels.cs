@@ -2,7 +2,8 @@
 // instrument view model shows as cards (selectable items) and table rows, the observers of their selection, the
 // action lists that tell views of changed attributes (and who provides them), the views that show an instrument, the locks on channel selection and instrument writes; a plain
 // instrument view model and channel (as a driver gives them) that keep what they are given: selecting channels marks
-// them and tells the observers; it starts and stops its instrument. A channel's pin map site (or system pin) and the
+// them and tells the observers and the configuration pane; it starts and stops its instrument, removes, shows and
+// hides the selected channels and counts the channels it is asked to add and duplicate. A channel's pin map site (or system pin) and the
 // filter that keeps a chosen site's channels. (NationalInstruments.DataManagement.Design) the binder of a channel to its graph plot.
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@
 // driver factory needs to create an instrument; the devices an instrument runs on; the usage logger handed to an
 // instrument; (NationalInstruments.Core) the base of the host's disposable parts, the service query, and the work
 // sequencer and poll timer an instrument runs on (each keeps what it was made with). The device manager knows its
-// devices; the usage logger counts the saves of the task.
+// devices; the usage logger counts the saves of the task and keeps the channel views chosen.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

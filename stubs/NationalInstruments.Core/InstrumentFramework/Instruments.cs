@@ -2,7 +2,7 @@
 // (a data recorder, whose state and attribute observers hear of its start, stop, configuration, devices and
 // shutdown), its memento and device list, the name of its task, the notifications it collects while it records, and
 // the view model that documents bind to it (its channels are in ChannelViewModels.cs; it starts, stops and finalizes
-// the instrument), whether the user may interact with the instrument. The instrument supports panels, keeps the devices
+// the instrument; its channel editing and configuration pane hooks), whether the user may interact with the instrument. The instrument supports panels, keeps the devices
 // it is given, counts its saves and output stops, and offers the services it is given. The stand-in Instrument is a
 // device: it raises what its caller gives it.
 using System;

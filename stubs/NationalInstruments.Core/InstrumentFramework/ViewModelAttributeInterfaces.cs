@@ -1,7 +1,7 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): what the view-model
 // attributes of an instrument's channels and settings tell their editors (how each is shown in the table and the
 // configuration pane, its value as an object and the model attributes behind it), by kind of value, and the enum
-// choices with their information; (NationalInstruments.Core) help sources and images (a WPF image's taken as one).
+// choices with their information, a string's pending state and font style; (NationalInstruments.Core) help sources and images (a WPF image's taken as one, both ways).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

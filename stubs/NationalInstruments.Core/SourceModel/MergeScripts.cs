@@ -2,7 +2,7 @@
 // scripts an envoy service provides per clipboard format, filtered on request; the drag-and-drop placeholders put
 // in place of a document that is still loading (each later asked for the merge script that replaces it), which the
 // host makes and stores as their merge script; a panel label's attached flag (NationalInstruments.PanelCommon);
-// and the render data of a placeholder: a nine-grid vector image named by a resource of a type's assembly.
+// and render data (a placeholder's): a nine-grid vector image named by a resource of a type's assembly, or an image.
 using System;
 using System.Collections.Generic;
 using System.Linq;
