@@ -1,8 +1,8 @@
 // Stands in for the host shell's command content (NationalInstruments.Shell): routed commands that run through the
 // command bindings of the element they reach (the debugging commands Run and Abort, the document's Delete), command
-// instances (with their own id, label, image and a parameter set later) and commands bound to a parameter, the tool
-// bar control of a document's own commands and its groups, the areas content goes
-// into (menus, the document tool bar, the configuration pane), separators and identifiers, the tool windows an edit
+// instances (with their own id, label, image and a parameter set later, given the host and site they run with) and
+// commands bound to a parameter, the tool bar control of a document's own commands and its groups, the areas content
+// goes into (menus, the document tool bar, the configuration pane), separators and identifiers, the tool windows an edit
 // site shows; (NationalInstruments.PlatformFramework.Design) the keys of the platform's styles and images.
 using System;
 using System.Windows;
@@ -120,9 +120,20 @@ namespace NationalInstruments.Shell
 
         public string MenuParent { get; set; }
 
-        public bool CanExecute(object parameter) => Command.CanExecute(CommandParameter ?? parameter);
+        public bool CanExecute(object parameter) => Command.CanExecute(Bind(parameter));
 
-        public void Execute(object parameter) => Command.Execute(CommandParameter ?? parameter);
+        public void Execute(object parameter) => Command.Execute(Bind(parameter));
+
+        /// <summary>The instance's own parameter, if it has one, takes the host and edit site the command is run with.</summary>
+        private object Bind(object parameter)
+        {
+            if (CommandParameter is BaseCommandParameter own && parameter is ICommandParameter given)
+            {
+                own.Host ??= given.Host;
+                own.EditSite ??= given.EditSite;
+            }
+            return CommandParameter ?? parameter;
+        }
     }
 
     /// <summary>A document's own tool bar: shows the groups its view model is given; its left and right groups.</summary>

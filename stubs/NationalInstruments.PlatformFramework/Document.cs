@@ -48,6 +48,17 @@ namespace NationalInstruments.Shell
             set => activeEditControl = value;
         }
 
+        /// <summary>Activates the active edit control, if the document has one (none where WPF does not load).</summary>
+        internal void ActivateEditControl()
+        {
+            if (activeEditControl != null)
+            {
+                ActivateWpfEditControl();
+            }
+        }
+
+        private void ActivateWpfEditControl() => ActiveEditControl.Activate();
+
         public bool IsRunning { get; protected set; }
 
         public string DocumentName => Envoy?.Name.Last;

@@ -4,7 +4,7 @@
 // edit site names the active document (telling when it changes; the one the host exports is the one guessed), the
 // items selected in it, its editor, its root visual and the tool windows it showed; a command may have a shortcut, a
 // command parameter whether it shows, the visual it is shown by, the services it carries and the image the command
-// shows. The edit site asks its editor and document for their command content again when told to (what it built is
+// shows. The edit site asks the active document and its editor for their command content again when told to (what it built is
 // kept), and activates the active document's editor.
 using System;
 using System.Collections.Generic;
@@ -56,7 +56,7 @@ namespace NationalInstruments.Shell
             {
                 activeDocument = value;
                 ActiveDocumentChanged?.Invoke(this, new ActiveDocumentChangedEventArgs(value));
-                value?.ActiveEditControl?.Activate();
+                value?.ActivateEditControl();
             }
         }
 
@@ -77,10 +77,10 @@ namespace NationalInstruments.Shell
         public void RefreshCommandContent(RefreshCommandOption option)
         {
             var builder = new CommandContentBuilder();
-            EditControl?.CreateCommandContentForDocument(builder, EditControl.Document);
+            ActiveDocument?.ActiveEditControl?.CreateCommandContentForDocument(builder, ActiveDocument);
             if (option == RefreshCommandOption.DocumentAndItems)
             {
-                EditControl?.Document?.CreateCommandContent(builder);
+                ActiveDocument?.CreateCommandContent(builder);
             }
             CommandContentManager.ActiveEditControlContext = builder;
         }
