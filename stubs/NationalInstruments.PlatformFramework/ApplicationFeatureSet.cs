@@ -22,7 +22,7 @@ namespace NationalInstruments.Shell
 
         public string DefaultProjectSaveDirectory { get; }
 
-        public string ApplicationDisplayName { get; set; } = "Instrument Studio";
+        public string ApplicationDisplayName { get; set; } = "the host application";
 
         public PlatformImage ApplicationIcon { get; set; }
     }
