@@ -72,12 +72,12 @@ namespace Host
                 drivers.SelectMany(d => Instruments.Where(i => i.ModelDefinitionType == d.InstrumentName)
                     .Select(i => new DriverFactoryInformation(d.InstrumentName, d.DriverName, i.SupportsOfflineDevices)))));
             host.Container.ComposeExportedValue<ISoftFrontPanelProvider>(new SoftFrontPanelProvider(Instruments));
-            host.Container.ComposeExportedValue<IGrpcDeviceServerManager>(new GrpcDeviceServerManager(Enumerable.Empty<GrpcDeviceServerIdentifier>()));
-            host.Container.ComposeExportedValue<IPinMapService>(new PinMapService());
             var deviceManager = new UnifiedDeviceManager();
+            host.Container.ComposeExportedValue<IGrpcDeviceServerManager>(new GrpcDeviceServerManager(Enumerable.Empty<GrpcDeviceServerIdentifier>(), deviceManager));
+            host.Container.ComposeExportedValue<IPinMapService>(new PinMapService());
             foreach (var device in devices.Select(d => d.Split(':')))
             {
-                var instrument = Instruments.Single(i => i.ShortName == device[1]);
+                var instrument = Instruments.SingleOrDefault(i => i.ShortName == device[1]) ?? throw new ArgumentException($"Unknown instrument {device[1]}.");
                 deviceManager.Devices.Add(new DeviceDescriptor(device[0]) { SfpNames = { [instrument.ModelDefinitionType] = instrument.Name } });
             }
             host.Container.ComposeExportedValue(deviceManager);

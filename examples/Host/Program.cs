@@ -34,8 +34,10 @@ namespace Host
     {
         public static int Main(string[] args)
         {
-            // The host composes the plug-in and its own instrument plug-ins, but no part that carries a LicenseIdentifier.
-            var host = new CompositionHost(new FilteredCatalog(new TypeCatalog(LoadableTypes(typeof(PluginCommandLineParser).Assembly).Concat(InstrumentPlugins.Types)),
+            // The host composes the plug-in, its own instrument plug-ins and its TestStand launcher, but no part that carries a
+            // LicenseIdentifier.
+            var host = new CompositionHost(new FilteredCatalog(new TypeCatalog(LoadableTypes(typeof(PluginCommandLineParser).Assembly)
+                    .Concat(InstrumentPlugins.Types).Concat(new[] { typeof(NationalInstruments.InstrumentFramework.TestStandIntegration.TestStandApplicationLauncher) })),
                 part => !part.Metadata.ContainsKey("LicenseIdentifier")));
             host.Container.ComposeExportedValue<IApplicationFeatureSet>(
                 new ApplicationFeatureSet(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments)));
@@ -49,47 +51,57 @@ namespace Host
                 Console.WriteLine("usage: Host.exe config FILE.json | open FILE | layout FILE.sfp | task FILE | compile FILE | run FILE.task SAMPLES [MILLISECONDS] | undo FILE.sfp | preferences DIRECTORY | pinmap DEFAULT.pinmapxml [-pinMap FILE.pinmapxml] | newpinmap DIRECTORY | new OUT.sfp [NAME:INSTRUMENT ...] | document FILE.sfp DIRECTORY");
                 return 2;
             }
-            switch (args[0])
+            // A mistake in what the host is given (a file it cannot read, an instrument it does not have, ...) ends it with
+            // the error in one line.
+            try
             {
-                case "config":
-                    PrintConfiguration(File.ReadAllText(args[1]));
-                    return 0;
-                case "open":
-                    Console.WriteLine(Open(host, args[1]));
-                    return 0;
-                case "layout":
-                    PrintLayouts(host, args[1]);
-                    return 0;
-                case "task":
-                    PrintTasks(host, args[1]);
-                    return 0;
-                case "compile":
-                    PrintCompiledTasks(host, args[1]);
-                    return 0;
-                case "run" when args.Length > 2:
-                    RunTask(host, args[1], args[2], args.Length > 3 ? double.Parse(args[3], CultureInfo.InvariantCulture) : (double?)null);
-                    return 0;
-                case "undo":
-                    UndoLayoutChange(host, args[1]);
-                    return 0;
-                case "preferences":
-                    PrintPreferences(host, args[1]);
-                    return 0;
-                case "pinmap":
-                    PrintProjectWithDefaultPinMap(host, args[1], new CommandLineArguments(args.Skip(2).ToList()));
-                    return 0;
-                case "newpinmap":
-                    PrintNewPinMap(host, args[1]);
-                    return 0;
-                case "new":
-                    PrintNewUnifiedTask(host, args[1], args.Skip(2).ToList());
-                    return 0;
-                case "document" when args.Length > 2:
-                    OpenUnifiedTaskFromStream(host, args[1], args[2]);
-                    return 0;
-                default:
-                    Console.WriteLine($"unknown command {args[0]}");
-                    return 2;
+                switch (args[0])
+                {
+                    case "config":
+                        PrintConfiguration(File.ReadAllText(args[1]));
+                        return 0;
+                    case "open":
+                        Console.WriteLine(Open(host, args[1]));
+                        return 0;
+                    case "layout":
+                        PrintLayouts(host, args[1]);
+                        return 0;
+                    case "task":
+                        PrintTasks(host, args[1]);
+                        return 0;
+                    case "compile":
+                        PrintCompiledTasks(host, args[1]);
+                        return 0;
+                    case "run" when args.Length > 2:
+                        RunTask(host, args[1], args[2], args.Length > 3 ? double.Parse(args[3], CultureInfo.InvariantCulture) : (double?)null);
+                        return 0;
+                    case "undo":
+                        UndoLayoutChange(host, args[1]);
+                        return 0;
+                    case "preferences":
+                        PrintPreferences(host, args[1]);
+                        return 0;
+                    case "pinmap":
+                        PrintProjectWithDefaultPinMap(host, args[1], new CommandLineArguments(args.Skip(2).ToList()));
+                        return 0;
+                    case "newpinmap":
+                        PrintNewPinMap(host, args[1]);
+                        return 0;
+                    case "new":
+                        PrintNewUnifiedTask(host, args[1], args.Skip(2).ToList());
+                        return 0;
+                    case "document" when args.Length > 2:
+                        OpenUnifiedTaskFromStream(host, args[1], args[2]);
+                        return 0;
+                    default:
+                        Console.WriteLine($"unknown command {args[0]}");
+                        return 2;
+                }
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine($"error: {e.GetBaseException().Message}");
+                return 1;
             }
         }
 
@@ -428,7 +440,8 @@ namespace Host
             PrintLayout("Before", unifiedTask);
 
             var modified = unifiedTask.UnifiedTaskLayoutInformation.Clone();
-            var container = modified.ContainersInLayoutInformation.First(c => c.PickerLayoutInformations.Count > 1);
+            var container = modified.ContainersInLayoutInformation.FirstOrDefault(c => c.PickerLayoutInformations.Count > 1)
+                ?? throw new InvalidOperationException("No container of the layout holds several panels.");
             var panel = container.PickerLayoutInformations.Last();
             container.RemoveItem(panel);
             unifiedTask.UnifiedTaskLayoutInformation = modified;
@@ -490,6 +503,7 @@ namespace Host
             var documentManager = new DocumentManager(host, projectDirectory, commandLine);
             documentManager.FileTypes[".pinmapxml"] = PinMapDefinition.ModelDefinitionTypeKeyword;
             host.Container.ComposeExportedValue<IDocumentManager>(documentManager);
+            host.Container.ComposeExportedValue<IDocumentTypeManager>(documentManager);
             return documentManager;
         }
 

@@ -102,10 +102,20 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// <inheritdoc />
         public override void CreateApplicationContent(ICommandPresentationContext context)
         {
-            // Reads StartupInfo.IncludeDiagnostics only for the side effect of evaluating it; the
-            // value is discarded.
-            _ = StartupInfo.IncludeDiagnostics;
+            // The diagnostic window's command is offered only when the shell was started with its
+            // diagnostics; its parameter carries the feature toggle item that CanShowDiagnostic reads.
+            if (StartupInfo.IncludeDiagnostics)
+            {
+                var featureToggleItem = new FeatureToggleItem(Resources.Strings.UnifiedDeviceManagerDiagnosticView, true);
+                context.Add(new ShellCommandInstance(ShowDiagnosticCommand, new BaseCommandParameter { Parameter = new BaseCommandParameter { Parameter = featureToggleItem } }));
+            }
         }
+
+        private static readonly ICommandEx ShowDiagnosticCommand = new ShellRelayCommand(ShowDiagnosticExecuted, CanShowDiagnostic)
+        {
+            UniqueId = "NI.InstrumentFramework.UnifiedDeviceManagerDiagnostic",
+            LabelTitle = Resources.Strings.UnifiedDeviceManagerDiagnosticView,
+        };
 
         #region Helper Methods
         private static BaseWindow CreateDiagnosticView(Composition.ICompositionHost host, DocumentEditSite site)

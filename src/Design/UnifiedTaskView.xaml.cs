@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Windows.Controls;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.Shell;
 
@@ -65,6 +66,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         private void OnLayoutChanged(object sender, EventArgs e)
         {
+            if (LayoutContent.Content is Grid oldLayout)
+            {
+                LayoutBuilder.ClearLayout(oldLayout);
+            }
             LayoutContent.Content = new TaskLayoutBuilder(UnifiedTaskViewModel).ConstructLayout(UnifiedTaskViewModel.LayoutInformation);
         }
     }

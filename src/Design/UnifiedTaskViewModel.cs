@@ -45,7 +45,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 UniqueId = "NI.InstrumentFramework.TaskDocumentCommands:ActivePinMapLabel",
                 LabelTitle = Strings.ActivePinMapToolBarLabel,
             };
-            ActivePinMapTextBoxCommand = new ShellRelayCommand((parameter, host, site) => { }, TaskCommandUtility.CanAlwaysInvokeCommand)
+            ActivePinMapTextBoxCommand = new ShellRelayCommand((parameter, host, site) => { }, CanShowActivePinMap)
             {
                 UniqueId = "NI.InstrumentFramework.TaskDocumentCommands:ActivePinMap",
                 LabelTitle = Strings.ActivePinMapNone,
@@ -201,8 +201,33 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             }
         }
 
-        private bool CanFilterSites(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site) =>
-            PinMapServiceHelpers.GetActivePinMapService(host).FileIsValid;
+        /// <summary>
+        /// The filter offers all sites and each site of the active pin map.
+        /// </summary>
+        private bool CanFilterSites(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
+        {
+            var pinMapService = PinMapServiceHelpers.GetActivePinMapService(host);
+            if (parameter != null)
+            {
+                parameter.Choices = new[] { new ChoiceCommandParameterChoice(AllSites, null, Strings.AllSites, true) }
+                    .Concat(pinMapService.Sites.Select(s => new ChoiceCommandParameterChoice(s, null, $"{Strings.Site} {s}", true))).ToList();
+            }
+
+            return pinMapService.FileIsValid;
+        }
+
+        /// <summary>
+        /// The box shows the name of the active pin map's file; None while no pin map is active.
+        /// </summary>
+        private static bool CanShowActivePinMap(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
+        {
+            if (parameter != null)
+            {
+                parameter.Text = host.GetActiveFileManager().GetActiveFileEnvoy(PinMapDefinition.ModelDefinitionTypeKeyword)?.Name.Last ?? Strings.ActivePinMapNone;
+            }
+
+            return true;
+        }
 
         /// <summary>
         /// The parameter is the site chosen, or the all-sites site.

@@ -1,8 +1,12 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using NationalInstruments.Core;
 using NationalInstruments.DataManagement.Design;
+using NationalInstruments.DataTypes;
 using NationalInstruments.InstrumentFramework.Plugins;
 using NationalInstruments.Shell;
 
@@ -13,7 +17,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     /// in step with the instrument, the recording provider records the instrument's data, and the mediator keeps the
     /// task and the active instrument view model in step. The instrument view models its editors are made with are kept.
     /// </summary>
-    public partial class TaskDocument : ITaskRecorderObserver, IInstrumentViewModelHost
+    public partial class TaskDocument : ITaskRecorderObserver, IInstrumentViewModelHost, IDataRecordingProvider
     {
         private TaskDocumentInstrumentStateObserver _stateObserver;
         private TaskMediator _taskMediator;
@@ -22,6 +26,24 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// Gets the status of the task's recording; null before the instrument is made.
         /// </summary>
         public IRecordingStatus RecordingStatus => _stateObserver?.TaskDataRecordingProvider.RecordingStatus;
+
+        /// <summary>
+        /// The document records through its recording provider; one that does nothing before the instrument is made.
+        /// </summary>
+        private ITaskDataRecordingProvider RecordingProvider => _stateObserver?.TaskDataRecordingProvider ?? new NullTaskDataRecordingProvider();
+
+        IEnumerable<Tuple<string, NIType>> IDataRecordingProvider.DataNamesAndTypes => RecordingProvider.DataNamesAndTypes;
+
+        bool IDataRecordingProvider.IsEnabled => RecordingProvider.IsEnabled;
+
+        double IDataRecordingProvider.Throughput => RecordingProvider.Throughput;
+
+        bool IDataRecordingProvider.CanRecord() => RecordingProvider.CanRecord();
+
+        void IDataRecordingProvider.StartRecording(string logFilePath, string groupName, PrecisionDateTime timestamp, RecordingCompleteCallback onComplete) =>
+            RecordingProvider.StartRecording(logFilePath, groupName, timestamp, onComplete);
+
+        void IDataRecordingProvider.StopRecording() => RecordingProvider.StopRecording();
 
         public void OnStartRecording(TaskRecorder taskRecorder) => _stateObserver.OnStartRecording(InstrumentViewModel);
 
@@ -41,6 +63,32 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 StopCommand.RoutedCommand,
                 (sender, e) => InstrumentViewModel.StopInstrument(),
                 (sender, e) => e.CanExecute = InstrumentViewModel != null && IsRunning));
+            AddStartRecordingBinding(element, RecordingDataCommands.ContinuousRecordDataCommand, RecordingMode.Continuous);
+            AddStartRecordingBinding(element, RecordingDataCommands.TimedRecordDataCommand, RecordingMode.Timed);
+            AddStartRecordingBinding(element, RecordingDataCommands.CaptureFromRecordingCommand, null);
+            element.CommandBindings.Add(new CommandBinding(
+                RecordingDataCommands.StopRecordDataCommand.RoutedCommand,
+                (sender, e) => RecordingProvider.StopRecording(),
+                (sender, e) => e.CanExecute = RecordingProvider.IsRecording));
+        }
+
+        /// <summary>
+        /// Records the task's data in the mode given (the status's own mode when none is) to a log file beside the task,
+        /// while no recording runs and the instrument can record.
+        /// </summary>
+        private void AddStartRecordingBinding(UIElement element, ShellRoutedCommand command, RecordingMode? mode)
+        {
+            element.CommandBindings.Add(new CommandBinding(
+                command.RoutedCommand,
+                (sender, e) =>
+                {
+                    if (mode != null && RecordingStatus is RecordingManager recordingManager)
+                    {
+                        recordingManager.Mode = mode.Value;
+                    }
+                    RecordingProvider.StartRecording(Path.ChangeExtension(StoragePath, ".tdms"), Task.TaskName, PrecisionDateTime.Now, null);
+                },
+                (sender, e) => e.CanExecute = !RecordingProvider.IsRecording && RecordingProvider.CanRecord()));
         }
 
         private void ObserveInstrumentState()

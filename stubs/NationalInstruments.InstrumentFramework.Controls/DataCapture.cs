@@ -1,8 +1,10 @@
 // Stands in for the host framework's data capture (NationalInstruments.InstrumentFramework.DataCapture): the writers
-// a capture runs (a TDMS file at the path given, or CSV files named by a prefix in a directory), each writing one
-// line per data item of each instrument, the items an instrument offers (the data it records), and the screenshot
-// of a view as a PNG file.
+// a capture runs (a TDMS file at the path given, or CSV files named by a prefix in a directory), each writing the
+// latest acquired samples of each instrument as text, a column per data item under its name, the items an instrument
+// offers (the data it records, with its latest samples), and the screenshot of a view as a PNG file.
+using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -18,7 +20,7 @@ namespace NationalInstruments.InstrumentFramework.DataCapture
     {
         string Name { get; }
 
-        string DataType { get; }
+        IList<object> Samples { get; }
     }
 
     /// <summary>Writes the captured data items of instruments.</summary>
@@ -64,21 +66,29 @@ namespace NationalInstruments.InstrumentFramework.DataCapture
         public static DataCapture CreateDataCapture(IScheduledActivityManager scheduledActivityManager, string pathToTdmsFile, string prefixToCsvFilePaths, IList<IDataCaptureWorkProvider> workProviders) =>
             new DataCapture(workProviders);
 
-        /// <summary>Adds an item for each kind of data the instrument records.</summary>
+        /// <summary>Adds an item for each kind of data the instrument records, with the samples it acquired last (none before).</summary>
         public static void CollectDataForDataCapture(this IInstrument instrument, IList<IDataItem> items) =>
-            instrument.DataNamesAndTypes.ForEach(d => items.Add(new DataItem(d.Name, d.DataType.ToString())));
+            instrument.DataNamesAndTypes.ForEach(d => items.Add(new DataItem(d.Name,
+                (instrument as Instrument)?.LatestData.TryGetValue(d.Name, out var data) == true ? SamplesOf(data) : new List<object>())));
+
+        private static IList<object> SamplesOf(object data) => data switch
+        {
+            AnalogWaveform<double> waveform => waveform.GetRawData().Cast<object>().ToList(),
+            IEnumerable values when !(data is string) => values.Cast<object>().ToList(),
+            _ => new List<object> { data },
+        };
 
         private sealed class DataItem : IDataItem
         {
-            public DataItem(string name, string dataType)
+            public DataItem(string name, IList<object> samples)
             {
                 Name = name;
-                DataType = dataType;
+                Samples = samples;
             }
 
             public string Name { get; }
 
-            public string DataType { get; }
+            public IList<object> Samples { get; }
         }
 
         private sealed class FileWriter : IDataCaptureWorkProvider
@@ -90,8 +100,14 @@ namespace NationalInstruments.InstrumentFramework.DataCapture
                 this.pathOf = pathOf;
             }
 
-            public void Write(IInstrument instrument, IEnumerable<IDataItem> items) =>
-                File.AppendAllLines(pathOf(instrument), items.Select(i => $"{i.Name},{i.DataType}"));
+            /// <summary>A line of the items' names, then a line per sample index: each item's sample there (empty when it has fewer).</summary>
+            public void Write(IInstrument instrument, IEnumerable<IDataItem> items)
+            {
+                var columns = items.ToList();
+                var rows = Enumerable.Range(0, columns.Select(c => c.Samples.Count).DefaultIfEmpty().Max()).Select(i => string.Join(",",
+                    columns.Select(c => i < c.Samples.Count ? System.Convert.ToString(c.Samples[i], CultureInfo.InvariantCulture) : string.Empty)));
+                File.AppendAllLines(pathOf(instrument), new[] { string.Join(",", columns.Select(c => c.Name)) }.Concat(rows));
+            }
         }
     }
 

@@ -27,6 +27,7 @@ namespace NationalInstruments.InstrumentFramework.Controls
             Add("SettingsPanelColorAttributeTextBlockStyle", new Style(typeof(TextBlock)));
             Add("TierTwoContentMarginWithLeftPane", new Thickness(8, 0, 0, 0));
             Add("TierTwoContentMarginWithoutLeftPane", new Thickness(0));
+            Add("SettingsPanelWidth", 300.0);
             Add("TierTwoControlWidth", 200.0);
             Add("TierTwoPopupControlWidth", 160.0);
             Add("TierTwoPopupStyle", new Style(typeof(System.Windows.Controls.Primitives.Popup)));

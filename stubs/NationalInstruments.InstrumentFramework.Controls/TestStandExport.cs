@@ -1,5 +1,5 @@
 // Stands in for the host framework's TestStand integration (NationalInstruments.InstrumentFramework.TestStandIntegration):
-// the application launcher (whether TestStand is installed, where exports go, the files it was asked to open), what a
+// the application launcher the shell exports (TestStand is not installed here; where exports go, the files it was asked to open), what a
 // hosted instrument offers for integration (its channels), the session that edits an incomplete configuration file,
 // and a plain exporter: it writes the configuration file (the document's name and content, then each channel the
 // filter keeps) to the export directory, asks the launcher to open it if told to, and calls back when done.
@@ -22,22 +22,18 @@ namespace NationalInstruments.InstrumentFramework.TestStandIntegration
         void Launch(string configurationFilePath);
     }
 
-    /// <summary>A launcher that keeps the files it was asked to open.</summary>
+    /// <summary>
+    /// The shell's launcher: TestStand is not installed beside the stand-in host, exports go to a TestStand folder in the
+    /// user's documents, and it keeps the files it was asked to open.
+    /// </summary>
+    [System.ComponentModel.Composition.Export(typeof(ITestStandApplicationLauncher))]
     public sealed class TestStandApplicationLauncher : ITestStandApplicationLauncher
     {
-        public TestStandApplicationLauncher(bool isApplicationInstalled, string exportDirectoryPath)
-        {
-            IsApplicationInstalled = isApplicationInstalled;
-            ExportDirectoryPath = exportDirectoryPath;
-        }
-
-        public bool IsApplicationInstalled { get; }
-
-        public string ExportDirectoryPath { get; }
+        public bool IsApplicationInstalled => false;
 
         public IList<string> LaunchedFiles { get; } = new List<string>();
 
-        public string GetExportDirectoryPath() => ExportDirectoryPath;
+        public string GetExportDirectoryPath() => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "TestStand");
 
         public void Launch(string configurationFilePath) => LaunchedFiles.Add(configurationFilePath);
     }

@@ -1,7 +1,7 @@
 // Stands in for the host shell's NationalInstruments.Shell.Document: the document the shell binds to an envoy to
 // edit it. It keeps its host, the edit site its editor is attached to, its key bindings, the editors open on it, the alerts it shows and its property changes;
 // the shell calls its overridable steps: initialize to the envoy, create the edit controls, add command content,
-// save, close.
+// save, close (when the exported close handlers let it).
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
@@ -101,14 +101,22 @@ namespace NationalInstruments.Shell
         /// <summary>The document's menu and tool bar content.</summary>
         public void CreateCommandContent(ICommandPresentationContext context) => CreateCommandContentForDocument(context);
 
-        public void Close(bool removeFromProject = false)
+        /// <summary>
+        /// Asks the close handlers of the exported providers first, lowest weight first; no user answers their prompts, so
+        /// each runs its default handler on its envoys, and one answering false holds the document open.
+        /// </summary>
+        public bool Close(bool removeFromProject = false)
         {
+            var handlers = Host.GetSharedExportedValues<IDocumentCloseHandlerProvider>().SelectMany(p => p.GetCloseHandlersAsync(this).Result).OrderBy(h => h.Weight);
+            if (handlers.Any(h => h.EnvoysToHandle.Any(e => !h.DefaultCloseHandler(e).Result)))
+            {
+                return false;
+            }
             FinalizeCloseInternal(removeFromProject);
+            return true;
         }
 
         public bool HasAlert(string alertId) => alerts.Contains(alertId);
-
-        public void AddAlert(string alertId) => alerts.Add(alertId);
 
         public void RemoveAlert(string alertId) => alerts.Remove(alertId);
 

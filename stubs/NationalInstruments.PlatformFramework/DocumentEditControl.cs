@@ -1,7 +1,8 @@
 // Stands in for the host shell's document edit controls (NationalInstruments.Shell): the information the shell makes an
 // edit control from (its view model and view types), the edit control and its view model, the editors open on a
 // document and the editors another document hosts (the first edit control of the hosted document), the document's tool bar view model, edit-site events, close
-// handlers; an edit control attached to a site is its document's active one and is activated with it; the view
+// handlers; an edit control attached to a site is its document's active one and is activated with it, and tells the site of
+// the selection changes raised in it; the view
 // model's view, edit control and host; (NationalInstruments.Design) the header that shows a document's notifications.
 using System;
 using System.Collections.Generic;
@@ -191,6 +192,12 @@ namespace NationalInstruments.Shell
             EditorInfo = editorInfo;
             ViewModel = viewModel;
             EditSite = editSite;
+            // The selection changes raised in the control reach its site (once, where controls are nested).
+            AddHandler(NationalInstruments.Design.SelectionGroupChangedEventArgs.SelectionGroupChangedEvent, new System.Windows.RoutedEventHandler((sender, e) =>
+            {
+                EditSite?.OnSelectionGroupChanged(((NationalInstruments.Design.SelectionGroupChangedEventArgs)e).ChangedSelectionGroup);
+                e.Handled = true;
+            }));
             if (editorInfo.Document != null)
             {
                 editorInfo.Document.EditSite = editSite;

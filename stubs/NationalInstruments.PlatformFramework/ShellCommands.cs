@@ -5,10 +5,12 @@
 // items selected in it, its editor, its root visual and the tool windows it showed; a command may have a shortcut, a
 // command parameter whether it shows, the visual it is shown by, the services it carries and the image the command
 // shows. The edit site asks the active document and its editor for their command content again when told to (what it built is
-// kept), and activates the active document's editor.
+// kept, and its tool bars are told), asks the selected items for the configuration pane's content when an edit control's
+// selection changes, and activates the active document's editor.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
 using NationalInstruments.Composition;
@@ -39,6 +41,11 @@ namespace NationalInstruments.Shell
 
         /// <summary>The image the command is shown with; the command's can-execute handler may set it.</summary>
         ImageSource SmallImageSource { get; set; }
+
+        /// <summary>The text a text box shows, and the choices a combo box offers; the command's can-execute handler may set them.</summary>
+        string Text { get; set; }
+
+        IEnumerable<ChoiceCommandParameterChoice> Choices { get; set; }
     }
 
     /// <summary>Where a document is edited.</summary>
@@ -73,7 +80,13 @@ namespace NationalInstruments.Shell
         /// <summary>What the shell built when it last asked the active editor and document for their command content.</summary>
         public CommandContentManager CommandContentManager { get; } = new CommandContentManager();
 
-        /// <summary>Asks the active editor and its document for their command content again.</summary>
+        /// <summary>Raised when the site has built its command content again; the tool bars at the site follow it.</summary>
+        public event EventHandler CommandContentRefreshed;
+
+        /// <summary>What the configuration pane shows: the content the selected items' providers made.</summary>
+        public IEnumerable<VisualLayoutCommandContent> ConfigurationPaneContent { get; private set; } = new List<VisualLayoutCommandContent>();
+
+        /// <summary>Asks the active editor and its document, and the selected items, for their command content again.</summary>
         public void RefreshCommandContent(RefreshCommandOption option)
         {
             var builder = new CommandContentBuilder();
@@ -83,6 +96,25 @@ namespace NationalInstruments.Shell
                 ActiveDocument?.CreateCommandContent(builder);
             }
             CommandContentManager.ActiveEditControlContext = builder;
+            RefreshConfigurationPane();
+            CommandContentRefreshed?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>The selection of an edit control at the site changed: the configuration pane shows what its items provide.</summary>
+        public void OnSelectionGroupChanged(IEnumerable<NationalInstruments.Design.IViewModel> selection)
+        {
+            Selection = selection;
+            RefreshConfigurationPane();
+        }
+
+        private void RefreshConfigurationPane()
+        {
+            var builder = new CommandContentBuilder { Selection = Selection ?? Enumerable.Empty<NationalInstruments.Design.IViewModel>() };
+            using (builder.AddConfigurationPaneContent())
+            {
+                builder.Selection.OfType<IProvideCommandContent>().ToList().ForEach(provider => provider.CreateCommandContent(builder));
+            }
+            ConfigurationPaneContent = builder.Content;
         }
 
         public void ShowToolWindow(string toolWindowId, bool activate) => ShownToolWindows.Add(toolWindowId);
@@ -93,8 +125,14 @@ namespace NationalInstruments.Shell
         /// <summary>The editor of the edit site.</summary>
         public DocumentEditControl EditControl { get; set; }
 
-        /// <summary>The root of the edit site's visuals.</summary>
-        public EditSiteRootVisual RootVisual { get; set; }
+        /// <summary>The root of the edit site's visuals: the application's main window unless set.</summary>
+        public EditSiteRootVisual RootVisual
+        {
+            get => rootVisual ??= new EditSiteRootVisual(System.Windows.Application.Current?.MainWindow);
+            set => rootVisual = value;
+        }
+
+        private EditSiteRootVisual rootVisual;
 
         /// <summary>The edit site the host exports, if any.</summary>
         public static DocumentEditSite GuessEditSite(ICompositionHost host) => host.GetSharedExportedValue<DocumentEditSite>();
@@ -172,10 +210,11 @@ namespace NationalInstruments.Shell
 
         public delegate bool CanExecuteHandler(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site);
 
+        /// <summary>Raised when the shell is asked to query its commands again (CommandExtensions.InvalidateRequerySuggested).</summary>
         public event EventHandler CanExecuteChanged
         {
-            add { }
-            remove { }
+            add => CommandExtensions.RequerySuggested += value;
+            remove => CommandExtensions.RequerySuggested -= value;
         }
 
         public string LabelTitle { get; set; }
@@ -205,16 +244,17 @@ namespace NationalInstruments.Shell
             set => largeImageSource = value;
         }
 
+        /// <summary>A null parameter (a key binding or a button without one) runs the handler with no parameter, host or site.</summary>
         public bool CanExecute(object parameter)
         {
             var commandParameter = (ICommandParameter)parameter;
-            return canExecute?.Invoke(commandParameter, commandParameter.Host, commandParameter.EditSite) ?? true;
+            return canExecute?.Invoke(commandParameter, commandParameter?.Host, commandParameter?.EditSite) ?? true;
         }
 
         public void Execute(object parameter)
         {
             var commandParameter = (ICommandParameter)parameter;
-            execute(commandParameter, commandParameter.Host, commandParameter.EditSite);
+            execute(commandParameter, commandParameter?.Host, commandParameter?.EditSite);
         }
     }
 

@@ -1,7 +1,7 @@
 // Stands in for the host shell's command content and toolbars (NationalInstruments.Shell): the builder that gathers the
 // commands a presentation context is given into groups (a tree of command content), under root builders that turn their
 // groups into toolbar content, and the toolbar view model that shows the groups of the toolbar content of its type in
-// the tool bar it is given, for the edit site it is given.
+// the tool bar it is given, as the edit site it is given builds them.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -81,10 +81,13 @@ namespace NationalInstruments.Shell
 
         public CommandContentBuilder()
         {
-            open.Push(new List<VisualLayoutCommandContent>());
+            open.Push(Content);
         }
 
         public IEnumerable<object> RootContents => rootContents;
+
+        /// <summary>The commands and groups gathered outside any root builder.</summary>
+        public IList<VisualLayoutCommandContent> Content { get; } = new List<VisualLayoutCommandContent>();
 
         public IDisposable AddRootContentBuilder(IRootCommandContentBuilder builder)
         {
@@ -141,11 +144,13 @@ namespace NationalInstruments.Shell
         /// <summary>The edit site whose command content the tool bar shows.</summary>
         public DocumentEditSite EditSite { get; private set; }
 
-        /// <summary>The tool bar shows this view model's groups.</summary>
+        /// <summary>The tool bar shows this view model's groups, which follow the edit site's command content from now on.</summary>
         public void Initialize(DocumentEditSite editSite, ShellToolBar toolBar)
         {
             EditSite = editSite;
             toolBar.ItemsSource = Items;
+            editSite.CommandContentRefreshed += (sender, e) => OnEditControlContentChanged(editSite.CommandContentManager.ActiveEditControlContext, false);
+            OnEditControlContentChanged(editSite.CommandContentManager.ActiveEditControlContext, false);
         }
 
         /// <summary>Shows the content the shell built anew.</summary>

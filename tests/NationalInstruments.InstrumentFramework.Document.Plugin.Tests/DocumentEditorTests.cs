@@ -45,6 +45,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             var documentManager = new DocumentManager(host, directory);
             documentManager.FileTypes[UnifiedTask.FileExtension] = UnifiedTask.DefinitionType;
             host.Container.ComposeExportedValue<IDocumentManager>(documentManager);
+            host.Container.ComposeExportedValue<IDocumentTypeManager>(documentManager);
             var fileTypes = new FileTypeManager();
             fileTypes.FileTypes[UnifiedTask.DefinitionType] = (IFileType)host.Container.GetExports<IDocumentType, IDictionary<string, object>>()
                 .Single(type => (string)type.Metadata["FileExtension"] == UnifiedTask.FileExtension).Value;

@@ -62,6 +62,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             var documentManager = new DocumentManager(host, directory, new CommandLineArguments(commandLine));
             documentManager.FileTypes[".pinmapxml"] = PinMapDefinition.ModelDefinitionTypeKeyword;
             host.Container.ComposeExportedValue<IDocumentManager>(documentManager);
+            host.Container.ComposeExportedValue<IDocumentTypeManager>(documentManager);
             return (host, documentManager);
         }
 

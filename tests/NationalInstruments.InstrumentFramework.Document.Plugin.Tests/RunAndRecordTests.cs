@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using NationalInstruments.Core;
@@ -9,6 +10,7 @@ using NationalInstruments.DataManagement.Design;
 using NationalInstruments.DataManagement.IO;
 using NationalInstruments.DataTypes;
 using NationalInstruments.InstrumentFramework.Document.Resources;
+using NationalInstruments.InstrumentFramework.DataCapture;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Envoys;
@@ -90,15 +92,27 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         }
 
         [Fact]
-        public void ATaskWhoseDriverIsMissingHasNoInstrument()
+        public void ATaskWhoseDriverIsMissingFailsWithTheErrorTheTaskDocumentCatches()
         {
             var task = NewTask("Missing driver");
 
-            var manager = CreateInstrument(task, new UnifiedDeviceManager());
+            Assert.Throws<MissingDriverFactoryException>(() => CreateInstrument(task, new UnifiedDeviceManager()));
+        }
 
-            Assert.False(manager.IsInstrumentCreationSuccessful);
-            Assert.Throws<InvalidOperationException>(() => manager.Instrument);
-            manager.Dispose();
+        [Fact]
+        public void ACaptureWritesTheLatestSamplesOfEachChannelInAColumnToTheFileThePreferencesName()
+        {
+            var type = new AnalogWaveform<double>(0).GetNIType();
+            var instrument = new Instrument("{}", "Dev1", false, true, 0, new[] { new DataInformation("ai0", type), new DataInformation("ai1", type) });
+            instrument.Name.CurrentValue = "Voltage";
+            instrument.Acquire(new[] { "ai0" }, Batch(9, 9, 9));
+            instrument.Acquire(new[] { "ai0", "ai1" }, Batch(1, 2).Concat(Batch(3)));
+            var directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+            DataCaptureUtilities.CreateDataCapture(null, null, "Bench", new[] { DataCaptureUtilities.CreateCsvDataCaptureWorkProvider(directory, "Bench") })
+                .CaptureDataAsync(new[] { instrument }).Wait();
+
+            Assert.Equal(new[] { "ai0,ai1", "1,3", "2," }, File.ReadAllLines(Path.Combine(directory, "Bench Voltage.csv")));
         }
 
         [Fact]

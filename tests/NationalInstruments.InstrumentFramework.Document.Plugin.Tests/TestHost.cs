@@ -6,10 +6,14 @@ using System.Linq;
 using System.Reflection;
 using NationalInstruments.Composition;
 using NationalInstruments.InstrumentFramework.Document.SourceModel;
+using NationalInstruments.InstrumentFramework.TestStandIntegration;
 
 namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
 {
-    /// <summary>Composes the plug-in's loadable parts in the stand-in host, as the example host does, with the given parts of the host.</summary>
+    /// <summary>
+    /// Composes the plug-in's loadable parts in the stand-in host, as the example host does (none that carries a LicenseIdentifier),
+    /// with the shell's TestStand launcher and the given parts of the host.
+    /// </summary>
     internal static class TestHost
     {
         public static CompositionHost Compose(params Type[] hostParts)
@@ -23,7 +27,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             {
                 types = e.Types.Where(t => t != null).ToArray();
             }
-            return new CompositionHost(new TypeCatalog(types.Where(MembersLoad).Concat(hostParts)));
+            return new CompositionHost(new FilteredCatalog(new TypeCatalog(types.Where(MembersLoad).Concat(hostParts).Concat(new[] { typeof(TestStandApplicationLauncher) })),
+                part => !part.Metadata.ContainsKey("LicenseIdentifier")));
         }
 
         /// <summary>Whether MEF can read the type's members: under Mono not those that name a WPF type (nor those of a type that holds one).</summary>

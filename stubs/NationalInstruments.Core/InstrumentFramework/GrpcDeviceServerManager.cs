@@ -1,8 +1,9 @@
 // Stands in for the host framework's gRPC device server manager (IGrpcDeviceServerManager): the remote device
 // servers the user has stored, each named by a GrpcDeviceServerIdentifier (also the server a device was found on),
 // and the default server (the local one, GrpcDeviceServerIdentifier.Default, unless set); any server but the local
-// one is remote. Connecting to a server stores it when it answers: the servers that answer are those the caller
-// names, with the devices each supports; the others are unavailable.
+// one is remote; servers with the same hostname and port are the same. Connecting to a server stores it when it answers:
+// the servers that answer are those the caller names, with the devices each supports, which a new connection hands to
+// the unified device manager, as discovery does; the others are unavailable.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -36,6 +37,15 @@ namespace NationalInstruments.InstrumentFramework
         public string UniqueId => $"{DisplayName}:{Port}";
 
         public override string ToString() => UniqueId;
+
+        /// <summary>Servers are the same when their hostname and port are.</summary>
+        public override bool Equals(object obj) => obj is GrpcDeviceServerIdentifier other && other.UniqueId == UniqueId;
+
+        public override int GetHashCode() => UniqueId.GetHashCode();
+
+        public static bool operator ==(GrpcDeviceServerIdentifier left, GrpcDeviceServerIdentifier right) => left?.Equals(right) ?? right is null;
+
+        public static bool operator !=(GrpcDeviceServerIdentifier left, GrpcDeviceServerIdentifier right) => !(left == right);
 
         /// <summary>The identifier of the server at <paramref name="hostname"/> and <paramref name="port"/>: the stored one if any.</summary>
         public static Task<GrpcDeviceServerIdentifier> CreateAsync(string hostname, int port, IGrpcDeviceServerManager serverManager)
@@ -83,10 +93,12 @@ namespace NationalInstruments.InstrumentFramework
     {
         private readonly List<GrpcDeviceServerIdentifier> _servers;
         private readonly HashSet<GrpcDeviceServerIdentifier> _connectedServers = new HashSet<GrpcDeviceServerIdentifier>();
+        private readonly UnifiedDeviceManager _deviceManager;
 
-        public GrpcDeviceServerManager(IEnumerable<GrpcDeviceServerIdentifier> servers)
+        public GrpcDeviceServerManager(IEnumerable<GrpcDeviceServerIdentifier> servers, UnifiedDeviceManager deviceManager = null)
         {
             _servers = servers.ToList();
+            _deviceManager = deviceManager;
         }
 
         public GrpcDeviceServerIdentifier DefaultServer { get; set; } = GrpcDeviceServerIdentifier.Default;
@@ -110,7 +122,12 @@ namespace NationalInstruments.InstrumentFramework
             {
                 _servers.Add(server);
             }
-            return Task.FromResult(new GrpcDeviceServerInfo(server, StatusCode.OK, devices, _connectedServers.Add(server)));
+            var isNewConnection = _connectedServers.Add(server);
+            if (isNewConnection)
+            {
+                _deviceManager?.AddDevices(devices.ToList());
+            }
+            return Task.FromResult(new GrpcDeviceServerInfo(server, StatusCode.OK, devices, isNewConnection));
         }
     }
 }

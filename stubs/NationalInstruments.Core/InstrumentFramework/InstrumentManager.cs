@@ -1,6 +1,6 @@
 // Stands in for the host's instrument framework (NationalInstruments.InstrumentFramework): the instrument manager that
-// creates the instrument of a task through the driver factory of its instrument and driver and tells the caller how
-// that went, and what it knows of each instrument (whether it takes part in a unified task's layout, the panel
+// creates the instrument of a task through the driver factory of its instrument and driver (throwing when none
+// serves them) and tells the caller how that went, and what it knows of each instrument (whether it takes part in a unified task's layout, the panel
 // presentations it supports, its weight in the layout's order, whether its use is logged) and of each driver
 // (whether it works with offline devices), as lists the caller gives; the constants of instrument creation; what a
 // driver factory needs to create an instrument; the devices an instrument runs on; the usage logger handed to an
@@ -173,8 +173,12 @@ namespace NationalInstruments.InstrumentFramework
 
         public void CreateInstrument(InstrumentManagerCreateParameters parameters)
         {
-            var instrument = DriverFactories.Where(f => f.Metadata.InstrumentName == parameters.InstrumentName && f.Metadata.DriverName == parameters.DriverName)
-                .Select(f => f.Value.CreateInstrument(parameters)).FirstOrDefault(i => i != null);
+            var factories = DriverFactories.Where(f => f.Metadata.InstrumentName == parameters.InstrumentName && f.Metadata.DriverName == parameters.DriverName).ToList();
+            if (factories.Count == 0)
+            {
+                throw new MissingDriverFactoryException();
+            }
+            var instrument = factories.Select(f => f.Value.CreateInstrument(parameters)).FirstOrDefault(i => i != null);
             if (instrument == null)
             {
                 parameters.Observer.OnCreateInstrumentError(this);

@@ -368,13 +368,6 @@ namespace NationalInstruments.InstrumentFramework
 
         public void RemoveInteractionObserver(IInstrumentInteractionObserver observer) => interactionObservers.Remove(observer);
 
-        /// <summary>Allows or stops the user's interaction with the instrument and tells the interaction observers.</summary>
-        public void EnableInteraction(bool isEnabled)
-        {
-            IsInteractionEnabled.CurrentValue = isEnabled;
-            interactionObservers.ToList().ForEach(o => o.OnInteractionChanged(this, isEnabled));
-        }
-
         public void Start()
         {
             if (IsStopped)
@@ -403,8 +396,15 @@ namespace NationalInstruments.InstrumentFramework
             stateObservers.ToList().ForEach(o => o.OnUpdateConfiguration(this));
         }
 
-        /// <summary>Hands a batch of acquired data, by name, to the recorder observer.</summary>
-        public void Acquire(IEnumerable<string> dataNames, IEnumerable<object> data) => RecorderObserver?.OnNewData(this, dataNames, data, Notifications);
+        /// <summary>The data of the latest batch acquired, by name.</summary>
+        public IDictionary<string, object> LatestData { get; } = new Dictionary<string, object>();
+
+        /// <summary>Keeps a batch of acquired data, by name, as the latest and hands it to the recorder observer.</summary>
+        public void Acquire(IEnumerable<string> dataNames, IEnumerable<object> data)
+        {
+            dataNames.Zip(data, (name, value) => LatestData[name] = value).ToList();
+            RecorderObserver?.OnNewData(this, dataNames, data, Notifications);
+        }
 
         public void Shutdown()
         {

@@ -92,8 +92,6 @@ namespace NationalInstruments.PanelCommon.SourceModel
                 WithoutLabel.Add(element, null);
             }
         }
-
-        public static bool GetShouldGetLabel(Element element) => !WithoutLabel.TryGetValue(element, out _);
     }
 }
 
