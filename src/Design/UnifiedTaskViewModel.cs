@@ -207,9 +207,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private bool CanFilterSites(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
         {
             var pinMapService = PinMapServiceHelpers.GetActivePinMapService(host);
-            if (parameter != null)
+            if (parameter is ChoiceCommandParameter choiceParameter)
             {
-                parameter.Choices = new[] { new ChoiceCommandParameterChoice(AllSites, null, Strings.AllSites, true) }
+                choiceParameter.Choices = new[] { new ChoiceCommandParameterChoice(AllSites, null, Strings.AllSites, true) }
                     .Concat(pinMapService.Sites.Select(s => new ChoiceCommandParameterChoice(s, null, $"{Strings.Site} {s}", true))).ToList();
             }
 
@@ -221,9 +221,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         private static bool CanShowActivePinMap(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
         {
-            if (parameter != null)
+            if (parameter is TextCommandParameter textParameter)
             {
-                parameter.Text = host.GetActiveFileManager().GetActiveFileEnvoy(PinMapDefinition.ModelDefinitionTypeKeyword)?.Name.Last ?? Strings.ActivePinMapNone;
+                textParameter.Text = host.GetActiveFileManager().GetActiveFileEnvoy(PinMapDefinition.ModelDefinitionTypeKeyword)?.Name.Last ?? Strings.ActivePinMapNone;
             }
 
             return true;

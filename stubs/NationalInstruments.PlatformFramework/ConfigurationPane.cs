@@ -89,10 +89,6 @@ namespace NationalInstruments.Shell
 
         public bool Visible { get; set; } = true;
 
-        public string Text { get; set; }
-
-        public System.Collections.Generic.IEnumerable<NationalInstruments.Core.ChoiceCommandParameterChoice> Choices { get; set; }
-
         public object AssociatedVisual { get; set; }
 
         public void AttachService(object service) => services.Add(service);

@@ -17,10 +17,6 @@ namespace NationalInstruments.Shell
 
         public bool Visible { get; set; } = true;
 
-        public string Text { get; set; }
-
-        public System.Collections.Generic.IEnumerable<NationalInstruments.Core.ChoiceCommandParameterChoice> Choices { get; set; }
-
         public object AssociatedVisual { get; set; }
 
         public System.Collections.Generic.IEnumerable<T> QueryService<T>() => System.Linq.Enumerable.OfType<T>(new[] { Parameter });

@@ -41,11 +41,6 @@ namespace NationalInstruments.Shell
 
         /// <summary>The image the command is shown with; the command's can-execute handler may set it.</summary>
         ImageSource SmallImageSource { get; set; }
-
-        /// <summary>The text a text box shows, and the choices a combo box offers; the command's can-execute handler may set them.</summary>
-        string Text { get; set; }
-
-        IEnumerable<ChoiceCommandParameterChoice> Choices { get; set; }
     }
 
     /// <summary>Where a document is edited.</summary>

@@ -4,7 +4,7 @@
 // the view model that documents bind to it (its channels are in ChannelViewModels.cs; it starts, stops and finalizes
 // the instrument; its channel editing and configuration pane hooks), whether the user may interact with the instrument. The instrument supports panels, keeps the devices
 // it is given, counts its saves and output stops, and offers the services it is given. The stand-in Instrument is a
-// device: it raises what its caller gives it.
+// device: it raises what its caller gives it and keeps the latest data acquired of each name.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
