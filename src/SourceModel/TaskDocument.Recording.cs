@@ -73,8 +73,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         }
 
         /// <summary>
-        /// Records the task's data in the mode given (the status's own mode when none is) to a log file beside the task,
-        /// while no recording runs and the instrument can record.
+        /// Records the task's data in the mode given (the status's own mode when none is) to a log file named after the
+        /// document in the data capture directory, while no recording runs and the instrument can record.
         /// </summary>
         private void AddStartRecordingBinding(UIElement element, ShellRoutedCommand command, RecordingMode? mode)
         {
@@ -86,7 +86,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                     {
                         recordingManager.Mode = mode.Value;
                     }
-                    RecordingProvider.StartRecording(Path.ChangeExtension(StoragePath, ".tdms"), Task.TaskName, PrecisionDateTime.Now, null);
+                    var logFilePath = Path.Combine(new DataCapturePreferences(Host).DefaultDirectory.CurrentValue, Path.ChangeExtension(DocumentName ?? Task.TaskName, ".tdms"));
+                    RecordingProvider.StartRecording(logFilePath, Task.TaskName, PrecisionDateTime.Now, null);
                 },
                 (sender, e) => e.CanExecute = !RecordingProvider.IsRecording && RecordingProvider.CanRecord()));
         }
