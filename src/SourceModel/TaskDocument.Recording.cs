@@ -25,7 +25,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// <summary>
         /// Gets the status of the task's recording; null before the instrument is made.
         /// </summary>
-        public IRecordingStatus RecordingStatus => _stateObserver?.TaskDataRecordingProvider.RecordingStatus;
+        public IRecordingStatus RecordingStatus => RecordingProvider.RecordingStatus;
 
         /// <summary>
         /// The document records through its recording provider; one that does nothing before the instrument is made.

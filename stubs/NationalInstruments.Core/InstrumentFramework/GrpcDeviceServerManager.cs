@@ -51,7 +51,7 @@ namespace NationalInstruments.InstrumentFramework
         public static Task<GrpcDeviceServerIdentifier> CreateAsync(string hostname, int port, IGrpcDeviceServerManager serverManager)
         {
             var identifier = new GrpcDeviceServerIdentifier(hostname, port);
-            return Task.FromResult(serverManager.GetAllServers().FirstOrDefault(server => server.UniqueId == identifier.UniqueId) ?? identifier);
+            return Task.FromResult(serverManager.GetAllServers().FirstOrDefault(server => server == identifier) ?? identifier);
         }
     }
 
