@@ -12,8 +12,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     internal sealed class InstrumentCategoryJsonMutation : BaseConfigurationJsonMutation
     {
         /// <summary>
-        /// The mutation is keyed to the pre-break version; files at or past that version are not
-        /// touched by it.
+        /// The mutation is keyed to the pre-break version, the last one it applies to; files past
+        /// that version are not touched by it.
         /// </summary>
         private static readonly Version _preBreakVersion = VersionExtensions.Parse("1.0.0d2");
         private static readonly Version _postBreakVersion = VersionExtensions.Parse("1.0.0d3");

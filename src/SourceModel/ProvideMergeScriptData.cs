@@ -23,10 +23,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			{
 				Envoy loadedEnvoy = AssociatedEnvoy;
 				// An envoy under the null target has no loadable document, so the first linked
-				// envoy stands in for it.
+				// envoy that is not under the null target stands in for it.
 				if (loadedEnvoy.IsUnderNullTarget())
 				{
-					loadedEnvoy = AssociatedEnvoy.LinkedEnvoys.FirstOrDefault();
+					loadedEnvoy = AssociatedEnvoy.LinkedEnvoys.FirstOrDefault(linkedEnvoy => !linkedEnvoy.IsUnderNullTarget());
 				}
 
 				if (loadedEnvoy == null)
@@ -48,10 +48,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 						AssociatedEnvoy.Host, VIDiagramControl.ClipboardDataFormat, "Diagram", loadedEnvoy,
 						() => TaskPlaceholderNode.Create(ElementCreateInfo.ForNew));
 
-					// This placeholder uses AssociatedEnvoy, not loadedEnvoy as the diagram one
-					// does.
+					// Like the diagram one, this placeholder binds the loadable envoy.
 					yield return DragDropPlacementHelpers.CreatePlaceholderForUnloadedDocument(
-						AssociatedEnvoy.Host, VIPanelControl.ClipboardDataFormat, "Panel", AssociatedEnvoy,
+						AssociatedEnvoy.Host, VIPanelControl.ClipboardDataFormat, "Panel", loadedEnvoy,
 						() => TaskPlaceholderControl.Create(ElementCreateInfo.ForNew));
 				}
 				else

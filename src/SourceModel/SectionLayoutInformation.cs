@@ -52,9 +52,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
             var section = new SectionLayoutInformation(panelPresentation);
             // Every new section starts with exactly one column with index 0 and no containers. The
-            // counter stays at 0, so the first column created by AddNewColumnLayoutInformation
-            // also gets index 0.
-            section.AddColumnInformation(new ColumnLayoutInformation(0));
+            // counter moves on to 1, so the next column created by AddNewColumnLayoutInformation
+            // gets index 1.
+            section.AddNewColumnLayoutInformation();
 
             return section;
         }

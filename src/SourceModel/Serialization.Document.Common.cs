@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.Globalization;
 using NationalInstruments.DynamicProperties;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Mutation;
@@ -47,9 +48,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             jcurrentExcitationPointTable["CurrentValue"] = excitationCurrentValue;
 
             JObject jsupportedEnumValueInfoPairs = new JObject();
-            // The key is the number's current-culture string, so 0.004 becomes "0.004" mapped to
-            // 0.004.
-            jsupportedEnumValueInfoPairs[excitationCurrentValue.ToString()] = excitationCurrentValue;
+            // The key is the number's invariant-culture string, so 0.004 becomes "0.004" mapped to
+            // 0.004 on every machine.
+            jsupportedEnumValueInfoPairs[excitationCurrentValue.ToString(CultureInfo.InvariantCulture)] = excitationCurrentValue;
 
 	        jcurrentExcitationPointTable["SupportedEnumValueInformationPairs"] = jsupportedEnumValueInfoPairs;
             property.Value = jcurrentExcitationPointTable;

@@ -83,12 +83,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 // Wait a little while the existing devices are refreshed, proceed without device refresh
                 // if aborted. We want to make sure the newly added devices exist, but don't want to hold 
                 // the UI for too long.
-                if (!localhostManager.RefreshAllTask.Wait(500))
-                {
-                    // The refresh did not finish within half a second; report no new devices
-                    // rather than block the UI on a partial device set.
-                    return false;
-                }
+                localhostManager.RefreshAllTask.Wait(500);
 
                 // Devices whose alias already appears in the list are skipped, so repeated calls
                 // add nothing twice and the result reports only genuinely new entries.

@@ -49,7 +49,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             /// A null cache yields an empty sequence instead of null.
             /// </summary>
             protected override IEnumerable<string> GetExportChangesFromTransaction(TransactionEventArgs e) =>
-                TaskCache?.OnModelEdits(e).ToSafeEnumerable();
+                (TaskCache?.OnModelEdits(e)).ToSafeEnumerable();
         }
 
         /// <summary>

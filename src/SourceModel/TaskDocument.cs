@@ -184,11 +184,11 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
         /// <summary>
         /// Only a transition out of a started state clears IsRunning, and never once the document
-        /// is finalized, so no property change is raised on a closed document.
+        /// is closing, so no property change is raised on a closed document.
         /// </summary>
         public void OnStop(IInstrument instrument, bool goalStateIsStarted, bool previousStateIsStarted)
         {
-            if (previousStateIsStarted && State != TaskDocumentState.Finalized)
+            if (previousStateIsStarted && State == TaskDocumentState.Normal)
             {
                 IsRunning = false;
             }
@@ -367,7 +367,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
             // A task opened before or holding configuration once had a driver, so it reports a
             // missing driver; otherwise the panel never had one.
-            return task.FirstOpen || !string.IsNullOrEmpty(task.Configuration)
+            return !task.FirstOpen || !string.IsNullOrEmpty(task.Configuration)
                 ? Strings.DriverMissing
                 : Strings.PanelHasNoAssociatedDriver;
         }

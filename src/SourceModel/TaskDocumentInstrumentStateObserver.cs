@@ -148,12 +148,12 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             this.queryLockDocumentService.Invoke()?.UnlockDocument();
 
             // Recording is stopped only when the instrument really was running, and only if not
-            // finalized.
+            // finalized; the status follows the unlock on every stop.
             if (previousStateIsStarted && State != TaskDocumentState.Finalized)
             {
                 this.TaskDataRecordingProvider.StopRecording();
-                UpdateToolbarButtonsAndStatus();
             }
+            UpdateToolbarButtonsAndStatus();
         }
 
         /// <summary>
@@ -226,8 +226,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 return;
             }
 
-            // Dereferenced without a null check, unlike the lock and unlock calls.
-            if (lockDocumentService.IsLocked)
+            // Like the lock and unlock calls, a missing lock service counts as unlocked.
+            if (lockDocumentService?.IsLocked == true)
             {
                 this.EditorStatus = Resources.Strings.Running;
             }

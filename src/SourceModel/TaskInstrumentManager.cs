@@ -67,8 +67,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 renamedDevices.Select(deviceDescriptor =>
                 {
                     var creationInformation = deviceDescriptor.FirstDeviceCreationInformation;
-                    // Passes the device's current name from its creation information.
-                    return new DeviceRenameInformation((DeviceCreationInformation)creationInformation, creationInformation.DeviceName);
+                    // Passes the device as it is now with the name it had before the rename.
+                    return new DeviceRenameInformation((DeviceCreationInformation)creationInformation, originalNames[newNames.IndexOf(creationInformation.DeviceName)]);
                 });
             Instrument.DeviceManager.RenameDevices(deviceRenameInformationList);
         }

@@ -52,7 +52,13 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             string propertyName,
             TransactionItem transactionItem)
         {
-            // Update instrument view model properties to reflect task property changes
+            // Update instrument view model properties to reflect task property changes; with no
+            // view model yet there is nothing to update.
+            if (this.instrumentViewModel == null)
+            {
+                return;
+            }
+
             if (propertyName == "Configuration")
             {
                 // The comparison guard stops an endless echo: setting the view model raises

@@ -214,8 +214,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		#region Hosted documents
 		private IHostedDocumentEditor CreateHostedDocumentEditor(Shell.Document hostedDocument, DocumentEditSite unifiedViewEditSite)
 		{
-			// This subscription is removed in OnContainerRemoved. Containers cleared at
-			// finalization or replaced in CreateContainerViewModel keep the handler.
+			// This subscription is removed in OnContainerRemoved, when the container is replaced in
+			// CreateContainerViewModel and when the containers are cleared at finalization.
 			if (hostedDocument is INotifyPropertyChanged notifyable)
 			{
 				notifyable.PropertyChanged += OnPropertyChanged;
@@ -863,6 +863,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			{
 				foreach (var container in _containerLayoutInformationViewModels)
 				{
+					container.DocumentEditor!.Document.PropertyChanged -= OnPropertyChanged;
 					container.CleanupEditor();
 				}
 				_containerLayoutInformationViewModels.Clear();
@@ -894,6 +895,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			if (existingContainerViewModel != null)
 			{
 				_hostedDocuments.Remove(existingContainerViewModel.DocumentEditor!.Document);
+				existingContainerViewModel.DocumentEditor.Document.PropertyChanged -= OnPropertyChanged;
 				_containerLayoutInformationViewModels.Remove(existingContainerViewModel);
 				existingContainerViewModel.CleanupEditor();
 			}
@@ -998,11 +1000,15 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			}
 			catch (Exception e) when (Core.ExceptionHelper.ShouldExceptionBeCaught(e))
 			{
-				// Only I/O and access errors show a message. Other caught exceptions end the
-				// capture silently.
+				// Only I/O and access errors show a message. Other exceptions go on to the caller,
+				// so a failed capture is not taken for a finished one.
 				if (e is UnauthorizedAccessException || e is System.IO.IOException)
 				{
 					Core.NIMessageBox.Show(string.Format(NationalInstruments.InstrumentFramework.Resources.Strings.DataCaptureIOError, dataCapturePreferences.DefaultDirectory.CurrentValue));
+				}
+				else
+				{
+					throw;
 				}
 			}
 		}
@@ -1045,10 +1051,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 				return Array.Empty<string>();
 			}
 
-			// The match is a substring match, not a prefix match. Any top-level file whose name
-			// contains the keyword anywhere counts, so unrelated files that share the text can be
-			// picked up as well.
-			var pattern = "*" + keywordToMatch + "*";
+			// The match is a prefix match: a top-level file counts only when its name starts with
+			// the keyword.
+			var pattern = keywordToMatch + "*";
 			return LongPathDirectory.GetFiles(parentDirectoryToSearch, pattern, SearchOption.TopDirectoryOnly)
 									.Where(file => allowedExtensions.Contains(LongPath.GetExtension(file)))
 									.ToList();

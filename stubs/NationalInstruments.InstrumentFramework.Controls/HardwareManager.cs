@@ -1,6 +1,7 @@
 // Stands in for the host's system API hardware manager (NationalInstruments.SystemApi): the hardware items of the
 // local system, each a bag of attribute values by tag, as the caller adds them; they are held in memory, so a
-// refresh of them has always finished. A property not in the bag reads as null, or as the default asked for.
+// refresh of them has finished unless one still running is set. A property not in the bag reads as null, or as the
+// default asked for.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -42,7 +43,7 @@ namespace NationalInstruments.SystemApi.Hardware
 
         public static HardwareManager LocalInstance { get; } = new HardwareManager();
 
-        public Task RefreshAllTask => Task.CompletedTask;
+        public Task RefreshAllTask { get; set; } = Task.CompletedTask;
 
         public void AddItem(Guid guid, IDictionary<AttributeTag, object> properties) => items.Add(guid, new HardwarePropertyBag(properties));
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 using NationalInstruments.DynamicProperties;
@@ -44,7 +45,18 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
                 ""Start Trigger Active Configuration"": { ""Start Trigger Edge"": ""Rising"" } } }"), "DAQmx");
             task.Add(new XAttribute("DeviceNames", "Dev1"), new XAttribute("Panel", "NationalInstruments.InstrumentFramework.Fgen"));
 
-            var file = Upgrade(File(LegacySfp, "1.0.0d0", task));
+            // Upgraded where numbers are written with a decimal comma.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            XElement file;
+            try
+            {
+                file = Upgrade(File(LegacySfp, "1.0.0d0", task));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
 
             var upgraded = file.Element(XName.Get("Task", Sfp));
             Assert.Equal("22.2.0d0", Version(file, Sfp));
@@ -55,6 +67,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             Assert.Equal("Analog Input", (string)configuration["Category"]);
             Assert.Equal("AC", (string)configuration["Coupling"]["CurrentValue"]);
             Assert.Equal(0.004, (double)configuration["IEPE Excitation Current"]["CurrentValue"]);
+            Assert.Equal(0.004, (double)configuration["IEPE Excitation Current"]["SupportedEnumValueInformationPairs"]["0.004"]);
             var start = configuration["Trigger Settings"]["Start Trigger Settings"];
             Assert.Equal("Digital Edge", (string)start["Trigger Type"]["CurrentValue"]);
             Assert.Equal("Rising", (string)start["Trigger Active Configuration"]["Trigger Edge"]);
@@ -67,7 +80,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
                 ""Cursor"": { ""Cursor Enabled"": true, ""Cursor Type"": ""Time"", ""Cursor One"": { ""Cursor Source"": ""ch0"", ""Cursor Time"": 1 }, ""Cursor Two"": { ""Cursor Source"": ""ch1"", ""Cursor Time"": 2 } },
                 ""Channels"": [ { ""Voltage Plot Visible"": true, ""Current Plot Visible"": false, ""Transient Response"": ""Fast"" } ] },
                 ""Sweep Graph Configuration"": [ { ""Axis Identifier"": ""Current"" } ] }");
-            var aggregateOwner = new XElement("Envoy", new XElement(XName.Get("AggregateTask", Sfp)));
+            var aggregateOwner = new XElement("Envoy", new XElement(XName.Get("AggregateTask", Sfp)), new XElement(XName.Get("AggregateTask", Sfp)));
 
             var file = Upgrade(File(Sfp, "18.5.0f0", Task(Sfp, configuration), aggregateOwner));
 

@@ -111,6 +111,18 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         }
 
         [Fact]
+        public void ColumnsAddedToAnEmptySectionTakeTheIndicesAfterItsFirstColumn()
+        {
+            var layout = new UnifiedTaskLayoutInformation();
+            var section = SectionLayoutInformation.CreateEmptySection(PanelPresentation.FullWidth);
+            layout.AddSectionInformation(section);
+
+            Enumerable.Range(0, 3).ToList().ForEach(_ => section.AddNewContainerInColumn(Scope, "Oscilloscope"));
+
+            Assert.Equal(new[] { 0, 1, 2 }, section.Columns.Select(c => c.Index));
+        }
+
+        [Fact]
         public void AddingAndRemovingContainersAndPanelsIsObservedOnceEach()
         {
             var observer = new RecordingObserver();

@@ -75,6 +75,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             Assert.Equal(("{\"Rate\":1000}", "Dev1", true), (task.Configuration, task.DeviceList, task.IsStopped));
             Assert.Equal(new[] { "Dev1" }, ((DeviceManager)instrument.DeviceManager).DeviceNames);
             Assert.Equal(new object[] { manager, manager }, new object[] { instrument.TaskNameProvider, devices.Observers.Single() });
+            devices.Observers.Single().OnRenameDevices(new[] { new DeviceDescriptor("Dev3") }, new[] { "Dev1" }, new[] { "Dev3" });
+            Assert.Equal(new[] { "Dev3" }, ((DeviceManager)instrument.DeviceManager).DeviceNames);
             instrument.Start();
             instrument.ChangeConfiguration("{\"Rate\":10}");
             instrument.UpdateDevices("Dev1,Dev2");
@@ -139,6 +141,16 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         }
 
         [Fact]
+        public void WithNoLockServiceTheStatusReadsAsUnlocked()
+        {
+            var stateObserver = new TaskDocumentInstrumentStateObserver(() => null) { ReadyForUIUpdates = true };
+
+            stateObserver.UpdateToolbarButtonsAndStatus();
+
+            Assert.Equal(string.Empty, stateObserver.EditorStatus);
+        }
+
+        [Fact]
         public void ATimedRecordingKeepsTheSamplesWithinItsDurationAndThenStops()
         {
             var instrument = NewInstrument(0.5);
@@ -181,7 +193,13 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
         {
             var task = NewTask("DAQmx");
             var viewModel = new InstrumentViewModel();
-            new TaskMediator(task).UpdateInstrumentViewModel(viewModel);
+            var mediator = new TaskMediator(task);
+            using (var transaction = task.TransactionManager.BeginTransaction("devices", TransactionPurpose.NonDirtying))
+            {
+                task.DeviceList = "Dev1";
+                transaction.Commit();
+            }
+            mediator.UpdateInstrumentViewModel(viewModel);
 
             viewModel.Configuration = "{\"Rate\":5}";
             Assert.Equal(("{\"Rate\":5}", false), (task.Configuration, task.TransactionManager.IsDirty));

@@ -132,6 +132,16 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
 
             Assert.Equal(new[] { VIDiagramControl.ClipboardDataFormat, VIPanelControl.ClipboardDataFormat }, scripts.Select(s => s.ClipboardDataFormat));
             Assert.Equal(new[] { "TaskPlaceholderNode", "TaskPlaceholderControl" }, scripts.Select(s => XElement.Parse(s.MergeScript).Name.LocalName));
+
+            // A copy under the null target loads the first linked task that is not under it.
+            var loaded = new List<string>();
+            Envoy Linked(string name, bool underNullTarget) => new Envoy(TestHost.Compose(), new QualifiedName(name), TaskDefinition.DefinitionType)
+                { UnderNullTarget = underNullTarget, Loader = () => { loaded.Add(name); return null; } };
+            envoy.UnderNullTarget = true;
+            envoy.LinkedEnvoys.Add(Linked("Other copy.task", true));
+            envoy.LinkedEnvoys.Add(Linked("Scope.task", false));
+            Assert.Equal(2, envoy.QueryService<IProvideMergeScriptData>().Single().MergeScriptData.Count());
+            Assert.Equal(new[] { "Scope.task" }, loaded);
         }
 
         [Export(typeof(IDriverFactory))]

@@ -122,8 +122,11 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             Add("RIO0", "rio");
             Add("DMM1", "dmm");
             var devices = new List<IDeviceCreationInformation> { new DeviceCreationInformation(null, "RIO0", null, DeviceType.Interactive, 0, "", "", false, null) };
+            // A refresh still running after half a second (a slow machine) does not hold the detection back.
+            HardwareManager.LocalInstance.RefreshAllTask = new System.Threading.Tasks.TaskCompletionSource<bool>().Task;
 
             Assert.True(SupplementalDeviceDetection.TryAddDetectedDevicesToList(devices));
+            HardwareManager.LocalInstance.RefreshAllTask = System.Threading.Tasks.Task.CompletedTask;
 
             Assert.Equal(new[] { ("RIO0", 0u, ""), ("RIO1", 0x7846u, "PXIe-7846R"), ("mmWave1", 0u, "PXIe-5831 UNIT") },
                 devices.Cast<DeviceCreationInformation>().Select(d => (d.DeviceName, d.ProductId, d.ProductName)));

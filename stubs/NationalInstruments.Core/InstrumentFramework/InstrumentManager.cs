@@ -232,15 +232,15 @@ namespace NationalInstruments.InstrumentFramework
 
     public sealed class DeviceRenameInformation
     {
-        public DeviceRenameInformation(DeviceCreationInformation device, string newName)
+        public DeviceRenameInformation(DeviceCreationInformation device, string originalName)
         {
             Device = device;
-            NewName = newName;
+            OriginalName = originalName;
         }
 
         public DeviceCreationInformation Device { get; }
 
-        public string NewName { get; }
+        public string OriginalName { get; }
     }
 
     /// <summary>The devices an instrument runs on.</summary>
@@ -277,7 +277,7 @@ namespace NationalInstruments.InstrumentFramework
         public void AddDevices(IEnumerable<IDeviceCreationInformation> devices) => devices.ToList().ForEach(d => DeviceNames.Add(d.DeviceName));
 
         public void RenameDevices(IEnumerable<DeviceRenameInformation> devices) =>
-            devices.ToList().ForEach(d => DeviceNames[DeviceNames.IndexOf(d.Device.DeviceName)] = d.NewName);
+            devices.ToList().ForEach(d => DeviceNames[DeviceNames.IndexOf(d.OriginalName)] = d.Device.DeviceName);
 
         public void RemoveDevices(IEnumerable<IDeviceCreationInformation> devices) => devices.ToList().ForEach(d => DeviceNames.Remove(d.DeviceName));
     }
