@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -123,15 +122,18 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
 		#region Event handlers
 
-		[SuppressMessage("Microsoft.Usage", "CA1801:ReviewUnusedParameters", Justification = "e is kept to conform to the event handler signature.")]
 		private void GraphDataView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
+			// The handler leaves the old view model's graph, so it runs once per processed frame.
+			if (e.OldValue is IGraphPanelViewModel oldViewModel)
+			{
+				oldViewModel.TimeDomainGraph.DataProcessed -= HandleTimeGraphDataProcessed;
+			}
+
 			// The ViewModel should not be null when the data context changes
 			// Hooking up the graph processed event handler to update the axis labels
 			if (ViewModel != null)
 			{
-				// Each data context change subscribes again and never unsubscribes, so a view
-				// model seen twice calls the handler twice per processed frame.
 				ViewModel.TimeDomainGraph.DataProcessed += HandleTimeGraphDataProcessed;
 			}
 		}

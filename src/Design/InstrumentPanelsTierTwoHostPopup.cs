@@ -101,6 +101,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             // The placement target is re-read on every show and redraw, because the active command
             // source may be a different button each time.
             var commandSource = _manager.GetActiveCommandSource();
+            // The button the popup was placed on before takes clicks again.
+            _popupView.PlacementTarget?.ClearValue(System.Windows.UIElement.IsHitTestVisibleProperty);
             _popupView.PlacementTarget = commandSource;
             if (commandSource is ToggleButton toggleButton)
             {

@@ -319,9 +319,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 TierTwoContent.InstrumentPanelsTierTwoViewModel.UpdateTierTwoInformation(tierTwoInformation);
             }
 
-            // This handler is added on every show, but CloseTierTwo removes it only once; repeated
-            // shows without a close in between add it again, and a later close leaves the extra
-            // copies attached.
+            // Removed before it is added, so repeated shows without a close in between keep one
+            // copy, which CloseTierTwo removes.
+            TierTwoContent.Unloaded -= TierTwoContentUnloaded;
             TierTwoContent.Unloaded += TierTwoContentUnloaded;
 
             //create a new TierTwo host using the host factory.
@@ -340,8 +340,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
             if (Application.Current?.MainWindow != null)
             {
-                // Hooked on every show and removed in CloseTierTwo; a second show before a close
-                // attaches the handler twice, so one Escape press runs the close twice.
+                // Hooked once however often the dialog is shown, and removed in CloseTierTwo, so
+                // one Escape press runs the close once.
+                Application.Current.MainWindow.PreviewKeyDown -= OnPreviewKeyDown;
                 Application.Current.MainWindow.PreviewKeyDown += OnPreviewKeyDown;
             }
 

@@ -324,10 +324,11 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 NonScrollableActiveView = null;
             }
             var allViewModels = scrollableViewModelAttributes.Concat(nonScrollableViewModelAttributes);
-            // An item with no attributes leaves the previous action lists still registered,
-            // because only registration clears them.
+            // An item with no attributes unregisters the previous view's action lists.
             if (allViewModels.Any())
                 RegisterViewModelAttributeActionList(allViewModels);
+            else
+                UnregisterViewModelAttributeActionLists();
         }
     }
 }

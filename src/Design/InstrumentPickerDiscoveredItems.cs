@@ -27,7 +27,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             var addOns = new InstrumentPickerGroupInformationViewModel(DiscoveredItemGroups.AddOns, discoveredItemsFilter);
             // The order here sets the on-screen order of the outer groups, and the view expects
             // remote instruments to be the last outer group.
-            Groups = new ObservableCollection<InstrumentPickerGroupInformationViewModel>{measurements,localInstruments,remoteInstruments,addOns};
+            Groups = new ObservableCollection<InstrumentPickerGroupInformationViewModel>{measurements,localInstruments,addOns,remoteInstruments};
 
             _allDiscoveredItems = new Dictionary<DiscoveredItemGroups, InstrumentPickerGroupInformationViewModel>
             {

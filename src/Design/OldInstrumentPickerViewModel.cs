@@ -206,8 +206,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public CollectionViewSource ItemsCollectionViewSource { get; private set; }
 
         /// <summary>
-        /// The discovered items as the new picker shows them: their outer groups (measurements, instruments, remote
-        /// instruments, add-ons), grouped by name, each holding its items grouped by server and name.
+        /// The discovered items as the new picker shows them: their outer groups (measurements, instruments, add-ons,
+        /// remote instruments), grouped by name, each holding its items grouped by server and name.
         /// </summary>
         public ICollectionView DiscoveredItemsView { get; private set; }
 
@@ -710,11 +710,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             var layoutChanged = false;
             foreach (var toRemove in removedServers)
             {
-                // Only the first item for each removed server is removed, so a server with several
-                // devices keeps the rest in the list.
-                var itemMatchingServer = DiscoveredItems.FirstOrDefault(
-                    x => x.PickerLayoutInformation.Server == toRemove);
-                if (itemMatchingServer != null)
+                // Every item of a removed server is removed, however many devices it has.
+                foreach (var itemMatchingServer in DiscoveredItems.Where(
+                    x => x.PickerLayoutInformation.Server == toRemove).ToList())
                 {
                     RemoveDiscoveredItemAndUpdateLayout(itemMatchingServer);
                     layoutChanged = true;

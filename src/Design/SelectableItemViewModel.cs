@@ -324,8 +324,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 			{
 				if (cursorVisualInStoppedMode is null)
 				{
-					// Needs a bound plot; graphPlotBinder is dereferenced here, so an unbound card
-					// throws when this is reached.
+					// Needs a bound plot; RefreshVisual shows an unbound card's value instead.
 					cursorVisualInStoppedMode = new CardPlotCursorView(this.graphPlotBinder.Cursor1Binding, this.graphPlotBinder.Cursor2Binding);
 				}
 
@@ -435,11 +434,11 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 		{
 			//Check to see if we're transitioning to a stop state
 			bool isTransitioningToStopState = goalStateIsStarted != null && goalStateIsStarted.Value;
-			// Stopped, with no restart pending: with the graph hidden, the greyed value is shown;
-			// otherwise the plot cursor readouts are shown.
+			// Stopped, with no restart pending: with the graph hidden or no plot bound, the greyed
+			// value is shown; otherwise the plot cursor readouts are shown.
 			if (instrumentViewModel.Instrument.IsStopped && !isTransitioningToStopState)
 			{
-				BodyView = instrumentViewModel.HideGraph ? ValueVisualInStoppedMode : (FrameworkElement)CursorVisualInStoppedMode;
+				BodyView = instrumentViewModel.HideGraph || graphPlotBinder is null ? ValueVisualInStoppedMode : (FrameworkElement)CursorVisualInStoppedMode;
 				return;
 			}
 

@@ -278,8 +278,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
 		private void HandleInstrumentItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			// Only Add and Remove are handled; Reset, Replace and Move leave the cards as they are
-			// and can let them fall out of step with the instrument's items.
+			// Add and Remove change the cards of their items; after a Reset or a Replace the cards
+			// are made again from the instrument's items. Move leaves the cards as they are.
 			if (e.Action == NotifyCollectionChangedAction.Add)
 			{
 				foreach (ISelectableItemViewModel item in e.NewItems)
@@ -292,6 +292,17 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 				foreach (ISelectableItemViewModel item in e.OldItems)
 				{
 					this.RemoveCard(item);
+				}
+			}
+			else if (e.Action == NotifyCollectionChangedAction.Reset || e.Action == NotifyCollectionChangedAction.Replace)
+			{
+				foreach (var item in mapInstrumentItemToCard.Keys.ToList())
+				{
+					this.RemoveCard(item);
+				}
+				foreach (ISelectableItemViewModel item in this.InstrumentViewModel.SelectableItems)
+				{
+					this.AddCard(item);
 				}
 			}
 		}

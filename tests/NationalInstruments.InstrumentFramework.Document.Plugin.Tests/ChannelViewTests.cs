@@ -59,6 +59,13 @@ namespace NationalInstruments.InstrumentFramework.Document.Plugin.Tests
             instrument.NotifyChangedAttributes(((IViewModelAttribute)added.Name).GetModelAttributes().ToArray());
             Assert.Equal("Label", told);
 
+            instrument.SelectableItems[0] = Channel("ai3");
+            Assert.Equal(new[] { "ai3" }, cards.Cards.Select(card => card.Label));
+            instrument.SelectableItems.Clear();
+            instrument.SelectableItems.Add(added);
+            Assert.Equal(new[] { "ai1" }, cards.Cards.Select(card => card.Label));
+            Assert.Equal(2, instrument.AttributeActionLists.Count);
+
             instrument.FinalizeViewModel();
             instrument.SelectableItems.Add(Channel("ai2"));
             Assert.Single(cards.Cards);

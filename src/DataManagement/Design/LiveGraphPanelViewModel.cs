@@ -552,8 +552,8 @@ namespace NationalInstruments.InstrumentFramework.Document.DataManagement.Design
             var graphBinders = GraphBinders.ToList();
             // When live, one binder per data set is required, because binders are matched to
             // waveforms by index; on a mismatch nothing is captured rather than giving mislabelled
-            // data.
-            if (LiveData && dataElements.Count != graphBinders.Count)
+            // data. Frozen data needs at least a binder per data set for the same reason.
+            if (dataElements.Count > graphBinders.Count || LiveData && dataElements.Count != graphBinders.Count)
             {
                 Log.ReportErrorInternal(1915863413, "Data set count does not match plot count; can't guarantee valid captured data elements.");
                 return Enumerable.Empty<IDataElement>();

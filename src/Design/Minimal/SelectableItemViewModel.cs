@@ -82,9 +82,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Design.Minimal
                 if (!this.IsBoundToGraphPlot)
                 {
                     // If the plot colour text does not parse to a colour, the brush stays black.
-                    if (System.Windows.Media.ColorConverter.ConvertFromString(this.InstrumentSelectableItemViewModel.PlotColor.CurrentValue) is Color bindableColor)
+                    try
                     {
-                        brush = new SolidColorBrush(bindableColor);
+                        if (System.Windows.Media.ColorConverter.ConvertFromString(this.InstrumentSelectableItemViewModel.PlotColor.CurrentValue) is Color bindableColor)
+                        {
+                            brush = new SolidColorBrush(bindableColor);
+                        }
+                    }
+                    catch (System.FormatException)
+                    {
                     }
 
                     return brush;

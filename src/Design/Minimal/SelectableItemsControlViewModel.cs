@@ -162,7 +162,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design.Minimal
         {
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
-                // Only Add and Remove are handled; Replace, Move and Reset leave the cards as they
+                // Add and Remove change the cards of their items; after a Reset or a Replace the
+                // cards are made again from the instrument's items. Move leaves the cards as they
                 // are.
                 foreach (ISelectableItemViewModel item in e.NewItems)
                 {
@@ -174,6 +175,17 @@ namespace NationalInstruments.InstrumentFramework.Document.Design.Minimal
                 foreach (ISelectableItemViewModel item in e.OldItems)
                 {
                     this.RemoveCard(item);
+                }
+            }
+            else if (e.Action == NotifyCollectionChangedAction.Reset || e.Action == NotifyCollectionChangedAction.Replace)
+            {
+                foreach (var card in this.Cards.ToList())
+                {
+                    this.RemoveCard(card.InstrumentSelectableItemViewModel);
+                }
+                foreach (ISelectableItemViewModel item in this.InstrumentViewModel.SelectableItems)
+                {
+                    this.AddCard(item);
                 }
             }
         }
