@@ -22,11 +22,11 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             var modified = false;
             addedNamespaces = null;
             //Remove the parents of AggregateTask nodes, each once however many AggregateTask children it holds.
-            foreach (var item in rootElement.Descendants(AggregateTaskName).Select(a => a.Parent).Distinct().ToList())
+            foreach (var aggregateTaskParent in rootElement.Descendants(AggregateTaskName).Select(a => a.Parent).Distinct().ToList())
             {
                 // If an AggregateTask is the root itself its parent is null, so Remove would
                 // throw.
-                item.Remove();
+                aggregateTaskParent.Remove();
                 modified = true;          
             }
             return modified;

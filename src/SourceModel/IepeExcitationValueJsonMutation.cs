@@ -44,16 +44,16 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             // Throws if the stored value cannot be read as a number.
             double excitationCurrentValue = property.Value.ToObject<double>();
 
-            JObject jcurrentExcitationPointTable = new JObject();
-            jcurrentExcitationPointTable["CurrentValue"] = excitationCurrentValue;
+            JObject excitationCurrentValueObject = new JObject();
+            excitationCurrentValueObject["CurrentValue"] = excitationCurrentValue;
 
-            JObject jsupportedEnumValueInfoPairs = new JObject();
+            JObject supportedEnumValueInformationPairs = new JObject();
             // The key is the number's invariant-culture string, so 0.004 becomes "0.004" mapped to
             // 0.004 on every machine.
-            jsupportedEnumValueInfoPairs[excitationCurrentValue.ToString(CultureInfo.InvariantCulture)] = excitationCurrentValue;
+            supportedEnumValueInformationPairs[excitationCurrentValue.ToString(CultureInfo.InvariantCulture)] = excitationCurrentValue;
 
-	        jcurrentExcitationPointTable["SupportedEnumValueInformationPairs"] = jsupportedEnumValueInfoPairs;
-            property.Value = jcurrentExcitationPointTable;
+	        excitationCurrentValueObject["SupportedEnumValueInformationPairs"] = supportedEnumValueInformationPairs;
+            property.Value = excitationCurrentValueObject;
 
             return true;
         }
