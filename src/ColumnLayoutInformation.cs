@@ -197,8 +197,8 @@ namespace NationalInstruments.InstrumentFramework.Document
         {
             // The name number comes from the grandparent, which must be set; for example, "Scope
             // 2" is produced when that call returns 2.
-            var count = Parent.Parent.GetUniqueContainerCount(modelDefinitionType);
-            return new ContainerLayoutInformation($"{instrumentName} {count}", modelDefinitionType, instrumentName)
+            var number = Parent.Parent.GetNextContainerNumber(modelDefinitionType);
+            return new ContainerLayoutInformation($"{instrumentName} {number}", modelDefinitionType, instrumentName)
             {
                 LayoutAssignmentState = LayoutAssignmentState.Available,
                 Index = newContainerCount - 1,

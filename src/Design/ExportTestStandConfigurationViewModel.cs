@@ -50,7 +50,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             Sessions.AddRange(providers.Select(p => p.TestStandIntegrationOperations).Where(o => o.IsIntegrationSupported).Select(o => o.SessionName));
         }
 
-        public void StartInstrumentStateObservervation() => IsObservingInstrumentState = true;
+        public void StartInstrumentStateObservation() => IsObservingInstrumentState = true;
 
         public void StopInstrumentStateObservation() => IsObservingInstrumentState = false;
     }

@@ -16,7 +16,6 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     /// </summary>
     public sealed class AddDefaultPinMapProjectInitialization : IProjectInitialization
     {
-        // adds the default pin map file to a new project
         public ITargetScopeService CreateDefaultTarget(Project project)
         {
             // Supplies no default target, so this initializer never shapes the project's target
@@ -28,6 +27,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
         }
 
+        // adds the default pin map file to a new project
         public void InitializeNewProject(Project project, ProjectCreateInfo projectCreateInfo)
         {
             // Both checks must pass: the per-project pin map toggle on and a non-empty default
@@ -37,13 +37,13 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 if (!string.IsNullOrEmpty(PinSiteAwarePreferences.DefaultPinMapFilePath))
                 {
                     // Adding the file inside one transaction makes it a single undoable change.
-                    using (IActiveTransaction t = project.TransactionManager.BeginTransaction("Adding default pin map file."))
+                    using (IActiveTransaction transaction = project.TransactionManager.BeginTransaction("Adding default pin map file."))
                     {
                         PinMapUsageEvent.LogDefaultPinMapAdded(PinMapUsageEvent.DefaultPinMapAddedReason.NewProject);
                         project.AddExistingFile(null, PinSiteAwarePreferences.DefaultPinMapFilePath);
                         // Without the commit, disposing the transaction leaves the change
                         // uncommitted.
-                        t.Commit();
+                        transaction.Commit();
                     }
                 }
             }

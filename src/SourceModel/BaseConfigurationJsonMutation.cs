@@ -37,10 +37,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         }
 
         /// <inheritdoc/>
-        public bool MutateForward(ref XElement rootElement, out IDictionary<string, Version> addedConfiguration)
+        public bool MutateForward(ref XElement rootElement, out IDictionary<string, Version> addedNamespaces)
         {
             // This mutation never adds namespaces or configuration entries.
-            addedConfiguration = null;
+            addedNamespaces = null;
             var mutated = false;
             // Only Task elements in this mutation's namespace are visited; tasks in other
             // namespaces are left untouched.
@@ -57,10 +57,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                     var jsonConfigurationToken = BaseLexicon.ParseJson(DataValueSerializer.UnescapeStringFromXmlContent(configurationAttribute.Value));
 
                     // Next, walk the JSON and determine if we need to perform any mutations.
-                    var mutatedFromPredicate = jsonConfigurationToken.WalkNode(MutateNodeForward);
                     // The result is true if any task mutated, so one unchanged task does not hide
                     // changes to the others.
-                    mutated |= mutatedFromPredicate;
+                    mutated |= jsonConfigurationToken.WalkNode(MutateNodeForward);
 
                     // Finally, write the string and escape again.
                     configurationAttribute.Value = DataValueSerializer.EscapeStringForXmlContent(jsonConfigurationToken.ToString());

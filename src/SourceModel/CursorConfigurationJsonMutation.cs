@@ -67,16 +67,16 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                         // carried over.
                         if (isCursorEnabled.ToString().Equals("true", StringComparison.OrdinalIgnoreCase))
                         {
-                            var newcursorMode = ConvertCursorMode(oldCursorProperty.Value[OldCursorTypeKey]);
-                            newCursor[CursorModeKey] = newcursorMode.ToString();
+                            var newCursorMode = ConvertCursorMode(oldCursorProperty.Value[OldCursorTypeKey]);
+                            newCursor[CursorModeKey] = newCursorMode.ToString();
 
                             var oldCursorOne = oldCursorProperty.Value[OldCursorOneKey];
-                            // If the old cursor node is missing, the indexer in RecreateCursorNode
-                            // throws, and the catch below turns that into returning false.
-                            newCursor[CursorOneKey] = RecreateCursorNode(oldCursorOne, newcursorMode);
+                            // If the old cursor node is missing, RecreateCursorNode throws a
+                            // NullReferenceException, which the catch below passes on.
+                            newCursor[CursorOneKey] = RecreateCursorNode(oldCursorOne, newCursorMode);
 
                             var oldCursorTwo = oldCursorProperty.Value[OldCursorTwoKey];
-                            newCursor[CursorTwoKey] = RecreateCursorNode(oldCursorTwo, newcursorMode);
+                            newCursor[CursorTwoKey] = RecreateCursorNode(oldCursorTwo, newCursorMode);
                         }
                         // The new collection is added before the old property is removed, so if
                         // anything above throws, the configuration is left untouched.

@@ -20,8 +20,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             // preference store.
             var preferences = new DataCapturePreferences(Host);
             var viewModel = new DataCapturePreferencesViewModel(preferences);
-            var preferencesPage = new DataCapturePreferencesPage(viewModel);
-            return preferencesPage;
+            return new DataCapturePreferencesPage(viewModel);
         }
     }
 }

@@ -35,11 +35,11 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             throw new NotSupportedException();
         }
 
-        public bool MutateForward(ref XElement rootElement, out IDictionary<string, Version> addedConfiguration)
+        public bool MutateForward(ref XElement rootElement, out IDictionary<string, Version> addedNamespaces)
         {
             // No namespaces are reported as added.
-            addedConfiguration = null;
-            //remove elements that the mutation applies to
+            addedNamespaces = null;
+            //remove the DeviceNames attribute of every Task element
             foreach (XElement task in rootElement.Descendants(XName.Get("Task", Namespace)))
             {
                 // The null-conditional operator lets a Task element without DeviceNames pass. The

@@ -21,8 +21,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
             var preferences = new InstrumentFramework.TestStandIntegration.ExportTestStandConfigurationPreferences();
             var viewModel = new ExportTestStandConfigurationPreferencesViewModel(preferences);
-            var preferencesPage = new ExportTestStandConfigurationPreferencesPage(viewModel);
-            return preferencesPage;
+            return new ExportTestStandConfigurationPreferencesPage(viewModel);
         }
     }
 }

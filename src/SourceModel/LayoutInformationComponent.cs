@@ -92,8 +92,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
             get
             {
-                // The cast through the interface lets a null parent of a generic type be tested
-                // without a class constraint on TParentType.
+                // A component without a parent keeps its own presentation.
                 if ((Parent as ILayoutInformationComponent) == null)
                 {
                     return _presentation;

@@ -357,7 +357,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         }
 
         /// <summary>
-        /// Exchanges layout information using an enum type and container.
+        /// Exchanges a layout information value of any type with the container.
         /// </summary>
         /// <typeparam name="TData">The type of the data.</typeparam>
         /// <param name="container">The container.</param>
@@ -421,7 +421,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             }
             else if (jContainer.IsPropertyPresent(key))
             {
-                foreach (var arrayValueContainer in jContainer[key])
+                foreach (var childValueContainer in jContainer[key])
                 {
                     // Each child type needs a public parameterless constructor for
                     // Activator.CreateInstance.
@@ -430,7 +430,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                     // such as presentation resolve against the right parent during import.
                     child.ExchangeParentLayoutInformation(component);
                     // Every array element must be a JSON object or the cast throws.
-                    child.ExchangeLayout(this, (JObject)arrayValueContainer, false);
+                    child.ExchangeLayout(this, (JObject)childValueContainer, false);
 
                     addChild(child);
                 }

@@ -36,15 +36,15 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         }
 
         /// <summary>
-        /// Returns the count of unique panels for a given similar container.
+        /// Returns the number that the name of a new container of a given type takes.
         /// </summary>
         /// <param name="unifiedTaskLayoutInformation">An extesion to the unified task layout information.</param>
-        /// <param name="containerModelDefintionType">A value indicating the type of container.</param>
-        /// <returns>A value indicating whether the panel is allowed to be added to the container.</returns>
-        public static int GetUniqueContainerCount(this UnifiedTaskLayoutInformation unifiedTaskLayoutInformation, string containerModelDefintionType)
+        /// <param name="containerModelDefinitionType">A value indicating the type of container.</param>
+        /// <returns>The highest number that ends the names of the containers of that type, plus one.</returns>
+        public static int GetNextContainerNumber(this UnifiedTaskLayoutInformation unifiedTaskLayoutInformation, string containerModelDefinitionType)
         {
             var containersOfThisModelType = unifiedTaskLayoutInformation.ContainersInLayoutInformation.Where(
-                containerLayoutInformation => containerLayoutInformation.ModelDefinitionType == containerModelDefintionType);
+                containerLayoutInformation => containerLayoutInformation.ModelDefinitionType == containerModelDefinitionType);
 
             // With no container of this type yet, numbering starts at 1.
             if (!containersOfThisModelType.Any())

@@ -78,9 +78,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             {
                 // The same mutation instances are handed out on every enumeration, so they must
                 // hold no state between files.
-                foreach (var staticMutation in _statelessMutations)
+                foreach (var mutation in _statelessMutations)
                 {
-                    yield return staticMutation;
+                    yield return mutation;
                 }
             }
         }

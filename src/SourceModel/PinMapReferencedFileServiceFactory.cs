@@ -30,11 +30,11 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
                 // The holder disposes the stream if writing throws; Release hands ownership to the
                 // caller on success.
-                using (DisposableHolder<MemoryStream> memoryStream = DisposableHolder.Create<MemoryStream>())
+                using (DisposableHolder<MemoryStream> memoryStreamHolder = DisposableHolder.Create<MemoryStream>())
                 {
-                    PinMapReferencedFileStorageHelper.SaveEmptyPinMapToStream(memoryStream.Value);
+                    PinMapReferencedFileStorageHelper.SaveEmptyPinMapToStream(memoryStreamHolder.Value);
 
-                    return memoryStream.Release();
+                    return memoryStreamHolder.Release();
                 }
             }
 

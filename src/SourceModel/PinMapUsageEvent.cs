@@ -138,8 +138,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 var unicodeEncoding = new UnicodeEncoding();
                 var toComputeHash = unicodeEncoding.GetBytes(toHash);
                 var hashBuffer = sha1Provider.ComputeHash(toComputeHash);
-                var hashString = Convert.ToBase64String(hashBuffer);
-                return hashString;
+                return Convert.ToBase64String(hashBuffer);
             }
         }
 

@@ -110,8 +110,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 // result as malformed input.
                 if(jsonObject.TryGetValue(topLevelKey, out var token))
                 {
-                    // Returns the token's JSON text, so a string value keeps its quotes and an
-                    // object is indented.
+                    // Returns a string value without its quotes and an object as its indented
+                    // JSON text.
                     return token.ToString();
                 }
             }

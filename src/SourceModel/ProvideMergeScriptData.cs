@@ -31,7 +31,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
 				if (loadedEnvoy == null)
 				{
-					// This means there aren't any non-"Null Target" linked Envoys, IsUnderNullTarget is true, and AssociatedEnvoy.LinkedEnvoys is empty.
+					// This means there aren't any non-"Null Target" linked Envoys, and IsUnderNullTarget is true.
 					// That shouldn't happen but anyway.
 					yield break;
 				}

@@ -15,7 +15,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
     public sealed class SectionLayoutInformation : LayoutInformationComponent<UnifiedTaskLayoutInformation, ColumnLayoutInformation>
     {
         /// <summary>
-        /// Last column index handed out in this section; it only grows, so a new column's index is
+        /// Number of column indices handed out in this section; it only grows, so a new column's index is
         /// never reused even after columns are removed. It is exported and imported with the
         /// layout.
         /// </summary>
@@ -79,9 +79,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             AddChild(columnInformation);
             // Observers hear about containers the column already holds, so a column moved in with
             // content is announced one container at a time.
-            foreach (ContainerLayoutInformation containerlayoutInformation in columnInformation.Containers)
+            foreach (ContainerLayoutInformation containerLayoutInformation in columnInformation.Containers)
             {
-                containerlayoutInformation.Observer?.OnContainerAdded(columnInformation, containerlayoutInformation);
+                containerLayoutInformation.Observer?.OnContainerAdded(columnInformation, containerLayoutInformation);
             }
         }
 
@@ -123,9 +123,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             columnLayoutInformation.RemoveAllContainers();
             columnLayoutInformation.Parent = null;
             RemoveChild(columnLayoutInformation);
-            foreach (ContainerLayoutInformation containerlayoutInformation in columnLayoutInformation.Containers)
+            foreach (ContainerLayoutInformation containerLayoutInformation in columnLayoutInformation.Containers)
             {
-                containerlayoutInformation.Observer?.OnContainerRemoved(columnLayoutInformation, containerlayoutInformation);
+                containerLayoutInformation.Observer?.OnContainerRemoved(columnLayoutInformation, containerLayoutInformation);
             }
         }
 
@@ -175,7 +175,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// </summary>
         /// <param name="lexicon">Used to create layout information strings.</param>
         /// <param name="container">The root object container where the information will be inserted or read from.</param>
-        /// <param name="export">Indicates if the information is going to be read or imported.</param>
+        /// <param name="export">Indicates if the information is going to be exported or imported.</param>
         public override void ExchangeLayout(LayoutInformationLexicon lexicon, JContainer container, bool export)
         {
             // The counter is exchanged before the base columns so it is in place when the columns

@@ -91,7 +91,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		/// <param name="selectedDeviceNames">The names of the selected devices that should be managed in the new unified task</param>
 		/// <param name="layoutCreationMode">Determines whether to skip or have the user pick an initial layout.</param>
 		/// <param name="layoutInformation">Preselected layout information.</param>
-		/// <returns>The new envoy, with storage that has been loaded.</returns>
+		/// <returns>The new unified task document, open for editing.</returns>
 		public static async Task<UnifiedTaskDocument> CreateAndEditUnifiedTaskDocumentAsync(ICompositionHost host, string instrumentName, IEnumerable<string> selectedDeviceNames, UnifiedTaskLayoutCreationMode layoutCreationMode, UnifiedTaskLayoutInformation layoutInformation = null)
 		{
 			// Auto, Explicit and Debug modes skip the picker; any layout passed in goes straight
@@ -423,9 +423,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			using (var loadedFile = await addTaskResult.LoadTask)
 			{
 				var envoy = loadedFile.Envoy;
-				var shellDocuments = envoy.Host.GetSharedExportedValue<IDocumentManager>();
+				var envoyDocumentManager = envoy.Host.GetSharedExportedValue<IDocumentManager>();
 				{
-					outputDocument = shellDocuments.BindDocument(envoy);
+					outputDocument = envoyDocumentManager.BindDocument(envoy);
 				}
 
 				// Tasks are stopped after binding and before editing, so the loaded document opens
@@ -433,7 +433,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 				StopEnvoyTasks(envoy);
 				// Passing false here opens the loaded document differently from new documents,
 				// which pass true.
-				shellDocuments.EditDocument(outputDocument, false);
+				envoyDocumentManager.EditDocument(outputDocument, false);
 			}
 
 			return outputDocument;

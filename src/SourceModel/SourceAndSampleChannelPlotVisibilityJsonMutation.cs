@@ -45,20 +45,20 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                     // upgraded channel keeps its newer values.
                     if (!children.Any(x => x.Name == "Waveform Acquisition Configuration"))
                     {
-                        // WaveformAcuisitionConfiguration not set so create it with Plot Visible settings
-                        var waveformAcuisition = new JObject
+                        // WaveformAcquisitionConfiguration not set so create it with Plot Visible settings
+                        var waveformAcquisition = new JObject
                         {
                             { "Waveform Voltage Plot Visible", voltageVisible.Value },
                             { "Waveform Amperage Plot Visible", amperageVisible.Value }
                         };
-                        channel["Waveform Acquisition Configuration"] = waveformAcuisition;
+                        channel["Waveform Acquisition Configuration"] = waveformAcquisition;
                         hasChanged = true;
                     }
                     // Readback measurements are created enabled, with only the plot visibility
                     // taken from the old flags.
                     if (!children.Any(x => x.Name == "SMU Measurement Readback Strategy"))
                     {
-                        // SMU Measurment Readback Strategy not set so create it with Plot Visible settings
+                        // SMU Measurement Readback Strategy not set so create it with Plot Visible settings
                         var smuReadback = new JObject
                         {
                             { "SMU Voltage",

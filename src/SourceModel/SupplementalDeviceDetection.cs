@@ -74,7 +74,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 
         private static bool TryAddDetectedDevicesToList<T>(ICollection<T> deviceList,
             Func<ManagedHardwareManager, DeviceInfo, T> newDeviceCreator,
-            Func<T, string> filterBasedOn)
+            Func<T, string> getDeviceAlias)
         {
             bool hasNewDevices = false;
             try
@@ -89,8 +89,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 // add nothing twice and the result reports only genuinely new entries.
                 foreach (var deviceInfo in DetectDevices(localhostManager))
                 {
-                    if (deviceList.Any(deviceCreationInformation =>
-                        filterBasedOn(deviceCreationInformation) == deviceInfo.DeviceAlias) == false)
+                    if (deviceList.Any(existingDevice =>
+                        getDeviceAlias(existingDevice) == deviceInfo.DeviceAlias) == false)
                     {
                         deviceList.Add(newDeviceCreator(localhostManager, deviceInfo));
                         hasNewDevices = true;
@@ -131,7 +131,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
             var deviceInfos = new List<DeviceInfo>();
             deviceInfos.AddRange(CollectDeviceInfoForRIODevices(localhostManager));
-            deviceInfos.AddRange(CollectDeviceInfoFormmWaveDevices(localhostManager));
+            deviceInfos.AddRange(CollectDeviceInfoForMmWaveDevices(localhostManager));
             // Both collectors scan every hardware item, so RIO and mmWave results are merged first
             // and the child filter then sees aliases from both.
             return FilterAssociatedChildDevices(deviceInfos);
@@ -148,14 +148,13 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 if (programName == "ni-vst" || programName == "ni-rio")
                 {
                     var deviceAlias = (string)bag.GetProperty(AttributeTag.DriverUserAlias0);
-                    var deviceGuid = guid;
-                    rioDeviceInfos.Add(new DeviceInfo(deviceAlias, deviceGuid));
+                    rioDeviceInfos.Add(new DeviceInfo(deviceAlias, guid));
                 }
             });
             return rioDeviceInfos;
         }
 
-        private static IEnumerable<DeviceInfo> CollectDeviceInfoFormmWaveDevices(ManagedHardwareManager manager)
+        private static IEnumerable<DeviceInfo> CollectDeviceInfoForMmWaveDevices(ManagedHardwareManager manager)
         {
             var milliMeterWaveDeviceInfos = new List<DeviceInfo>();
             manager.ForEachItem((guid, bag) =>
@@ -168,16 +167,15 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                     if (bag.ContainsProperty(associatedModelAndAliasTag))
                     {
                         var associatedModelAndAlias = bag.GetProperty(associatedModelAndAliasTag).ToString();
-                        if (CheckIsValidDeviceName(associatedModelAndAlias))
+                        if (IsSupportedCompositeConfiguration(associatedModelAndAlias))
                         {
                             var deviceAlias = (string)bag.GetProperty(AttributeTag.DriverUserAlias0);
-                            var deviceGuid = guid;
                             // Only a device passing both the presence and validity checks records
                             // its associated alias, so invalid configurations hide no other
                             // device.
                             var associatedAlias = GetDeviceAliasOfAssociatedModelAndAlias(associatedModelAndAlias);
                             var associatedAliasList = new List<string> { associatedAlias };
-                            milliMeterWaveDeviceInfos.Add(new DeviceInfo(deviceAlias, deviceGuid, associatedAliasList));
+                            milliMeterWaveDeviceInfos.Add(new DeviceInfo(deviceAlias, guid, associatedAliasList));
                         }
                     }
                 }
@@ -185,9 +183,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             return milliMeterWaveDeviceInfos;
         }
 
-        private static bool CheckIsValidDeviceName(string deviceName)
+        private static bool IsSupportedCompositeConfiguration(string associatedModelAndAlias)
         {
-            return UnsupportedCompositeDeviceConfigurations.Any(invalidString => deviceName.Contains(invalidString)) == false;
+            return UnsupportedCompositeDeviceConfigurations.Any(invalidString => associatedModelAndAlias.Contains(invalidString)) == false;
         }
 
         private static string GetDeviceAliasOfAssociatedModelAndAlias(string associatedModelAndAlias)

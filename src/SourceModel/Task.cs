@@ -103,11 +103,11 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 				if (_startupContent != value)
 				{
 					// Null is stored as an empty sequence, so the getter never returns null.
-					var val = value == null ? Enumerable.Empty<string>() : value;
+					var startupContent = value == null ? Enumerable.Empty<string>() : value;
 					// Enlisted as a non-persisted change: it can be undone but is not part of the
 					// saved properties exposed below.
-					TransactionRecruiter.EnlistNonPersistedElementChange(this, nameof(StartupContent), _startupContent, val, (s, reason) => _startupContent = s, FlagsObject<TransactionHints>.None);
-					_startupContent = val;
+					TransactionRecruiter.EnlistNonPersistedElementChange(this, nameof(StartupContent), _startupContent, startupContent, (s, reason) => _startupContent = s, FlagsObject<TransactionHints>.None);
+					_startupContent = startupContent;
 				}
 			}
 		}
@@ -244,10 +244,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		{
 			// Initialize must run before the element is used, because it applies the creation info
 			// from the file or factory.
-			var ret = new Task();
-			ret.Initialize(elementCreateInfo);
+			var task = new Task();
+			task.Initialize(elementCreateInfo);
 
-			return ret;
+			return task;
 		}
 
 		/// <inheritdoc />
@@ -257,17 +257,17 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			{
 				// The base service is reused when one exists; only when it is missing is a default
 				// one built for this element.
-				var ret = (ISearchable)base.QueryService<T>().FirstOrDefault();
-				if (ret == null)
+				var searchable = (ISearchable)base.QueryService<T>().FirstOrDefault();
+				if (searchable == null)
 				{
-					ret = new DefaultSearchableService(this);
+					searchable = new DefaultSearchableService(this);
 				}
 
 				// With no child elements and the root flag set, search treats the whole task as a
 				// single editor root.
-				ret.ChildElements = Enumerable.Empty<Element>();
-				ret.IsRootElementForEditor = true;
-				return new QueryResult<T>(ret as T);
+				searchable.ChildElements = Enumerable.Empty<Element>();
+				searchable.IsRootElementForEditor = true;
+				return new QueryResult<T>(searchable as T);
 			}
 
 			return base.QueryService<T>();

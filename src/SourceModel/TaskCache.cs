@@ -46,8 +46,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		/// </summary>
 		public static readonly PropertySymbol SignatureSymbol = ExposeStaticProperty<TaskCache>(
 			nameof(Signature),
-			sig => sig.Signature,
-			(sig,obj) => sig.Signature = (NIType)obj,
+			cache => cache.Signature,
+			(cache,value) => cache.Signature = (NIType)value,
 			PropertySerializers.DataTypeSerializerDeferringDataTypeReferenceTableToParseComplete,
 			NIType.Unset);
 

@@ -87,9 +87,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             [XmlParserFactoryMethod(ElementName, Constants.Namespace)]
             public static TaskCache Create(IElementCreateInfo createInfo)
             {
-                var sig = new TaskCache();
-                sig.Initialize(createInfo);
-                return sig;
+                var cache = new TaskCache();
+                cache.Initialize(createInfo);
+                return cache;
             }
             #endregion
 
@@ -119,8 +119,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             /// </summary>
             public static readonly PropertySymbol SignatureSymbol = Element.ExposeStaticProperty<TaskCache>(
                 "Signature",
-                sig => sig.signature,
-                (sig, obj) => sig.signature = (NIType)obj,
+                cache => cache.signature,
+                (cache, value) => cache.signature = (NIType)value,
                 PropertySerializers.DataTypeSerializer,
                 NIType.Unset); 
 

@@ -18,9 +18,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             IInstrumentViewModel instrumentViewModel = null;
             // Only a task view supplies an instrument view model; any other edit control adds just
             // the base content.
-            if (document.ActiveEditControl is TaskView taskEditonrControl)
+            if (document.ActiveEditControl is TaskView taskView)
             {
-                instrumentViewModel = ((TaskViewModel)taskEditonrControl.ViewModel).InstrumentViewModel;
+                instrumentViewModel = ((TaskViewModel)taskView.ViewModel).InstrumentViewModel;
             }
             if (instrumentViewModel == null)
             {

@@ -85,7 +85,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         private string _configuration;
 
         /// <summary>
-        /// Serialized pin list as a comma delimited string
+        /// Serialized device list as a comma delimited string
         /// </summary>
         private string _deviceList;
 

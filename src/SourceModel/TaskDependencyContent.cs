@@ -141,10 +141,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
             base.Initialize(info);
 
-            var dep = new TypeDefinitionDependency(this, DependencyName);
+            var dependency = new TypeDefinitionDependency(this, DependencyName);
             // Initialize must run before DependencyName is set, because UpdateDependencyName reads
             // the single dependency created here.
-            Dependencies = DependencyCollection.CreateReadOnly(new []{dep});
+            Dependencies = DependencyCollection.CreateReadOnly(new []{dependency});
         }
 
         /// <summary>
@@ -154,8 +154,8 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         private void UpdateDependencyName(QualifiedName value)
         {
             // Assumes exactly one TypeDefinitionDependency, the one created in Initialize.
-            var dep = (TypeDefinitionDependency)Dependencies.First(this);
-            dep.Target = value;
+            var dependency = (TypeDefinitionDependency)Dependencies.First(this);
+            dependency.Target = value;
             dependencyName = value;
         }
         #endregion

@@ -42,7 +42,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// <summary>
         /// Collator refresh interval in milliseconds; 200 ms gives five refreshes per second.
         /// </summary>
-        private const int CollatorRefreshRate = 200;
+        private const int CollatorRefreshInterval = 200;
         private readonly Lazy<IDiscoveryCatalog> _discoveryCatalog;
         private readonly Lazy<IDiscoveryManager> _discoveryManager;
         private readonly IList<IInstrumentViewModel> _instrumentViewModelList = new List<IInstrumentViewModel>();
@@ -238,7 +238,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             base.InitializeToEnvoy(envoy);
             // Created here rather than in the constructor because it needs the document attached
             // to its envoy.
-            _actionCollator = new ActionCollator(Host, TimeSpan.FromMilliseconds(CollatorRefreshRate), false);
+            _actionCollator = new ActionCollator(Host, TimeSpan.FromMilliseconds(CollatorRefreshInterval), false);
         }
 
         /// <summary>

@@ -32,13 +32,13 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             // marks a task never opened yet.
             if (newDefinition)
             {
-                var def = (TaskDefinition)envoy.ReferenceDefinition;
-                def.InstrumentName = envoy.OverridingModelDefinitionType.LocalName;
-                def.DriverName = _driverName;
-                def.Configuration = string.Empty;
-                def.DeviceList = string.Empty;
-                def.IsStopped = false;
-                def.FirstOpen = true;
+                var taskDefinition = (TaskDefinition)envoy.ReferenceDefinition;
+                taskDefinition.InstrumentName = envoy.OverridingModelDefinitionType.LocalName;
+                taskDefinition.DriverName = _driverName;
+                taskDefinition.Configuration = string.Empty;
+                taskDefinition.DeviceList = string.Empty;
+                taskDefinition.IsStopped = false;
+                taskDefinition.FirstOpen = true;
             }
         }
     }

@@ -151,9 +151,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             {
                 if (taskPropertyValue != newValue)
                 {
-                    var transactionPurpose = TransactionPurpose.Other;
-
-                    using (var transaction = AssociatedTask.TransactionManager.BeginTransaction(propertyName, transactionPurpose))
+                    using (var transaction = AssociatedTask.TransactionManager.BeginTransaction(propertyName, TransactionPurpose.Other))
                     {
                         setTaskPropertyValue(newValue);
                         transaction.Commit();

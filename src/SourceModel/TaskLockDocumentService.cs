@@ -17,7 +17,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Gets or sets value indicating if document is locked or not. When set to TRUE, will raise PropertyChanged event.
+        /// Gets or sets value indicating if document is locked or not. When changed, will raise PropertyChanged event.
         /// </summary>
         public bool IsLocked
         {

@@ -169,8 +169,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             if (taskPropertyValue != instrumentViewModelPropertyValue)
             {
                 // Boolean changes are always user edits and always mark the document dirty.
-                var purpose = TransactionPurpose.User;
-                using (var transaction = this.task.TransactionManager.BeginTransaction(property, purpose))
+                using (var transaction = this.task.TransactionManager.BeginTransaction(property, TransactionPurpose.User))
                 {
                     setTaskPropertyValue.Invoke(instrumentViewModelPropertyValue);
                     transaction.Commit();

@@ -47,9 +47,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         [XmlParserFactoryMethod(ElementName, "http://www.ni.com/InstrumentFramework/Document/SourceModel/UnifiedSoftFrontPanel")]
         public static TestStandExportPathProjectSetting Create(IElementCreateInfo elementCreateInfo)
         {
-            var tSPathUserSetting = new TestStandExportPathProjectSetting();
-            tSPathUserSetting.Initialize(elementCreateInfo);
-            return tSPathUserSetting;
+            var setting = new TestStandExportPathProjectSetting();
+            setting.Initialize(elementCreateInfo);
+            return setting;
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
             get
             {
-                //If the backing field is null or empty, return the current folder
+                //If the backing field is null or empty, return the project folder
                 if(string.IsNullOrEmpty(_exportPath)) 
                 { 
                     // An empty stored value turns into the folder that holds the project file.

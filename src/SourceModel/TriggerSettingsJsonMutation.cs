@@ -48,7 +48,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                     // Edge".
                     var wrapper = new JObject();
 
-                    var triggerSettigs = new JObject
+                    var triggerSettings = new JObject
                     {
                         ["Trigger Type"] = property.Value["Start Trigger Type"],
                         ["Trigger Source"] = property.Value["Start Trigger Source"]
@@ -60,9 +60,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                     var oldTriggerConfig = property.Value["Start Trigger Active Configuration"];
                     triggerActiveConfiguration["Trigger Edge"] = oldTriggerConfig["Start Trigger Edge"];
 
-                    triggerSettigs["Trigger Active Configuration"] = triggerActiveConfiguration;
+                    triggerSettings["Trigger Active Configuration"] = triggerActiveConfiguration;
 
-                    wrapper["Start Trigger Settings"] = triggerSettigs;
+                    wrapper["Start Trigger Settings"] = triggerSettings;
 
                     // Replaces the whole value, so any fields not copied above are dropped.
                     property.Value = wrapper;

@@ -168,9 +168,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         [XmlParserFactoryMethod(ElementName, "http://www.ni.com/InstrumentFramework/Document/SourceModel/UnifiedSoftFrontPanel")]
         public static UnifiedTask Create(IElementCreateInfo elementCreateInfo)
         {
-            var uSftTask = new UnifiedTask();
-            uSftTask.Initialize(elementCreateInfo);
-            return uSftTask;
+            var unifiedTask = new UnifiedTask();
+            unifiedTask.Initialize(elementCreateInfo);
+            return unifiedTask;
         }
 
         /// <inheritdoc />
@@ -202,7 +202,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             var layoutLexicon = LayoutInformationLexicon;
             var json = new JObject
             {
-                [layoutLexicon.FormatVersion] = (int) layoutLexicon.Version,
+                [layoutLexicon.FormatVersion] = layoutLexicon.Version,
                 [layoutLexicon.ApplicationFormatVersion] = layoutLexicon.ApplicationVersion
             };
 

@@ -104,7 +104,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		#region Public Properties
 
 		/// <summary>
-		/// Returns the envoy as an instance of UnifiedTask.
+		/// Returns the definition as an instance of UnifiedTask.
 		/// </summary>
 		public UnifiedTask UnifiedTask
 		{
@@ -216,9 +216,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		{
 			// This subscription is removed in OnContainerRemoved, when the container is replaced in
 			// CreateContainerViewModel and when the containers are cleared at finalization.
-			if (hostedDocument is INotifyPropertyChanged notifyable)
+			if (hostedDocument is INotifyPropertyChanged notifyingDocument)
 			{
-				notifyable.PropertyChanged += OnPropertyChanged;
+				notifyingDocument.PropertyChanged += OnPropertyChanged;
 			}
 			IHostedDocumentEditor hostedDocumentEditor = DocumentManager.CreateHostedEditor(hostedDocument, unifiedViewEditSite);
 
@@ -404,7 +404,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		/// <summary>
 		/// Gets the filename for the embedded instrument panels editor represented by the provided <paramref name="instrumentViewModel"/>.
 		/// </summary>
-		/// <param name="instrumentViewModel">The instrumentViewModel for an embedded instrument panels editor. Will throw if the instrument view model is not found in any containers.</param>
+		/// <param name="instrumentViewModel">The instrumentViewModel for an embedded instrument panels editor. Gives null if the instrument view model is not found in any containers.</param>
 		internal string? GetContainerLayoutInstrumentName(IInstrumentPanelsInstrumentViewModel instrumentViewModel)
 		{
 			var containerRecord = _containerLayoutInformationViewModels
@@ -415,7 +415,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		/// <summary>
 		/// Finds the container editor for the provided <paramref name="instrumentViewModel"/>.
 		/// </summary>
-		/// <param name="instrumentViewModel">The instrumentViewModel for an embedded instrument panels editor. Will throw if the instrument view model is not found in any containers.</param>
+		/// <param name="instrumentViewModel">The instrumentViewModel for an embedded instrument panels editor. Gives an empty visual if the instrument view model is not found in any containers.</param>
 		/// <returns>The <see cref="PlatformVisual"/> associated with the embedded instrument panels editor, or an empty visual if one does not exist.</returns>
 		internal PlatformVisual GetEditorForInstrumentViewModel(IInstrumentPanelsInstrumentViewModel instrumentViewModel)
 		{
@@ -561,7 +561,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 		}
 
 		/// <summary>
-		/// Return true of all of the hosted site filters are set to all sites
+		/// Return true if the pin map is active and any selected site is all sites
 		/// </summary>
 		internal bool IsFilterSetToAllSites()
 		{
@@ -782,9 +782,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			// file.
 			using (IActiveTransaction transaction = project.TransactionManager.BeginTransaction("Add file link to project.", TransactionPurpose.AffectsSourceFile))
 			{
-				var presentation = project.AddExistingFile(null, filePath);
+				var fileEnvoy = project.AddExistingFile(null, filePath);
 				transaction.Commit();
-				return presentation;
+				return fileEnvoy;
 			}
 		}
 
@@ -833,9 +833,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			// and optionally revealed in the folder.
 			var csvFiles = GetMatchingFiles(dataCapturePreferences.DefaultDirectory.CurrentValue, prefixToCsvFilePaths, _csvOrJsonExtensions);
 			var tdmsFiles = GetMatchingFiles(dataCapturePreferences.DefaultDirectory.CurrentValue, prefixToTdmsFilePaths, _tdmsExtensions);
-			foreach (var jsonOrCsvFile in csvFiles.Concat(tdmsFiles))
+			foreach (var capturedFile in csvFiles.Concat(tdmsFiles))
 			{
-				fileEnvoysToAdd.Add(AddLinkToProject(Host, jsonOrCsvFile));
+				fileEnvoysToAdd.Add(AddLinkToProject(Host, capturedFile));
 			}
 
 			if (fileEnvoysToAdd.Any())
@@ -975,9 +975,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 					{
 						if (instrument is ICustomDataCapture customInstrument)
 						{
-							IList<IDataItem> dataItemNames = new List<IDataItem>();
-							instrument.CollectDataForDataCapture(dataItemNames);
-							var allowedExtension = new List<string>()
+							IList<IDataItem> dataItems = new List<IDataItem>();
+							instrument.CollectDataForDataCapture(dataItems);
+							var allowedExtensions = new List<string>()
 									{
 										DataCapturePreferences.FileExtensionForDataCaptureFormat[DataCaptureFormat.Csv],
 										DataCapturePreferences.FileExtensionForDataCaptureFormat[DataCaptureFormat.Tdms]
@@ -985,10 +985,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 							// Custom-capturing instruments get a prefix unique across both CSV and
 							// TDMS files. That prefix then replaces both search prefixes, so only
 							// the last instrument's files are added to the project.
-							prefixToCsvFilePaths = GetPrefixToFilePaths(dataCapturePreferences, documentName, allowedExtension);
+							prefixToCsvFilePaths = GetPrefixToFilePaths(dataCapturePreferences, documentName, allowedExtensions);
 							prefixToTdmsFilePaths = prefixToCsvFilePaths;
-							DataCaptureFormat dataForma = dataCapturePreferences.DataFormat.CurrentValue;
-							await customInstrument.PerformCustomDataCaptureAsync(site.Host, dataCaptureDirectory, prefixToCsvFilePaths, dataForma);
+							DataCaptureFormat dataFormat = dataCapturePreferences.DataFormat.CurrentValue;
+							await customInstrument.PerformCustomDataCaptureAsync(site.Host, dataCaptureDirectory, prefixToCsvFilePaths, dataFormat);
 						}
 					}
 				}
@@ -1110,29 +1110,29 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
 			// With no site selected the all-sites sentinel is used, so the export filter keeps
 			// every site.
 			var activeSite = UnifiedTask.UnifiedTaskPinAwareInformation.SelectedSites.FirstOrDefault(AllSites);
-			var createExportTestStandConfigurationViewModel = CreateExportTestStandConfigurationViewModel(activeSite);
+			var exportTestStandConfigurationViewModel = CreateExportTestStandConfigurationViewModel(activeSite);
 			var testStandIntegrationOperationsProviders = CollectTestStandIntegrationOperationsProviders();
-			createExportTestStandConfigurationViewModel.InitializeData(testStandIntegrationOperationsProviders);
-			var exportTestStandConfigurationView = new ExportTestStandConfigurationView(createExportTestStandConfigurationViewModel);
+			exportTestStandConfigurationViewModel.InitializeData(testStandIntegrationOperationsProviders);
+			var exportTestStandConfigurationView = new ExportTestStandConfigurationView(exportTestStandConfigurationViewModel);
 			try
 			{
 				// Observation is stopped in the finally block so the view model stops tracking
 				// instruments even if the dialog throws.
-				createExportTestStandConfigurationViewModel.StartInstrumentStateObservervation();
+				exportTestStandConfigurationViewModel.StartInstrumentStateObservation();
 				exportTestStandConfigurationView.ShowDialog();
 			}
 			finally
 			{
-				createExportTestStandConfigurationViewModel.StopInstrumentStateObservation();
+				exportTestStandConfigurationViewModel.StopInstrumentStateObservation();
 			}
 			// Nothing is exported unless the dialog was accepted. Usage is logged only after an
 			// export attempt, whatever its outcome.
 			if (exportTestStandConfigurationView.DialogResult == true)
 			{
 				ExportTestStandConfigurationFile(
-					createExportTestStandConfigurationViewModel.ConfigurationName,
-					createExportTestStandConfigurationViewModel.ExportDirectoryString,
-					createExportTestStandConfigurationViewModel.LaunchTestStandAfterExport,
+					exportTestStandConfigurationViewModel.ConfigurationName,
+					exportTestStandConfigurationViewModel.ExportDirectoryString,
+					exportTestStandConfigurationViewModel.LaunchTestStandAfterExport,
 					channel => channel.IsSelectedSiteOrSystemPin(activeSite));
 				CeipLogger.UnifiedTaskUsageLoggerInstance.LogExportToTestStandUsed();
 			}

@@ -21,10 +21,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// <returns>The xml document as a string.</returns>
         public static string GetDocumentAsString(this Envoy unifiedTaskEnvoy)
         {
-            var testExecutionFileService = ReferencedFileServiceHelpers.GetReferencedFileService(unifiedTaskEnvoy);
+            var referencedFileService = ReferencedFileServiceHelpers.GetReferencedFileService(unifiedTaskEnvoy);
             // The saved stream is positioned at its end, so it is rewound before reading; without
             // the seek the result would be empty.
-            var stream = testExecutionFileService.SaveReferencedFileToStream();
+            var stream = referencedFileService.SaveReferencedFileToStream();
             stream.Seek(0, SeekOrigin.Begin);
             // Disposing the reader also disposes the stream returned by the file service.
             using var reader = new StreamReader(stream);

@@ -156,7 +156,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             // keeping their task order; if none overlap, the pin map is ignored.
             if (pinMapService.FileIsValid)
             {
-                var matchingDevices = devices.Select(dd => dd.DeviceName).ToList().Intersect(pinMapService.Devices);
+                var matchingDevices = devices.Select(device => device.DeviceName).ToList().Intersect(pinMapService.Devices);
                 var devicesInBothPinMapAndTask = new List<IDeviceDescriptor>();
 
                 foreach (var device in devices)
@@ -263,9 +263,9 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         {
             var unifiedTaskLayoutInfo = CreateEmptyLayoutInformation();
 
-            var wideSectionLayout = unifiedTaskLayoutInfo.Sections.Single(sectionLayoutInformation =>
+            var largePanelSection = unifiedTaskLayoutInfo.Sections.Single(sectionLayoutInformation =>
                 sectionLayoutInformation.PanelPresentation == PanelPresentation.LargePanel);
-            var narrowSectionLayout = unifiedTaskLayoutInfo.Sections.Single(sectionLayoutInformation =>
+            var smallPanelSection = unifiedTaskLayoutInfo.Sections.Single(sectionLayoutInformation =>
                 sectionLayoutInformation.PanelPresentation == PanelPresentation.SmallPanelWide);
 
             if (orderedSfpLayoutInfos.Any())
@@ -274,7 +274,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 // lowest-weight entry does.
                 var bestSfpLayoutForLargePanel = GetSfpLayoutInfoForLargePanel(orderedSfpLayoutInfos);
 
-                AddContainerForInstrument(host, wideSectionLayout, bestSfpLayoutForLargePanel.SfpType, devicesForLayout);
+                AddContainerForInstrument(host, largePanelSection, bestSfpLayoutForLargePanel.SfpType, devicesForLayout);
 
                 var largePanelExclusiveSoftFrontPanelLayoutInfos = GetLargePanelOnlySfpLayoutInfos(orderedSfpLayoutInfos);
                 // Only one large panel exists, so any additional large-only panels are dropped and
@@ -291,8 +291,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
                 // large panel and 4 small ones.
                 foreach (var layout in orderedSfpLayoutInfos.Except(bestSfpLayoutForLargePanel.ToEnumerable()).Except(largePanelExclusiveSoftFrontPanelLayoutInfos).Take(NumberOfSmallPanels))
                 {
-                    var sfpType = layout.SfpType;
-                    AddContainerForInstrument(host, narrowSectionLayout, sfpType, devicesForLayout);
+                    AddContainerForInstrument(host, smallPanelSection, layout.SfpType, devicesForLayout);
                 }
             }
 
@@ -386,10 +385,10 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
             string selectedInstrumentName)
         {
             var instrumentManager = host.GetSharedExportedValue<IInstrumentManager>();
-            var debuggableDevices = host.GetSharedExportedValue<UnifiedDeviceManager>();
+            var unifiedDeviceManager = host.GetSharedExportedValue<UnifiedDeviceManager>();
             // Debug mode keeps only the SFP types that currently have debuggable devices.
             var orderedSfpLayoutInfos = GetOrderedSfpTypesForLayout(instrumentManager, devicesForLayout, selectedInstrumentName)
-                .Where(x => debuggableDevices.DebuggableDevicesBySfpType.ContainsKey(x.SfpType)).ToList();
+                .Where(x => unifiedDeviceManager.DebuggableDevicesBySfpType.ContainsKey(x.SfpType)).ToList();
             var unifiedTaskLayoutInfo = CreateUnifiedTaskLayoutInformationWithOneLargeInstrument(host, orderedSfpLayoutInfos, devicesForLayout);
             PanelEnvoyCreator.Create(unifiedTaskLayoutInfo, unifiedTaskEnvoy);
             return unifiedTaskLayoutInfo;

@@ -149,7 +149,7 @@ namespace NationalInstruments.InstrumentFramework.Document.SourceModel
         /// Applies layout related changes from modifiedLayoutInformation to this layout information instance.
         /// </summary>
         /// <param name="modifiedLayoutInformation"> Layout information whose changes are to be applied.</param>
-        /// <returns> true if the layout changes were applied successfully.</returns>
+        /// <returns> true if any layout change was made.</returns>
         public bool ApplyLayoutModifications(UnifiedTaskLayoutInformation modifiedLayoutInformation)
         {
             bool changesMade = false;
