@@ -23,7 +23,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         private ICompositionHost Host { get; set; }
 
-        private readonly object _dicionaryLock = new object();
+        private readonly object _dictionaryLock = new object();
         private Dictionary<object, Action> _actionDictionary = new Dictionary<object, Action>();
         
         private PlatformDispatcherTimer? _periodicUpdateTimer;
@@ -52,7 +52,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         {
             Dictionary<object, Action> actions;
 
-            lock (_dicionaryLock)
+            lock (_dictionaryLock)
             {
                 // Swapping in a fresh dictionary under the lock lets actions run outside the lock,
                 // so an action that calls AddAction cannot deadlock and lands in the next batch.
@@ -81,7 +81,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         public void AddAction(object actionOwner, Action action)
         {
-            lock (_dicionaryLock)
+            lock (_dictionaryLock)
             {
                 // A later action for the same owner replaces the earlier one, so only the latest
                 // update per owner is applied.

@@ -76,45 +76,45 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             // The handler moves from the old envoy to the new one so only the currently active
             // envoy raises sibling notifications; the same envoy set twice is unsubscribed and
             // resubscribed, not doubled.
-            if (existingEnvoy != null) existingEnvoy.LinkedEnvoysChangedEvent -= LinkedEnvoysChangedEvent;
+            if (existingEnvoy != null) existingEnvoy.LinkedEnvoysChangedEvent -= OnLinkedEnvoysChanged;
             _activeFileEnvoyPerModelDefinitionType[modelDefinitionType] = envoy;
-            if (envoy != null) envoy.LinkedEnvoysChangedEvent += LinkedEnvoysChangedEvent;
+            if (envoy != null) envoy.LinkedEnvoysChangedEvent += OnLinkedEnvoysChanged;
             // Listeners are notified on every set, even when the envoy did not change.
             NotifyActiveFileChanged(modelDefinitionType, envoy);
         }
 
-        private void LinkedEnvoysChangedEvent(object sender, LinkedEnvoysChangedEventArgs e)
+        private void OnLinkedEnvoysChanged(object sender, LinkedEnvoysChangedEventArgs e)
         {
             // Only sibling link changes are forwarded; other reasons are ignored.
             if (e.Reason == LinkedEnvoysChangedReason.Sibling)
             {
-                var slaveEnvoy = sender as Envoy;
-                if (slaveEnvoy != null)
+                var changedEnvoy = sender as Envoy;
+                if (changedEnvoy != null)
                 {
                     // Notification must happen on the envoy host's UI thread, so calls from other
                     // threads are scheduled there asynchronously.
-                    if (slaveEnvoy.Host.CheckAccess())
+                    if (changedEnvoy.Host.CheckAccess())
                     {
-                        NotifyFileChangedIfEnvoyIsActive(slaveEnvoy);
+                        NotifyFileChangedIfEnvoyIsActive(changedEnvoy);
                     }
                     else
                     {
-                        slaveEnvoy.Host.GetSharedExportedValue<IScheduledActivityManager>()
+                        changedEnvoy.Host.GetSharedExportedValue<IScheduledActivityManager>()
                             .RunUIActivityAsync("Run NotifyFileChangedIfEnvoyIsActive in UI Thread",
-                                () => NotifyFileChangedIfEnvoyIsActive(slaveEnvoy)).IgnoreAwait(nameof(LinkedEnvoysChangedEvent));
+                                () => NotifyFileChangedIfEnvoyIsActive(changedEnvoy)).IgnoreAwait(nameof(OnLinkedEnvoysChanged));
                     }
                 }
             }
         }
 
-        private void NotifyFileChangedIfEnvoyIsActive(Envoy slaveEnvoy)
+        private void NotifyFileChangedIfEnvoyIsActive(Envoy changedEnvoy)
         {
-            var activeMasterEnvoy = GetActiveFileEnvoy(slaveEnvoy.OverridingModelDefinitionType);
+            var activeEnvoy = GetActiveFileEnvoy(changedEnvoy.OverridingModelDefinitionType);
             // The check runs at notify time, so an envoy replaced before the scheduled call
             // arrives raises nothing.
-            if (activeMasterEnvoy == slaveEnvoy)
+            if (activeEnvoy == changedEnvoy)
             {
-                NotifyActiveFileChanged(slaveEnvoy.OverridingModelDefinitionType, slaveEnvoy);
+                NotifyActiveFileChanged(changedEnvoy.OverridingModelDefinitionType, changedEnvoy);
             }
         }
 

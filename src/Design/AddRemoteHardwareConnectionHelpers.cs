@@ -13,13 +13,13 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private const int TooltipDurationInMilliseconds = 3000;
 
         /// <summary>
-        /// Shows <paramref name="tooltip"/> under <paramref name="target"/> for a few seconds.
+        /// Shows <paramref name="tooltipText"/> under <paramref name="target"/> for a few seconds.
         /// </summary>
-        public static async Task DisplayTooltipAsync(FrameworkElement target, string tooltip)
+        public static async Task DisplayTooltipAsync(FrameworkElement target, string tooltipText)
         {
             var toolTip = new ToolTip
             {
-                Content = tooltip,
+                Content = tooltipText,
                 PlacementTarget = target,
                 Placement = PlacementMode.Bottom,
                 IsOpen = true

@@ -138,9 +138,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             {
                 // If the current element is null (for example, a task without channels)
                 // then we fall back to a default help service
-                var partNumberHelpService = new DefaultContextHelpInfoService(string.Empty, string.Empty, true);
-
-                contextHelpService = partNumberHelpService;
+                contextHelpService = new DefaultContextHelpInfoService(string.Empty, string.Empty, true);
             }
             else
             {

@@ -30,8 +30,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         public static void SetBinding(this FrameworkElement control, DependencyProperty targetProperty, string sourcePropertyName, BindingMode bindingMode, IValueConverter converter, object converterParameter)
         {
-            var binding = CreateBinding(sourcePropertyName, bindingMode, converter, converterParameter);
-            control.SetBinding(targetProperty, binding);
+            control.SetBinding(targetProperty, CreateBinding(sourcePropertyName, bindingMode, converter, converterParameter));
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         {
             // The context must be a CommandContentBuilder or the cast throws; disposing the scope
             // ends the channel toolbar root.
-            using (((CommandContentBuilder)context).AddRootContentBuilder((IRootCommandContentBuilder)new ChannelToolBarContentBuilder()))
+            using (((CommandContentBuilder)context).AddRootContentBuilder(new ChannelToolBarContentBuilder()))
             using (context.AddGroup(sideCommand))
             {
                 if (visualFactory != null)
@@ -31,7 +31,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         public static void AddIOToolbarCommands(ICommandEx groupCommand, IEnumerable<ICommandEx> commands, ICommandVisualLayoutFactory groupFactory, ICommandPresentationContext context, ICommandEx sideCommand)
         {
-            using (((CommandContentBuilder)context).AddRootContentBuilder((IRootCommandContentBuilder)new ChannelToolBarContentBuilder()))
+            using (((CommandContentBuilder)context).AddRootContentBuilder(new ChannelToolBarContentBuilder()))
             using (context.AddGroup(sideCommand))
             using (context.AddGroup(groupCommand, groupFactory))
                 foreach (var command in commands)

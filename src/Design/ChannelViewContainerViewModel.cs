@@ -70,13 +70,12 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             {
                 // The view controls are created lazily here, on first access for the active mode.
                 // Any mode other than the two listed throws.
-                var activeView = currentChannelViewMode.CurrentValue switch
+                return currentChannelViewMode.CurrentValue switch
                 {
                     ChannelViewMode.TileView => SelectableItemsControl,
                     ChannelViewMode.TableView => TableControl,
                     _ => throw new System.InvalidOperationException(),
                 };
-                return activeView;
             }
         }
 
@@ -261,12 +260,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             // query goes straight to the base.
             if (!ContextHelpServicesCreated)
             {
-                var queryCounter = 0;
-
-                queryCounter += typeof(T).GetCustomAttributes(typeof(ContextHelpServiceAttribute), true)
+                var contextHelpAttributeCount = typeof(T).GetCustomAttributes(typeof(ContextHelpServiceAttribute), true)
                                          .Count();
 
-                if (queryCounter > 0)
+                if (contextHelpAttributeCount > 0)
                 {
                     CreateContextHelpServices();
                 }
@@ -716,10 +713,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             toolBarViewModel.UpdateCommands(toolBarViewModel.EditSite.CommandContentManager.ActiveEditControlContext);
             // Each redraw clears the table's filters when the table is showing, so a filter never
             // outlives a toolbar rebuild or a mode switch. The cast assumes the table's data
-            // context is an SctViewModel.
+            // context is a TableViewModel.
             if (currentChannelViewMode.CurrentValue == ChannelViewMode.TableView)
             {
-                ((SctViewModel)(TableViewModel)TableControl.DataContext).ClearFilters();
+                ((TableViewModel)TableControl.DataContext).ClearFilters();
             }
         }
 
@@ -736,9 +733,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             // attached. Only this view model is reported as the changed selection group.
             if (View != PlatformVisual.NullVisual)
             {
-                var changedSelectionGroup = Enumerable.Empty<IViewModel>();
-                changedSelectionGroup = Enumerable.Repeat(this, 1);
-                View.RaiseEvent(new SelectionGroupChangedEventArgs(View, changedSelectionGroup));
+                View.RaiseEvent(new SelectionGroupChangedEventArgs(View, Enumerable.Repeat(this, 1)));
             }
         }
     }

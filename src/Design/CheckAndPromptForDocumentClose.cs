@@ -43,8 +43,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             /// </summary>
             public PromptOnCloseForRecordingTask(ShellDocument document)
             {
-                var envoy = document.Envoy;
-                affectedTasks = new List<Envoy> { envoy };
+                affectedTasks = new List<Envoy> { document.Envoy };
                 PromptContent = new ClosePromptContent(
                     Resources.Strings.DocumentCloseWhileRecordingCaption,
                     Resources.Strings.DocumentCloseWhileRecordingWarningMessage,

@@ -55,15 +55,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             dataTrigger.Setters.Add(dataTriggerSetter);
 
             // Built on the shared text style so only the foreground logic is added here.
-            var trigger = new Style
+            var textBlockStyle = new Style
             {
                 BasedOn = _settingsPanelColorAttributeTextBlockStyle,
                 TargetType = typeof(TextBlock)
             };
-            trigger.Setters.Add(setter);
-            trigger.Triggers.Add(dataTrigger);
+            textBlockStyle.Setters.Add(setter);
+            textBlockStyle.Triggers.Add(dataTrigger);
 
-            textBlock.Style = trigger;
+            textBlock.Style = textBlockStyle;
 
             return InstrumentPanelsViewContentConverter.CreateFrameworkElementForControl(colorViewModelAttribute, border, forTierTwo);
         }

@@ -87,11 +87,11 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 return Enumerable.Empty<DeviceLayoutInformation>();
 
             var deviceLayoutInformations = new List<DeviceLayoutInformation>();
-            var montanaDeviceIdInfors = GetDeviceIdInformations();
+            var montanaDeviceIdInformations = GetDeviceIdInformations();
 
             var unifiedDeviceManager = InstrumentPanelsInstrumentViewModel.Host.GetSharedExportedValue<UnifiedDeviceManager>();
             // Ids the device manager cannot resolve are skipped.
-            foreach (var montanaDeviceId in montanaDeviceIdInfors)
+            foreach (var montanaDeviceId in montanaDeviceIdInformations)
             {
                 if (InstrumentPanelsInstrumentViewModel.Instrument.DeviceManager.TryGetDeviceInformation(montanaDeviceId, out IDeviceInformation? device))
                 {

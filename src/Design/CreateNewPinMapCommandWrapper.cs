@@ -50,9 +50,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private static async System.Threading.Tasks.Task CreateNewPinMapFromFileMenuAsync(ICompositionHost host, DocumentEditSite site)
         {
             // Creates the pin map document, then opens it in the editor as if the user asked.
-            var preferred = await host.GetSharedExportedValue<IDocumentManager>().CreateNewDocumentAsync(PinMapDefinition.ModelDefinitionTypeKeyword, null, null);
-            var vm = ProjectExplorerViewModelUtilities.GetProjectItemViewModel(preferred.Envoy, site);
-            vm.EditDocument(EditDocumentInfo.UserRequested);
+            var newDocument = await host.GetSharedExportedValue<IDocumentManager>().CreateNewDocumentAsync(PinMapDefinition.ModelDefinitionTypeKeyword, null, null);
+            var projectItemViewModel = ProjectExplorerViewModelUtilities.GetProjectItemViewModel(newDocument.Envoy, site);
+            projectItemViewModel.EditDocument(EditDocumentInfo.UserRequested);
         }
 
         /// <summary>

@@ -79,10 +79,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             // The main window's DPI is used for every conversion, so a button on a monitor with a
             // different scale may be placed slightly off. Each axis is divided separately, for
             // example 300 physical pixels at scale 1.5 give 200 units.
-            var dpi = VisualTreeHelper.GetDpi(Application.Current.MainWindow);
-            var dpiX = dpi.DpiScaleX;
-            var dpiY = dpi.DpiScaleY;
-            return new Point(screenPoint.X / dpiX, screenPoint.Y / dpiY);
+            var dpiScale = VisualTreeHelper.GetDpi(Application.Current.MainWindow);
+            var scaleX = dpiScale.DpiScaleX;
+            var scaleY = dpiScale.DpiScaleY;
+            return new Point(screenPoint.X / scaleX, screenPoint.Y / scaleY);
         }
     }
 }

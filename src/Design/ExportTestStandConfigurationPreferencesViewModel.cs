@@ -29,7 +29,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public ExportTestStandConfigurationPreferencesViewModel(ExportTestStandConfigurationPreferences exportTestStandConfigurationPreferences)
         {
             _exportTestStandConfigurationPreferences = exportTestStandConfigurationPreferences;
-            // Registering this view model as the observer is what routes attribute changes from
+            // Registering this view model as the changeStrategy is what routes attribute changes from
             // the preferences object into OnChangeAttributes, so the bindings below only refresh
             // once this is set.
             _exportTestStandConfigurationPreferences.AttributeObserver = this;
@@ -37,9 +37,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
             // Both attributes share one immediate-update strategy, so an edit in either control is
             // pushed to the preferences attribute as soon as it changes rather than on commit.
-            var observer = new AttributeImmediateUpdateStrategy(this);
-            DefaultConfigurationName = _exportTestStandConfigurationPreferences.DefaultConfigurationName.CreateStringViewModelAttribute(observer);
-            LaunchTestStandAfterExport= _exportTestStandConfigurationPreferences.LaunchTestStandAfterExport.CreateBooleanViewModelAttribute(observer);
+            var changeStrategy = new AttributeImmediateUpdateStrategy(this);
+            DefaultConfigurationName = _exportTestStandConfigurationPreferences.DefaultConfigurationName.CreateStringViewModelAttribute(changeStrategy);
+            LaunchTestStandAfterExport= _exportTestStandConfigurationPreferences.LaunchTestStandAfterExport.CreateBooleanViewModelAttribute(changeStrategy);
 
             // ExampleFilePrefix has no attribute of its own; this list raises its property-changed
             // notification whenever DefaultConfigurationName changes, so the sample file name

@@ -48,7 +48,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 			DataContextChanged += GraphDataView_DataContextChanged;
 		}
 
-		#region IGraphView implementation
+		#region IGraphDataView implementation
 
 		/// <summary>
 		/// Always returns null.  This view does not display an attribute view.
@@ -147,20 +147,20 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 				Axis<double> domainAxis = (Axis<double>)Thumbnail.GraphAdapter.Axes.First(a => a.Orientation == Orientation.Horizontal);
 				// The bindings are rebuilt on every processed frame, which also picks up the
 				// current view model for the converters.
-				Binding explicitStartBinding = new Binding("Range")
+				Binding axisMinimumBinding = new Binding("Range")
 				{
 					Source = domainAxis,
 					Mode = BindingMode.OneWay,
 					Converter = new MinimumAxisRangeConverter(ViewModel)
 				};
-				AxisMinimumTextBlock.SetBinding(TextBlock.TextProperty, explicitStartBinding);
-				Binding explicitSpanBinding = new Binding("Range")
+				AxisMinimumTextBlock.SetBinding(TextBlock.TextProperty, axisMinimumBinding);
+				Binding axisMaximumBinding = new Binding("Range")
 				{
 					Source = domainAxis,
 					Mode = BindingMode.OneWay,
 					Converter = new MaximumAxisRangeConverter(ViewModel)
 				};
-				AxisMaximumTextBlock.SetBinding(TextBlock.TextProperty, explicitSpanBinding);
+				AxisMaximumTextBlock.SetBinding(TextBlock.TextProperty, axisMaximumBinding);
 			}
 		}
 

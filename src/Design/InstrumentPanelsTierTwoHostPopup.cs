@@ -115,7 +115,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 // and unchecking closes it.
                 _popupView.SetBinding(Popup.IsOpenProperty, isCheckedBinding);
                 // Disable buttons while their flyout window is open.
-                var buttonEnabledBinding = new Binding
+                var buttonHitTestVisibleBinding = new Binding
                 {
                     Path = new PropertyPath(nameof(Popup.IsOpen)),
                     Source = _popupView,
@@ -124,7 +124,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 };
                 // While the popup is open the button ignores clicks, so a click outside lets the
                 // popup close on its own instead of toggling it back open.
-                toggleButton.SetBinding(System.Windows.UIElement.IsHitTestVisibleProperty, buttonEnabledBinding);
+                toggleButton.SetBinding(System.Windows.UIElement.IsHitTestVisibleProperty, buttonHitTestVisibleBinding);
             }
         }
     }

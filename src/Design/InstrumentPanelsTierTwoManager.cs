@@ -57,7 +57,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private IInstrumentPanelsTierTwoHost TierTwoContentHost { get; set; }
 
         /// <summary>
-        /// Gets a dictionary from the ICommandSource instances to the string identifiers.
+        /// Gets a dictionary from the string identifiers to the ICommandSource instances.
         /// </summary>
         /// <remarks>
         /// The purpose is to have a list of the ICommandSource instances that currently represent
@@ -73,7 +73,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         }
 
         /// <summary>
-        /// Gets a dictionary from the auxiliary ICommandSource instances to the string identifiers.
+        /// Gets a dictionary from the string identifiers to the auxiliary ICommandSource instances.
         /// </summary>
         /// <remarks>
         /// The purpose is to have a list of the ICommandSource instances that currently represent
@@ -354,7 +354,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// <summary>
         /// Event is called when TierTwo content is unloaded (i.e. closed).
         /// </summary>
-        /// <param name="sender">The command source.</param>
+        /// <param name="sender">The unloaded TierTwo content.</param>
         /// <param name="e">Contains the event data.</param>
         private void TierTwoContentUnloaded(object sender, RoutedEventArgs e)
         {

@@ -167,15 +167,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// <summary>
         /// Sets the selected item based on the string identifier.
         /// </summary>
-        /// <param name="selectedItem">THe item to select.</param>
-        public void SetSelectedItemBasedOnString(string selectedItem)
+        /// <param name="uniqueIdentifier">The identifier of the item to select.</param>
+        public void SetSelectedItemBasedOnString(string uniqueIdentifier)
         {
-            var selectedItems = ListItems.Where(o => o.UniqueIdentifier == selectedItem);
+            var matchingItems = ListItems.Where(o => o.UniqueIdentifier == uniqueIdentifier);
             // Unknown identifiers leave the current selection unchanged.
-            if (!selectedItems.Any())
+            if (!matchingItems.Any())
                 return;
 
-            SelectedItem = selectedItems.First();
+            SelectedItem = matchingItems.First();
         }
 
         /// <summary>
@@ -183,15 +183,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         public void RedrawActiveView()
         {
-            var previouslySelectedItem = SelectedItem.UniqueIdentifier;
+            var previouslySelectedIdentifier = SelectedItem.UniqueIdentifier;
             var information = _manager.GetTierTwoInformation();
 
             //A previous IInstrumentPanelsTierTwoListItem might not exist in the new list of items.
-            var selectedItems = information.ListItems.Where(o => o.UniqueIdentifier == previouslySelectedItem);
+            var matchingItems = information.ListItems.Where(o => o.UniqueIdentifier == previouslySelectedIdentifier);
             // The selection is set before ListItems is replaced, so the rebuilt view uses the new
             // item objects. If the old identifier is gone, the first new item is taken, which
             // throws if the new list is empty.
-            SelectedItem = selectedItems.FirstOrDefault() ?? information.ListItems.First();
+            SelectedItem = matchingItems.FirstOrDefault() ?? information.ListItems.First();
         
             // UpdateTierTwoInformation just below assigns the same list again, so property-changed
             // fires twice.
@@ -323,10 +323,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             {
                 NonScrollableActiveView = null;
             }
-            var allViewModels = scrollableViewModelAttributes.Concat(nonScrollableViewModelAttributes);
+            var allViewModelAttributes = scrollableViewModelAttributes.Concat(nonScrollableViewModelAttributes);
             // An item with no attributes unregisters the previous view's action lists.
-            if (allViewModels.Any())
-                RegisterViewModelAttributeActionList(allViewModels);
+            if (allViewModelAttributes.Any())
+                RegisterViewModelAttributeActionList(allViewModelAttributes);
             else
                 UnregisterViewModelAttributeActionLists();
         }

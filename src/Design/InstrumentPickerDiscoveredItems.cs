@@ -106,9 +106,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         internal bool Remove(PickerLayoutInformationViewModel item)
         {
             var groupKey = GetKeyFromViewModel(item);
-            var result = _allDiscoveredItems[groupKey].DiscoveredItems.Remove(item);
-
-            return result;
+            return _allDiscoveredItems[groupKey].DiscoveredItems.Remove(item);
         }
 
         /// <summary>

@@ -65,13 +65,13 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         private void ItemSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var selectedItem = ((ComboBox)sender).SelectedItem as PickerContainerLayoutInformationViewModel;
-            var containerLayoutInformation = selectedItem?.ContainerLayoutInformation;
+            var selectedContainer = ((ComboBox)sender).SelectedItem as PickerContainerLayoutInformationViewModel;
+            var containerLayoutInformation = selectedContainer?.ContainerLayoutInformation;
 
             // The combo box Tag is bound to the row's item view model, which tells which item is
             // being assigned.
-            var pickedItemAsset = ((FrameworkElement)(ComboBox)sender).Tag as PickerLayoutInformationViewModel;
-            var pickerLayoutInformation = pickedItemAsset?.PickerLayoutInformation;
+            var pickedItem = ((ComboBox)sender).Tag as PickerLayoutInformationViewModel;
+            var pickerLayoutInformation = pickedItem?.PickerLayoutInformation;
             // When the selection is cleared, a null container is passed, and the item stays
             // unassigned.
             _instrumentPickerViewModel.AssignItemToContainer(pickerLayoutInformation, containerLayoutInformation);
@@ -218,8 +218,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
             // Returns null if the container for this group has not been generated yet, for example
             // when it is virtualized.
-            var serverGroupContainer = serversItemsControl.ItemContainerGenerator.ContainerFromItem(serverGroup);
-            return (FrameworkElement)serverGroupContainer;
+            return (FrameworkElement)serversItemsControl.ItemContainerGenerator.ContainerFromItem(serverGroup);
         }
 
         private async Task<ItemsControl> FindAndShowServersItemsControlVisualAsync()

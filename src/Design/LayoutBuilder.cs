@@ -189,9 +189,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         /// <param name="rowIndex">Row index.</param>
         /// <param name="columnGrid">Column grid.</param>
-        protected static void AddGridSpliterHorizontally(int rowIndex, Grid columnGrid)
+        protected static void AddGridSplitterHorizontally(int rowIndex, Grid columnGrid)
         {
-            var spliter = CreateGridSplitter();
+            var splitter = CreateGridSplitter();
             var rowDefinition = new RowDefinition()
             {
                 Height = new GridLength(1, GridUnitType.Auto)
@@ -199,8 +199,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
             columnGrid.RowDefinitions.Add(rowDefinition);
             // The splitter row is Auto height, so the splitter keeps its styled size.
-            spliter.SetValue(Grid.RowProperty, rowIndex);
-            columnGrid.Children.Add(spliter);
+            splitter.SetValue(Grid.RowProperty, rowIndex);
+            columnGrid.Children.Add(splitter);
         }
 
         /// <summary>
@@ -252,10 +252,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 containerBorder.Child = null;
             }
 
-            foreach (var gridSpliter in gridElement.Children.OfType<GridSplitter>())
+            foreach (var gridSplitter in gridElement.Children.OfType<GridSplitter>())
             {
                 // Removes the static handler attached in CreateGridSplitter.
-                gridSpliter.DragDelta -= GridSplitterDragDelta;
+                gridSplitter.DragDelta -= GridSplitterDragDelta;
             }
 
             gridElement.RowDefinitions.Clear();
@@ -308,7 +308,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 // moves down one row.
                 if (CanAddHorizontalContainerSplitter(containerOrderIndex))
                 {
-                    AddGridSpliterHorizontally(containerRowIndex, columnLayoutGrid);
+                    AddGridSplitterHorizontally(containerRowIndex, columnLayoutGrid);
                     containerRowIndex++;
                 }
 
@@ -320,10 +320,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         }
 
         /// <summary>
-        /// Indicates whether a container gap can be added.
+        /// Indicates whether a horizontal splitter is added before the container at this index.
         /// </summary>
         /// <param name="containerIndex">Container index.</param>
-        /// <returns>True if a container gap can be added, false otherwise.</returns>
+        /// <returns>True if a horizontal splitter is added, false otherwise.</returns>
         protected abstract bool CanAddHorizontalContainerSplitter(int containerIndex);
 
         /// <summary>

@@ -452,8 +452,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                     // name, slot, type and server, so their layout assignment is kept instead of a
                     // duplicate being made.
                     var deviceLayoutInformationViewModel = _assignedItems.OfType<DeviceLayoutInformationViewModel>()
-                        .FirstOrDefault(deviceLayoutInformationViewModel
-                            => IsSameDeviceLayoutInformationAsInDeviceDescriptor(deviceLayoutInformationViewModel, deviceDescriptor, compatibleSfpType)) ??
+                        .FirstOrDefault(assignedDevice
+                            => IsSameDeviceLayoutInformationAsInDeviceDescriptor(assignedDevice, deviceDescriptor, compatibleSfpType)) ??
                                     new DeviceLayoutInformationViewModel(
                                         CreateNewDeviceLayoutInformation(deviceDescriptor, compatibleSfpType),
                                         _pinMapService);
@@ -485,10 +485,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             var addOrReplaceServerGroups = addOrReplaceDeviceOnRemoteServers.GroupBy(i => i.DeviceLayoutInformation.Server);
             foreach (var serverGroup in addOrReplaceServerGroups)
             {
-                var serverIdentifier = serverGroup.Key;
-
                 CeipLogger.UnifiedTaskUsageLoggerInstance.LogRemoteServerDiscovered(
-                    serverIdentifier,
+                    serverGroup.Key,
                     serverGroup.First().PanelTypeDisplay,
                     serverGroup.Select(i => (i.Name, i.Model)));
             }
@@ -681,9 +679,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             var addedServers = currentServers.Except(originalServers).ToList();
             var removedServers = originalServers.Except(currentServers).ToList();
 
-            var addedServer = AddNewServers(addedServers);
-            var removedServer = RemoveDeletedServers(removedServers);
-            if (addedServer || removedServer)
+            var anyServerAdded = AddNewServers(addedServers);
+            var anyServerRemoved = RemoveDeletedServers(removedServers);
+            if (anyServerAdded || anyServerRemoved)
             {
                 UpdateDiscoveredItems();
             }
@@ -1016,9 +1014,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private void ClearLayoutHandler(object obj)
         {
             // We need to notify the PickerLayoutInformationViewModel that the layout has been cleared.
-            foreach (var section in LayoutInformationMemento.Sections.SelectMany(sectionInformation => sectionInformation.Columns))
+            foreach (var column in LayoutInformationMemento.Sections.SelectMany(sectionInformation => sectionInformation.Columns))
             {
-                section.RemoveAllContainers();
+                column.RemoveAllContainers();
             }
 
             // Every item is told, so assigned state shown in the view is refreshed after the
@@ -1047,8 +1045,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                     CommandParameter = new CheckableCommandParameter { Parameter = x, IsChecked = SelectedLayoutPanelType.Equals(x) },
                     Header = x.DisplayName,
                     HighlightCheckedStyle = true,
-                })
-                .Cast<PopupMenuItem>();
+                });
         }
 
         private void ConstructPickerLayout()
@@ -1250,7 +1247,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 foreach (var instrumentType in instrumentTypeList)
                 {
                     availablePanelTypes.Add(
-                        new PickerLayoutPanelTypeViewModel(instrumentType, 1, 1));
+                        new PickerLayoutPanelTypeViewModel(instrumentType, PickerLayoutPanelTypeViewModel.DeviceLayoutInformationPriorityGroup, 1));
                 }
             }
 
@@ -1317,11 +1314,11 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private bool IsInstrumentPanel(PickerLayoutInformationViewModel discoveredItem, out string instrumentType)
         {
             instrumentType = string.Empty;
-            if (discoveredItem is DeviceLayoutInformationViewModel deviceLayoutInformation)
+            if (discoveredItem is DeviceLayoutInformationViewModel deviceLayoutInformationViewModel)
             {
-                instrumentType = deviceLayoutInformation.SpecializedModelInformation == default
-                    ? deviceLayoutInformation.InstrumentFilterCategory
-                    : deviceLayoutInformation.SpecializedModelInformation.DisplayModel;
+                instrumentType = deviceLayoutInformationViewModel.SpecializedModelInformation == default
+                    ? deviceLayoutInformationViewModel.InstrumentFilterCategory
+                    : deviceLayoutInformationViewModel.SpecializedModelInformation.DisplayModel;
                 return true;
             }
             return false;
@@ -1451,7 +1448,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         }
 
         /// <summary>
-        /// Removes the remoteHostPickerLayoutInformationViewModel from the item source
+        /// Removes the server's placeholder item from the item source
         /// </summary>
         /// <param name="uniqueId">The unique id that identifies the server for the remoteHostPickerLayoutInformationViewModel</param>
         /// <returns>True if the placeholder item was found and removed, false otherwise.</returns>

@@ -94,9 +94,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         }
 
         /// <summary>
-        /// Initializes the supported container items.
-        /// If there are more than 1 items in the collection then
-        /// the container display name is recalculated.
+        /// Initializes the supported container items,
+        /// then the container display name is recalculated.
         /// </summary>
         /// <param name="pickerLayoutInformationViewModels">Supported PickerLayoutInformationViewModel</param>
         public void InitializeContainerItems(IEnumerable<PickerLayoutInformationViewModel> pickerLayoutInformationViewModels)

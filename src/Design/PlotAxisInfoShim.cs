@@ -34,12 +34,12 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 		}
 
 		/// <summary>
-		/// Provides the axis range of the plot adhearing to this information
+		/// Provides the axis range of the plot adhering to this information
 		/// </summary>
 		public Range<double>? PlotRange => this.backingChannelViewModel.CreateRange();
 
 		/// <summary>
-		/// Provides the units of the plot adhearing to this information
+		/// Provides the units of the plot adhering to this information
 		/// </summary>
 		public string Units 
 		{

@@ -373,7 +373,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 			// The old binder is detached first so its changes no longer reach this card.
 			if (graphPlotBinder != null)
 			{
-				// Stop listening to the old observer
+				// Stop listening to the old binder
 				graphPlotBinder.PropertyChanged -= GraphPlotBinderOnPropertyChanged;
 			}
 
@@ -432,13 +432,13 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 		/// </remarks>
 		public void RefreshVisual(bool? goalStateIsStarted = null)
 		{
-			//Check to see if we're transitioning to a stop state
-			bool isTransitioningToStopState = goalStateIsStarted != null && goalStateIsStarted.Value;
+			//Check to see if we're transitioning to a started state
+			bool isTransitioningToStartState = goalStateIsStarted != null && goalStateIsStarted.Value;
 			// Stopped, with no restart pending: with the graph hidden or no plot bound, the greyed
 			// value is shown; otherwise the plot cursor readouts are shown.
-			if (instrumentViewModel.Instrument.IsStopped && !isTransitioningToStopState)
+			if (instrumentViewModel.Instrument.IsStopped && !isTransitioningToStartState)
 			{
-				BodyView = instrumentViewModel.HideGraph || graphPlotBinder is null ? ValueVisualInStoppedMode : (FrameworkElement)CursorVisualInStoppedMode;
+				BodyView = instrumentViewModel.HideGraph || graphPlotBinder is null ? ValueVisualInStoppedMode : CursorVisualInStoppedMode;
 				return;
 			}
 

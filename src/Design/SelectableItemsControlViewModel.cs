@@ -213,7 +213,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
 		#endregion
 
-		#region IInstrumentShutdownObserver
+		#region IInstrumentStateObserver
 
 		/// <summary>
 		/// Called when an instrument shuts down
@@ -267,13 +267,13 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 			cardActionList = AttributeActionListFactory.CreateViewModelAttributeActionList(NotifyPropertyChanged);
 			InstrumentViewModel.AddAttributeActionList(cardActionList);
 
-			var itemCards = this.InstrumentViewModel.SelectableItems;
-			foreach (ISelectableItemViewModel item in itemCards)
+			var instrumentItems = this.InstrumentViewModel.SelectableItems;
+			foreach (ISelectableItemViewModel item in instrumentItems)
 			{
 				this.AddCard(item);
 			}
 
-			itemCards.CollectionChanged += HandleInstrumentItemsCollectionChanged;
+			instrumentItems.CollectionChanged += HandleInstrumentItemsCollectionChanged;
 		}
 
 		private void HandleInstrumentItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

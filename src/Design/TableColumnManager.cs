@@ -63,8 +63,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             // header text, weight, access and editability for all later rows.
             if (!AttributeNameToColumnDescriptorMap.TryGetValue(attribute.ColumnGroupingName, out columnDescriptor))
             {
-                var valueType = attribute.ValueType;
-                var tableColumn = this.CreateColumn(attribute.ColumnGroupingName, attribute.Name, valueType, attribute.ColumnWeight, attribute.Access == AttributeAccess.ReadOnly, attribute.IsCellInlineEditable);
+                var tableColumn = this.CreateColumn(attribute.ColumnGroupingName, attribute.Name, attribute.ValueType, attribute.ColumnWeight, attribute.Access == AttributeAccess.ReadOnly, attribute.IsCellInlineEditable);
                 newColumnCreated = true;
 
                 // Live-update attributes change under the user, so sorting on them or editing them

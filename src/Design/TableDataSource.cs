@@ -144,8 +144,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             // Throws if the row view model was never added.
             var rowContent = TableRowsByInstrumentRowViewModel[instrumentRowViewModel];
             TableRowsByInstrumentRowViewModel.Remove(instrumentRowViewModel);
-            var indexOf = ListHelper.IndexOf(this, rowContent);
-            RemoveItemAt(indexOf);
+            var rowIndex = ListHelper.IndexOf(this, rowContent);
+            RemoveItemAt(rowIndex);
             return rowContent;
         }
 
@@ -156,8 +156,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         {
             // An empty list means no column was newly created, so group membership and column
             // notifications are skipped.
-            var columnsToRemove = row.ResetTableRowContent().ToList();
-            if (columnsToRemove.IsEmpty())
+            var newColumns = row.ResetTableRowContent().ToList();
+            if (newColumns.IsEmpty())
             {
                 return;
             }
@@ -169,7 +169,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 // The group value is cast to string below, so the grouping attribute's value must
                 // be a string or null.
                 var groupValue = row.GetValue(groupByColumn);
-                foreach (var c in columnsToRemove)
+                foreach (var c in newColumns)
                 {
                     ((TableDataColumn)c).ApplicableGroups.Add((string)groupValue);
                 }

@@ -18,7 +18,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         private readonly Dictionary<IDataColumn, IViewModelAttribute> instrumentAttributeForDataColumn =
             new Dictionary<IDataColumn, IViewModelAttribute>();
 
-        private IAttribute groupByAttribute;
+        private IAttribute groupByModelAttribute;
 
         public TableRowContent(ITableRowViewModel instrumentTableRowViewModel, TableDataSource dataSource)
         {
@@ -28,7 +28,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             InstrumentTableRowViewModel = instrumentTableRowViewModel;
             // Captured before the row content is built, because CreateAndSetRowContent compares
             // against it.
-            groupByAttribute = instrumentTableRowViewModel.Channel.GetGroupByAttributeForTable();
+            groupByModelAttribute = instrumentTableRowViewModel.Channel.GetGroupByAttributeForTable();
             DataSource = dataSource;
             CreateAndSetRowContent(instrumentTableRowViewModel.ChannelSpecificAttributeCollection);
         }
@@ -192,7 +192,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         private List<IDataColumn> CreateAndSetRowContent(IEnumerable<IViewModelAttribute> attributeList)
         {
-            var uniqueColumns = new List<IDataColumn>();
+            var newColumns = new List<IDataColumn>();
             // Group attributes are flattened recursively, so their children's columns sit
             // alongside top-level columns.
             foreach (var attribute in attributeList.Where(a => a.ShowInTable))
@@ -201,7 +201,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 if (groupAttribute != null)
                 {
                     var columns = CreateAndSetRowContent(groupAttribute.Children);
-                    uniqueColumns.AddRange(columns);
+                    newColumns.AddRange(columns);
                 }
                 else
                 {
@@ -212,7 +212,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                     {
                         // Only columns created by this call are returned, which tells callers
                         // which columns are new.
-                        uniqueColumns.Add(dataColumn);
+                        newColumns.Add(dataColumn);
                     }
 
                     // Get the datatype and the current value
@@ -223,13 +223,13 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
                     // Matches the first model attribute against the channel's group-by attribute.
                     // First() throws if that list is empty.
-                    if (attribute.GetModelAttributes().First() == groupByAttribute)
+                    if (attribute.GetModelAttributes().First() == groupByModelAttribute)
                     {
                         GroupByAttribute = attribute;
                     }
                 }
             }
-            return uniqueColumns;
+            return newColumns;
         }
 
         #endregion

@@ -198,11 +198,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
             foreach (var attribute in rowContent.InstrumentViewModelAttributes)
             {
-                IViewModelAttribute localAttribute = attribute;
-                // Each attribute has its own local variable, so each callback refreshes its own
-                // attribute.
                 actionList.Add(attribute,
-                    () => UpdateTableData(rowContent, localAttribute));
+                    () => UpdateTableData(rowContent, attribute));
             }
             return actionList;
         }
@@ -226,8 +223,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
                 {
                     if (actionCollator != null)
                     {
-                        var closureGroup = group;
-                        actionCollator.AddAction(group, () => NotifyRows(closureGroup, attribute));
+                        actionCollator.AddAction(group, () => NotifyRows(group, attribute));
                     }
                     else
                         NotifyRows(group, attribute);
@@ -250,8 +246,8 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
             if (!(TableDataSource[firstRowIndex] is TableRowContent row))
                 return;
 
-            var selectedChannelEnumViewModels = row.InstrumentViewModelAttributes.Where(vm => vm is IEnumViewModelAttribute).Select(attribute => TableDataSource.ColumnManager.AttributeNameToColumnDescriptorMap[attribute.ColumnGroupingName].Column);
-            foreach (var column in selectedChannelEnumViewModels)
+            var enumColumns = row.InstrumentViewModelAttributes.Where(vm => vm is IEnumViewModelAttribute).Select(attribute => TableDataSource.ColumnManager.AttributeNameToColumnDescriptorMap[attribute.ColumnGroupingName].Column);
+            foreach (var column in enumColumns)
             {
                 // Limits each enum column to the values every selected row accepts, so one choice
                 // can apply to all of them.
@@ -262,7 +258,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         private void NotifyRows(SctGroupViewModel group, IViewModelAttribute attribute)
         {
-            group.Rows.NotifyRowColumnValueChanged(null, TableDataSource.ColumnManager.GetColumnDescriptor(attribute, out var shouldWatch).Column);
+            group.Rows.NotifyRowColumnValueChanged(null, TableDataSource.ColumnManager.GetColumnDescriptor(attribute, out _).Column);
         }
     }
 }

@@ -427,7 +427,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// <param name="context">The toolbar context</param>
         /// <param name="documentEditControl">Control which hosts the document view</param>
         /// <remarks>This method adds Data Viewer toolbar commands as right-hand commands to the configuration pane.</remarks>
-        public static void AddGraphRightRailCommandsCommands(ICommandPresentationContext context, DocumentEditControl documentEditControl)
+        public static void AddGraphRightRailCommands(ICommandPresentationContext context, DocumentEditControl documentEditControl)
         {
             // These go to the configuration pane, not the document toolbar, under the data viewer
             // graph group.

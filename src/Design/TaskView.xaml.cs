@@ -110,7 +110,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         /// </summary>
         private void InitializeInstrumentView()
         {
-            // There is no need to recreate the view every time OnViewLoaded occurs
+            // There is no need to recreate the view every time Initialize runs
             if (InstrumentView != null)
             {
                 return;

@@ -62,9 +62,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         {
             // AddObserver returns the devices already known, so devices found before the window
             // opened are listed too.
-            var discoveredDevices = UnifiedDeviceManager.AddObserver(this);
-
-            DiscoveredDevices.AddRange(discoveredDevices);
+            DiscoveredDevices.AddRange(UnifiedDeviceManager.AddObserver(this));
         }
 
         /// <summary>

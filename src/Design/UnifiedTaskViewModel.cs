@@ -267,8 +267,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
 
         private async System.Threading.Tasks.Task EditWorkspaceAsync(ICompositionHost host)
         {
-            var layoutInformation = LayoutInformation;
-            var pickerViewModel = await ShellUtilities.CreateInstrumentPickerViewModelWithBusyDialogAsync(host, layoutInformation.Clone());
+            var pickerViewModel = await ShellUtilities.CreateInstrumentPickerViewModelWithBusyDialogAsync(host, LayoutInformation.Clone());
             var dialog = new InstrumentPickerView(pickerViewModel) { Owner = Application.Current.MainWindow };
             if (dialog.ShowDialog() == true)
             {

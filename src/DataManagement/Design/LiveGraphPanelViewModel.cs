@@ -404,7 +404,7 @@ namespace NationalInstruments.InstrumentFramework.Document.DataManagement.Design
         public void AddPlots(IEnumerable<string> plotNames)
         {
             TimeDomainGraph.Plots.BeginInit();
-            TimeDomainGraph.Plots.AddRange(plotNames.Select(info => new Plot(info) { Renderer = new LinePlotRenderer() }));
+            TimeDomainGraph.Plots.AddRange(plotNames.Select(plotName => new Plot(plotName) { Renderer = new LinePlotRenderer() }));
             TimeDomainGraph.Plots.EndInit();
             ResetGraphBinders();
         }
@@ -695,9 +695,7 @@ namespace NationalInstruments.InstrumentFramework.Document.DataManagement.Design
             EnableCursorSnapping();
             // The frozen snapshot is taken before the data source and thumbnail adapter are
             // replaced, while the live data can still be merged in full.
-            var rawData = GetMergedData(InfiniteRange);
-
-            staticDataCache = rawData;
+            staticDataCache = GetMergedData(InfiniteRange);
             dataCacheStale = false;
 
             var thumbnailStartAdjustment = 0.0;

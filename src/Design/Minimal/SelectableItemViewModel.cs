@@ -41,8 +41,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design.Minimal
                 // again later.
                 if (viewModelAttributeActionList == null)
                 {
-                    IViewModelAttributeActionList list = this.CreateViewModelAttributeActionList();
-                    viewModelAttributeActionList = list;
+                    viewModelAttributeActionList = this.CreateViewModelAttributeActionList();
                 }
 
                 return viewModelAttributeActionList;

@@ -202,12 +202,12 @@ namespace NationalInstruments.InstrumentFramework.Document.Design.Minimal
         private void RemoveCard(ISelectableItemViewModel item)
         {
             // Find the channel card associated with the item
-            var channelPoint =
+            var channelCard =
                 this.Cards.Single(card => card.InstrumentSelectableItemViewModel == item);
-            InstrumentViewModel.RemoveAttributeActionList(channelPoint.ViewModelAttributeActionList);
+            InstrumentViewModel.RemoveAttributeActionList(channelCard.ViewModelAttributeActionList);
 
             // Remove the card
-            this.Cards.Remove(channelPoint);
+            this.Cards.Remove(channelCard);
         }
     }
 }
