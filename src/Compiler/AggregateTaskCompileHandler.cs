@@ -112,24 +112,23 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
         {
             // The package must be created and its dependencies set before it is cached, because
             // the cache entry below refers to it by token.
-            var packageToken = new AggregateTaskBuiltPackage(compileSpecification, Compiler.TargetName, targetDfir.GetCompileMetadata());
+            var builtPackage = new AggregateTaskBuiltPackage(compileSpecification, Compiler.TargetName, targetDfir.GetCompileMetadata());
             // The DFIR holds no nodes, so its root dependencies are the only record of which tasks
             // this aggregate covers.
-            packageToken.SetDependencies(targetDfir.Dependencies.SelectCompileSpecifications());
+            builtPackage.SetDependencies(targetDfir.Dependencies.SelectCompileSpecifications());
             // Registered before creating the cache entry so the package token passed below already
             // resolves to this package.
-            Compiler.AddToBuiltPackagesCache(packageToken);
+            Compiler.AddToBuiltPackagesCache(builtPackage);
 
             // An empty signature dictionary is passed because the aggregate has no compiled
             // sub-definitions of its own to record.
-            var result = await Compiler.CreateStandardCompileCacheEntryFromDfirRootAsync(CompileState.CodeGenerationComplete, targetDfir,
-                new Dictionary<CompilableDefinitionName, CompileSignature>(), packageToken.Token, cancellationToken,
+            var compileCacheEntry = await Compiler.CreateStandardCompileCacheEntryFromDfirRootAsync(CompileState.CodeGenerationComplete, targetDfir,
+                new Dictionary<CompilableDefinitionName, CompileSignature>(), builtPackage.Token, cancellationToken,
                 progressToken, compileThreadState);
 
             // The signature is generated from the current DFIR even though prediction returns
             // null, so the stored entry still carries one.
-            var cacheEntry = new Tuple<CompileCacheEntry, CompileSignature>(result, GenerateCompileSignature(targetDfir));
-            return cacheEntry;
+            return new Tuple<CompileCacheEntry, CompileSignature>(compileCacheEntry, GenerateCompileSignature(targetDfir));
         }
     }
 }

@@ -28,9 +28,9 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
         /// <returns>The <see cref="TargetCompileHandler"/></returns>
         public TargetCompileHandler Create(DelegatingTargetCompiler parent, IScheduledActivityManager scheduledActivityManager)
         {
-            // The parent is cast through object to the native compiler type; a parent of any other
+            // The parent is cast to the native compiler type; a parent of any other
             // type throws InvalidCastException here.
-            var targetCompileHandler = new AggregateTaskCompileHandler((NativeTarget.Compiler.NativeTargetCompiler)(object)parent, scheduledActivityManager);
+            var targetCompileHandler = new AggregateTaskCompileHandler((NativeTarget.Compiler.NativeTargetCompiler)parent, scheduledActivityManager);
             // Imports on the handler are satisfied once after construction, so they are not
             // available inside its constructor.
             AssociatedEnvoy.Host.SatisfyImportsOnce(targetCompileHandler);

@@ -35,7 +35,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
             scheduledActivityManager = host.GetSharedExportedValue<IScheduledActivityManager>();
         }
 
-        private IScheduledActivityManager AsyncTaskManager => scheduledActivityManager;
+        private IScheduledActivityManager ScheduledActivityManager => scheduledActivityManager;
 
         /// <summary>
         /// Generates the MocTransformManager and SourceDfir.
@@ -64,7 +64,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
             var mocReflector = new DefaultMocReflector(
                 aggregateTask,
                 creationArguments.ReflectionCancellationToken,
-                AsyncTaskManager,
+                ScheduledActivityManager,
                 AdditionalErrorTexts,
                 creationArguments.BuildSpecSource,
                 creationArguments.CompileSpecification);
@@ -185,7 +185,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
             // Only error computation and reflection run; no transform adds nodes to the DFIR.
             var sharedTransforms = new IDfirTransformBase[] { new ComputeErrorsToReflectTransform(), new ReflectErrorsTransform(default(CompilePhase)) };
 
-            return new StandardMocTransformManager(compileSpecification, sourceDfir, sharedTransforms, Enumerable.Empty<IDfirTransformBase>(), AsyncTaskManager);
+            return new StandardMocTransformManager(compileSpecification, sourceDfir, sharedTransforms, Enumerable.Empty<IDfirTransformBase>(), ScheduledActivityManager);
         }
     }
 }

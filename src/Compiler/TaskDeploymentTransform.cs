@@ -160,7 +160,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
                 WiringHelpers.WireTogether(Constant.Create(frame.Diagram, ConvertString(formattedConfig)).OutputTerminal, driverConfiguration, frame.Diagram.SourceModelIds);
 
                 WiringHelpers.WireTogether(Constant.Create(frame.Diagram, ConvertString(string.Empty)).OutputTerminal, contextJson, frame.Diagram.SourceModelIds);
-                WiringHelpers.WireTogether(Constant.Create(frame.Diagram, 1).OutputTerminal, deploymentCondition, frame.Diagram.SourceModelIds);
+                WiringHelpers.WireTogether(Constant.Create(frame.Diagram, (int)DeploymentCondition.Always).OutputTerminal, deploymentCondition, frame.Diagram.SourceModelIds);
 
                 // This wire orders deploy after register and carries register's error into deploy.
                 WiringHelpers.WireTogether(registerMethod.ErrorOutTerminal, deployTaskMethod.ErrorInTerminal, frame.Diagram.SourceModelIds);
@@ -173,15 +173,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
         /// </summary>
         private byte[] ConvertString(string s)
         {
-            byte[] retVal = Encoding.UTF8.GetBytes(s);
+            byte[] bytes = Encoding.UTF8.GetBytes(s);
 
-            if (retVal.Length == 0 || retVal[retVal.Length - 1] != 0)
+            if (bytes.Length == 0 || bytes[bytes.Length - 1] != 0)
             {
-                Array.Resize(ref retVal, retVal.Length + 1);
-                retVal[retVal.Length - 1] = 0;
+                Array.Resize(ref bytes, bytes.Length + 1);
+                bytes[bytes.Length - 1] = 0;
             }
 
-            return retVal;
+            return bytes;
         }
 
     }

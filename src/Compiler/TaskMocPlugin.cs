@@ -53,10 +53,10 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
 
             // The task name given to drivers is the user-visible form of the envoy's relative
             // dependency name.
-            var instance = task.ReferencingEnvoy.MakeRelativeDependencyName();
-            string taskString = instance.ToUserVisibleString();
+            var relativeDependencyName = task.ReferencingEnvoy.MakeRelativeDependencyName();
+            string taskName = relativeDependencyName.ToUserVisibleString();
 
-            DfirTaskAttributes.SetTaskAttributes(dfirRoot, new DfirTaskAttributes(taskString, task.Configuration, task.DriverName, task.InstrumentName));
+            DfirTaskAttributes.SetTaskAttributes(dfirRoot, new DfirTaskAttributes(taskName, task.Configuration, task.DriverName, task.InstrumentName));
 
             // An empty or null configuration is reported as an error on the root but does not stop
             // the build; the attributes are still set.

@@ -86,7 +86,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
                 WiringHelpers.WireTogether(userVisibleNameConstant.OutputTerminal, userVisibleName, frame.Diagram.SourceModelIds);
 
                 // deploymentCondition is always 1, the same value deploy sends.
-                WiringHelpers.WireTogether(Constant.Create(frame.Diagram, 1).OutputTerminal, deploymentCondition, frame.Diagram.SourceModelIds);
+                WiringHelpers.WireTogether(Constant.Create(frame.Diagram, (int)DeploymentCondition.Always).OutputTerminal, deploymentCondition, frame.Diagram.SourceModelIds);
 
                 NativeMethodTypeBuilder unregisterBuilder = new NativeMethodTypeBuilder(driver.DriverUnregisterEntryPoint, driver.DriverLibraryPath)
                 {
@@ -124,15 +124,15 @@ namespace NationalInstruments.InstrumentFramework.Document.Compiler
         /// </summary>
         private byte[] ConvertString(string s)
         {
-            byte[] retVal = Encoding.UTF8.GetBytes(s);
+            byte[] bytes = Encoding.UTF8.GetBytes(s);
 
-            if (retVal.Length == 0 || retVal[retVal.Length - 1] != 0)
+            if (bytes.Length == 0 || bytes[bytes.Length - 1] != 0)
             {
-                Array.Resize(ref retVal, retVal.Length + 1);
-                retVal[retVal.Length - 1] = 0;
+                Array.Resize(ref bytes, bytes.Length + 1);
+                bytes[bytes.Length - 1] = 0;
             }
 
-            return retVal;
+            return bytes;
         }
 
     }

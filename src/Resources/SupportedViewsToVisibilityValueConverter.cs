@@ -34,9 +34,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Resources
             }
 
             // Flag tests: a selection with either bit set collapses every other built-in view.
-            var ret = ((selectedView & ViewType.FascadeView) != 0 || (selectedView & ViewType.StarterView) != 0) ? Visibility.Collapsed : Visibility.Visible;
-
-            return ret;
+            return ((selectedView & ViewType.FascadeView) != 0 || (selectedView & ViewType.StarterView) != 0) ? Visibility.Collapsed : Visibility.Visible;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace NationalInstruments.InstrumentFramework
                 // True when at least one supported form factor is prioritized by the task layout;
                 // an empty supported list yields false. The non-short-circuit | still evaluates
                 // every entry.
-                return deviceDescriptor.SupportedSfpTypes.Aggregate(false, (compatibleDevice, supportedSfpType) => compatibleDevice |
+                return deviceDescriptor.SupportedSfpTypes.Aggregate(false, (isCompatible, supportedSfpType) => isCompatible |
                 (UnifiedTaskLayoutFactory.IsSfpTypePrioritized(supportedSfpType)));
             }
         }
