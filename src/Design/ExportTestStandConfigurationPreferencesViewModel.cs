@@ -29,7 +29,7 @@ namespace NationalInstruments.InstrumentFramework.Document.Design
         public ExportTestStandConfigurationPreferencesViewModel(ExportTestStandConfigurationPreferences exportTestStandConfigurationPreferences)
         {
             _exportTestStandConfigurationPreferences = exportTestStandConfigurationPreferences;
-            // Registering this view model as the changeStrategy is what routes attribute changes from
+            // Registering this view model as the observer is what routes attribute changes from
             // the preferences object into OnChangeAttributes, so the bindings below only refresh
             // once this is set.
             _exportTestStandConfigurationPreferences.AttributeObserver = this;
